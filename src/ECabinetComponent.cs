@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Selects between two cabinet implementations.
+/// </summary>
+public enum ECabinetComponent
+{
+    Old,
+    New
+}

@@ -1,0 +1,15 @@
+namespace Game.Entities.Interactable.Installers
+{
+    /// <summary>
+    /// Keeps its animations running while the game is paused.
+    /// </summary>
+    public class RuneStonesInstaller : InteractableInstaller
+    {
+        public override void InstallBindings()
+        {
+            // Must be set before base.InstallBindings, which reads it.
+            PauseAnimationsWhenGamePaused = false;
+            base.InstallBindings();
+        }
+    }
+}

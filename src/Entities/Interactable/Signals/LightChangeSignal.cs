@@ -1,0 +1,10 @@
+namespace Game.Entities.Interactable.Signals
+{
+    public class LightChangeSignal
+    {
+        /// <summary>
+        /// New on/off state of the light.
+        /// </summary>
+        public bool SignalState;
+    }
+}

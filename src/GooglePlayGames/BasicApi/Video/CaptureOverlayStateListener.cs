@@ -1,0 +1,7 @@
+namespace GooglePlayGames.BasicApi.Video
+{
+    public interface CaptureOverlayStateListener
+    {
+        void OnCaptureOverlayStateChanged(VideoCaptureOverlayState overlayState);
+    }
+}

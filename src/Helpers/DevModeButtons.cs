@@ -1,0 +1,9 @@
+namespace Game.Helpers {
+    /// <summary>
+    /// Developer toggle buttons.
+    /// </summary>
+    public enum DevModeButtons {
+        HintsAndTutors,
+        DevMode,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Game.Helpers.Signals
+{
+    public class DevModeChangedSignal
+    {
+        public bool Flag;
+    }
+}

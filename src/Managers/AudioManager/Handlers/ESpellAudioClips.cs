@@ -1,0 +1,12 @@
+namespace Game.Managers.AudioManager.Handlers {
+    /// <summary>
+    /// Spell sound clips.
+    /// </summary>
+    public enum ESpellAudioClips {
+        AccelerationClick,
+        AdditionalResourcesClick,
+        AdditionalWorkerClick,
+        BonusResourcesClick,
+        SpellReady
+    }
+}

@@ -1,0 +1,9 @@
+namespace Game.Managers.FreeSpaceManager
+{
+    /// <summary>
+    /// Carries no data; receiving it is the whole message.
+    /// </summary>
+    public class SpaceErrorSignal
+    {
+    }
+}

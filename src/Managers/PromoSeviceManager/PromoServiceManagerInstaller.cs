@@ -1,0 +1,24 @@
+using UnityEngine;
+using Zenject;
+
+namespace Game.Managers.PromoSeviceManager
+{
+    [CreateAssetMenu(fileName = "PromoServiceManagerInstaller", menuName = "Installers/PromoServiceManagerInstaller")]
+    public class PromoServiceManagerInstaller : ScriptableObjectInstaller<PromoServiceManagerInstaller>
+    {
+        public override void InstallBindings()
+        {
+            // The signal must be declared before Fire, or Zenject throws when banners finish
+            // loading.
+            Container.DeclareSignal<PromoLoadedSignal>();
+
+            // A MonoBehaviour needs a GameObject for Start and coroutines; NonLazy starts the
+            // download at startup.
+            Container.Bind<PromoServiceManager>()
+                .FromNewComponentOnNewGameObject()
+                .WithGameObjectName("PromoServiceManager")
+                .AsSingle()
+                .NonLazy();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using Game.Managers.SaveManager.PlayerPrefsManager;
+
+namespace Game.Managers.SaveManager.GooglePlayManager
+{
+    [Serializable]
+    public class GooglePlaySaveStorage : PlayerPrefsSaveStorage
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace Game.Managers.StarManager.Signals
+{
+    public class StarsUpdatedSignal
+    {
+        public int Count;
+    }
+}

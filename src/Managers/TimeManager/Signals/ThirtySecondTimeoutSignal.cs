@@ -1,0 +1,7 @@
+namespace Game.Managers.TimeManager.Signals
+{
+    /// <summary>
+    /// Marker signal with no payload; only its type is used.
+    /// </summary>
+    public class ThirtySecondTimeoutSignal {}
+}

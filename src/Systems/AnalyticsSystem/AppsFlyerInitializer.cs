@@ -1,0 +1,10 @@
+namespace Game.Systems.AnalyticsSystem
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class AppsFlyerInitializer 
+    {
+        
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Game.Systems.LocalizationSystem
+{
+    public class LocalizationAsset : ScriptableObject
+    {
+        public string Id;
+        public string[] Keys;
+        public string[] Values;
+    }
+}

@@ -1,0 +1,6 @@
+namespace Game.Systems.LocalizationSystem
+{
+    public class LocalizationChangedSignal
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Game.Systems.PremiumMarket
+{
+    public class PremiumMarketUpdatedSignal
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using Game.Managers.SaveManager.Interfaces;
+using UnityEngine;
+using Zenject;
+
+namespace Game.UI.MainMenu.OptionsButton
+{
+    public class UIOptionsButton : UIButton
+    {
+        /// <summary>
+        /// Clicking does nothing beyond the click sound from UIButton.
+        /// </summary>
+        public override void OnButtonClick()
+        {
+        }
+    }
+}
