@@ -1,0 +1,47 @@
+// Stand-in for com.adjust.sdk.AdjustConfig (Adjust attribution SDK): start settings, with the SDK log sent to the log delegate.
+using System;
+using UnityEngine;
+
+namespace com.adjust.sdk
+{
+    public class AdjustConfig
+    {
+        private Action<string> _logDelegate;
+
+        public AdjustConfig(string appToken, AdjustEnvironment environment, bool allowSuppressLogLevel)
+        {
+            AppToken = appToken;
+            Environment = environment;
+            AllowSuppressLogLevel = allowSuppressLogLevel;
+        }
+
+        /// <summary>Stand-in only: what the config was given, for tests to read back.</summary>
+        public string AppToken { get; }
+        public AdjustEnvironment Environment { get; }
+        public bool AllowSuppressLogLevel { get; }
+        public AdjustLogLevel? LogLevel { get; private set; }
+
+        public void setLogLevel(AdjustLogLevel logLevel)
+        {
+            LogLevel = logLevel;
+        }
+
+        public void setLogDelegate(Action<string> logDelegate)
+        {
+            _logDelegate = logDelegate;
+        }
+
+        /// <summary>SDK messages go to the log delegate when one is set, otherwise to the console.</summary>
+        internal void Log(string message)
+        {
+            if (_logDelegate != null)
+            {
+                _logDelegate(message);
+            }
+            else
+            {
+                Debug.Log(message);
+            }
+        }
+    }
+}

@@ -1,0 +1,119 @@
+// Stand-in for UnityEngine.Component and Behaviour (Unity engine): attached parts of a GameObject, enabled flag.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject m_GameObject;
+
+        public GameObject gameObject
+        {
+            get
+            {
+                EnsureAlive();
+                return m_GameObject;
+            }
+        }
+
+        public Transform transform
+        {
+            get
+            {
+                EnsureAlive();
+                return m_GameObject.m_Transform;
+            }
+        }
+
+        public string tag
+        {
+            get { return gameObject.tag; }
+            set { gameObject.tag = value; }
+        }
+
+        internal override string GetNameInternal()
+        {
+            return m_GameObject != null ? m_GameObject.GetNameInternal() : (m_Name ?? string.Empty);
+        }
+
+        internal override void SetNameInternal(string value)
+        {
+            if (m_GameObject != null) m_GameObject.SetNameInternal(value);
+            else m_Name = value;
+        }
+
+        internal virtual void AttachTo(GameObject go)
+        {
+            m_GameObject = go;
+            go.m_Components.Add(this);
+        }
+
+        public bool CompareTag(string tag) { return gameObject.CompareTag(tag); }
+
+        public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
+
+        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
+
+        public Component GetComponent(string type) { return gameObject.GetComponent(type); }
+
+        public bool TryGetComponent<T>(out T component) { return gameObject.TryGetComponent(out component); }
+
+        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
+
+        public void GetComponents<T>(List<T> results) { gameObject.GetComponents(results); }
+
+        public Component[] GetComponents(Type type) { return gameObject.GetComponents(type); }
+
+        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
+
+        public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
+
+        public Component GetComponentInChildren(Type t) { return gameObject.GetComponentInChildren(t); }
+
+        public Component GetComponentInChildren(Type t, bool includeInactive) { return gameObject.GetComponentInChildren(t, includeInactive); }
+
+        public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
+
+        public void GetComponentsInChildren<T>(List<T> results) { gameObject.GetComponentsInChildren(results); }
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { gameObject.GetComponentsInChildren(includeInactive, result); }
+
+        public Component[] GetComponentsInChildren(Type t) { return gameObject.GetComponentsInChildren(t); }
+
+        public Component[] GetComponentsInChildren(Type t, bool includeInactive) { return gameObject.GetComponentsInChildren(t, includeInactive); }
+
+        public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
+
+        public T GetComponentInParent<T>(bool includeInactive) { return gameObject.GetComponentInParent<T>(includeInactive); }
+
+        public Component GetComponentInParent(Type t) { return gameObject.GetComponentInParent(t); }
+
+        public T[] GetComponentsInParent<T>() { return gameObject.GetComponentsInParent<T>(); }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive) { return gameObject.GetComponentsInParent<T>(includeInactive); }
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool m_Enabled = true;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                Lifecycle.OnEnabledChanged(this);
+            }
+        }
+
+        public bool isActiveAndEnabled
+        {
+            get { return !m_Destroyed && m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; }
+        }
+    }
+}

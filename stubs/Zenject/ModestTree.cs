@@ -1,0 +1,138 @@
+// Stand-in for ModestTree.Assert and ModestTree.LinqExtensions (Zenject's helper library): the members the game calls.
+using System;
+using System.Collections.Generic;
+using Zenject;
+
+namespace ModestTree
+{
+    /// <summary>Assertions that throw a ZenjectException when they fail.</summary>
+    public static class Assert
+    {
+        public static void That(bool condition)
+        {
+            if (!condition)
+            {
+                throw CreateException("Assert hit!");
+            }
+        }
+
+        public static void That(bool condition, string message)
+        {
+            if (!condition)
+            {
+                throw CreateException("Assert hit! " + message);
+            }
+        }
+
+        public static void That(bool condition, string message, params object[] args)
+        {
+            if (!condition)
+            {
+                throw CreateException("Assert hit! " + Format(message, args));
+            }
+        }
+
+        public static void IsNotNull(object value)
+        {
+            if (IsNullValue(value))
+            {
+                throw CreateException("Assert Hit! Found null pointer when value was expected");
+            }
+        }
+
+        public static void IsNotNull(object value, string message)
+        {
+            if (IsNullValue(value))
+            {
+                throw CreateException("Assert Hit! Found null pointer when value was expected. " + message);
+            }
+        }
+
+        public static void IsNotNull(object value, string message, params object[] args)
+        {
+            if (IsNullValue(value))
+            {
+                throw CreateException("Assert Hit! Found null pointer when value was expected. " + Format(message, args));
+            }
+        }
+
+        public static void IsNull(object value)
+        {
+            if (!IsNullValue(value))
+            {
+                throw CreateException("Assert Hit! Expected null pointer but instead found '" + value + "'");
+            }
+        }
+
+        public static void IsType<T>(object obj)
+        {
+            IsType<T>(obj, "");
+        }
+
+        public static void IsType<T>(object obj, string message)
+        {
+            if (!(obj is T))
+            {
+                throw CreateException("Assert Hit! Wrong type found. Expected '" + typeof(T).Name + "' but found '"
+                    + (obj == null ? "null" : obj.GetType().Name) + "'. " + message);
+            }
+        }
+
+        public static ZenjectException CreateException()
+        {
+            return new ZenjectException("Assert hit!");
+        }
+
+        public static ZenjectException CreateException(string message)
+        {
+            return new ZenjectException(message);
+        }
+
+        public static ZenjectException CreateException(string message, params object[] args)
+        {
+            return new ZenjectException(Format(message, args));
+        }
+
+        public static ZenjectException CreateException(Exception innerException, string message, params object[] args)
+        {
+            return new ZenjectException(Format(message, args), innerException);
+        }
+
+        // A destroyed engine object counts as null, as UnityEngine.Object's own == does.
+        private static bool IsNullValue(object value)
+        {
+            if (value == null) return true;
+            UnityEngine.Object unityObject = value as UnityEngine.Object;
+            return !ReferenceEquals(unityObject, null) && unityObject == null;
+        }
+
+        private static string Format(string message, object[] args)
+        {
+            if (message == null) return "";
+            if (args == null || args.Length == 0) return message;
+            try
+            {
+                return string.Format(message, args);
+            }
+            catch (FormatException)
+            {
+                return message;
+            }
+        }
+    }
+
+    public static class LinqExtensions
+    {
+        /// <summary>True when the sequence holds the item (compared with Equals).</summary>
+        public static bool ContainsItem<T>(this IEnumerable<T> list, T value)
+        {
+            if (list == null) return false;
+            var comparer = EqualityComparer<T>.Default;
+            foreach (T item in list)
+            {
+                if (comparer.Equals(item, value)) return true;
+            }
+            return false;
+        }
+    }
+}
