@@ -1,5 +1,5 @@
 using Game.Managers.Cabinet;
-using Game.UI.Cabinet.CabinetSignals;
+using static Game.UI.Cabinet.CabinetSignals;
 using UnityEngine;
 using Zenject;
 

@@ -6,7 +6,7 @@ using Game.Managers.GameManager;
 using Game.Managers.InputManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.TutorialRecordManager;
-using Game.Managers.VersionManager.VersionManagerInstaller;
+using static Game.Managers.VersionManager.VersionManagerInstaller;
 using Game.Systems.LocalizationSystem;
 using Game.UI.Buttons;
 using Game.UI.Windows;
@@ -69,7 +69,7 @@ public class LevelRecButton : MonoBehaviour, IBounds, IInitializable
 
 	public void Initialize()
 	{
-		if (_version.BuildType == BuildType.Release)
+		if (_version.BuildType == GameBuildType.Release)
 		{
 			base.gameObject.SetActive(value: false);
 			Object.Destroy(base.gameObject);

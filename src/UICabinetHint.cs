@@ -1,6 +1,6 @@
 using DG.Tweening;
 using Game.Systems.LocalizationSystem;
-using Game.UI.Cabinet.CabinetSignals;
+using static Game.UI.Cabinet.CabinetSignals;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

@@ -14,7 +14,7 @@ namespace Game.FSMCustom
         /// </summary>
         private void Open()
         {
-            if (_gameVersion.BuildType != VersionManagerInstaller.EGameVersionBuildType.Release)
+            if (_gameVersion.BuildType != VersionManagerInstaller.GameBuildType.Release)
             {
                 Fsm.Event("GUIDE_TUTORIAL");
             }

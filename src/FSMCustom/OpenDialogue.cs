@@ -1,5 +1,4 @@
 using Game.FSMCustom.Interfaces;
-using Game.Managers.DialogueManager;
 using Game.UI.Windows;
 using Game.UI.Windows.DialogueWindow;
 using HutongGames.PlayMaker;

@@ -7,6 +7,7 @@ using Game.UI.Windows.TutorialWindow;
 using HutongGames.PlayMaker;
 using UnityEngine;
 using static Game.UI.Windows.TutorialWindow.TutorialWindow;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace Game.FSMCustom
 {

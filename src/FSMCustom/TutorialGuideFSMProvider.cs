@@ -51,7 +51,7 @@ namespace Game.FSMCustom
         {
             // ShowArrow waits for a click on the arrow object; otherwise the state waits for the
             // start button, with an up-right arrow.
-            Enum = ShowArrow ? EState.TargetClick : EState.WaitOpenStart;
+            Enum = ShowArrow ? EState.TargetClick : EState.GuideClick;
             _button = UnityEngine.Object.FindObjectOfType<LevelRecButton>();
             _arrow = UnityEngine.Object.FindObjectOfType<RecArrowAnimation>();
             if (ShowArrow)

@@ -1,6 +1,5 @@
 using System;
 using Game.FSMCustom.Interfaces;
-using Game.Managers.InteractableManager.Interfaces;
 using Game.UI.Windows;
 using Game.UI.Windows.TutorialWindow;
 using HutongGames.PlayMaker;

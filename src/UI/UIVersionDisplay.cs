@@ -1,4 +1,4 @@
-using Game.Managers.VersionManager.VersionManagerInstaller;
+using static Game.Managers.VersionManager.VersionManagerInstaller;
 using TMPro;
 using UnityEngine;
 using Zenject;
@@ -32,7 +32,7 @@ namespace Game.UI
             }
 
             // Visible in QA builds, or in any build when ShowOnlyInQA is cleared.
-            this.gameObject.SetActive(this._version.VersionType == EGameVersionType.Qa || !this.ShowOnlyInQA);
+            this.gameObject.SetActive(this._version.VersionType == GameVersionType.QA || !this.ShowOnlyInQA);
         }
     }
 }

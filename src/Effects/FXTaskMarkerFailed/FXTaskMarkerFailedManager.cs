@@ -4,10 +4,8 @@ using Game.Effects.FXDropResources;
 using Game.Entities;
 using Game.Managers.BuildingManager.Interfaces;
 using Game.Managers.TaskManager;
-using Game.Managers.TaskManager.Interfaces;
 using Game.Managers.TaskManager.Signals;
 using Zenject;
-using Logger = Game.General.Logger;
 
 namespace Game.Effects.FXTaskMarkerFailed
 {

@@ -10,7 +10,6 @@ using Game.Managers.ResourceManager;
 using Game.Managers.TimeManager;
 using Game.UI.Interfaces;
 using Game.UI.ResourceDisplay;
-using Game.UI.ResourcesProgressBar;
 using UnityEngine;
 using Zenject;
 

@@ -7,7 +7,6 @@ using Game.Managers.InteractableManager;
 using Game.Managers.ResourceManager;
 using Game.Managers.TimeManager;
 using Game.UI.ResourceDisplay;
-using Game.UI.ResourcesProgressBar;
 using Game.UI.TimeDisplay;
 using UnityEngine;
 using Zenject;

@@ -9,15 +9,12 @@ using Game.Managers.GameManager;
 using Game.Managers.GameManager.Signals;
 using Game.Managers.ResourceManager;
 using Game.Managers.TaskManager;
-using Game.Terrain;
 using Game.UI.GlobalCanvas;
 using Game.UI.ResourceDisplay;
-using Game.UI.ResourcesProgressBar;
 using Game.UI.Windows;
 using Game.UI.Windows.WinWindow;
 using UnityEngine;
 using Zenject;
-using Logger = Game.General.Logger;
 
 namespace Game.Effects.FXWinStar
 {

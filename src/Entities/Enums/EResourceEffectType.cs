@@ -4,6 +4,6 @@ namespace Game.Entities.Enums {
     /// other. Keep them in step.
     /// </summary>
     public enum EResourceEffectType {
-        Food, Wood, Gold, HardGem, ToolBox, Time, Potion, Magiclock, SpellPoint
+        Food, Wood, Gold, HardGem, ToolBox, Time, Potion, Magiclock, SpellPoint, Resource
     }
 }

@@ -3,6 +3,6 @@ namespace Game.Entities.Enums {
     /// Member order matches EResourceEffectType. Reordering either one breaks casts between them.
     /// </summary>
     public enum EResourceType {
-        Food, Wood, Gold, HardGem, ToolBox, Time, Potion, Magiclock, SpellPoint
+        Food, Wood, Gold, HardGem, ToolBox, Time, Potion, Magiclock, SpellPoint, Coin
     }
 }

@@ -12,5 +12,6 @@ namespace Game.Entities.Enums {
         Cloud,
         Villager,
         Odysseus,
+        None,
     }
 }

@@ -15,7 +15,7 @@ namespace Game.Entities.Environment
     public class ParticleWave : MapEntity, IEnvironmentEffect
     {
         [Inject]
-        public void Construct(GamePauseManager gamePauseManager, GameManager.GameManager gameManager)
+        public void Construct(GamePauseManager gamePauseManager, Managers.GameManager.GameManager gameManager)
         {
             _gamePauseManager = gamePauseManager;
             _gameManager = gameManager;
@@ -38,8 +38,8 @@ namespace Game.Entities.Environment
                 }).ToArray();
         }
 
-        private GameManager.GameManager _gameManager;
-        private GameManager.GamePauseManager _gamePauseManager;
+        private Managers.GameManager.GameManager _gameManager;
+        private Managers.GameManager.GamePauseManager _gamePauseManager;
         private ParticleSystem[] _internalParticles;
         private float _initRadius;
 

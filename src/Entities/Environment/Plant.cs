@@ -21,14 +21,14 @@ namespace Game.Entities.Environment
         private float _currentTime;
         private bool _isNull;
 
-        private GameManager.GameManager _gameManager;
-        private GameManager.GamePauseManager _gamePauseManager;
+        private Managers.GameManager.GameManager _gameManager;
+        private Managers.GameManager.GamePauseManager _gamePauseManager;
 
         private SpriteRenderer _spriteRenderer;
         private Material _material;
 
         [Inject]
-        public void Construct(GamePauseManager gamePauseManager, GameManager.GameManager gameManager, SpriteRenderer spriteRenderer)
+        public void Construct(GamePauseManager gamePauseManager, Managers.GameManager.GameManager gameManager, SpriteRenderer spriteRenderer)
         {
             _gamePauseManager = gamePauseManager;
             _gameManager = gameManager;

@@ -14,8 +14,8 @@ namespace Game.Entities.Environment
     {
         public float Timer;
         
-        private GameManager.GameManager _gameManager;
-        private GameManager.GamePauseManager _gamePauseManager;
+        private Managers.GameManager.GameManager _gameManager;
+        private Managers.GameManager.GamePauseManager _gamePauseManager;
         private SpriteRenderer _spriteRenderer;
         private MainCamera _mainCamera;
         private Material _material;
@@ -25,7 +25,7 @@ namespace Game.Entities.Environment
         
         [Inject]
         public void Construct(GamePauseManager gamePauseManager,
-            GameManager.GameManager gameManager,
+            Managers.GameManager.GameManager gameManager,
             SpriteRenderer spriteRenderer,
             MainCamera mainCamera)
         {

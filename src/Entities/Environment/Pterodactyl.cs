@@ -74,15 +74,15 @@ namespace Game.Entities.Environment
         private float _epsilon = .1f;
         private EState _state;
 
-        private GameManager.GameManager _gameManager;
-        private GameManager.GamePauseManager _gamePauseManager;
+        private Managers.GameManager.GameManager _gameManager;
+        private Managers.GameManager.GamePauseManager _gamePauseManager;
 
         private SpriteRenderer _spriteRenderer;
         private SkeletonAnimation _skeletonAnimation;
         
 
         [Inject]
-        public void Construct(GamePauseManager gamePauseManager, GameManager.GameManager gameManager, SpriteRenderer spriteRenderer, SkeletonAnimation skeletonAnimation)
+        public void Construct(GamePauseManager gamePauseManager, Managers.GameManager.GameManager gameManager, SpriteRenderer spriteRenderer, SkeletonAnimation skeletonAnimation)
         {
             _gamePauseManager = gamePauseManager;
             _gameManager = gameManager;

@@ -14,7 +14,7 @@ namespace Game.Entities.Environment
     public class RevivingPlant : MapEntity, IEnvironmentEffect
     {
         [Inject]
-        public void Construct(GamePauseManager gamePauseManager, GameManager.GameManager gameManager)
+        public void Construct(GamePauseManager gamePauseManager, Managers.GameManager.GameManager gameManager)
         {
             _gamePauseManager = gamePauseManager;
             _gameManager = gameManager;
@@ -28,8 +28,8 @@ namespace Game.Entities.Environment
             _states[0].gameObject.SetActive(true);
         }
 
-        private GameManager.GameManager _gameManager;
-        private GameManager.GamePauseManager _gamePauseManager;
+        private Managers.GameManager.GameManager _gameManager;
+        private Managers.GameManager.GamePauseManager _gamePauseManager;
 
         private Transform[] _states;
 

@@ -64,7 +64,7 @@ namespace Game.Entities.Interactable
             float multiplier, bool isPrimaryMode)
         {
             aiController.PushTask(_aiFunctionTaskFactory.Create(facade => { facade.GetViewController().SetVisibility(true); }));
-            aiController.PushTask(_aiMoveToObjectTaskFactory.Create(GetGameObject(), 0));
+            aiController.PushTask(_aiMoveToObjectTaskFactory.Create(GetGameObject(), 0, false));
             aiController.PushTask(_aiFunctionTaskFactory.Create(facade =>
             {
                 _taskManager.SetTaskStatus(task, ETaskStatus.WaitingOthers);

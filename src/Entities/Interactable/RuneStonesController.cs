@@ -71,7 +71,7 @@ namespace Game.Entities.Interactable
                     Layer -= 2;
                     _alignManager.Realign(this);
                     _collider2D.enabled = false;
-                    signalBus.Fire(new StateChangedSignal());
+                    _signalBus.Fire(new StateChangedSignal());
                 }
             }
             else

@@ -53,7 +53,7 @@ namespace Game.Entities.Interactable
         void ISelectStateProvider.Blocked()
         {
             _isBlocked = true;
-            signalBus.Fire(new StateChangedSignal());
+            _signalBus.Fire(new StateChangedSignal());
         }
 
         void ISelectStateProvider.Unblocked()
@@ -84,12 +84,12 @@ namespace Game.Entities.Interactable
             // pathfinding of a path change.
             if (IsLastState())
             {
-                signalBus.Fire(new ProducingStopSignal()
+                _signalBus.Fire(new ProducingStopSignal()
                 {
                     State = CurrentState as BaseState
                 });
                 SetState(0);
-                signalBus?.Fire(new PathChangedSignal());
+                _signalBus?.Fire(new PathChangedSignal());
             }
             else
             {
@@ -100,7 +100,7 @@ namespace Game.Entities.Interactable
                 _timeout = time ?? 0f;
                 
                 
-                signalBus.Fire(new ProducingStartSignal()
+                _signalBus.Fire(new ProducingStartSignal()
                 {
                     State = CurrentState as BaseState,
                     Speed = _multiplier,
@@ -113,7 +113,7 @@ namespace Game.Entities.Interactable
         {
             base.OnInteractionFinished(multiplier);
             NextState();
-            this.signalBus?.Fire(new UpdateBonusSignal {BonusType = BonusType.MultifunctionalHammer});
+            this._signalBus?.Fire(new UpdateBonusSignal {BonusType = BonusType.MultifunctionalHammer});
         }
 
         public override bool IsInteractable()

@@ -18,7 +18,7 @@ namespace Game.Entities.Interactable
         {
             base.OnInteractionFinished(multiplier);
             NextState();
-            this.signalBus?.Fire(new UpdateBonusSignal {BonusType = BonusType.MultifunctionalHammer});
+            this._signalBus?.Fire(new UpdateBonusSignal {BonusType = BonusType.MultifunctionalHammer});
         }
 
         public Vector3 GetWorkerPosition(int number)

@@ -281,8 +281,8 @@ namespace Game.Entities.Interactable
             CurrentState.Enter();
             // The created signal fires before StateChanged, so listeners know about the object
             // before its first state change arrives.
-            akc.Fire(new InteractableCreatedSignal() {InteractableTarget = this});
-            akc.Fire(new StateChangedSignal());
+            _signalBus.Fire(new InteractableCreatedSignal() {InteractableTarget = this});
+            _signalBus.Fire(new StateChangedSignal());
         }
 
         public override void OnAligned()
@@ -306,13 +306,13 @@ namespace Game.Entities.Interactable
         
         /// <summary>
         /// The FSM event is sent first, then the state is notified, then the signal is fired. The
-        /// null check on akc covers a call made before injection.
+        /// null check on _signalBus covers a call made before injection.
         /// </summary>
         public virtual void OnInteractionFinished(int multiplier = 1)
         {
             SendFsmEvent("ON_INTERACTION_FINISHED");
             (CurrentState as IInteractableTarget)?.OnInteractionFinished(multiplier);
-            akc?.Fire(new InteractionFinishedSignal());
+            _signalBus?.Fire(new InteractionFinishedSignal());
         }
         
         public virtual DropResources GetDropResources()
@@ -584,7 +584,7 @@ namespace Game.Entities.Interactable
         {
             return CurrentState;
         }
-        protected SignalBus akc;
+        protected SignalBus _signalBus;
         public Vector3 GetTaskMarkerPosition()
         {
             return (CurrentState as ITaskMarkerPositionProvider)?.GetTaskMarkerPosition() ?? transform.position;
@@ -659,7 +659,7 @@ namespace Game.Entities.Interactable
         {
             _aviabilityHandler = aviabilityHandler;
             _pathGraph = pathGraph;
-            akc = signalBus;
+            _signalBus = signalBus;
             _taskManager = taskManager;
             _gameManager = gameManager;
             // Looked up before FindWayPoint, which repeats the same lookup and then falls back to
@@ -720,7 +720,7 @@ namespace Game.Entities.Interactable
             {
                 StartLightRestorable();
             }
-            akc.Fire(new StateChangedSignal());
+            _signalBus.Fire(new StateChangedSignal());
         }
 
         /// <summary>
@@ -739,7 +739,7 @@ namespace Game.Entities.Interactable
                 {
                     StartLightRestorable();
                 }
-                akc.Fire(new StateChangedSignal());
+                _signalBus.Fire(new StateChangedSignal());
             }
             else
             {
@@ -784,7 +784,7 @@ namespace Game.Entities.Interactable
             _isAlive = false;
             SendFsmEvent("ON_RESOURCE_TASK_FINISHED");
             DetachFromPath();
-            akc.Fire(new InteractableDestroyedSignal() {InteractableTarget = this});
+            _signalBus.Fire(new InteractableDestroyedSignal() {InteractableTarget = this});
             Destroy(gameObject);
         }
         

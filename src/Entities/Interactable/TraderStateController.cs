@@ -3,7 +3,6 @@ using Game.Entities.Interactable.Interfaces;
 using Game.Entities.Interactable.States;
 using Game.Managers.PathFinding;
 using Game.UI.Hint;
-using Game.UI.Hints.Interfaces;
 using Zenject;
 
 namespace Game.Entities.Interactable

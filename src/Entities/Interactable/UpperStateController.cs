@@ -3,7 +3,6 @@ using Game.Entities.Interactable.States;
 using Game.Managers.BonusManager.Interfaces;
 using Game.Managers.BoosterManager.Interfaces;
 using Game.Managers.PathFinding;
-using Game.Managers.TimeManager.Interfaces;
 
 namespace Game.Entities.Interactable
 {

@@ -3,16 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Game.Entities.Interactable.Components.Signals;
 using Game.Entities.Interactable.Interfaces;
+using Game.Entities.Interactable.States;
 using Game.Entities.Settings;
 using Game.Entities.Worker;
 using Game.Helpers;
 using Game.Managers.BuildingManager.Interfaces;
 using Game.Managers.BoosterManager.Interfaces;
 using Game.Managers.GameManager;
-using Game.Managers.OutlineSpawnerManager.Interfaces;
-using Game.Managers.TimeManager.Interfaces;
 using Game.Managers.WorkerManager;
-using Game.Managers.WorkerManager.Interfaces;
 using Game.Entities.Enums;
 using UnityEngine;
 using Zenject;
@@ -33,7 +31,7 @@ namespace Game.Entities.Interactable
         [Inject] private BuildingManager _buildingManager;
         [Inject] private GameManager _gameManager;
         [Inject] private WorkerManager _workerManager;
-        [Inject] private SignalBus _signalBus;
+        [Inject] protected SignalBus _signalBus;
         
         public WorkerBuildingSettings WorkerBuildingSettings;
         public EWorkerType WorkerType;

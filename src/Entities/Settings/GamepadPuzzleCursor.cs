@@ -102,7 +102,7 @@ namespace Game.Entities.Settings
 
         public void OnInputDown(InputKeyDownSignal signal)
         {       
-            if (signal.ActionType == EActionLevel.Primary)
+            if (signal.ActionType == PlayerActionTypes.Accept)
             { 
                 // Asks the raycast system to hit-test at the cursor position instead of the
                 // pointer.

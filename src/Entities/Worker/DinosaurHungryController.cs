@@ -4,7 +4,6 @@ using Game.Entities.Worker;
 using Game.Entities.Worker.Interfaces;
 using Game.Managers.TaskManager;
 using Game.Managers.WorkerManager.Signals;
-using Game.Systems.AISystem.Factories;
 using Game.Systems.AISystem.Interfaces;
 using Game.Systems.AISystem.Tasks;
 using ModestTree;
@@ -76,7 +75,7 @@ namespace Game.Entities.Worker
             if (isFirstWorker)
             {
                 _taskManager.SetTaskStatus(task, ETaskStatus.Preparing);
-                _aiController.PushTask(_aiMoveToObjectTaskFactory.Create(task.GetTarget().GetGameObject()));
+                _aiController.PushTask(_aiMoveToObjectTaskFactory.Create(task.GetTarget().GetGameObject(), 0f, false));
                 _aiController.PushTask(_aiFunctionTaskFactory.Create(facade =>
                 {
                     _taskManager.SetTaskStatus(task, ETaskStatus.WaitingOthers);
@@ -102,12 +101,11 @@ namespace Game.Entities.Worker
             }
             else
             {
-                _aiController.PushTask(_aiMoveToObjectTaskFactory.Create(task.GetTarget().GetGameObject()));
+                _aiController.PushTask(_aiMoveToObjectTaskFactory.Create(task.GetTarget().GetGameObject(), 0f, false));
                 _aiController.PushTask(_aiWaitingForOtherWorkersFactory.Create(task));
-                // Helpers get the multiplier while the first worker gets the task instead, since
-                // it is the one that finishes it.
+                // Helpers get the task as well; their countdown speed is read from it.
                 _aiController.PushTask(_aiSecondaryInteractHungryTaskFactory.Create(_hungryProvider, task.GetTarget().GetBalanceSettings().InteractionTime,
-                                                                           (float)task.GetTarget().GetBalanceSettings().InteractionType, (IInteractableTarget)task.GetTarget(), _workerFacade, _multiplier * _totemMultiplier));
+                                                                           (float)task.GetTarget().GetBalanceSettings().InteractionType, (IInteractableTarget)task.GetTarget(), _workerFacade, task));
                 _aiController.PushTask(_aiFunctionTaskFactory.Create(facade =>
                 {
                     // Set before GoHomeTask because that method reads the flag when its queued
@@ -151,7 +149,7 @@ namespace Game.Entities.Worker
                     }));
                 }
 
-                _aiController.PushTask(_aiMoveToPositionTaskFactory.Create(_workerFacade.WorkerProviderBuilding.GetWorkerPosition(_workerFacade)));
+                _aiController.PushTask(_aiMoveToPositionTaskFactory.Create(_workerFacade.WorkerProviderBuilding.GetWorkerPosition(_workerFacade), 0f, false));
 
                 // Waiting for food happens only once per interaction; clearing the flag keeps a
                 // later GoHomeTask from asking the provider again before new work.

@@ -144,7 +144,7 @@ namespace Game.Entities.Worker
         public void CancelTask()
         {
             WorkerController.CancelTask(true);
-            WorkerController.GoHomeTask();
+            WorkerController.GoHomeTask(0f);
         }
 
         public void GoToSpawnPoint(Vector3 point)

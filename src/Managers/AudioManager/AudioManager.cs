@@ -92,7 +92,7 @@ namespace Game.Managers.AudioManager
         /// A timeout of zero or less means the clip is released only when playback ends. Returns
         /// null when no clip is given.
         /// </summary>
-        public PlayableAudio Play(AudioClip audioClip, EPlayMode playMode, float timeout = -1f,
+        public PlayableAudio Play(AudioClip audioClip, EPlayMode playMode = EPlayMode.Single, float timeout = -1f,
             bool isIgnorePause = false, EMixer mixer = EMixer.Sound, bool autoDespawn = true)
         {
             if (audioClip == null) return null;

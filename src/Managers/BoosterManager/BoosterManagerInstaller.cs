@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Game.Helpers;
 using Game.Managers.BoosterManager.Handlers;
+using Game.Managers.BoosterManager.Interfaces;
 using Game.Managers.BoosterManager.Signals;
 using UnityEngine;
 using Zenject;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Game.Entities.Buildings;
 using Game.Entities.Enums;
 using Game.Entities.Interactable.Interfaces;
 using Game.Managers.BoosterManager.Interfaces;

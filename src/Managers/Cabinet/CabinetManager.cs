@@ -5,7 +5,7 @@ using Game.Managers.GameManager.Signals;
 using Game.Managers.LevelCompletedManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.UI.Cabinet;
-using Game.UI.Cabinet.CabinetSignals;
+using static Game.UI.Cabinet.CabinetSignals;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
 using Zenject;

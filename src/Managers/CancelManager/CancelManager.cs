@@ -4,7 +4,6 @@ using System.Linq;
 using Game.Managers.BonusManager.Interfaces;
 using Game.Managers.BonusManager.Signals;
 using Game.Managers.WorkerManager;
-using Game.Managers.WorkerManager.Interfaces;
 using Game.Managers.WorkerManager.Signals;
 using Game.Systems.CommandSystem;
 using Zenject;

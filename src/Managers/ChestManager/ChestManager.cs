@@ -150,21 +150,21 @@ namespace Game.Managers.ChestManager
                     case ChestSetItemType.Hammer:
                         _gameAnalytics.ItemForFree(AnalyticsHelper.ConvertType(BonusType.MultifunctionalHammer),
                             chestItem.Count,
-                            (chestType == EChestType.LevelChest) ? EBuyItemReason.LEVEL_CHEST : EBuyItemReason.STAR_CHEST);
+                            (chestType == EChestType.LevelChest) ? EBuyItemReason.ChestLevel : EBuyItemReason.ChestStar);
 
                         _bonusManager.IncreaseBonusCount(BonusType.MultifunctionalHammer, chestItem.Count);
                         break;
                     case ChestSetItemType.SpeedBooster:
                         _gameAnalytics.ItemForFree(AnalyticsHelper.ConvertType(BoosterType.Acceleration),
                             chestItem.Count,
-                            (chestType == EChestType.LevelChest) ? EBuyItemReason.LEVEL_CHEST : EBuyItemReason.STAR_CHEST);
+                            (chestType == EChestType.LevelChest) ? EBuyItemReason.ChestLevel : EBuyItemReason.ChestStar);
 
                         _boosterManager.IncreaseBoosterCount(BoosterType.Acceleration, chestItem.Count);
                         break;
                     case ChestSetItemType.ResourceBooster:
                         _gameAnalytics.ItemForFree(AnalyticsHelper.ConvertType(BoosterType.StartPack),
                             chestItem.Count,
-                            (chestType == EChestType.LevelChest) ? EBuyItemReason.LEVEL_CHEST : EBuyItemReason.STAR_CHEST);
+                            (chestType == EChestType.LevelChest) ? EBuyItemReason.ChestLevel : EBuyItemReason.ChestStar);
 
                         _boosterManager.IncreaseBoosterCount(BoosterType.StartPack, chestItem.Count);
                         break;
@@ -173,7 +173,7 @@ namespace Game.Managers.ChestManager
                         // report below the loop would make it report the value after refilling.
                         // Count is ignored for this item type.
                         _gameAnalytics.ItemForFree(EAnalyticsItemType.LifeRestore, _lifesManager.NotEnoughLife,
-                            (chestType == EChestType.LevelChest) ? EBuyItemReason.LEVEL_CHEST : EBuyItemReason.STAR_CHEST);
+                            (chestType == EChestType.LevelChest) ? EBuyItemReason.ChestLevel : EBuyItemReason.ChestStar);
 
                         // Restores one life at a time until the pool is full.
                         while (_lifesManager.IsFull == false)

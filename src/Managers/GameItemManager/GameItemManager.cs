@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Game.Entities.GameItem;
 using Game.Helpers;
-using Game.Scripts.Entities.Enums;
 using UnityEngine;
 using Zenject;
 using ArrayExtensions = Game.Helpers.ArrayExtensions;

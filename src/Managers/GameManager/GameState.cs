@@ -19,6 +19,7 @@ namespace Game.Managers.GameManager {
         Cabinet = 12,
         Puzzle = 13,
         Title = 14,
+        MenuTutorial = 15,
 
     }
 }

@@ -15,6 +15,16 @@ namespace Game.Managers.InputManager {
         Reject,
         Right,
         Up,
-        Options
+        Options,
+        Start,
+        Menu,
+        Dialog,
+        Back,
+        Restart,
+        Settings,
+        Pause,
+        Exit,
+        LevelSkip,
+        Zoom
     }
 }

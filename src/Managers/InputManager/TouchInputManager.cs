@@ -12,7 +12,6 @@ using Zenject;
 using Game.Entities.Interactable.Interfaces;
 using Game.Managers.InputManager.Components;
 using Game.Managers.WorkerManager;
-using Game.Utils;
 
 namespace Game.Managers.InputManager
 {

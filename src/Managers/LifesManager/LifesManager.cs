@@ -31,7 +31,7 @@ namespace Game.Managers.LifesManager
         /// <summary>
         /// Seconds left on the current countdown; -1 while Full.
         /// </summary>
-        public double CurrentLastTime { get; private set; }
+        public float CurrentLastTime { get; private set; }
 
         public bool IsLifes => _currentLifesCount > 0;
         public bool IsFull => _state == EState.Full || _state == EState.Infinity;

@@ -115,7 +115,7 @@ namespace Game.Managers.PackManager
 
         public AsyncOperation TryGetLevel(string sceneName)
         {
-            return !ContainsScene(sceneName) ? null : SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
+            return !ContainsScene(sceneName) ? null : UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
         }
 
         public AsyncOperation TryGetLevelSettings(int level)

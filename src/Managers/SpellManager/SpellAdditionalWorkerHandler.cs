@@ -99,7 +99,7 @@ namespace Game.Managers.SpellManager
                 RemoveWorker();
                 yield break;
             }
-            else if (task.GetStatus() == ETaskStatus.Created ||
+            else if (task.GetStatus() == ETaskStatus.Pending ||
                      task.GetStatus() == ETaskStatus.Preparing ||
                      task.GetStatus() == ETaskStatus.WaitingOthers ||
                      task.GetStatus() == ETaskStatus.WaitingCancel)

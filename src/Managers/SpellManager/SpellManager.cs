@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Game.Helpers;
-using Game.HUD.TutorialAction;
 using Game.Managers.AchievementManager;
 using Game.Managers.GameManager;
 using Game.Managers.LevelCompletedManager;
@@ -9,7 +8,6 @@ using Game.Managers.LevelSettingsManager;
 using Game.Managers.LevelSettingsManager.Signals;
 using Game.Managers.SocialPlatformManager.Signals;
 using Game.Managers.SpellManager.Signals;
-using Game.Managers.TutorialManager;
 using UnityEngine;
 using Zenject;
 

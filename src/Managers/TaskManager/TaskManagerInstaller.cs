@@ -1,4 +1,3 @@
-using Game.Managers.ResourceManager.Interfaces;
 using Game.Managers.TaskManager.Signals;
 using UnityEngine;
 using Zenject;

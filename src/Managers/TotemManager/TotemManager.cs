@@ -62,7 +62,7 @@ namespace Game.Managers.TotemManager
         {
             switch (type)
             {
-                case ETotemType.Walk:
+                case ETotemType.Speed:
                     (worker as WorkerFacade)?.WorkerMovementController.SetTotemMultiplier(_dictionaryTotemValues[type]);
                     break;
                 case ETotemType.Interact:

@@ -11,7 +11,7 @@ using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.SpellManager.Signals;
 using Game.Managers.TaskManager;
 using Game.Managers.TaskManager.Signals;
-using Game.Managers.VersionManager.VersionManagerInstaller;
+using static Game.Managers.VersionManager.VersionManagerInstaller;
 using Game.UI.SpellBar;
 using UnityEngine;
 using Zenject;
@@ -43,7 +43,7 @@ namespace Game.Managers.TutorialRecordManager
         {
             // Returns before any field is set or signal subscribed, so in Release builds every
             // field stays null and Dispose would have no bus to unsubscribe from.
-            if (version.BuildType == BuildType.Release) return;
+            if (version.BuildType == GameBuildType.Release) return;
 
             _signalBus = signalBus;
             _gameManager = gameManager;

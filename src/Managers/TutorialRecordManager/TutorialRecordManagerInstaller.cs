@@ -1,4 +1,4 @@
-using Game.Managers.VersionManager.VersionManagerInstaller;
+using static Game.Managers.VersionManager.VersionManagerInstaller;
 using UnityEngine;
 using Zenject;
 
@@ -18,7 +18,7 @@ namespace Game.Managers.TutorialRecordManager
         {
             // The manager and its signals are bound only outside Release builds, which matches the
             // constructor's own early return.
-            if (_version.BuildType != BuildType.Release)
+            if (_version.BuildType != GameBuildType.Release)
             {
                 Container.BindInterfacesAndSelfTo<TutorialRecordManager>().AsSingle().NonLazy();
                 Container.DeclareSignal<TutorialLevelRecShowSignal>();

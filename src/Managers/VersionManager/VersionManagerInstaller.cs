@@ -48,7 +48,7 @@ namespace Game.Managers.VersionManager
             }
         }
 
-        public enum GameBuildType { SE, CE, PE, ST, All }
+        public enum GameBuildType { SE, CE, PE, ST, All, Release, GooglePlay, Debug, MobileGlobal, release_level_C }
 
         public enum GameVersionType { QA, Prod, Stage }
     }

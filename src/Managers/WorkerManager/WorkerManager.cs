@@ -139,7 +139,7 @@ namespace Game.Managers.WorkerManager
                 var path = _pathGraph.SearchPath(worker.GetGameObject().transform.position, position);
                 // Workers with no successful path are skipped, so this can return null even when
                 // workers of the type exist.
-                if (path.PathStatus != Path.EPathStatus.Success) continue;
+                if (path.PathStatus != Path.EPathStatus.Ok) continue;
                 var time = path.Length() / worker.GetSpeed();
                 if (worker.GetWorkerState().IsBusy())
                 {
@@ -186,7 +186,7 @@ namespace Game.Managers.WorkerManager
                     // When the target can only be reached partly and the task requires a path, a
                     // busy worker still qualifies if the object blocking the path is the target of
                     // its current task, since the path clears once that task is done.
-                    if (path.PathStatus != Path.EPathStatus.Success && taskTarget.IsCheckPathToTarget())
+                    if (path.PathStatus != Path.EPathStatus.Ok && taskTarget.IsCheckPathToTarget())
                     {
                         var connectedObjects = path.WayPoints.SelectMany(x => x.ConnectedGameObjects).Where(x => x != targetObject).ToArray();
                         if (connectedObjects.Length > 1) continue;

@@ -25,7 +25,7 @@ namespace Game.Systems.PremiumMarket
         public bool IsHardGem;
         public string Id;
         public string AnalyticsId;
-        public PremiumMarketWindow.EPremiumMarketType ProductType;
+        public UI.Windows.PremiumMarketWindow.EPremiumMarketType ProductType;
         public string Name;
         public int UnlockLevel;
 

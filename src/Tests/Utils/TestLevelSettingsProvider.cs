@@ -1,7 +1,5 @@
 using System;
-using Game.Managers.ContentManager;
 using Game.Managers.LevelSettingsManager;
-using Game.Managers.RequestManager;
 using ModestTree;
 
 namespace Game.Tests.Utils

@@ -4,7 +4,6 @@ using Game.Managers.GameManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.SocialPlatformManager.Signals;
 using Game.Systems.LocalizationSystem;
-using Game.Utilities.Logger;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using Game.Systems.LocalizationSystem;
-using Game.UI.Chapters.MapChapter;
 
 namespace Game.UI.Bonus
 {

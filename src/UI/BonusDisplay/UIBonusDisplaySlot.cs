@@ -40,7 +40,7 @@ namespace Game.UI.BonusDisplay
             // are visible.
             this.UpdateState();
 
-            _ = this._uiIconLocator.GetBonusIconAsync(this._bonus, "On", (Sprite sprite) =>
+            this._uiIconLocator.GetBonusIconAsync(this._bonus, "On", (Sprite sprite) =>
             {
                 // The callbacks can run after the slot is gone. Unity's overloaded == makes a
                 // destroyed Image compare equal to null, so this check also skips destroyed
@@ -51,7 +51,7 @@ namespace Game.UI.BonusDisplay
                 }
             });
 
-            _ = this._uiIconLocator.GetBonusIconAsync(this._bonus, "Off", (Sprite sprite) =>
+            this._uiIconLocator.GetBonusIconAsync(this._bonus, "Off", (Sprite sprite) =>
             {
                 if (this._images["IconOff"] != null)
                 {
@@ -59,7 +59,7 @@ namespace Game.UI.BonusDisplay
                 }
             });
 
-            _ = this._uiIconLocator.GetBonusIconAsync(this._bonus, "Active", (Sprite sprite) =>
+            this._uiIconLocator.GetBonusIconAsync(this._bonus, "Active", (Sprite sprite) =>
             {
                 if (this._images["IconActive"] != null)
                 {

@@ -134,7 +134,7 @@ namespace Game.UI.BonusLevelButton
         /// </summary>
         private void OnInputDown(InputKeyDownSignal signal)
         {
-            if (signal.ActionType == InputActionType.ActionKeyDown          &&
+            if (signal.ActionType == PlayerActionTypes.Accept               &&
                 Level                     == _saveManager.GetActiveStorage().GetCurrentLevel() &&
                 signal.IsSomeWindowOpen == false)
             {

@@ -9,7 +9,6 @@ using Game.Systems.LocalizationSystem;
 using Game.UI.Windows;
 using Game.UI.Windows.GenericErrorWindow;
 using Game.UI.Windows.NetworkErrorWindow;
-using Game.UI.Windows.ResetErrorWindow;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.UI;

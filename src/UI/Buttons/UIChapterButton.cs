@@ -8,7 +8,6 @@ using Game.Managers.LevelCompletedManager;
 using Game.Managers.LevelSettingsManager.Signals;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Systems.LocalizationSystem;
-using Game.UI.Views.Greeting;
 using Game.UI.Windows;
 using Sirenix.OdinInspector;
 using System;

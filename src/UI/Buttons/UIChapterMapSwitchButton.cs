@@ -1,7 +1,6 @@
 using Game.Helpers.DevModeManager;
 using Game.Managers.AudioManager.Handlers;
 using Game.Managers.AudioManager.Signals;
-using Game.Managers.ChapterManager;
 using Game.Managers.ComicsManager;
 using Game.Managers.GameManager;
 using Game.Managers.InputManager;

@@ -1,6 +1,5 @@
 using Game.Managers.BonusManager;
 using Game.Managers.BonusManager.Interfaces;
-using Game.Managers.LevelSettingsManager.Settings;
 using Game.Managers.SaveManager.Interfaces;
 using Game.UI.Windows;
 using Game.UI.Windows.PremiumMarketWindow;

@@ -1,9 +1,5 @@
-using Game.Managers.CoinsManager;
-using Game.Managers.IAPManager;
-using Game.Managers.LevelPacksManager.Interfaces;
 using Game.Managers.LifesManager;
 using Game.Managers.SaveManager.Interfaces;
-using Game.Managers.SoundManager.Interfaces;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

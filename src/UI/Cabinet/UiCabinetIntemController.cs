@@ -7,7 +7,7 @@ using Game.Managers.AudioManager.Signals;
 using Game.Managers.Cabinet;
 using Game.Managers.CameraManager;
 using Game.Managers.InputManager;
-using Game.Managers.VersionManager.VersionManagerInstaller;
+using static Game.Managers.VersionManager.VersionManagerInstaller;
 using Game.Systems.LocalizationSystem;
 using Game.UI.Buttons;
 using Game.UI.Cabinet;
@@ -90,7 +90,7 @@ namespace Game.UI.Cabinet
         {
             // In ShareSE builds a flagged item and its scene objects are switched off and never
             // wired up, so Dispose would find no signal bus.
-            if (gameVersion.BuildType == BuildType.ShareSE && DisableObjectIfSE)
+            if (gameVersion.BuildType == GameBuildType.SE && DisableObjectIfSE)
             {
                 TargetObjects.ForEach(x=> x.gameObject.SetActive(false));
                 gameObject.SetActive(false);

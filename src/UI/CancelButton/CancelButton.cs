@@ -2,7 +2,6 @@ using Game.Managers.GameManager.Signals;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.TaskManager;
 using Game.Managers.TaskManager.Signals;
-using Game.Resources.Scripts.Managers.ManagerInitializer;
 using Game.Systems.AnalyticsSystem;
 using Game.UI.TaskMarker.Interfaces;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System.Linq;
-using Game.UI.CabinetButton;
 using Game.UI.GameCanvas;
 using UnityEngine;
 using Zenject;

@@ -1,7 +1,6 @@
 using Game.Entities.Interactable.Interfaces;
 using Game.Entities.Interactable.States;
 using Game.Helpers;
-using Game.Managers.InputManager.Interfaces;
 using Game.Managers.WorkerManager;
 using Game.UI.DroppableBar.Signals;
 using UnityEngine;

@@ -5,10 +5,8 @@ using Game.UI.Interfaces;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using Game.UI.Utilities;
 using Game.UI.GoalsLabel.Signals;
 using Game.UI.GoalDisplay;
-using Game.Managers.StashManager.Signals;
 
 namespace Game.UI.GoalsLabel
 {

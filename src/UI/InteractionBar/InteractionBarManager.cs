@@ -171,12 +171,12 @@ namespace Game.UI.InteractionBar
 
 		private void OnSpellStarted(SpellStartedSignal signal)
 		{
-			if (signal.SpellType == Managers.SpellManager.ESpellType.Speed) _multiplier = signal.Value;
+			if (signal.SpellType == Managers.SpellManager.ESpellType.Acceleration) _multiplier = signal.Value;
 		}
 
 		private void OnSpellStoped(SpellStopedSignal signal)
 		{
-			if (signal.SpellType == Managers.SpellManager.ESpellType.Speed) _multiplier = 1f;
+			if (signal.SpellType == Managers.SpellManager.ESpellType.Acceleration) _multiplier = 1f;
 		}
 
 		private class TimeoutData

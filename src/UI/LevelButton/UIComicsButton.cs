@@ -127,7 +127,7 @@ namespace Game.UI.LevelButton
     /// </summary>
     private void OnInputDown(InputKeyDownSignal signal)
     {
-      if (signal.ActionType == EUIActionType.Submit)
+      if (signal.ActionType == PlayerActionTypes.Accept)
       {
         if (_saveManager.GetActiveStorage().GetCurrentComics() == Comics)
         {

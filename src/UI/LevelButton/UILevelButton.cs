@@ -150,7 +150,7 @@ namespace Game.UI.LevelButton
 
     private void OnInputDown(InputKeyDownSignal signal)
     {
-      if (signal.ActionType == EUIActionType.Submit)
+      if (signal.ActionType == PlayerActionTypes.Accept)
       {
         if (Level == _saveManager.GetActiveStorage().GetCurrentLevel() && 
             !signal.IsSomeWindowOpen && 

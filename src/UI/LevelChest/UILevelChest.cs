@@ -25,7 +25,7 @@ namespace Game.UI.LevelChest
   /// once at least one level is done, and becomes openable one level before each multiple of the
   /// chest interval.
   /// </summary>
-  public class UILevelChest : MonoBehaviour, MenuTutorialWindow.ITutorialObject, IInitializable
+  public class UILevelChest : MonoBehaviour, Windows.MenuTutorialWindow.ITutorialObject, IInitializable
   {
     public Image        Close;
     public Text         Count;

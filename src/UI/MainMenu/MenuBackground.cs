@@ -7,7 +7,6 @@ using UnityEngine.Assertions;
 using UnityEngine.UI;
 using Zenject;
 using Game.UI.SubCanvas;
-using Stores.Scripts.BusinessLogic.OldStuff;
 
 namespace Game.UI.MainMenu
 {

@@ -7,7 +7,6 @@ using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.VersionManager;
 using Game.UI.Buttons;
 using Game.UI.Windows;
-using Stores.Scripts.BusinessLogic.OldStuff;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;

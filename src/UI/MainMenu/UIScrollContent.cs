@@ -1,10 +1,8 @@
 using Game.Managers.GameManager;
-using Game.Utilities.Logger;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
 using DG.Tweening;
-using Stores.Scripts.BusinessLogic.OldStuff;
 using Zenject;
 
 namespace Game.UI.MainMenu

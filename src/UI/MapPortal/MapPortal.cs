@@ -5,7 +5,6 @@ namespace Game.UI.MapPortal
     using Managers.SaveManager.Interfaces;
     using UnityEngine;
     using UnityEngine.UI;
-    using Extensions;
     using Zenject;
 
     /// <summary>

@@ -23,7 +23,7 @@ using Game.Managers.SpellManager.Signals;
 using Game.Managers.TaskManager;
 using Game.Managers.TaskManager.Signals;
 using Game.Managers.TutorialRecordManager;
-using Game.Managers.VersionManager.VersionManagerInstaller;
+using static Game.Managers.VersionManager.VersionManagerInstaller;
 using Game.UI.SpellBar;
 using UnityEngine.UI;
 using Game.UI.Hint.Interfaces;
@@ -66,7 +66,7 @@ namespace Game.UI.RecArrows
         {
             // Release builds switch the object off before any field is set or any signal is
             // subscribed, so nothing else in this class runs there.
-            if (version.BuildType == EBuildType.Release)
+            if (version.BuildType == GameBuildType.Release)
             {
                 gameObject.SetActive(false);
                 return;

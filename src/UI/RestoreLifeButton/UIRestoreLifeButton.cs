@@ -2,7 +2,6 @@ using Game.Managers.AudioManager.Handlers;
 using Game.Managers.AudioManager.Signals;
 using Game.Managers.LifesManager;
 using Game.Managers.LifesManager.Signals;
-using Game.UI.Utils;
 using Game.UI.Windows;
 using Game.UI.Windows.BuyLifeWindow;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Game.Entities.Interactable.States;
 using Game.Managers.GameManager;
 using Game.Managers.GameManager.Signals;
-using Game.ObjectPool;
 using Game.UI.Interfaces;
 using Game.UI.RestoreableBar.Signals;
 using UnityEngine;

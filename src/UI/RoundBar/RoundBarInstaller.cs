@@ -1,12 +1,8 @@
-using Game.Entities.Interactable.Configs;
 using Game.Managers.GameManager;
 using Game.Managers.GameManager.Signals;
-using Game.UI.Currencies;
 using Game.UI.GameCanvas;
 using Game.UI.Interfaces;
-using Game.UI.Levels;
 using Game.UI.RoundBar.Signals;
-using Game.UI.Utils;
 using Game.UI.Windows;
 using UnityEngine;
 using UnityEngine.UI;

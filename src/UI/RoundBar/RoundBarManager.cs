@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Game.Entities.Interactable.Interfaces;
 using Game.Managers.GameManager;
 using Game.Managers.GameManager.Signals;
-using Game.Managers.TutorialManager;
 using Game.UI.Interfaces;
 using Game.UI.RoundBar.Signals;
 using UnityEngine;

@@ -1,20 +1,14 @@
-using Game.Configs;
 using Game.Managers.AudioManager.Handlers;
 using Game.Managers.AudioManager.Signals;
 using Game.Managers.LevelCompletedManager;
 using Game.Managers.SaveManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Systems.LocalizationSystem;
-using Game.UI.Levels;
-using Game.UI.Utils;
 using Game.UI.Windows;
-using Game.UI.Windows.MessageBoxWindow;
-using Game.Utils;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using ILogger = Game.Infrastructure.Logger.ILogger;
 
 namespace Game.UI.Score
 {

@@ -1,10 +1,8 @@
 using Game.Entities;
 using Game.Entities.Enums;
-using Game.Entities.Interactable.Configs;
 using Game.Managers.AudioManager.Handlers;
 using Game.Managers.AudioManager.Signals;
 using Game.UI.Interfaces;
-using Game.UI.Utils;
 using Game.UI.Windows;
 using UnityEngine;
 using UnityEngine.UI;

@@ -10,7 +10,6 @@ using Game.Managers.VersionManager;
 using Game.UI.Buttons;
 using Game.UI.Windows;
 using Game.UI.Windows.TutorialWindow;
-using Stores.Main;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
@@ -69,7 +68,7 @@ namespace Game.UI.SpellBar
             _spellButtonDictionary = new Dictionary<int, UISpellButton>();
             _height = _rectTransform.sizeDelta.y;
             // Builds other than GooglePlay raise the bar to y = 140.
-            if (_version.BuildType != EBuildType.GooglePlay)
+            if (_version.BuildType != GameBuildType.GooglePlay)
             {
                 _transform.anchoredPosition = new Vector2(_transform.anchoredPosition.x, 140);
             }

@@ -29,7 +29,7 @@ namespace Game.UI.StarChest
     /// Star-progress chest widget in the main menu. It can be lifted to another parent for a
     /// tutorial and put back later, and it animates a newly earned star flying into the chest.
     /// </summary>
-    public class UIStarChest : MonoBehaviour, MenuTutorialWindow.ITutorialObject, IInitializable
+    public class UIStarChest : MonoBehaviour, Windows.MenuTutorialWindow.ITutorialObject, IInitializable
     {
         private FXWinStarManager _fxWinStarManager;
 

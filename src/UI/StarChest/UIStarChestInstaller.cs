@@ -1,4 +1,3 @@
-using Game.UI.Canvas.UICanvas;
 using Game.UI.SubCanvas;
 using UnityEngine;
 using Zenject;

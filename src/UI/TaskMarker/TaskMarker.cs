@@ -1,6 +1,5 @@
 using Game.Managers.GameManager;
 using Game.Managers.TaskManager;
-using Game.Systems.TutorialSystem;
 using Game.UI.TaskMarker.Interfaces;
 using UnityEngine;
 using Zenject;

@@ -1,4 +1,3 @@
-using Game.Managers.PopupManager;
 using Game.UI.GameCanvas;
 using Game.UI.TimeDisplay.Star;
 using UnityEngine;

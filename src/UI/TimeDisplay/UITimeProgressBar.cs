@@ -1,5 +1,4 @@
 using Game.Managers.GameManager;
-using Game.Systems.TutorialSystem.Signals;
 using Game.UI.Interfaces;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System;
-using Game.Localization;
 using Game.Managers.GameManager;
 using Game.Managers.ResourceManager;
 using Game.Managers.TimeManager;

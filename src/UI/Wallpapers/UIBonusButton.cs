@@ -1,4 +1,5 @@
 using Game.Managers.InputManager;
+using Game.Managers.VersionManager;
 using Game.UI.CoinDisplay;
 using Game.UI.Windows.Wallpapers;
 using UnityEngine;
@@ -22,9 +23,9 @@ namespace Game.UI.Wallpapers
             // Starts hidden, so the Debug return leaves it invisible.
             gameObject.SetActive(false);
             
-            if (_version.BuildType == BuildType.Debug) return;
+            if (_version.BuildType == VersionManagerInstaller.GameBuildType.Debug) return;
             
-            BonusText.text = abp._("ui.mainmenu.bonuslevel");
+            BonusText.text = _localizationSystem._("ui.mainmenu.bonuslevel");
             
             gameObject.SetActive(true);
             

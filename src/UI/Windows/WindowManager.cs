@@ -4,7 +4,6 @@ using Game.Managers.GameManager;
 using Game.Managers.InputManager;
 using Game.Managers.SceneManager.Signals;
 using Game.UI.Windows.Interfaces;
-using Game.Utilities.Logger;
 using UnityEngine;
 using Zenject;
 

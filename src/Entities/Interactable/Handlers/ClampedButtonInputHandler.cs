@@ -1,4 +1,3 @@
-using Game.Entities.Interactable.Buildings;
 using Game.Entities.Worker.Signals;
 using Game.Managers.InputManager;
 using Zenject;

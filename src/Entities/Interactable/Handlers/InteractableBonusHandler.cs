@@ -6,10 +6,8 @@ using Game.Managers.BonusManager;
 using Game.Managers.BonusManager.Interfaces;
 using Game.Managers.BonusManager.Signals;
 using Game.Systems.LightSystem;
-using Game.Utilities;
 using UnityEngine;
 using Zenject;
-using Logger = Game.Utilities.Logger;
 
 namespace Game.Entities.Interactable.Handlers
 {

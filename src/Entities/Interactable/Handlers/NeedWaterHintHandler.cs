@@ -10,8 +10,6 @@ using Game.Managers.GameManager.Signals;
 using Game.Managers.TaskManager;
 using Game.UI.Hint;
 using Game.UI.Hint.Interfaces;
-using Game.UI.Hint.View;
-using Logger = Game.Utilities.Logger;
 using UnityEngine;
 using Zenject;
 

@@ -5,7 +5,6 @@ using Game.Entities.Interactable.Interfaces;
 using Game.Entities.Interactable.Signals;
 using Game.Entities.Worker.Signals;
 using Game.Managers.BonusManager.Signals;
-using Game.Managers.PathFinding.Goap;
 using Game.Managers.PathFinding.Signals;
 using Game.Managers.ResourceManager;
 using Game.Managers.TaskManager;

@@ -36,6 +36,16 @@ namespace Game.Entities.Interactable.States
             return InteractPositionSettings.Positions[number] + transform.position;
         }
 
+        /// <summary>
+        /// The slot the worker takes for its current task, as in ProvisionCustomPipeline: the
+        /// first assigned worker stands on slot 0, a helper on slot 1.
+        /// </summary>
+        public Vector3 GetWorkerPosition(IWorker worker)
+        {
+            var task = worker.GetCurrentTask();
+            return GetWorkerPosition(task == null || task.IsFirstWorkerAssigned(worker) ? 0 : 1);
+        }
+
         public Vector3[] GetWorkerPositions()
         {
             List<Vector3> positions = new List<Vector3>();

@@ -1,15 +1,10 @@
 using System;
 using DigitalOpus.MB.Core;
-using Game.CameraLogic;
 using Game.Effects;
 using Game.Entities.Interactable.Handlers;
 using Game.Entities.Interactable.Interfaces;
 using Game.Entities.Interactable.Signals;
 using Game.Entities.Settings;
-using Game.Entities.WayPoint.Interfaces;
-using Game.Managers.ActionAnalyticeManager;
-using Game.Managers.AnalyticManager;
-using Game.Managers.BuildStageManager;
 using Game.Managers.GameManager;
 using Game.Systems.AISystem;
 using Game.Managers.TaskManager;
@@ -77,7 +72,7 @@ namespace Game.Entities.Interactable.States
                 facade.GetViewController().SetVisibility(true);
             }));
             
-            aiController.PushTask(_aiMoveToObjectTaskFactory.Create(GetGameObject(), 0));
+            aiController.PushTask(_aiMoveToObjectTaskFactory.Create(GetGameObject(), 0, false));
 
             aiController.PushTask(_aiFunctionTaskFactory.Create(facade => { _taskManager.SetTaskStatus(task, ETaskStatus.WaitingOthers); }));
             aiController.PushTask(_aiWaitingForOtherWorkersFactory.Create(task));
@@ -171,7 +166,7 @@ namespace Game.Entities.Interactable.States
             if (FXSettings.OnStarted != null)
             {
                 _fxPlayer.Play(FXSettings.OnStarted,
-                    new FXPlayer.VectorPositionProvider(transform.position + Vector3.back * 2f),
+                    new Effects.FXPlayer.VectorPositionProvider(transform.position + Vector3.back * 2f),
                     BalanceSettings.InteractionTime);
             }
         }

@@ -1,6 +1,4 @@
 using DG.Tweening;
-using Game.EventDispatcher;
-using Game.EventDispatcher.Handlers;
 using Game.Managers.AudioManager;
 using Game.Managers.InputManager;
 using Game.Managers.TaskManager;

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Game.CameraLogic;
 using Game.Effects;
 using Game.Entities.Enums;
 using Game.Entities.Interactable.Handlers;

@@ -1,5 +1,3 @@
-using Game.Managers.ActionAnalyticeManager;
-using Game.Managers.AnalyticManager;
 using Game.Managers.WorkerManager;
 using Game.Systems.AISystem;
 using Game.Systems.AISystem.Interfaces;
@@ -9,7 +7,6 @@ using Zenject;
 using Game.Effects;
 using Game.Entities.Enums;
 using Game.Entities.Interactable.Interfaces;
-using Game.Entities.WayPoint.Interfaces;
 using Game.Managers.AudioManager;
 using Game.Managers.GameManager;
 using Game.Managers.TaskManager;
@@ -72,7 +69,7 @@ namespace Game.Entities.Interactable.States
             // target's balance interaction time and type.
             _taskManager.SetTaskStatus(task, ETaskStatus.Preparing);
 
-            aiController.PushTask(_aiMoveToObjectTaskFactory.Create(task.GetTarget().GetGameObject(), 0));
+            aiController.PushTask(_aiMoveToObjectTaskFactory.Create(task.GetTarget().GetGameObject(), 0, false));
             
             aiController.PushTask(_aiFunctionTaskFactory.Create(x =>
             {

@@ -1,7 +1,6 @@
 using System;
 using Game.Entities.Interactable.Interfaces;
 using Game.Entities.Interactable.Signals;
-using Game.Entities.WayPoint.Interfaces;
 using Game.Managers.BoosterManager.Interfaces;
 using Game.Managers.GameManager;
 using Game.UI.ProducingBar.Signals;

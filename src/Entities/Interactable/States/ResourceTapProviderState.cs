@@ -4,7 +4,6 @@ using Game.Effects;
 using Game.Entities.Enums;
 using Game.Entities.Interactable.Interfaces;
 using Game.Entities.Settings;
-using Game.Entities.WayPoint.Interfaces;
 using Game.Managers.AudioManager;
 using Game.Managers.GameManager;
 using Game.Managers.TaskManager;

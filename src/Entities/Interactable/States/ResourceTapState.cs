@@ -6,8 +6,6 @@ using Game.UI.Interfaces;
 using UnityEngine;
 using Zenject;
 using Game.Helpers;
-using Game.Systems.EntranceSystem;
-using Game.Systems.EntranceSystem.Signals;
 
 #pragma warning disable 0649
 

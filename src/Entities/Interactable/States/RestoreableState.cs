@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Fields;
 using Game.Entities.Interactable.Interfaces;
 using Game.Entities.Interactable.Signals;
 using Game.Entities.Settings;
@@ -10,7 +9,6 @@ using Game.Managers.BonusManager.Interfaces;
 using Game.Managers.BonusManager.Signals;
 using Game.Managers.BoosterManager;
 using Game.Managers.BoosterManager.Interfaces;
-using Game.Systems.SignalSystem;
 using Game.UI.Interfaces;
 using Game.UI.RestoreableBar.Signals;
 using UnityEngine;

@@ -14,8 +14,6 @@ using Game.Managers.WorkerManager;
 using Game.Systems.AISystem;
 using Game.Systems.AISystem.Interfaces;
 using Game.Systems.AISystem.Tasks;
-using Game.Systems.EntranceSystem.Signals;
-using Game.Systems.WorkerSystem.Settings;
 using Game.UI.DroppableBar.Signals;
 using Zenject;
 using UnityEngine;

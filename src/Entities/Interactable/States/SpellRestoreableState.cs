@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using DG.Tweening;
-using Fields;
 using Game.Effects;
 using Game.Entities.Enums;
 using Game.Entities.Interactable.Interfaces;
@@ -13,12 +12,10 @@ using Game.Managers.BonusManager.Signals;
 using Game.Managers.BoosterManager;
 using Game.Managers.BoosterManager.Interfaces;
 using Game.Managers.SpellManager;
-using Game.Systems.SignalSystem;
 using Game.UI.Interfaces;
 using Game.UI.RestoreableBar.Signals;
 using UnityEngine;
 using Zenject;
-using FXSettings = Game.Effects.FXSettings;
 using ModestTree;
 
 #pragma warning disable 0108
@@ -44,7 +41,7 @@ namespace Game.Entities.Interactable.States
 
 			if (FXSettings.OnFinished != null)
 			{
-				_fxPlayer.Play(FXSettings.OnFinished, new FXPlayer.VectorPositionProvider(GetFXPosition()));
+				_fxPlayer.Play(FXSettings.OnFinished, new Effects.FXPlayer.VectorPositionProvider(GetFXPosition()));
 			}
 
 			// Runs last so the spell points and effect come before the switch into restore.

@@ -2,7 +2,6 @@ using DG.Tweening;
 using Game.Entities.Interactable.Interfaces;
 using Game.Entities.Settings;
 using Game.Managers.AudioManager;
-using Game.Template.Entities.Game;
 using UnityEngine;
 using Zenject;
 using BalanceSettings = Game.Entities.Settings.BalanceSettings;

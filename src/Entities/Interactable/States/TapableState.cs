@@ -2,7 +2,6 @@ using Game.Entities.Enums;
 using Game.Entities.Interactable.Interfaces;
 using Game.Entities.Settings;
 using Game.Managers.AudioManager;
-using Game.Managers.TutorialManager;
 using UnityEngine;
 
 namespace Game.Entities.Interactable.States

@@ -8,7 +8,6 @@ using Game.Managers.GameManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.SpellManager;
 using Game.Managers.TimeManager.Signals;
-using Game.Managers.TutorialManager;
 using Game.UI.Hint;
 using Game.UI.Hint.Interfaces;
 using System.Linq;
@@ -70,7 +69,7 @@ namespace Game.Entities.Interactable.States
             if (FXSettings.OnFinished != null)
             {
                 _fxPlayer.Play(FXSettings.OnFinished,
-                    new FXPlayer.VectorPositionProvider(GetFXPosition()));
+                    new Effects.FXPlayer.VectorPositionProvider(GetFXPosition()));
             }
 
             // The base class runs after the reward and the effect.

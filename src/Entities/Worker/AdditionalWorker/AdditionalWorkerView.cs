@@ -1,5 +1,4 @@
 using Game.Entities.Worker.Interfaces;
-using Game.Managers.AssetManager;
 using Game.Systems.AISystem;
 using UnityEngine;
 using UnityEngine.Rendering;

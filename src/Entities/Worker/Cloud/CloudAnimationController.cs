@@ -2,7 +2,6 @@ using DG.Tweening;
 using Game.Entities.Worker.Interfaces;
 using Game.Helpers;
 using Game.Managers.GameManager.Signals;
-using Game.Managers.PersistenceManager;
 using Game.Systems.AISystem.Enums;
 using Game.Systems.AISystem.Interfaces;
 using UnityEngine;

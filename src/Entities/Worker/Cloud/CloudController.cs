@@ -1,5 +1,4 @@
 using Game.Managers.TaskManager;
-using Game.Systems.AISystem.Controllers;
 using Game.Systems.AISystem.Interfaces;
 using Game.Systems.AISystem.Tasks;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Linq;
 using Game.Entities.Worker.Handlers;
-using Game.Systems.AISystem.Controllers;
 using Game.Systems.AISystem.Interfaces;
 using Game.Systems.AISystem.Tasks;
 using UnityEngine;

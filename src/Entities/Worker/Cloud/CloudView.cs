@@ -1,6 +1,5 @@
 using System.Linq;
 using Game.Entities.Worker.Interfaces;
-using Game.Managers.AssetManager;
 using Game.Systems.AISystem;
 using UnityEngine;
 using Zenject;

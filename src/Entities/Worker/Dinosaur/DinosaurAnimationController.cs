@@ -1,10 +1,8 @@
 using System;
 using Game.Entities.Worker.Interfaces;
 using Game.Managers.GameManager.Signals;
-using Game.Managers.TaskManager.Interfaces;
 using Game.Systems.AISystem.Enums;
 using Game.Systems.AISystem.Interfaces;
-using Game.UI.Cheats;
 using UnityEngine;
 using Zenject;
 

@@ -1,10 +1,6 @@
-using Game.Managers.TaskManager.Event;
-using Game.Managers.TaskManager.Interfaces;
-using Machine;
 using UnityEngine;
 using Zenject;
 using Game.Systems.AISystem.Interfaces;
-using Game.Systems.FSM.Interfaces;
 using Game.Systems.AISystem.Tasks;
 using Game.Managers.WorkerManager;
 using Game.Managers.PathFinding;
@@ -14,9 +10,6 @@ using Game.Entities.Interactable.Interfaces;
 using Game.Entities.Enums;
 using Game.Entities.Worker.Interfaces;
 using Game.Managers.TaskManager.Signals;
-using Game.Managers.UIManager.Signals;
-using Game.UI.Popups.NotEnoughPopup;
-using Game.Systems.AISystem.Commands;
 using Sirenix.Utilities;
 
 namespace Game.Entities.Worker.Dinosaur

@@ -3,8 +3,6 @@ using UnityEngine;
 using Zenject;
 
 using Game.Systems.AISystem.Interfaces;
-using Game.Managers.TaskManager.Interfaces;
-using Game.Managers.HealthManager;
 using Game.Entities.Interactable;
 using Game.Entities.Interactable.Interfaces;
 using Game.Managers.TaskManager;
@@ -66,7 +64,7 @@ namespace Game.Entities.Worker.Dinosaur
             // Factory parameter order must match the task's constructor; changing it here breaks
             // resolution.
             Container.BindFactory<IHungryProvider, float, float, IInteractableTarget, Systems.AISystem.Interfaces.IAIFacade, Managers.TaskManager.Task, AIInteractHungryTask, AIInteractHungryTask.Factory>();
-            Container.BindFactory<IHungryProvider, float, float, IInteractableTarget, Systems.AISystem.Interfaces.IAIFacade, float, AISecondaryInteractHungryTask, AISecondaryInteractHungryTask.Factory>();
+            Container.BindFactory<IHungryProvider, float, float, IInteractableTarget, Systems.AISystem.Interfaces.IAIFacade, Managers.TaskManager.Task, AISecondaryInteractHungryTask, AISecondaryInteractHungryTask.Factory>();
             Container.BindFactory<IHungryProvider, AIWaitFoodTask, AIWaitFoodTask.Factory>();
         }
 

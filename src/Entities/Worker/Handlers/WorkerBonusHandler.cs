@@ -27,7 +27,7 @@ namespace Game.Entities.Worker.Handlers
 
         public virtual void OnSpellStarted(SpellStartedSignal signal)
         {
-            if(signal.SpellType == ESpell.Speeder)
+            if(signal.SpellType == ESpellType.Acceleration)
             {
                 _workerFacade.SetSpeedMultiplier(signal.Value);
             }
@@ -35,7 +35,7 @@ namespace Game.Entities.Worker.Handlers
 
         public virtual void OnSpellStoped(SpellStopedSignal signal)
         {
-            if(signal.SpellType == ESpell.Speeder)
+            if(signal.SpellType == ESpellType.Acceleration)
             {
                 // Resetting to 1 restores normal speed, whatever value the spell used.
                 _workerFacade.SetSpeedMultiplier(1);

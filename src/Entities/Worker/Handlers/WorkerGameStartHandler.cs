@@ -1,6 +1,7 @@
 using Game.Managers.BuildingManager;
 using Game.Managers.GameManager;
 using Game.Managers.GameManager.Signals;
+using Game.Managers.PathFinding;
 using Game.Managers.PathFinding.Interfaces;
 using Game.Managers.PathFinding.Signals;
 using Game.Managers.WorkerManager;
@@ -58,7 +59,7 @@ namespace Game.Entities.Worker.Handlers
                         // leaves the state waiting for the next path change.
                         var pathResult = _pathGraph.SearchPath(_pathGraph.GetWayPointIndex(buildingWaypoint.gameObject),
                                                                _pathGraph.GetWayPointIndex(workerWaypoint.gameObject));
-                        if(pathResult.PathStatus == WayPathStatus.Success)
+                        if(pathResult.PathStatus == Path.EPathStatus.Ok)
                         {
                             _workerManager.RegisterWorker(_workerFacade);
                             _state = EState.Initialized;

@@ -7,7 +7,6 @@ using Game.Managers.GameManager.Signals;
 using Game.Managers.InputManager;
 using Game.Managers.InteractableManager;
 using Game.Managers.SaveManager;
-using Game.UI.Cheats;
 using Game.UI.Windows;
 using Game.UI.Windows.TutorialWindow;
 using Sirenix.Utilities;

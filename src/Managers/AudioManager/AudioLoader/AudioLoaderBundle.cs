@@ -43,7 +43,7 @@ namespace Game.Managers.AudioManager.AudioLoader
 			{
 				// Grain and Wood have their own clip named after the enum value; every other
 				// resource shares Universal.wav.
-				case EResourceType.Grain:
+				case EResourceType.Food:
 				case EResourceType.Wood:
 					_bundleProvider.GetAssetFromBundleAsync<AudioClip>(string.Format("{0}ResourcesItem/{1}.wav", _path, resourceType), x =>
 					{

@@ -40,7 +40,7 @@ namespace Game.Managers.AudioManager.AudioLoader
 			{
 				// Grain and Wood map to Resources/Grain and Resources/Wood; every other type uses
 				// Resources/Universal.
-				case EResourceType.Grain:
+				case EResourceType.Food:
 				case EResourceType.Wood:
 					Resources.LoadAsync<AudioClip>($"Resources/{resourceType}").completed += x =>
 					{

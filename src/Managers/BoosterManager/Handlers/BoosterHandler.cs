@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Game.Managers.BoosterManager.Interfaces;
 using Game.Managers.BoosterManager.Signals;
-using Game.Systems.AppStateSystem;
 using ModestTree;
 using UnityEngine;
 using Zenject;

@@ -7,6 +7,8 @@ namespace Game.Managers.BoosterManager.Interfaces {
         None,
         Acceleration,
         StartPack,
-        UpgradeBuildings
+        UpgradeBuildings,
+        FullEnegre,
+        AdditionalResource
     }
 }

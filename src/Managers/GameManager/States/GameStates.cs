@@ -94,7 +94,7 @@ namespace Game.Managers.GameManager.States
 
             // Only Normal levels count as a plain level start. Every other level type is reported
             // as a previous-level start.
-            if (_saveManager.GetActiveStorage().GetTypeLevel() == ETypeLevel.Normal)
+            if (_saveManager.GetActiveStorage().GetTypeLevel() == LevelSettingsManager.ELevelType.Current)
             {
                 _analytics.LevelStart(_analyticsGlobalContext.GetCurrentLevel());
             }

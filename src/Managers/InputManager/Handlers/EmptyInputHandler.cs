@@ -1,32 +1,19 @@
 using System;
 using Game.Entities.Enums;
-using Game.Managers.AdaptationManager.Signals;
 using Game.Managers.AudioManager;
-using Game.Managers.AudioManager.Enums;
 using Game.Managers.BonusManager.Interfaces;
 using Game.Managers.BonusManager.Signals;
 using Game.Managers.CancelManager;
-using Game.Managers.DialogueManager;
 using Game.Managers.GameManager;
-using Game.Managers.LocalizationManager;
 using Game.Managers.PathFinding;
-using Game.Managers.PopupManager;
-using Game.Managers.PopupManager.Params;
 using Game.Managers.ResourceManager;
-using Game.Managers.TutorialManager;
-using Game.Managers.UIManager;
-using Game.Managers.UIManager.Strategies;
 using Game.Managers.WorkerManager;
-using Game.Managers.WorkerManager.Settings;
 using UnityEngine;
 using Zenject;
 using Game.Managers.PathFinding.Interfaces;
 using DG.Tweening;
 using Game.Entities.Interactable.Interfaces;
-using Game.Managers.UIManager.Contexts;
-using Game.Utils;
 using Game.Managers.BonusManager;
-using Game.Managers.UIManager.Extensions;
 
 namespace Game.Managers.InputManager.Handlers
 {
@@ -113,7 +100,7 @@ namespace Game.Managers.InputManager.Handlers
                     // The worker is sent only when a full path exists; the cancel command is
                     // created after the move so the move can be undone.
                     if (_pathGraph.SearchPathFull(worker.GetGameObject().transform.position, preWayPointPos).PathStatus ==
-                        Path.EPathStatus.Success)
+                        Path.EPathStatus.Ok)
                     {
                         worker.GoToSpawnPoint(pathPoint.transform.position);
                         _cancelCommandFactory.Create(ECancelCommandType.Move, worker);

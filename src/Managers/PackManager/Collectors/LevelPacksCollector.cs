@@ -9,7 +9,7 @@ using Game.Managers.LevelSettingsManager.Signals;
 using Game.Managers.PackManager.Interfaces;
 using Game.Managers.PackManager.Signals;
 using Game.Managers.SaveManager.Interfaces;
-using Game.Managers.VersionManager.VersionManagerInstaller;
+using static Game.Managers.VersionManager.VersionManagerInstaller;
 using UnityEngine;
 using Zenject;
 using Object = UnityEngine.Object;

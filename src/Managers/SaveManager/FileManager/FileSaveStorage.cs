@@ -1,5 +1,4 @@
 using Game.Entities;
-using Game.Entities.Requirements;
 using Game.Helpers;
 using Game.Managers.AchievementManager;
 using Game.Managers.BonusManager;
@@ -15,8 +14,6 @@ using Game.Managers.PuzzleManager;
 using Game.Managers.RateManager;
 using Game.Managers.ResourceManager;
 using Game.Managers.SaveManager.Interfaces;
-using Game.Managers.SerializationStorageManager;
-using Game.Managers.SettingsTutorialManager;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -11,6 +11,8 @@ namespace Game.Systems.AISystem.Enums
         Dancing,
         Welcome,
         Appearing,
-        Homecoming
+        Homecoming,
+        Interact,
+        Walking
     }
 }

@@ -3,7 +3,6 @@ using Game.Entities.Interactable.States;
 using Game.Managers.TaskManager;
 using Game.Systems.AISystem.Enums;
 using Game.Systems.AISystem.Interfaces;
-using Game.Systems.ParamsSystem.Params;
 using UnityEngine;
 using Zenject;
 

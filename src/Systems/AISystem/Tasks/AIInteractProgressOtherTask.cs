@@ -4,8 +4,6 @@ using Game.Entities.Interactable.Interfaces;
 using Game.Managers.TaskManager;
 using Game.Systems.AISystem.Enums;
 using Game.Systems.AISystem.Interfaces;
-using Game.Systems.ParamsSystem;
-using Game.Systems.ParamsSystem.Params;
 using UnityEngine;
 using Zenject;
 

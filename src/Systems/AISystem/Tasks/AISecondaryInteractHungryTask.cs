@@ -31,7 +31,7 @@ namespace Game.Systems.AISystem.Tasks
 			float,
 			IInteractableTarget,
 			IAIFacade,
-			float,
+			Managers.TaskManager.Task,
 			AISecondaryInteractHungryTask>
 		{
 		}

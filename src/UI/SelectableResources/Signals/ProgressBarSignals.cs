@@ -1,4 +1,3 @@
-using Game.Entities.Interactable.Configs;
 using Game.Entities.Interactable.States;
 using UnityEngine;
 

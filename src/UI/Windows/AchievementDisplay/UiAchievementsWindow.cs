@@ -126,7 +126,7 @@ namespace Game.UI.Windows.AchievementDisplay
             {
                 // The chapter_5 achievement is left out of release builds. The counter below still
                 // counts it through AchievementData.Count.
-                if (achieve.Value.Event == $"chapter_5" && (_version.BuildType == VersionManagerInstaller.GameVersion.EBuildType.Releas))
+                if (achieve.Value.Event == $"chapter_5" && (_version.BuildType == VersionManagerInstaller.GameBuildType.Release))
                     continue;      
                     CreateAchievement(achieve.Key);
             }

@@ -194,7 +194,7 @@ namespace Game.UI.Windows.ChestStarWindow
 				// callback.
 				_fxDroppableItemManager.DropCoins(_getButton.transform.position, coinCount, () =>
 				{
-					_coinManager.Increase();
+					_coinManager.Increase(1);
 				});
 			}
 		}

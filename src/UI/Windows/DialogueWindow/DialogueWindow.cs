@@ -5,7 +5,6 @@ using Game.Managers.AudioManager.Signals;
 using Game.Managers.InputManager;
 using Game.Systems.DialogueSystem;
 using Game.UI.Buttons;
-using Game.UI.ContextInputSystemButtons;
 using Game.UI.Interfaces;
 using Game.UI.Windows.Interfaces;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Game.UI.GlobalCanvas;
-using Game.UI.Windows.Result.InstallerData;
 using Zenject;
 using UnityEngine;
 using Object = UnityEngine.Object;

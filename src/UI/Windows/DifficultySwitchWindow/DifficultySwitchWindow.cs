@@ -7,7 +7,6 @@ using Game.Managers.InputManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Systems.LocalizationSystem;
 using Game.UI.Buttons;
-using Game.UI.ContextInputSystemButtons;
 using Game.UI.Windows.Interfaces;
 using DG.Tweening;
 using UnityEngine;

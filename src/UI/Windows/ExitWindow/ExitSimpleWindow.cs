@@ -1,4 +1,3 @@
-using Game.Managers.ProvidersManager;
 using Game.UI.GlobalCanvas;
 using UnityEngine;
 using Zenject;

@@ -1,6 +1,5 @@
 using System.Collections;
 using DG.Tweening;
-using Game.Data.Containers;
 using Game.Managers.AudioManager.Handlers;
 using Game.Managers.AudioManager.Signals;
 using Game.Managers.GameManager;

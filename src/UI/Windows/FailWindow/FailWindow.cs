@@ -1,11 +1,9 @@
 using System;
 using DG.Tweening;
-using Game.Data.Containers;
 using Game.Managers.AudioManager.Handlers;
 using Game.Managers.AudioManager.Signals;
 using Game.Managers.GameManager;
 using Game.Managers.InputManager;
-using Game.Managers.ProvidersManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Systems.LocalizationSystem;
 using Game.UI.Buttons;

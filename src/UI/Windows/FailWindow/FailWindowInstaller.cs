@@ -1,4 +1,3 @@
-using Game.Managers.ProvidersManager;
 using Game.UI.GlobalCanvas;
 using Game.UI.Windows.Components;
 using Game.UI.Windows.Signals;

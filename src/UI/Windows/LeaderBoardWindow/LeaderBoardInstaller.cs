@@ -1,5 +1,4 @@
 using UnityEngine;
-using Game.UI.Installers;
 using Zenject;
 using UnityEngine.Scripting;
 using Game.UI.GlobalCanvas;

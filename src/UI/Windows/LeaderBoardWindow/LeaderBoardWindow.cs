@@ -193,7 +193,7 @@ namespace Game.UI.Windows.LeaderBoardWindow
                 _pageCounter--;
                 PageController(_pageCounter);
             }
-            else if (_version.BuildType != BuildType.release_level_C)
+            else if (_version.BuildType != VersionManagerInstaller.GameBuildType.release_level_C)
             {
                 // Stepping left from page 0 wraps to the last page. That is CeBonusLevel + 1
                 // unless the build is release_level_C, in which case it is LastBonusLevel + 1.
@@ -207,7 +207,7 @@ namespace Game.UI.Windows.LeaderBoardWindow
             // Stepping right advances while below LastBonusLevel + 1. Builds other than
             // release_level_C may also advance up to MaxLevel + 2. Otherwise the page wraps to 0.
             if (_pageCounter < _gameManager.GetGameSettings().LastBonusLevel + 1 ||
-                _version.BuildType != BuildType.release_level_C &&
+                _version.BuildType != VersionManagerInstaller.GameBuildType.release_level_C &&
                 _pageCounter <= _gameManager.GetGameSettings().MaxLevel + 1)
             {
                 _pageCounter++;

@@ -3,7 +3,6 @@ using Zenject;
 using UnityEngine.UI;
 using Game.UI.GlobalCanvas;
 using UnityEngine.Purchasing;
-using Game.UI.Windows.Manager;
 using Game.UI.Buttons;
 
 namespace Game.UI.Windows.PauseWindow

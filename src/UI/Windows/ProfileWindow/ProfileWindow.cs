@@ -9,6 +9,7 @@ using Game.Managers.InputManager;
 using Game.Managers.LevelSettingsManager.Signals;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Systems.LocalizationSystem;
+using Game.UI.Buttons;
 using Game.UI.MainMenu;
 using Game.UI.Windows.Interfaces;
 using UnityEngine;

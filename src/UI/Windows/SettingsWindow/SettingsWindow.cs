@@ -6,7 +6,6 @@ using Game.Managers.InputManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Systems.AnalyticsSystem;
 using Game.Systems.AudioSettings;
-using Game.Systems.CameraShake.Signals;
 using Game.Systems.ControlSettings;
 using Game.Systems.LocalizationSystem;
 using Game.Systems.ScreenSettings;

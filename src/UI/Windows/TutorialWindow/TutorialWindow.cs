@@ -61,7 +61,17 @@ namespace Game.UI.Windows.TutorialWindow
             
             EmptyClick,
             
-            BonusEmptyClick
+            BonusEmptyClick,
+            
+            Distractions,
+            
+            Distractions_PreAction,
+            
+            PreGoal_PreAction,
+            
+            Complete,
+            
+            TargetClickEmptySpace
         }
 
         [SerializeField] private TextContent _textContent;

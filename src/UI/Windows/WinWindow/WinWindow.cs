@@ -9,7 +9,6 @@ using Game.Managers.ComicsManager;
 using Game.Managers.GameManager;
 using Game.Managers.InputManager;
 using Game.Managers.SaveManager.Interfaces;
-using Game.Models.Settings;
 using Game.Systems.AnalyticsSystem;
 using Game.Systems.LocalizationSystem;
 using Game.UI.Buttons;
@@ -23,7 +22,6 @@ using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Utils;
 using Zenject;
 
 namespace Game.UI.Windows.WinWindow

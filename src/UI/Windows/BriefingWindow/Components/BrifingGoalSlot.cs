@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using Game.UI.Tooltip;
-using Game.UI.Windows.Common;
 
 namespace Game.UI.Windows.BriefingWindow.Components
 {
