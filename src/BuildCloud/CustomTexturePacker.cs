@@ -73,7 +73,7 @@ namespace Game.BuildCloud {
 				// Halves the size from maxSize while it still holds the largest sprite, e.g. 2048,
 				// 1024, 512 for a 400 px sprite.
 				for (; size >= Mathf.Max(toPack[0].Texture.width, toPack[0].Texture.height); size /= 2) {
-					var page = PackPage(toPack.ToArray(), maxSize, padding);	
+					var page = PackPage(toPack.ToArray(), size, padding);	
 					outcomes.Add(Tuple.Create(size, page));
 				}
 				
