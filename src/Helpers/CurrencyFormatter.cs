@@ -16,7 +16,7 @@ namespace Game.Helpers
             .Select(c => new
             {
                 cultureInfo = c,
-                regionInfo = new RegionInfo(c.LCID)
+                regionInfo = new RegionInfo(c.Name)
             })
             .GroupBy(x => x.regionInfo.ISOCurrencySymbol)
             .ToDictionary(g => g.Key, g => g.First().cultureInfo, StringComparer.OrdinalIgnoreCase);

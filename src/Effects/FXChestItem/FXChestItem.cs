@@ -30,8 +30,8 @@ namespace Game.Effects.FXChestItem
         {
             _uiIconLocator = uiIconLocator;
             // The prefab needs a child Image named exactly "Image"; otherwise First throws.
-            _image = GetComponentsInChildren<Image>().First(x => x.name.Equals("Image"));
-            _count = GetComponentInChildren<Text>();
+            _image = GetComponentsInChildren<Image>(true).First(x => x.name.Equals("Image"));
+            _count = GetComponentInChildren<Text>(true);
         }
 
         /// <summary>

@@ -299,9 +299,9 @@ namespace Game.UI.Windows.ProfileWindow
         private void Localization()
         {
             _headerText.text = _localizationSystem._("ui.mainmenu.profiles");
-            _changeProfileButton.GetComponentInChildren<Text>().text = _localizationSystem._("ui.mainmenu.change_profile");
-            _createProfileButton.GetComponentInChildren<Text>().text = _localizationSystem._("ui.mainmenu.create_profile");
-            _deleteProfileButton.GetComponentInChildren<Text>().text = _localizationSystem._("ui.mainmenu.delete_profile");
+            _changeProfileButton.GetComponentInChildren<Text>(true).text = _localizationSystem._("ui.mainmenu.change_profile");
+            _createProfileButton.GetComponentInChildren<Text>(true).text = _localizationSystem._("ui.mainmenu.create_profile");
+            _deleteProfileButton.GetComponentInChildren<Text>(true).text = _localizationSystem._("ui.mainmenu.delete_profile");
         }
     }
 }
