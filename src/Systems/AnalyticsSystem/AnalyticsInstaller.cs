@@ -72,6 +72,11 @@ namespace Game.Systems.AnalyticsSystem
                 .BindInterfacesAndSelfTo<Handlers.ApplicationQuitHandler>()
                 .AsSingle()
                 .NonLazy();
+
+            Container
+                .BindInterfacesAndSelfTo<Handlers.AnalyticsPropertiesHandler>()
+                .AsSingle()
+                .NonLazy();
         }
     }
 }
