@@ -24,6 +24,7 @@ namespace Player
                     animation._MenuCanvasGroup = menu.AddComponent<CanvasGroup>();
                     animation.MenuAnimator = menu.AddComponent<Animator>();
                     animation.MenuAnimator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("MainMenuAnimator");
+                    Object.Instantiate(Resources.Load<GameObject>("MainMenuButtons"));
                     break;
             }
         }

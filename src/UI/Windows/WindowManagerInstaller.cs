@@ -1,4 +1,17 @@
 using Game.UI.Windows.AchievementDisplay;
+using Game.UI.Windows.BuyBonusWindow;
+using Game.UI.Windows.BuyBoosterWindow;
+using Game.UI.Windows.BuyLifeWindow;
+using Game.UI.Windows.ChestLevelWindow;
+using Game.UI.Windows.ChestStarWindow;
+using Game.UI.Windows.ComingSoonWindow;
+using Game.UI.Windows.FailPromoWindow;
+using Game.UI.Windows.LoadingPackWindow;
+using Game.UI.Windows.MenuTutorialWindow;
+using Game.UI.Windows.NetworkErrorWindow;
+using Game.UI.Windows.PurchaseErrorWindow;
+using Game.UI.Windows.UnlockBoosterWindow;
+using Game.UI.Windows.UpdateWindow;
 using Game.UI.Windows.BriefingWindow;
 using Game.UI.Windows.DialogueWindow;
 using Game.UI.Windows.DifficultySwitchWindow;
@@ -75,6 +88,20 @@ namespace Game.UI.Windows
 		public GameObject PromoGamesWindowPrefab;
 		public GameObject RateWindow;
 		public GameObject PremiumMarketWindowPrefab;
+		public GameObject BuyBonusWindowPrefab;
+		public GameObject BuyBoosterWindowPrefab;
+		public GameObject BuyLifeWindowPrefab;
+		public GameObject NotLifeWindowPrefab;
+		public GameObject ChestLevelWindowPrefab;
+		public GameObject ChestStarWindowPrefab;
+		public GameObject ComingSoonWindowPrefab;
+		public GameObject FailPromoWindowPrefab;
+		public GameObject LoadingPackWindowPrefab;
+		public GameObject MenuTutorialWindowPrefab;
+		public GameObject NetworkErrorWindowPrefab;
+		public GameObject PurchaseErrorWindowPrefab;
+		public GameObject UnlockBoosterWindowPrefab;
+		public GameObject UpdateWindowPrefab;
 		
 		/// <summary>
 		/// Injected but not read by this installer.
@@ -444,6 +471,36 @@ namespace Game.UI.Windows
 				.ByInstaller<LeaderBoardInstaller>()
 				.AsSingle()
 				.NonLazy();
+
+			// The windows whose installers take one untagged prefab; BuyLifeWindow before its subclass NotLifeWindow, since GetWindow returns the first match.
+			Container.BindInstance(BuyBonusWindowPrefab).WhenInjectedInto<BuyBonusWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<BuyBonusWindow.BuyBonusWindow>().FromSubContainerResolve().ByInstaller<BuyBonusWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(BuyBoosterWindowPrefab).WhenInjectedInto<BuyBoosterWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<BuyBoosterWindow.BuyBoosterWindow>().FromSubContainerResolve().ByInstaller<BuyBoosterWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(BuyLifeWindowPrefab).WhenInjectedInto<BuyLifeWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<BuyLifeWindow.BuyLifeWindow>().FromSubContainerResolve().ByInstaller<BuyLifeWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(NotLifeWindowPrefab).WhenInjectedInto<NotLifeWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<BuyLifeWindow.NotLifeWindow>().FromSubContainerResolve().ByInstaller<NotLifeWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(ChestLevelWindowPrefab).WhenInjectedInto<ChestLevelWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<ChestLevelWindow.ChestLevelWindow>().FromSubContainerResolve().ByInstaller<ChestLevelWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(ChestStarWindowPrefab).WhenInjectedInto<ChestStarWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<ChestStarWindow.ChestStarWindow>().FromSubContainerResolve().ByInstaller<ChestStarWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(ComingSoonWindowPrefab).WhenInjectedInto<ComingSoonWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<ComingSoonWindow.ComingSoonWindow>().FromSubContainerResolve().ByInstaller<ComingSoonWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(FailPromoWindowPrefab).WhenInjectedInto<FailPromoWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<FailPromoWindow.FailPromoWindow>().FromSubContainerResolve().ByInstaller<FailPromoWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(LoadingPackWindowPrefab).WhenInjectedInto<LoadingPackWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<LoadingPackWindow.LoadingPackWindow>().FromSubContainerResolve().ByInstaller<LoadingPackWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(MenuTutorialWindowPrefab).WhenInjectedInto<MenuTutorialWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<MenuTutorialWindow.MenuTutorialWindow>().FromSubContainerResolve().ByInstaller<MenuTutorialWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(NetworkErrorWindowPrefab).WhenInjectedInto<NetworkErrorWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<NetworkErrorWindow.NetworkErrorWindow>().FromSubContainerResolve().ByInstaller<NetworkErrorWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(PurchaseErrorWindowPrefab).WhenInjectedInto<PurchaseErrorWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<PurchaseErrorWindow.PurchaseErrorWindow>().FromSubContainerResolve().ByInstaller<PurchaseErrorWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(UnlockBoosterWindowPrefab).WhenInjectedInto<UnlockBoosterWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<UnlockBoosterWindow.UnlockBoosterWindow>().FromSubContainerResolve().ByInstaller<UnlockBoosterWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(UpdateWindowPrefab).WhenInjectedInto<UpdateWindowInstaller>();
+			Container.BindInterfacesAndSelfTo<UpdateWindow.UpdateWindow>().FromSubContainerResolve().ByInstaller<UpdateWindowInstaller>().AsSingle().NonLazy();
 		}
 	}
 }

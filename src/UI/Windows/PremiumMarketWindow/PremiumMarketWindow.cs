@@ -283,6 +283,19 @@ namespace Game.UI.Windows.PremiumMarketWindow
 			ISaveManager saveManager,
 			InAppManager inAppManager)
 		{
+			_windowManager = windowManager;
+			_localizationSystem = localizationSystem;
+			_signalBus = signalBus;
+			_premiumMarket = premiumMarket;
+			_gameAnalyticsGroup = gameAnalyticsGroup;
+			_asyncManager = asyncManager;
+			_saveManager = saveManager;
+			_inAppManager = inAppManager;
+			_launchedLevelPerSession = new List<int>();
+			_product = premiumMarket.GetProducts().FirstOrDefault(x => x.ProductType == EPremiumMarketType.FullGameVersion);
+			_saleProduct = premiumMarket.GetProducts().FirstOrDefault(x => x.ProductType == EPremiumMarketType.SaleFullGameVersion);
+			_windowManager.RegisterWindow(this);
+			_asyncManager.StartCoroutine(_Initialize());
 			_canvasGroup = gameObject.AddComponent<CanvasGroup>();
 			_canvasGroup.alpha = 0;
 			_canvasGroup.interactable = false;

@@ -1,0 +1,38 @@
+// Shared steps of the window tests: a booted game with a first profile made through the windows, the game state as the game's own code sets it.
+using System.Reflection;
+using Game.Managers.GameManager;
+using Game.Tests.Support;
+using Game.UI.Windows;
+using Game.UI.Windows.DifficultySwitchWindow;
+using Game.UI.Windows.ProfileWindow;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.Windows
+{
+    internal static class WindowKit
+    {
+        /// <summary>Boots, names the first profile in the create window, accepts the difficulty, and waits until the menu has no window open.</summary>
+        public static GameHost AtMenu(string profile = "Ann")
+        {
+            var game = new GameHost();
+            Assert.True(game.RunUntil(() => game.IsShown<CreateProfileWindow>()));
+            game.Find<CreateProfileWindow>("Name").GetComponent<InputField>().text = profile;
+            game.Click<CreateProfileWindow>("Create");
+            game.Click<DifficultySwitchWindow>("Ok");
+            Assert.True(game.RunUntil(() => game.Windows().OpenedWindows.Count == 0));
+            return game;
+        }
+
+        public static WindowManager Windows(this GameHost game) => game.Resolve<WindowManager>();
+
+        /// <summary>Changes the game state as the game's own code does (GameManager.ChangeState is internal).</summary>
+        public static void ChangeState(this GameHost game, GameState state)
+        {
+            typeof(GameManager).GetMethod("ChangeState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(game.Resolve<GameManager>(), new object[] {state});
+        }
+
+        /// <summary>Runs the half second that window fades take.</summary>
+        public static void Settle(this GameHost game) => game.RunUntil(() => false, 60);
+    }
+}
