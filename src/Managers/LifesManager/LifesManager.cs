@@ -220,6 +220,7 @@ namespace Game.Managers.LifesManager
         private void OnGameStateChanged(GameStateChangedSignal signal)
         {
             _lastGameState = signal.NewGameState;
+            if (signal.NewGameState == GameState.GameOver) LoseLife();
         }
 
         private void OnApplicationPause(ApplicationPauseSignal pauseStatus)

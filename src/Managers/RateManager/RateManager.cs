@@ -44,6 +44,11 @@ namespace Game.Managers.RateManager
             // Settings is read once here. Each change below updates this object and writes it back
             // whole.
             _settings = _saveManager.GetCommonStorage().GetRateManagerSettings();
+            _signalBus.Subscribe<LevelCompletedManager.LevelCompletedSignal>(s =>
+            {
+                if (!IsRated() && IsRateLevel(s.Level) && _waiting == null)
+                    _waiting = _asyncManager.StartCoroutine(WaitEmptyScreen(ERateTrigger.Unknown, !_settings.IsFirstRateEvent));
+            });
         }
 
         public void Dispose()

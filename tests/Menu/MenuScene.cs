@@ -1,0 +1,103 @@
+// The menu scene's objects for the tests: the menu canvas with its widgets and the menu buttons, with the installers and ids the scripts look up.
+using Game.Managers.SaveManager.Interfaces;
+using Game.Tests.Support;
+using Game.UI.Buttons;
+using Game.UI.CoinDisplay;
+using Game.UI.CounterLife;
+using Game.UI.LevelChest;
+using Game.UI.LifeTimer;
+using Game.UI.LogoLoader;
+using Game.UI.MainMenu;
+using Game.UI.RestoreLifeButton;
+using Game.UI.StarChest;
+using Game.UI.SubCanvas;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Game.Tests.Menu
+{
+    public static class MenuScene
+    {
+        /// <summary>A blank sprite standing in for missing art.</summary>
+        public static Sprite Sprite(string name)
+        {
+            Sprite sprite = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            sprite.name = name;
+            return sprite;
+        }
+
+        /// <summary>Boots the game with the menu scene built, past the first-launch profile window, and runs it until the menu scene is up.</summary>
+        public static GameHost Start()
+        {
+            var game = new GameHost();
+            game.Resolve<ISaveManager>().GetCommonStorage().Set("first_start_app", true);
+            TestScene.On("menu", Build);
+            Xunit.Assert.True(game.RunUntil(() => GameObject.Find("MenuCanvas") != null));
+            return game;
+        }
+
+        public static void Build(TestScene s)
+        {
+            s.Bind(s.Add<Canvas>("MenuCanvas"));
+            s.Bind(s.Add<UISubCanvas>("MenuCanvas"), "MenuCanvas");
+
+            s.Installer<MenuBackgroundInstaller>();
+            s.Add<MenuBackground>("MenuCanvas/MenuBackground", "_image", s.Add<Image>("MenuCanvas/MenuBackground"),
+                "_settings", new MenuBackground.Settings { PairList = new List<MenuBackground.Pair>
+                {
+                    new MenuBackground.Pair { Image = Sprite("Meadow"), Count = 15 },
+                    new MenuBackground.Pair { Image = Sprite("Desert"), Count = 15 }
+                } });
+
+            s.Installer<UICoinDisplayInstaller>();
+            s.Add<UICoinDisplay>("MenuCanvas/Safe/CoinDisplay", "_coinsTextField", s.Add<Text>("MenuCanvas/Safe/CoinDisplay/Count"),
+                "_coinsAddButton", s.Add<Button>("MenuCanvas/Safe/CoinDisplay/Add"), "_coinsBuyButton", s.Add<Button>("MenuCanvas/Safe/CoinDisplay/Buy"));
+
+            s.Installer<UILevelChestInstaller>();
+            Chest<UILevelChest>(s, "MenuCanvas/Safe/LevelChest");
+            s.Installer<UIStarChestInstaller>();
+            Chest<UIStarChest>(s, "MenuCanvas/Safe/StarChest", "Fill", s.Add<Image>("MenuCanvas/Safe/StarChest/Fill"));
+
+            s.Add<UICounterLife>("MenuCanvas/Safe/LifeCounter", "_countLifeText", s.Add<Text>("MenuCanvas/Safe/LifeCounter/Count"),
+                "_infinityIcon", s.At("MenuCanvas/Safe/LifeCounter/Infinity"));
+            s.Add<UILifeTimer>("MenuCanvas/Safe/LifeCounter", "_timer", s.Add<Text>("MenuCanvas/Safe/LifeCounter/Timer"),
+                "_full", s.Add<Text>("MenuCanvas/Safe/LifeCounter/Full"));
+            s.Bind(s.Add<Button>("MenuCanvas/Safe/LifeCounter/Restore"), "RestoreButton");
+            s.Bind(s.Add<Button>("MenuCanvas/Safe/LifeCounter/Plus"), "RestoreButton2");
+            s.Add<UIRestoreLifeButton>("MenuCanvas/Safe/LifeCounter");
+
+            s.Bind(s.Add<Button>("MenuCanvas/PreviousLevel"), "PreviousLevel");
+            s.Bind(s.Add<Text>("MenuCanvas/PreviousLevel/Number"), "PreviousLevelNumber");
+            s.Bind((RectTransform)s.At("MenuCanvas/PreviousLevel/Star").transform, "PreviousStar");
+            s.Bind((RectTransform)s.At("MenuCanvas/PreviousLevel/StarBack").transform, "PreviousStarBack");
+            s.Bind(s.Add<UIPreviousLevelButton>("MenuCanvas/PreviousLevel"));
+
+            s.Bind(s.Add<Button>("MenuCanvas/Chapter"), "ChapterButton");
+            s.Bind(s.Add<Text>("MenuCanvas/Chapter/Text"), "ChapterText");
+            s.Bind(s.Add<UIChapterButton>("MenuCanvas/Chapter"), interfaces: true);
+
+            Button<UISettingsButton>(s, "MenuCanvas/Settings");
+            Button<UiAchievementsButton>(s, "MenuCanvas/Achievements");
+            s.Bind(Button<UIProfileButton>(s, "MenuCanvas/Profile", "_welcometext", s.Add<Text>("MenuCanvas/Profile/Welcome"),
+                "_profiletext", s.Add<Text>("MenuCanvas/Profile/Name")), interfaces: true);
+            s.Add<UICabinetButton>("MenuCanvas/Cabinet", "_сabinetButton", s.Add<Button>("MenuCanvas/Cabinet"), "_сabinetText", s.Add<Text>("MenuCanvas/Cabinet/Text"));
+
+            s.Add<UiGameLogo>("MenuCanvas/Logo", "MainLogoImage", s.Add<Image>("MenuCanvas/Logo"), "LogoRibbonImage", s.Add<Image>("MenuCanvas/Logo/Ribbon"));
+        }
+
+        private static T Chest<T>(TestScene s, string path, params object[] more) where T : Component
+        {
+            T chest = s.Add<T>(path, "Close", s.Add<Image>(path + "/Close"), "Count", s.Add<Text>(path + "/Count"), "Light", s.At(path + "/Light"),
+                "Open", s.At(path + "/Open"), "OpenButton", s.Add<Button>(path + "/OpenButton"), "PopupButton", s.Add<Button>(path + "/PopupButton"),
+                "Raycast", s.Add<Image>(path + "/Raycast"));
+            return TestScene.Set(chest, more);
+        }
+
+        private static T Button<T>(TestScene s, string path, params object[] fields) where T : UIButton
+        {
+            s.Add<Button>(path);
+            return s.Add<T>(path, fields);
+        }
+    }
+}
