@@ -23,7 +23,6 @@ namespace Game.Managers.TimeManager
             Container.DeclareSignal<BronzeTimeRestoreSignal>();
             Container.DeclareSignal<TimeoutSignal>();
             Container.DeclareSignal<TimeManagerInitializedSignal>();
-            Container.DeclareSignal<IncreaseLevelTimeSignal>();
 
             // TimeManager is bound before the handlers that depend on it; NonLazy makes each one
             // exist at container start so its subscriptions are live before any signal fires.

@@ -42,6 +42,7 @@ using Game.Managers.VersionManager;
 using Game.UI.MainMenu;
 using Game.UI.Windows.TutorialWindow.Signals;
 using Game.Managers.GameManager;
+using Game.Managers.TimeManager.Signals;
 using UnityEngine;
 using Zenject;
 
@@ -132,6 +133,7 @@ namespace Game.UI.Windows
 			Container.DeclareSignal<UpdateProfileBackSignal>();
 			Container.DeclareSignal<HideAllHintSignal>();
 			Container.DeclareSignal<FullGameUnlockSignal>();
+			Container.DeclareSignal<IncreaseLevelTimeSignal>();
 			
 			// One WindowManager for the whole container, reachable through its own type and each
 			// interface it implements.

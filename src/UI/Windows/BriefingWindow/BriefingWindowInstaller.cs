@@ -16,7 +16,7 @@ namespace Game.UI.Windows.BriefingWindow
         {
             // The goals component is taken from the window's own children, so the prefab must
             // contain one BrifingGoals.
-            Container.Bind<BrifingGoals>().FromResolveGetter<BriefingWindow>(x => x.GetComponentInChildren<BrifingGoals>()).WhenInjectedInto<BriefingWindow>();
+            Container.Bind<BrifingGoals>().FromResolveGetter<BriefingWindow>(x => x.GetComponentInChildren<BrifingGoals>(true)).WhenInjectedInto<BriefingWindow>();
            
             Container.BindInterfacesAndSelfTo<BriefingWindow>().FromComponentInNewPrefab(BriefingWindowPrefab).UnderTransform(x => x.Container.Resolve<Game.UI.GlobalCanvas.UIGlobalCanvas>().transform.Find("Windows")).AsSingle().NonLazy();
         }

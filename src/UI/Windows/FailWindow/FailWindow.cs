@@ -62,12 +62,7 @@ namespace Game.UI.Windows.FailWindow
             // A failed level has no time left, so this always reads zero.
             _timeLeftText.text = "0";
             _resourcesText.text = _param.Resources.ToString();
-            // Only hides the puzzle element and never re-enables it, so once hidden it stays
-            // hidden for later calls on this instance.
-            if (!_param.Puzzle)
-            {
-                _puzzle.gameObject.SetActive(false);
-            }
+            _puzzle.gameObject.SetActive(_param.Puzzle);
 
             // FormatTime shows only minutes and seconds, so 3725 seconds reads "02:05" and the
             // hour is dropped.
