@@ -11,7 +11,9 @@ using Game.UI.MainMenu;
 using Game.UI.RestoreLifeButton;
 using Game.UI.StarChest;
 using Game.UI.SubCanvas;
+using Game.UI.Wallpapers;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -27,11 +29,13 @@ namespace Game.Tests.Menu
             return sprite;
         }
 
-        /// <summary>Boots the game with the menu scene built, past the first-launch profile window, and runs it until the menu scene is up.</summary>
-        public static GameHost Start()
+        /// <summary>Boots the game with the menu scene built, past the first-launch profile window, and runs it until the menu scene is up; prepare runs once the managers are up, before the menu loads.</summary>
+        public static GameHost Start(System.Action<GameHost> prepare = null)
         {
             var game = new GameHost();
             game.Resolve<ISaveManager>().GetCommonStorage().Set("first_start_app", true);
+            EngineLoop.Frame();
+            prepare?.Invoke(game);
             TestScene.On("menu", Build);
             Xunit.Assert.True(game.RunUntil(() => GameObject.Find("MenuCanvas") != null));
             return game;
@@ -77,10 +81,21 @@ namespace Game.Tests.Menu
             s.Bind(s.Add<Text>("MenuCanvas/Chapter/Text"), "ChapterText");
             s.Bind(s.Add<UIChapterButton>("MenuCanvas/Chapter"), interfaces: true);
 
-            Button<UISettingsButton>(s, "MenuCanvas/Settings");
-            Button<UiAchievementsButton>(s, "MenuCanvas/Achievements");
-            s.Bind(Button<UIProfileButton>(s, "MenuCanvas/Profile", "_welcometext", s.Add<Text>("MenuCanvas/Profile/Welcome"),
-                "_profiletext", s.Add<Text>("MenuCanvas/Profile/Name")), interfaces: true);
+            // The player's table gives the menu its Profile and Settings buttons; the scene binds the profile button's interfaces.
+            s.Bind(s.gameObject.scene.GetRootGameObjects().Select(g => g.GetComponentInChildren<UIProfileButton>()).First(b => b != null), interfaces: true);
+            s.Add<Button>("MenuCanvas/Achievements");
+            s.Add<UiAchievementsButton>("MenuCanvas/Achievements");
+            s.Add<Button>("MenuCanvas/LeaderBoard");
+            s.Add<UILeaderBoardButton>("MenuCanvas/LeaderBoard");
+            s.Add<Button>("MenuCanvas/Wallpapers");
+            s.Add<UIBonusButton>("MenuCanvas/Wallpapers", "BonusText", s.Add<Text>("MenuCanvas/Wallpapers/Text"));
+            s.Bind(s.Add<Button>("MenuCanvas/Exit"), "ExitButton");
+            s.Bind(s.Add<UIExitButton>("MenuCanvas/Exit"), interfaces: true);
+            s.Bind(s.Add<Button>("MenuCanvas/Difficulty"), "DifficultyButton");
+            s.Bind(s.Add<Image>("MenuCanvas/Difficulty/Icon"), "DifficultyImage");
+            s.Add<UIDifficultyButton>("MenuCanvas/Difficulty", "Hard", Sprite("Hard"), "Challenge", Sprite("Challenge"), "Relax", Sprite("Relax"));
+            s.Bind(s.Add<Button>("MenuCanvas/Market"));
+            s.Add<UIMarketButton>("MenuCanvas/Market");
             s.Add<UICabinetButton>("MenuCanvas/Cabinet", "_сabinetButton", s.Add<Button>("MenuCanvas/Cabinet"), "_сabinetText", s.Add<Text>("MenuCanvas/Cabinet/Text"));
 
             s.Add<UiGameLogo>("MenuCanvas/Logo", "MainLogoImage", s.Add<Image>("MenuCanvas/Logo"), "LogoRibbonImage", s.Add<Image>("MenuCanvas/Logo/Ribbon"));
@@ -92,12 +107,6 @@ namespace Game.Tests.Menu
                 "Open", s.At(path + "/Open"), "OpenButton", s.Add<Button>(path + "/OpenButton"), "PopupButton", s.Add<Button>(path + "/PopupButton"),
                 "Raycast", s.Add<Image>(path + "/Raycast"));
             return TestScene.Set(chest, more);
-        }
-
-        private static T Button<T>(TestScene s, string path, params object[] fields) where T : UIButton
-        {
-            s.Add<Button>(path);
-            return s.Add<T>(path, fields);
         }
     }
 }

@@ -134,9 +134,9 @@ namespace Game.UI.LevelChest
     {
       _windowManager.Show<ChestLevelWindow>();
       OpenButton.gameObject.SetActive(false);
-      // Records the current level as the one whose chest was opened. UpdateState compares this
-      // list with the completed count, so the chest stays closed until the next interval.
-      _saveManager.GetActiveStorage().SetLevelOpenChest(_saveManager.GetActiveStorage().GetCurrentLevel());
+      // Records the completed count whose chest was opened. UpdateState compares this list with
+      // the completed count, so the chest stays closed until the next interval.
+      _saveManager.GetActiveStorage().SetLevelOpenChest(_levelCompletedManager.GetLevelCompletedCount(_profileName));
       UpdateState();
     }
 
