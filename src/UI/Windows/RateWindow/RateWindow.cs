@@ -43,13 +43,13 @@ namespace Game.UI.Windows.RateWindow
         }
         
         /// <summary>
-        /// Resets the never-toggle and lights every star on each open, but the kept score from an
-        /// earlier tap is not reset here.
+        /// Resets the never-toggle and lights every star on each open, with the score they show.
         /// </summary>
         public void Show(params object[] args)
         {
             _neverToggle.isOn = false;
             _starButtons.ForEach(x => x.Activate());
+            _currentRate = 5;
             gameObject.SetActive(true);
             
             _canvasGroup.interactable = true;
