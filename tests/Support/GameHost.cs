@@ -34,9 +34,15 @@ namespace Game.Tests.Support
         /// <summary>The project container of the running game.</summary>
         public DiContainer Container { get; private set; }
 
-        /// <summary>Resets the engine and boots the project context from Assets/Resources/ProjectContext.json.</summary>
-        public GameHost()
+        private readonly Action _configure;
+
+        /// <summary>
+        /// Resets the engine and boots the project context from Assets/Resources/ProjectContext.json;
+        /// configure runs just before each boot (e.g. to change an installer asset, see PackServer.Installer).
+        /// </summary>
+        public GameHost(Action configure = null)
         {
+            _configure = configure;
             Start();
         }
 
@@ -75,6 +81,7 @@ namespace Game.Tests.Support
         {
             EngineLoop.Reset();
             Application.SetPersistentDataPath(DataPath);
+            _configure?.Invoke();
             Container = GameScenes.Boot().Container;
         }
 

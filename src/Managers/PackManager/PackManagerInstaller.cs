@@ -55,6 +55,13 @@ namespace Game.Managers.PackManager
 
             #endregion
 
+            #region UpdateManager
+
+            Container.BindInstance(UrlPackServer).WhenInjectedInto<UpdateManager.UpdateManager>();
+            Container.BindInterfacesAndSelfTo<UpdateManager.UpdateManager>().AsSingle().NonLazy();
+
+            #endregion
+
             // Non-lazy so it subscribes to pack loading signals before the first load starts.
             Container.BindInterfacesAndSelfTo<ScreenUnsleepHandler>().AsSingle().NonLazy();
 

@@ -31,6 +31,8 @@ namespace Game.Managers.PromoSeviceManager
 
         private Game.Managers.GameManager.GameManager _gameManager;
 
+        [Inject] private string _url;
+
         public struct GameDefinition
         {
             public string jpegUrl;
@@ -69,7 +71,7 @@ namespace Game.Managers.PromoSeviceManager
         private void Start()
         {
             BetterStreamingAssets.Initialize();
-            StartCoroutine(Load("http://promo.tellaria.example/promo2.xml"));
+            StartCoroutine(Load(_url));
         }
 
         [Inject]

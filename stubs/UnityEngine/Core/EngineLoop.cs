@@ -7,7 +7,8 @@ namespace UnityEngine
 {
     /// <summary>
     /// Drives the engine stand-in. One Frame(): clock +1/60 s (times Time.timeScale), pending scene loads,
-    /// pending async operations, Start of newly enabled scripts, Update, coroutines, LateUpdate,
+    /// pending async operations, Start of newly enabled scripts, Update, callbacks posted from other threads
+    /// (WebClient events...), coroutines, LateUpdate,
     /// end-of-frame coroutines, then the destroy queue.
     /// </summary>
     public static class EngineLoop
@@ -16,6 +17,7 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> s_PendingStart = new List<MonoBehaviour>();
         private static readonly List<AsyncOperation> s_Operations = new List<AsyncOperation>();
         private static readonly List<KeyValuePair<Object, double>> s_DestroyQueue = new List<KeyValuePair<Object, double>>();
+        private static readonly UnitySynchronizationContext s_Context = new UnitySynchronizationContext();
 
         internal static bool s_InFrame;
         internal static bool s_InEndOfFrame;
@@ -31,6 +33,8 @@ namespace UnityEngine
             if (s_InFrame) throw new InvalidOperationException("EngineLoop.Frame() called from inside a frame.");
             s_InFrame = true;
             s_InEndOfFrame = false;
+            System.Threading.SynchronizationContext previous = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(s_Context);
             try
             {
                 Time.BeginFrame();
@@ -38,6 +42,7 @@ namespace UnityEngine
                 PollOperations();
                 RunStarts();
                 RunMessage(false);
+                s_Context.Execute();
                 CoroutineScheduler.RunStep(false);
                 RunMessage(true);
                 s_InEndOfFrame = true;
@@ -47,6 +52,7 @@ namespace UnityEngine
             }
             finally
             {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
                 s_InFrame = false;
                 s_InEndOfFrame = false;
             }
@@ -109,6 +115,7 @@ namespace UnityEngine
             s_PendingStart.Clear();
             s_Operations.Clear();
             s_DestroyQueue.Clear();
+            s_Context.Clear();
             Time.ResetClock();
             AssetStore.Clear();
             AssetBundle.ClearAll();

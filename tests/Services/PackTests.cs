@@ -1,0 +1,173 @@
+using System;
+using System.IO;
+using System.Linq;
+using Game.Managers.LevelSettingsManager;
+using Game.Managers.NetworkManager;
+using Game.Managers.PackManager;
+using Game.Managers.PackManager.Interfaces;
+using Game.Managers.PackManager.Signals;
+using Game.Managers.SaveManager.Interfaces;
+using Game.UI.Windows;
+using Game.UI.Windows.GenericErrorWindow;
+using Game.UI.Windows.LoadingPackWindow;
+using Game.UI.Windows.NetworkErrorWindow;
+using Game.UI.Windows.ProfileWindow;
+using SimpleDiskUtils;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.Services
+{
+    public class PackTests
+    {
+        private static string Downloaded(ServiceHost host, string file) => Path.Combine(host.Game.DataPath, "Windows", file);
+
+        private static string OnServer(string file) => Path.Combine(UnityEngine.Application.streamingAssetsPath, "..", "..", "stubs", "server", "levelpacks", "1.0.0", "Windows", file);
+
+        private static LevelSettings Settings(ServiceHost host, int level)
+        {
+            LevelSettings settings = null;
+            host.Resolve<PackManager>().GetLevelSettings(level, s => settings = s);
+            host.RunUntil(() => settings != null, 10);
+            return settings;
+        }
+
+        /// <summary>Runs to the menu (the first launch's profile window) with pack 1 loaded and the network checked.</summary>
+        private static PackManager Menu(ServiceHost host, bool up = true)
+        {
+            var packs = host.Resolve<PackManager>();
+            var network = host.Resolve<NetworkManager>();
+            Assert.True(host.RunUntil(() => host.Game.IsShown<CreateProfileWindow>() && packs.ContainsScene("level_0")
+                && host.Logged("Current network aviability status") && network.IsNetworkAviability() == up));
+            return packs;
+        }
+
+        private static bool Loaded(ServiceHost host, PackManager packs, string scene, int maxFrames = 3600) =>
+            host.RunUntil(() => packs.ContainsScene(scene) && !packs.IsLoadingLevelPack(), maxFrames);
+
+        [Fact]
+        public void ShippedPackLoadsOffline_AndGivesItsScenesAndLevelSettings()
+        {
+            using var host = new ServiceHost(up: false);
+            var packs = Menu(host, up: false);
+
+            Assert.True(packs.ContainsScene("level_29"));
+            Assert.False(packs.ContainsScene("level_30"));
+            Assert.True(packs.IsLoadedCurrentLevelPack());
+            Assert.Equal(29, Settings(host, 29).Level);
+            Assert.Null(Settings(host, 30));
+        }
+
+        [Fact]
+        public void MissingPackDownloads_WithProgressInTheLoadingWindow_AndItsLevelsBecomePlayable()
+        {
+            using var host = new ServiceHost();
+            var packs = Menu(host);
+            var loaded = host.Signals<LoadedLevelPackSignal>();
+            host.Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(35);
+
+            // What the previous-level button does for a level whose pack is missing.
+            Assert.Equal(ECheckingPackState.Load, packs.TryLoadNextLevelPack());
+            host.Resolve<WindowManager>().Show<LoadingPackWindow>();
+            Image bar = host.Game.Find<LoadingPackWindow>("Progress").GetComponent<Image>();
+            float progress = 0;
+            Assert.True(host.RunUntil(() =>
+            {
+                progress = Math.Max(progress, bar.fillAmount);
+                return !host.Game.IsShown<LoadingPackWindow>();
+            }));
+
+            Assert.Equal(1f, progress);
+            Assert.True(packs.IsLoadedCurrentLevelPack());
+            Assert.Equal(new[] { 2 }, loaded.Select(s => s.Number));
+            Assert.Equal(File.ReadAllBytes(OnServer("levelpack2_settings")), File.ReadAllBytes(Downloaded(host, "levelpack2_settings")));
+            Assert.Equal(35, Settings(host, 35).Level);
+            Assert.Equal(ECheckingPackState.Complete, packs.TryLoadLevelPack(35));
+        }
+
+        [Fact]
+        public void APackSavedByAnOlderVersion_IsCheckedAgainstItsMd5List_KeptWhenEqual_DownloadedAgainWhenNot()
+        {
+            using var host = new ServiceHost();
+            var packs = Menu(host);
+            packs.TryLoadLevelPack(35);
+            Assert.True(Loaded(host, packs, "level_35"));
+            host.Resolve<ISaveManager>().GetActiveStorage().GetPackCollectorSettings().PackSettings.Single(p => p.Number == 2).Version = "0.9.0";
+
+            foreach (bool changed in new[] { false, true })
+            {
+                if (changed) File.WriteAllText(Downloaded(host, "levelpack2"), "{\"scenes\": []}");
+                host.Log.Clear();
+                host.Game.Restart();
+                packs = host.Resolve<PackManager>();
+                Assert.True(host.RunUntil(() => packs.ContainsScene("level_35") && host.Logged("Loaded verification data")));
+
+                Assert.Equal(changed ? ECheckingPackState.Load : ECheckingPackState.Complete, packs.TryLoadLevelPack(35));
+                Assert.True(Loaded(host, packs, "level_35"));
+                Assert.Equal(File.ReadAllBytes(OnServer("levelpack2")), File.ReadAllBytes(Downloaded(host, "levelpack2")));
+            }
+            Assert.True(host.Logged("Remove #2 pack from device"));
+        }
+
+        [Fact]
+        public void LoadAll_DownloadsEveryPack_AndARestartResumesWhatWasLeft()
+        {
+            using var host = new ServiceHost();
+            var packs = Menu(host);
+            var loaded = host.Signals<LoadedLevelPackSignal>();
+
+            packs.LoadAllLevelPacks();
+            Assert.True(packs.IsLoadingAllLevelPacks());
+            Assert.True(host.RunUntil(() => loaded.Any(s => s.Number == 2)));
+            Assert.False(packs.IsLoadedAllLevelPacks());
+            host.Game.Restart();
+            packs = host.Resolve<PackManager>();
+
+            Assert.True(host.RunUntil(packs.IsLoadedAllLevelPacks));
+            Assert.True(packs.ContainsScene("level_79"));
+            Assert.False(packs.IsLoadingAllLevelPacks());
+        }
+
+        [Fact]
+        public void ANetworkFailureDuringADownload_ClosesTheLoadingWindowForTheNetworkErrorWindow_AndTheDownloadEndsOnceTheNetworkIsBack()
+        {
+            using var host = new ServiceHost();
+            var packs = Menu(host);
+            host.Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(35);
+
+            host.ServerDown();
+            packs.TryLoadNextLevelPack();
+            host.Resolve<WindowManager>().Show<LoadingPackWindow>();
+            Assert.True(host.RunUntil(() => host.Game.IsShown<NetworkErrorWindow>() && !host.Game.IsShown<LoadingPackWindow>()));
+            // The window's own check finds the network down.
+            Assert.True(host.RunUntil(() => host.Logged("Current network aviability status: False")));
+            Assert.True(packs.IsLoadingLevelPack());
+
+            host.ServerUp();
+            Assert.True(host.RunUntil(packs.IsLoadedCurrentLevelPack, 40 * 60));
+            Assert.False(host.Game.IsShown<NetworkErrorWindow>());
+        }
+
+        [Fact]
+        public void ADownloadWaitsWhileTheDeviceReportsNoFreeSpace_AndAFullDiskShowsTheSpaceError()
+        {
+            using var host = new ServiceHost();
+            var packs = Menu(host);
+
+            DiskUtils.StandInAvailableSpaceOverride = 5;
+            packs.TryLoadLevelPack(35);
+            host.Game.RunUntil(() => false, 120);
+            Assert.True(packs.IsLoadingLevelPack());
+            Assert.False(File.Exists(Downloaded(host, "levelpack2")));
+
+            // The device now says there is room, but writing fails as on a full disk.
+            File.CreateSymbolicLink(Downloaded(host, "levelpack2"), "/dev/full");
+            DiskUtils.StandInAvailableSpaceOverride = null;
+            Assert.True(host.RunUntil(() => host.Game.IsShown<GenericErrorWindow>()));
+            Assert.True(host.Logged("Need free space on device"));
+
+            File.Delete(Downloaded(host, "levelpack2"));
+            Assert.True(Loaded(host, packs, "level_35"));
+        }
+    }
+}

@@ -1,0 +1,86 @@
+// Boots the game with its server URL settings pointed at a server of its own on a free port (started and stopped at will) and keeps the game's log.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using Game.Managers.PackManager;
+using Game.Managers.PromoSeviceManager;
+using Game.Tests.Support;
+using Player;
+using UnityEngine;
+using Zenject;
+
+namespace Game.Tests.Services
+{
+    internal sealed class ServiceHost : IDisposable
+    {
+        private Process _server;
+
+        public int Port { get; }
+
+        public GameHost Game { get; }
+
+        /// <summary>Every message the game logged, in order.</summary>
+        public List<string> Log { get; } = new List<string>();
+
+        /// <summary>
+        /// up: the server answers from the start, else the network is down until ServerUp(). configure runs after the
+        /// URLs are set, before each boot. port: a fixed port (the promo feed names the asset's one) instead of a free one.
+        /// </summary>
+        public ServiceHost(bool up = true, Action configure = null, int port = 0)
+        {
+            Port = port != 0 ? port : FreePort();
+            if (up) ServerUp();
+            Game = new GameHost(() =>
+            {
+                Application.logMessageReceived += OnLog;
+                PackServer.Installer<PackManagerInstaller>().UrlPackServer = $"http://127.0.0.1:{Port}/levelpacks/";
+                PackServer.Installer<PromoServiceManagerInstaller>().UrlPromo = $"http://127.0.0.1:{Port}/promo/promo2.xml";
+                configure?.Invoke();
+            });
+        }
+
+        public T Resolve<T>() => Game.Resolve<T>();
+
+        public bool RunUntil(Func<bool> condition, int maxFrames = 3600) => Game.RunUntil(condition, maxFrames);
+
+        public bool Logged(string text) => Log.Exists(line => line.Contains(text));
+
+        /// <summary>The signals of that type the game fires from now on (in the running container).</summary>
+        public List<T> Signals<T>()
+        {
+            var fired = new List<T>();
+            Resolve<SignalBus>().Subscribe<T>(fired.Add);
+            return fired;
+        }
+
+        /// <summary>Runs frames until the game fires a signal of that type.</summary>
+        public bool RunUntilFired<T>()
+        {
+            List<T> fired = Signals<T>();
+            return RunUntil(() => fired.Count > 0);
+        }
+
+        public void ServerUp() => _server = PackServer.Start(Port);
+
+        public void ServerDown() => PackServer.Stop(_server);
+
+        public void Dispose()
+        {
+            Game.Dispose();
+            ServerDown();
+        }
+
+        private void OnLog(string message, string stackTrace, LogType type) => Log.Add(message);
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
