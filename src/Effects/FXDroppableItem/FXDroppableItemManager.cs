@@ -48,11 +48,9 @@ namespace Game.Effects.FXDroppableItem
             _asyncManager = asyncManager;
             _interfaceCamera = interfaceCamera;
             this._signalBus = signalBus;
-            // The constructor subscribes only to the coin display signal. OnBonusDisplayRegister
-            // is public but is not subscribed here, so _bonusDisplay stays null until something
-            // else calls it.
             _signalBus?.Subscribe<GamePauseChangedSignal>(OnGamePauseChanged);
             _signalBus?.Subscribe<CoinDisplayRegisterSignal>(OnCoinDisplayRegister);
+            _signalBus?.Subscribe<BonusDisplayRegisterSignal>(OnBonusDisplayRegister);
         }
 
         public void Dispose()
@@ -64,6 +62,7 @@ namespace Game.Effects.FXDroppableItem
 
             _signalBus?.Unsubscribe<GamePauseChangedSignal>(OnGamePauseChanged);
             _signalBus?.Unsubscribe<CoinDisplayRegisterSignal>(OnCoinDisplayRegister);
+            _signalBus?.Unsubscribe<BonusDisplayRegisterSignal>(OnBonusDisplayRegister);
         }
 
         public void DropBonus(Vector3 position, BonusType bonusType, int count, Action callback)

@@ -75,6 +75,7 @@ namespace Game.UI.Windows.PremiumMarketWindow
 
 		public void Initialize()
 		{
+			_asyncManager.StartCoroutine(_Initialize());
 			Hide();
 		}
 
@@ -148,6 +149,10 @@ namespace Game.UI.Windows.PremiumMarketWindow
 				// The window is hidden at the end of the frame so that it closes after the error
 				// window has opened.
 				StartCoroutine(HideCoroutine());
+			}
+			else
+			{
+				_inAppManager.RestorePurchases();
 			}
 		}
 
@@ -295,7 +300,6 @@ namespace Game.UI.Windows.PremiumMarketWindow
 			_product = premiumMarket.GetProducts().FirstOrDefault(x => x.ProductType == EPremiumMarketType.FullGameVersion);
 			_saleProduct = premiumMarket.GetProducts().FirstOrDefault(x => x.ProductType == EPremiumMarketType.SaleFullGameVersion);
 			_windowManager.RegisterWindow(this);
-			_asyncManager.StartCoroutine(_Initialize());
 			_canvasGroup = gameObject.AddComponent<CanvasGroup>();
 			_canvasGroup.alpha = 0;
 			_canvasGroup.interactable = false;
