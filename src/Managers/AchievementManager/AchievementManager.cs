@@ -188,10 +188,6 @@ namespace Game.Managers.AchievementManager
 
 		public void SetAchievementUnlocked(Achievement ev, string profileName)
 		{
-			// The unlocked signal fires before the record is changed, so listeners still read the
-			// old state.
-			_signalBus.Fire(new AchievementUnlockedSignal() {Event = ev.Event});
-
 			var profileType = GetProfileInfo(profileName) ?? new ProfileInfo(profileName);
 			if (profileType.AchievementData.ContainsKey(ev.Event))
 			{
@@ -212,6 +208,8 @@ namespace Game.Managers.AchievementManager
 				};
 				_settings.AchievementData.Add(profileType);
 			}
+
+			_signalBus.Fire(new AchievementUnlockedSignal() {Event = ev.Event});
 			
 			// Checked after the record is marked complete so this unlock is counted.
 			CheckTriumphAchievement(profileName);
