@@ -7,12 +7,14 @@ using Game.Managers.PackManager;
 using Game.Managers.PackManager.Interfaces;
 using Game.Managers.PackManager.Signals;
 using Game.Managers.SaveManager.Interfaces;
-using Game.UI.Windows;
+using Game.UI.Windows.BriefingWindow;
 using Game.UI.Windows.GenericErrorWindow;
 using Game.UI.Windows.LoadingPackWindow;
 using Game.UI.Windows.NetworkErrorWindow;
 using Game.UI.Windows.ProfileWindow;
+using Player;
 using SimpleDiskUtils;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -22,7 +24,7 @@ namespace Game.Tests.Services
     {
         private static string Downloaded(ServiceHost host, string file) => Path.Combine(host.Game.DataPath, "Windows", file);
 
-        private static string OnServer(string file) => Path.Combine(UnityEngine.Application.streamingAssetsPath, "..", "..", "stubs", "server", "levelpacks", "1.0.0", "Windows", file);
+        private static string OnServer(string file) => Path.Combine(Application.streamingAssetsPath, "..", "..", "stubs", "server", "levelpacks", "1.0.0", "Windows", file);
 
         private static LevelSettings Settings(ServiceHost host, int level)
         {
@@ -62,13 +64,12 @@ namespace Game.Tests.Services
         public void MissingPackDownloads_WithProgressInTheLoadingWindow_AndItsLevelsBecomePlayable()
         {
             using var host = new ServiceHost();
-            var packs = Menu(host);
+            GameObject previous = host.MenuWithButtons(31).gameObject;
             var loaded = host.Signals<LoadedLevelPackSignal>();
-            host.Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(35);
 
-            // What the previous-level button does for a level whose pack is missing.
-            Assert.Equal(ECheckingPackState.Load, packs.TryLoadNextLevelPack());
-            host.Resolve<WindowManager>().Show<LoadingPackWindow>();
+            // The previous level, 30, is in pack 2, which is not on the device.
+            Program.Click(previous);
+            Assert.True(host.Game.IsShown<LoadingPackWindow>());
             Image bar = host.Game.Find<LoadingPackWindow>("Progress").GetComponent<Image>();
             float progress = 0;
             Assert.True(host.RunUntil(() =>
@@ -78,11 +79,47 @@ namespace Game.Tests.Services
             }));
 
             Assert.Equal(1f, progress);
-            Assert.True(packs.IsLoadedCurrentLevelPack());
             Assert.Equal(new[] { 2 }, loaded.Select(s => s.Number));
             Assert.Equal(File.ReadAllBytes(OnServer("levelpack2_settings")), File.ReadAllBytes(Downloaded(host, "levelpack2_settings")));
-            Assert.Equal(35, Settings(host, 35).Level);
-            Assert.Equal(ECheckingPackState.Complete, packs.TryLoadLevelPack(35));
+            Assert.Equal(30, Settings(host, 30).Level);
+            Program.Click(previous);
+            Assert.True(host.Game.IsShown<BriefingWindow>());
+        }
+
+        [Fact]
+        public void WithoutNetwork_ThePreviousLevelButtonShowsTheNetworkError_AndThePackFollowsOnceTheNetworkIsBack()
+        {
+            using var host = new ServiceHost(up: false);
+            GameObject previous = host.MenuWithButtons(31).gameObject;
+            var packs = host.Resolve<PackManager>();
+
+            Program.Click(previous);
+            Assert.True(host.Game.IsShown<NetworkErrorWindow>());
+            Assert.True(packs.IsLoadingLevelPack());
+
+            host.ServerUp();
+            Assert.True(host.RunUntil(() => !host.Game.IsShown<NetworkErrorWindow>(), 31 * 60));
+            Assert.True(Loaded(host, packs, "level_30"));
+        }
+
+        [Fact]
+        public void WithoutFreeSpace_ThePreviousLevelButtonShowsTheSpaceError_AndThePackWaitsForSpace()
+        {
+            using var host = new ServiceHost();
+            GameObject previous = host.MenuWithButtons(31).gameObject;
+            var packs = host.Resolve<PackManager>();
+            Assert.True(host.RunUntil(host.Resolve<NetworkManager>().IsNetworkAviability));
+
+            DiskUtils.StandInAvailableSpaceOverride = 5;
+            Program.Click(previous);
+            Assert.True(host.Game.IsShown<GenericErrorWindow>());
+            Assert.Equal("ui.window.spaceerror.header", host.Game.Find<GenericErrorWindow>("Error").GetComponent<Text>().text);
+            host.Game.RunUntil(() => false, 120);
+            Assert.True(packs.IsLoadingLevelPack());
+            Assert.False(File.Exists(Downloaded(host, "levelpack2")));
+
+            DiskUtils.StandInAvailableSpaceOverride = null;
+            Assert.True(Loaded(host, packs, "level_30"));
         }
 
         [Fact]
@@ -132,12 +169,13 @@ namespace Game.Tests.Services
         public void ANetworkFailureDuringADownload_ClosesTheLoadingWindowForTheNetworkErrorWindow_AndTheDownloadEndsOnceTheNetworkIsBack()
         {
             using var host = new ServiceHost();
-            var packs = Menu(host);
-            host.Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(35);
+            GameObject previous = host.MenuWithButtons(31).gameObject;
+            var packs = host.Resolve<PackManager>();
+            Assert.True(host.RunUntil(host.Resolve<NetworkManager>().IsNetworkAviability));
 
             host.ServerDown();
-            packs.TryLoadNextLevelPack();
-            host.Resolve<WindowManager>().Show<LoadingPackWindow>();
+            Program.Click(previous);
+            Assert.True(host.Game.IsShown<LoadingPackWindow>());
             Assert.True(host.RunUntil(() => host.Game.IsShown<NetworkErrorWindow>() && !host.Game.IsShown<LoadingPackWindow>()));
             // The window's own check finds the network down.
             Assert.True(host.RunUntil(() => host.Logged("Current network aviability status: False")));
@@ -149,20 +187,15 @@ namespace Game.Tests.Services
         }
 
         [Fact]
-        public void ADownloadWaitsWhileTheDeviceReportsNoFreeSpace_AndAFullDiskShowsTheSpaceError()
+        public void AFullDiskDuringADownload_ShowsTheSpaceError_AndTheDownloadIsTriedAgain()
         {
             using var host = new ServiceHost();
             var packs = Menu(host);
-
-            DiskUtils.StandInAvailableSpaceOverride = 5;
-            packs.TryLoadLevelPack(35);
-            host.Game.RunUntil(() => false, 120);
-            Assert.True(packs.IsLoadingLevelPack());
-            Assert.False(File.Exists(Downloaded(host, "levelpack2")));
-
-            // The device now says there is room, but writing fails as on a full disk.
+            // Writing the pack fails as on a full disk.
+            Directory.CreateDirectory(Path.GetDirectoryName(Downloaded(host, "levelpack2")));
             File.CreateSymbolicLink(Downloaded(host, "levelpack2"), "/dev/full");
-            DiskUtils.StandInAvailableSpaceOverride = null;
+
+            packs.TryLoadLevelPack(35);
             Assert.True(host.RunUntil(() => host.Game.IsShown<GenericErrorWindow>()));
             Assert.True(host.Logged("Need free space on device"));
 

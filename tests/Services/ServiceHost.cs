@@ -4,11 +4,16 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using Game.Managers.GameManager;
 using Game.Managers.PackManager;
 using Game.Managers.PromoSeviceManager;
+using Game.Managers.SaveManager.Interfaces;
+using Game.Tests.Menu;
 using Game.Tests.Support;
+using Game.UI.Buttons;
 using Player;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Zenject;
 
 namespace Game.Tests.Services
@@ -60,6 +65,21 @@ namespace Game.Tests.Services
         {
             List<T> fired = Signals<T>();
             return RunUntil(() => fired.Count > 0);
+        }
+
+        /// <summary>
+        /// Past the first launch's profile window, with the menu scene's objects of the menu tests (the previous-level
+        /// button...), runs to the menu; the player's current level is set first.
+        /// </summary>
+        public UIPreviousLevelButton MenuWithButtons(int currentLevel)
+        {
+            Resolve<ISaveManager>().GetCommonStorage().Set("first_start_app", true);
+            Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(currentLevel);
+            TestScene.On("menu", MenuScene.Build);
+            UIPreviousLevelButton button = null;
+            RunUntil(() => Game.State == GameState.Menu && !SceneManager.GetSceneByName("splash").isLoaded
+                && (button = UnityEngine.Object.FindObjectOfType<UIPreviousLevelButton>()) != null);
+            return button;
         }
 
         public void ServerUp() => _server = PackServer.Start(Port);

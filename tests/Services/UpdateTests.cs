@@ -2,6 +2,8 @@ using Game.Managers.NetworkManager;
 using Game.Managers.PackManager;
 using Game.Managers.UpdateManager;
 using Game.Managers.VersionManager;
+using Game.UI.Buttons;
+using Game.UI.Windows.UpdateWindow;
 using Player;
 using Xunit;
 
@@ -20,11 +22,14 @@ namespace Game.Tests.Services
         }
 
         [Fact]
-        public void AVersionOlderThanTheServerMinimum_NeedsAnUpdate()
+        public void AVersionOlderThanTheServerMinimum_NeedsAnUpdate_WhichThePreviousLevelButtonAsksFor()
         {
             using var host = Host("0.9.0");
+            UIPreviousLevelButton previous = host.MenuWithButtons(5);
 
             Assert.True(host.RunUntil(host.Resolve<UpdateManager>().IsNeedToUpdate));
+            Program.Click(previous.gameObject);
+            Assert.True(host.Game.IsShown<UpdateWindow>());
         }
 
         [Theory]
