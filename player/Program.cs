@@ -124,11 +124,13 @@ namespace Player
             }
         }
 
-        // An active object whose path (names without "(Clone)") is the given one or ends with it.
+        // An active object whose path (names without "(Clone)") is the given one or ends with it; "path#n" takes the n-th such object.
         private static GameObject Find(string path)
         {
+            string[] parts = path.Split('#');
             return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-                .FirstOrDefault(go => ("/" + Path(go.transform, null)).EndsWith("/" + path.Trim('/')));
+                .Where(go => ("/" + Path(go.transform, null)).EndsWith("/" + parts[0].Trim('/')))
+                .ElementAtOrDefault(parts.Length > 1 && int.TryParse(parts[1], out int n) ? n - 1 : 0);
         }
 
         private static string Path(Transform t, Transform above)
