@@ -11,7 +11,9 @@ namespace Player
         /// <summary>Hooked to SceneManager.Populate: every scene gets a SceneContext, and a few get the scripts that move the game on.</summary>
         public static void Populate(Scene scene)
         {
-            new GameObject("SceneContext").AddComponent<SceneContext>();
+            // A level's SceneContext comes with the level installers (Assets/Resources/GameSceneContext); no map objects are written.
+            if (scene.name.StartsWith("level_")) Object.Instantiate(Resources.Load<GameObject>("GameSceneContext"));
+            else new GameObject("SceneContext").AddComponent<SceneContext>();
             switch (scene.name)
             {
                 case "splash":

@@ -247,10 +247,10 @@ namespace Zenject
                 }
                 case SourceKinds.Method:
                 {
+                    // A method's result is handed out as it is: an object of the context still waiting for injection
+                    // (e.g. a GetComponent of the worker prefab) is injected with the others when the roots resolve.
                     AssertNoArgs(allArgs);
-                    object instance = _spec.Method(context);
-                    if (instance != null) completion = () => _container.InjectIfPending(instance);
-                    return new List<object> { instance };
+                    return new List<object> { _spec.Method(context) };
                 }
                 case SourceKinds.MethodMultiple:
                 {

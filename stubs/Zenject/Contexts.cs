@@ -154,14 +154,18 @@ namespace Zenject
             return result;
         }
 
-        /// <summary>Resolves the lifecycle objects, NonLazy bindings and queued injections, and adds the kernel.</summary>
+        /// <summary>
+        /// Resolves the lifecycle objects, adds the kernel, then resolves NonLazy bindings and queued injections: the
+        /// kernel is added before the GameObjectContexts it injects add theirs, so it starts and ticks before them
+        /// (Zenject gives its kernels an early script execution order).
+        /// </summary>
         internal void ResolveAndStartKernel<TKernel>(DiContainer container, KernelManagers managers)
             where TKernel : MonoKernel
         {
             managers.Gather(container);
-            container.ResolveRoots();
             var kernel = gameObject.AddComponent<TKernel>();
             kernel.SetManagers(managers);
+            container.ResolveRoots();
         }
 
         /// <summary>

@@ -50,8 +50,8 @@ namespace Game.Managers.InputManager
             // Binds the settings asset so managers can take it as a constructor argument.
             Container.BindInstance(Settings);
 
-            // In test mode only the test manager is bound; otherwise mouse and gamepad managers
-            // are both bound and run side by side.
+            // In test mode the test manager takes the mouse manager's place; the gamepad manager,
+            // which the settings window needs, runs beside either.
             if (TestDetector.CheckTestMode())
             {
                 Container.BindInterfacesAndSelfTo<TestInputManager>().AsSingle().NonLazy();
@@ -61,8 +61,8 @@ namespace Game.Managers.InputManager
                 // NonLazy creates the managers at install time so they start ticking without
                 // anyone requesting them.
                 Container.BindInterfacesAndSelfTo<MouseInputManager>().AsSingle().NonLazy();
-                Container.BindInterfacesAndSelfTo<GamepadInputManager>().AsSingle().NonLazy();
             }
+            Container.BindInterfacesAndSelfTo<GamepadInputManager>().AsSingle().NonLazy();
         }
     }
 

@@ -91,7 +91,7 @@ namespace Game.Managers.TaskManager
                 var task = _tasks[i];
                 // Only tasks still in progress can take more workers; a task that is finished or
                 // cancelled falls through to the removal check below.
-                if (task.GetStatus() is ETaskStatus.Running or ETaskStatus.Preparing or ETaskStatus.WaitingOthers)
+                if (task.GetStatus() is ETaskStatus.Pending or ETaskStatus.Running or ETaskStatus.Preparing or ETaskStatus.WaitingOthers)
                 {
                     if (task.GetAssignedWorkersCount() < task.GetTarget().GetWorkerCount())
                     {

@@ -34,6 +34,7 @@ namespace Game.Tests.Utils
         {
             _inputManager = inputManager as TestInputManager;
             _gameManager = gameManager;
+            _signalBus = signalBus;
             _windowManager = windowManager;
         }
 

@@ -16,6 +16,8 @@
 //
 //   Placeholder art: {"$blank": "Sprite"} as a whole file gives a blank object of that type.
 //
+// A game class field the data leave out gets Unity's default: "" for a string, an empty array or list, a
+// default instance of a [Serializable] class; references stay null.
 // Field values: the fields filled are those Unity serializes (public instance fields and [SerializeField]
 // ones); a key naming no such field sets a public settable property of that name (engine stand-in state
 // such as Image.sprite, Text.text, Behaviour.enabled). Values:
@@ -345,6 +347,30 @@ namespace UnityEngine
                     continue;
                 }
                 Debug.LogWarning("Asset " + ctx.AssetPath + ": " + type.Name + " has no serialized field or settable property '" + pair.Key + "'.");
+            }
+            FillDefaults(target, json, 0);
+        }
+
+        // As Unity deserializes a game class, a serialized field the data leave out is never null: an empty
+        // string, array or list, or a default instance of a [Serializable] class (whose own fields get the same).
+        private static void FillDefaults(object target, JObject json, int depth)
+        {
+            if (depth > 7) return;
+            foreach (FieldInfo field in SerializedFields.Get(target.GetType()))
+            {
+                if (SerializedFields.IsLibraryType(field.DeclaringType) || (json != null && json[field.Name] != null)) continue;
+                if (field.GetValue(target) != null) continue;
+                Type t = field.FieldType;
+                object value = null;
+                if (t == typeof(string)) value = string.Empty;
+                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+                else if (SerializedFields.ElementType(t) != null) value = Activator.CreateInstance(t);
+                else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && Attribute.IsDefined(t, typeof(SerializableAttribute), false))
+                {
+                    value = SerializedFields.CreateInstance(t);
+                    FillDefaults(value, null, depth + 1);
+                }
+                if (value != null) field.SetValue(target, value);
             }
         }
 

@@ -1,0 +1,178 @@
+// Runs a level as the project's own test utilities (src/Tests/Utils) expect: an "InitTest" scene holds the level.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Game.Managers.GameManager;
+using Game.Managers.InputManager;
+using Game.Tests.Utils;
+using Game.UI.Windows;
+using Game.UI.Windows.BriefingWindow;
+using Game.UI.Windows.Interfaces;
+using Game.UI.Windows.LoadingLevelWindow;
+using Player;
+using UnityEngine;
+using Zenject;
+using PathServiceInstaller = Game.Managers.PathFinding.PathServiceInstaller;
+using WayPoint = Game.Managers.PathFinding.WayPoint;
+
+namespace Game.Tests.Support
+{
+    /// <summary>
+    /// A level played in the game's test mode: the scene "InitTestLevel" is active when the project context boots,
+    /// so the game binds TestInputManager and its SceneManager switches no scenes; the scene's SceneContext installs
+    /// the "GameSceneContext" resource through TestContextInstaller; the project's ILevelSettingsProvider is
+    /// TestLevelSettingsProvider with the named LevelSettings resource.
+    ///
+    ///   new LevelHost(settings, build)  fresh save folder; build(wayPoints) makes the map before anything wakes:
+    ///                                   WayPoint children go under wayPoints (the level's PathServiceInstaller)
+    ///   Project, Scene, Resolve&lt;T&gt;()   the containers; Resolve asks the scene container (then the project)
+    ///   State, IsShown&lt;T&gt;(), Click&lt;T&gt;(path), RunUntil(cond, frames)   as in GameHost
+    ///   ChangeState(state)              as the game's buttons and handlers do (GameManager.ChangeState is internal)
+    ///   Load(), Play()                  the play button's LevelLoading up to PreGameplay; the loading window's and
+    ///                                   the briefing's buttons and a tap, up to Gameplay
+    ///   AutoPlay(frames)                the game's GameSimulationController, ticked each frame until it is done
+    /// Map helpers, also for a GameHost level (a "level_N" scene of the player's scene table):
+    ///   OnLevelScene(build)             chains build(wayPoints) to the scene table for the level scenes loaded next
+    ///   Point(wayPoints, x, y, links)   a WayPoint linked both ways; Place(resource, x, y) a prefab from Resources
+    ///   SmallLevel(wayPoints)           a worker house with one worker, two wood piles (5 wood each) on a path, an exit
+    /// </summary>
+    public sealed class LevelHost : IDisposable
+    {
+        public const string SceneName = "InitTestLevel";
+
+        public string DataPath { get; } = Path.Combine(Path.GetTempPath(), "game-level-" + Guid.NewGuid().ToString("N"));
+
+        public DiContainer Project { get; }
+
+        public DiContainer Scene { get; }
+
+        public LevelHost(string levelSettings = "LevelSettings/Level1Settings", Action<Transform> build = null)
+        {
+            EngineLoop.Reset();
+            Application.SetPersistentDataPath(DataPath);
+            Resources.Load<GameObject>(ProjectContext.ProjectContextResourcePath).AddComponent<LevelSettingsInstaller>().Settings = levelSettings;
+            // The resource's own (empty) waypoint graph is left out: the test's scene holds the level's one.
+            SceneContext.ExtraBindingsInstallMethod = container => TestContextInstaller.InstallContext(container, new[] {typeof(PathServiceInstaller)});
+            SceneContext level = null;
+            UnityEngine.SceneManagement.SceneManager.Populate = scene =>
+            {
+                GameScenes.Populate(scene);
+                if (scene.name != SceneName) return;
+                level = UnityEngine.Object.FindObjectsOfType<SceneContext>().First(c => c.gameObject.scene == scene);
+                level.ParentNewObjectsUnderSceneContext = true;
+                var wayPoints = new GameObject("WayPoints").AddComponent<PathServiceInstaller>();
+                level.Installers = level.Installers.Append(wayPoints);
+                build?.Invoke(wayPoints.transform);
+            };
+            UnityEngine.SceneManagement.SceneManager.LoadScene(SceneName);
+            EngineLoop.Frame();
+            Project = ProjectContext.Instance.Container;
+            Scene = level.Container;
+        }
+
+        public T Resolve<T>() => Scene.Resolve<T>();
+
+        public GameState State => Resolve<GameManager>().GetCurrentState();
+
+        public bool IsShown<T>() where T : IWindow => Resolve<WindowManager>().OpenedWindows.OfType<T>().Any();
+
+        public void Click<T>(string path) where T : MonoBehaviour, IWindow => Program.Click(Resolve<WindowManager>().GetWindow<T>().transform.Find(path).gameObject);
+
+        public bool RunUntil(Func<bool> condition, int maxFrames = 3600) => EngineLoop.RunUntil(condition, maxFrames);
+
+        public void ChangeState(GameState state)
+        {
+            typeof(GameManager).GetMethod("ChangeState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Resolve<GameManager>(), new object[] {state});
+        }
+
+        public bool Load()
+        {
+            ChangeState(GameState.LevelLoading);
+            return RunUntil(() => State == GameState.PreGameplay, 600);
+        }
+
+        public bool Play()
+        {
+            Click<LoadingLevelWindow>("Continue");
+            Click<BriefingWindow>("Play");
+            RunUntil(() => !Resolve<WindowManager>().GetWindow<LoadingLevelWindow>().IsShowing(), 120);
+            ((TestInputManager) Resolve<IInputManager>()).Click(0.1f, new Vector3(-100, -100, 0));
+            return RunUntil(() => State == GameState.Gameplay, 60);
+        }
+
+        public bool AutoPlay(int maxFrames)
+        {
+            var player = Scene.Instantiate<GameSimulationController>();
+            player.InjectSceneContext(Scene);
+            try
+            {
+                return RunUntil(() =>
+                {
+                    player.Tick();
+                    return player.IsSimulationFinished();
+                }, maxFrames);
+            }
+            finally
+            {
+                player.Dispose();
+            }
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Quit();
+            EngineLoop.Reset();
+            Application.SetPersistentDataPath(null);
+            if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
+        }
+
+        public static void OnLevelScene(Action<Transform> build)
+        {
+            Action<UnityEngine.SceneManagement.Scene> populate = UnityEngine.SceneManagement.SceneManager.Populate;
+            UnityEngine.SceneManagement.SceneManager.Populate = scene =>
+            {
+                populate(scene);
+                if (scene.name.StartsWith("level_")) build(UnityEngine.Object.FindObjectsOfType<PathServiceInstaller>().First(p => p.gameObject.scene == scene).transform);
+            };
+        }
+
+        public static WayPoint Point(Transform wayPoints, float x, float y, params WayPoint[] links)
+        {
+            var point = new GameObject("WayPoint" + wayPoints.childCount).AddComponent<WayPoint>();
+            point.transform.SetParent(wayPoints, false);
+            point.transform.position = new Vector3(x, y, 0);
+            foreach (WayPoint link in links)
+            {
+                point.ConnectedWayPoints = point.ConnectedWayPoints.Append(link).ToArray();
+                link.ConnectedWayPoints = link.ConnectedWayPoints.Append(point).ToArray();
+            }
+            return point;
+        }
+
+        public static GameObject Place(string resource, float x, float y)
+        {
+            return UnityEngine.Object.Instantiate(Resources.Load<GameObject>(resource), new Vector3(x, y, 0), Quaternion.identity);
+        }
+
+        public static void SmallLevel(Transform wayPoints)
+        {
+            WayPoint door = Point(wayPoints, 0, -1);
+            WayPoint second = Point(wayPoints, 4, -1, Point(wayPoints, 2, -1, door));
+            Point(wayPoints, 6, -1, second);
+            Place("Level/WorkerHouse", 0, 0);
+            // The first pile stands on the path to the second one until it is cleared.
+            Place("Level/WoodPile", 4, -0.5f);
+            Place("Level/WoodPile", 6, -0.5f);
+            new GameObject("Exit") {tag = "Finish"}.transform.position = new Vector3(8, -1, 0);
+        }
+
+        /// <summary>Rebinds the project's ILevelSettingsProvider to TestLevelSettingsProvider before anything resolves it.</summary>
+        private sealed class LevelSettingsInstaller : MonoInstaller
+        {
+            public string Settings;
+
+            public override void InstallBindings() => TestContextInstaller.RebindLevelSettingsTo(Container, Settings);
+        }
+    }
+}
