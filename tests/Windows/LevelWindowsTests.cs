@@ -83,6 +83,7 @@ namespace Game.Tests.Windows
             Input.ReleaseMouse(0);
             Assert.False(game.IsShown<PreGameplayWindow>());
             Assert.False(game.Resolve<GamePauseManager>().IsPaused());
+            Assert.Empty(game.Windows().OpenedWindows);
         }
 
         [Fact]
