@@ -168,17 +168,17 @@ namespace Game.Tests.Managers
         }
 
         [Fact]
-        public void DefinitionWithoutType_SkipsItAndEveryDefinitionAfterIt()
+        public void DefinitionsWithoutOrOfAnUnknownType_AreSkipped_AndTheGoalsAfterThemStillCount()
         {
             BuildLevel(0, "type=unknown\nicon=x", GoldGoal, "resource=Wood\ncount=2\nicon=nothing", WoodGoal);
             _container.Resolve<LevelSettingsManager>().Initialize();
             _container.Resolve<ResourceManager>().Initialize();
             _container.Resolve<GoalManager>().Initialize();
 
-            Assert.Equal(new[] {"GoalCreated gold"}, TakeFired());
+            Assert.Equal(new[] {"GoalCreated gold", "GoalCreated wood"}, TakeFired());
 
             Push(EResourceType.Gold, 3);
-            Assert.Equal(new[] {"GoalProgressUpdated gold", "GoalComplete gold", "AllGoalsCompleted"}, TakeFired());
+            Assert.Equal(new[] {"GoalProgressUpdated gold", "GoalComplete gold"}, TakeFired());
         }
     }
 }

@@ -21,14 +21,14 @@ namespace Game.Tests.Support
     /// <summary>
     /// A level played in the game's test mode: the scene "InitTestLevel" is active when the project context boots,
     /// so the game binds TestInputManager and its SceneManager switches no scenes; the scene's SceneContext installs
-    /// the "GameSceneContext" resource through TestContextInstaller; the project's ILevelSettingsProvider is
-    /// TestLevelSettingsProvider with the named LevelSettings resource.
+    /// the "GameSceneContext" resource through TestContextInstaller, with TestLevelSettingsProvider (the named
+    /// LevelSettings resource) as the ILevelSettingsProvider of the level's LevelSettingsManager.
     ///
     ///   new LevelHost(settings, build)  fresh save folder; build(wayPoints) makes the map before anything wakes:
     ///                                   WayPoint children go under wayPoints (the level's PathServiceInstaller)
     ///   Project, Scene, Resolve&lt;T&gt;()   the containers; Resolve asks the scene container (then the project)
     ///   State, IsShown&lt;T&gt;(), Click&lt;T&gt;(path), RunUntil(cond, frames)   as in GameHost
-    ///   ChangeState(state)              as the game's buttons and handlers do (GameManager.ChangeState is internal)
+    ///   ChangeState([game,] state)      as the game's buttons and handlers do (GameManager.ChangeState is internal)
     ///   Load(), Play()                  the play button's LevelLoading up to PreGameplay; the loading window's and
     ///                                   the briefing's buttons and a tap, up to Gameplay
     ///   AutoPlay(frames)                the game's GameSimulationController, ticked each frame until it is done
@@ -51,9 +51,12 @@ namespace Game.Tests.Support
         {
             EngineLoop.Reset();
             Application.SetPersistentDataPath(DataPath);
-            Resources.Load<GameObject>(ProjectContext.ProjectContextResourcePath).AddComponent<LevelSettingsInstaller>().Settings = levelSettings;
             // The resource's own (empty) waypoint graph is left out: the test's scene holds the level's one.
-            SceneContext.ExtraBindingsInstallMethod = container => TestContextInstaller.InstallContext(container, new[] {typeof(PathServiceInstaller)});
+            SceneContext.ExtraBindingsInstallMethod = container =>
+            {
+                TestContextInstaller.InstallContext(container, new[] {typeof(PathServiceInstaller)});
+                TestContextInstaller.RebindLevelSettingsTo(container, levelSettings);
+            };
             SceneContext level = null;
             UnityEngine.SceneManagement.SceneManager.Populate = scene =>
             {
@@ -81,9 +84,11 @@ namespace Game.Tests.Support
 
         public bool RunUntil(Func<bool> condition, int maxFrames = 3600) => EngineLoop.RunUntil(condition, maxFrames);
 
-        public void ChangeState(GameState state)
+        public void ChangeState(GameState state) => ChangeState(Resolve<GameManager>(), state);
+
+        public static void ChangeState(GameManager game, GameState state)
         {
-            typeof(GameManager).GetMethod("ChangeState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Resolve<GameManager>(), new object[] {state});
+            typeof(GameManager).GetMethod("ChangeState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(game, new object[] {state});
         }
 
         public bool Load()
@@ -165,14 +170,6 @@ namespace Game.Tests.Support
             Place("Level/WoodPile", 4, -0.5f);
             Place("Level/WoodPile", 6, -0.5f);
             new GameObject("Exit") {tag = "Finish"}.transform.position = new Vector3(8, -1, 0);
-        }
-
-        /// <summary>Rebinds the project's ILevelSettingsProvider to TestLevelSettingsProvider before anything resolves it.</summary>
-        private sealed class LevelSettingsInstaller : MonoInstaller
-        {
-            public string Settings;
-
-            public override void InstallBindings() => TestContextInstaller.RebindLevelSettingsTo(Container, Settings);
         }
     }
 }

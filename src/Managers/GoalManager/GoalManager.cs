@@ -91,9 +91,8 @@ namespace Game.Managers.GoalManager
                 file.Load(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(ini))));
                 var section = file["tmp"];
 
-                // A definition without a "type" key stops the loop, so every definition after it
-                // is also skipped, not just this one.
-                if (!section.ContainsKey("type")) break;
+                // A definition without a "type" key is skipped, like one of an unknown type.
+                if (!section.ContainsKey("type")) continue;
                 var type = section["type"].GetString();
 
                 switch (type)

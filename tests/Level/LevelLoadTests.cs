@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Game.Managers.GameManager;
+using Game.Managers.LevelSettingsManager;
+using Game.Managers.LevelSettingsManager.Signals;
+using Game.Managers.SaveManager.Interfaces;
+using Game.Tests.Support;
+using Game.UI.Windows.BriefingWindow;
+using Game.UI.Windows.LoadingLevelWindow;
+using UnityEngine;
+using Xunit;
+using Zenject;
+using SceneManager = UnityEngine.SceneManagement.SceneManager;
+
+namespace Game.Tests.Level
+{
+    public class LevelLoadTests
+    {
+        [Fact]
+        public void PlayFromTheMap_LoadsThePacksLevelScene_WithItsSettings_AndATapAfterTheBriefingStartsPlay()
+        {
+            var log = new List<string>();
+            using var game = new GameHost(() =>
+            {
+                Application.logMessageReceived += (message, trace, type) => log.Add(message);
+                File.WriteAllText(Path.Combine(Application.persistentDataPath, "patch_level.json"), "{\"levels\": {\"3\": {\"level_time\": 150, \"level_gold_time\": 70}}}");
+                RemoteSettings.SetValue("level_3_silver_time", 25);
+            });
+            LevelHost.OnLevelScene(LevelHost.SmallLevel);
+            Assert.True(game.RunUntil(() => game.State == GameState.Menu));
+            var storage = game.Resolve<ISaveManager>().GetActiveStorage();
+            storage.IncreaseFailLevelCount(3);
+            // The map's level button and then the play button.
+            storage.SetCurrentLevel(3);
+            game.Resolve<SignalBus>().Fire(new LevelSettingsUpdatedSignal {Level = 3});
+            storage.SetTypeLevel(ELevelType.Current);
+            LevelHost.ChangeState(game.Resolve<GameManager>(), GameState.LevelLoading);
+
+            Assert.True(game.IsShown<LoadingLevelWindow>());
+            Assert.True(game.RunUntil(() => game.State == GameState.PreGameplay));
+            var scene = SceneManager.GetSceneByName("level_3");
+            Assert.Equal("Assets/Levels/3/level_3.unity", scene.path);
+            Assert.True(game.IsShown<BriefingWindow>());
+            Assert.True(game.Resolve<GamePauseManager>().IsPaused());
+            var level = Object.FindObjectsOfType<SceneContext>().Single(c => c.gameObject.scene == scene).Container;
+            var settings = level.Resolve<LevelSettingsManager>();
+            Assert.Equal((3, 150, 70, 25, 1), (settings.GetCurrentLevel(), settings.GetLevelSettings().FullTime,
+                settings.GetLevelSettings().GoldTime, settings.GetLevelSettings().SilverTime, settings.GetLevelSettings().FailCount));
+
+            game.Click<LoadingLevelWindow>("Continue");
+            game.Click<BriefingWindow>("Play");
+            game.RunUntil(() => false, 60);
+            Assert.Equal(GameState.PreGameplay, game.State);
+            Input.PressMouse(0);
+            Assert.True(game.RunUntil(() => game.State == GameState.Gameplay, 5));
+            Input.ReleaseMouse(0);
+            Assert.False(game.Resolve<GamePauseManager>().IsPaused());
+            Assert.Contains(log, line => line.Contains("level_start level_number=4"));
+        }
+    }
+}
