@@ -20,8 +20,6 @@ namespace Game.Tests.Windows
 {
     public class BonusWindowsTests
     {
-        private static string Text<T>(GameHost game, string path) where T : MonoBehaviour, IWindow => game.Find<T>(path).GetComponent<Text>().text;
-
         [Fact]
         public void Wallpaper_PickedAndConfirmed_TheWindowsOnlyCallFailsTheWayTheCodeCatchesIt()
         {
@@ -34,7 +32,7 @@ namespace Game.Tests.Windows
             game.Click<WallpaperBonusWindow>("Wallpaper2");
             game.Click<WallpaperBonusWindow>("Yes");
             Assert.True(game.IsShown<WallpaperConfirmWindow>());
-            Assert.Equal("Set this picture as your desktop wallpaper?", Text<WallpaperConfirmWindow>(game, "Confirm"));
+            Assert.Equal("Set this picture as your desktop wallpaper?", game.Text<WallpaperConfirmWindow>("Confirm"));
             game.Settle();
             game.Click<WallpaperConfirmWindow>("Yes");
 
@@ -51,7 +49,7 @@ namespace Game.Tests.Windows
             var cabinet = game.Resolve<CabinetManager>();
 
             game.Windows().Show<CabinetConfirmWindow>("armchair", 3);
-            Assert.Equal("3", Text<CabinetConfirmWindow>(game, "Price"));
+            Assert.Equal("3", game.Text<CabinetConfirmWindow>("Price"));
             game.Click<CabinetConfirmWindow>("Yes");
             Assert.True(game.IsShown<CabinetConfirmWindow>());
             Assert.False(cabinet.IsUnlocked("armchair"));
@@ -97,7 +95,7 @@ namespace Game.Tests.Windows
             Transform home = chest.transform.parent;
 
             windows.Show<MenuTutorialWindow>("ui.window.chest.open", chest);
-            Assert.Equal("Open", Text<MenuTutorialWindow>(game, "Text"));
+            Assert.Equal("Open", game.Text<MenuTutorialWindow>("Text"));
             Assert.Equal(game.Find<MenuTutorialWindow>("Safe").transform, chest.transform.parent);
             game.Settle();
             Assert.True(storage.GetIsTutorialAlreadyVisible("ui.window.chest.open"));

@@ -29,8 +29,6 @@ namespace Game.Tests.Windows
 {
     public class InfoWindowsTests
     {
-        private static string Text<T>(GameHost game, string path) where T : MonoBehaviour, IWindow => game.Find<T>(path).GetComponent<Text>().text;
-
         [Fact]
         public void Leaderboard_LocalProfilesAmongTheFakePlayers_OverallAndPerLevelPages()
         {
@@ -38,18 +36,18 @@ namespace Game.Tests.Windows
             game.Resolve<LevelCompletedManager>().LevelCompleted(0, 3, 20000, "Ann", 42);
 
             game.Windows().Show<LeaderBoardWindow>();
-            string[] names = Enumerable.Range(1, 5).Select(i => Text<LeaderBoardWindow>(game, "Profile" + i)).ToArray();
-            string[] scores = Enumerable.Range(1, 5).Select(i => Text<LeaderBoardWindow>(game, "Score" + i)).ToArray();
+            string[] names = Enumerable.Range(1, 5).Select(i => game.Text<LeaderBoardWindow>("Profile" + i)).ToArray();
+            string[] scores = Enumerable.Range(1, 5).Select(i => game.Text<LeaderBoardWindow>("Score" + i)).ToArray();
             Assert.Equal("Ann", names[2]);
             Assert.Equal(new[] {"36.645", "32.980", "20.000", "18.322", "9161"}, scores);
-            Assert.Equal("Overall rating", Text<LeaderBoardWindow>(game, "Description"));
+            Assert.Equal("Overall rating", game.Text<LeaderBoardWindow>("Description"));
 
             game.Click<LeaderBoardWindow>("Right");
             game.Settle();
-            Assert.Equal("Level 1.1", Text<LeaderBoardWindow>(game, "Description"));
-            Assert.Equal(("Ann", "20.000", ""), (Text<LeaderBoardWindow>(game, "Profile1"), Text<LeaderBoardWindow>(game, "Score1"), Text<LeaderBoardWindow>(game, "Time1")));
+            Assert.Equal("Level 1.1", game.Text<LeaderBoardWindow>("Description"));
+            Assert.Equal(("Ann", "20.000", ""), (game.Text<LeaderBoardWindow>("Profile1"), game.Text<LeaderBoardWindow>("Score1"), game.Text<LeaderBoardWindow>("Time1")));
             game.Click<LeaderBoardWindow>("Left");
-            Assert.Equal("Overall rating", Text<LeaderBoardWindow>(game, "Description"));
+            Assert.Equal("Overall rating", game.Text<LeaderBoardWindow>("Description"));
             game.Click<LeaderBoardWindow>("Cancel");
             Assert.False(game.IsShown<LeaderBoardWindow>());
         }
@@ -64,14 +62,14 @@ namespace Game.Tests.Windows
 
             game.Windows().Show<UiAchievementsWindow>();
             int all = achievements._achievementsDictionary.Count;
-            Assert.Equal("0/" + all, Text<UiAchievementsWindow>(game, "Unlocked"));
+            Assert.Equal("0/" + all, game.Text<UiAchievementsWindow>("Unlocked"));
             Assert.Equal(0f, Slot("level_1").IconUnblocked.color.a);
             game.Click<UiAchievementsWindow>("Cancel");
             game.Settle();
 
             achievements.SetAchievementUnlocked(achievements._achievementsDictionary["level_1"], "Ann");
             game.Windows().Show<UiAchievementsWindow>();
-            Assert.Equal("1/" + all, Text<UiAchievementsWindow>(game, "Unlocked"));
+            Assert.Equal("1/" + all, game.Text<UiAchievementsWindow>("Unlocked"));
             Assert.Equal(1f, Slot("level_1").IconUnblocked.color.a);
         }
 
@@ -114,14 +112,14 @@ namespace Game.Tests.Windows
             int oks = 0;
 
             windows.Show<ErrorWindow>("rate.thanks", "rate.infotext", (Action) (() => oks++));
-            Assert.Equal("Thank you!", Text<ErrorWindow>(game, "Header"));
+            Assert.Equal("Thank you!", game.Text<ErrorWindow>("Header"));
             game.Settle();
             game.Click<ErrorWindow>("Yes");
             Assert.Equal(1, oks);
             Assert.False(game.IsShown<ErrorWindow>());
 
             windows.Show<GenericErrorWindow>("ui.popup.nogems.ok", "ui.window.networkerror.warning", (Action) (() => oks++));
-            Assert.Equal("Check your internet connection.", Text<GenericErrorWindow>(game, "Error"));
+            Assert.Equal("Check your internet connection.", game.Text<GenericErrorWindow>("Error"));
             game.Click<GenericErrorWindow>("Cancel");
             Assert.Equal(1, oks);
             windows.Show<GenericErrorWindow>("ui.popup.nogems.ok", "ui.window.networkerror.warning", (Action) (() => oks++));
@@ -129,7 +127,7 @@ namespace Game.Tests.Windows
             Assert.Equal(2, oks);
 
             windows.Show<GenericPopupWindow>(new GenericPopupWindowParams {HeaderText = "H", MessageText = "M", OkText = "O", ScreenType = EScreenType.NoGemsPopup, OkCallback = () => oks++});
-            Assert.Equal(("M", "O"), (Text<GenericPopupWindow>(game, "Error"), Text<GenericPopupWindow>(game, "ExitText")));
+            Assert.Equal(("M", "O"), (game.Text<GenericPopupWindow>("Error"), game.Text<GenericPopupWindow>("ExitText")));
             game.Click<GenericPopupWindow>("Exit");
             Assert.Equal(3, oks);
             Assert.Empty(windows.OpenedWindows);
@@ -156,7 +154,7 @@ namespace Game.Tests.Windows
             windows.Show<UpdateWindow>();
             game.Click<UpdateWindow>("Exit");
             windows.Show<PurchaseErrorWindow>();
-            Assert.Equal("The purchase failed.", Text<PurchaseErrorWindow>(game, "Error"));
+            Assert.Equal("The purchase failed.", game.Text<PurchaseErrorWindow>("Error"));
             game.Click<PurchaseErrorWindow>("Exit");
             Assert.Empty(windows.OpenedWindows);
         }

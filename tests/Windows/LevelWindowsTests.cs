@@ -46,29 +46,21 @@ namespace Game.Tests.Windows
             public string GetId() => "wood";
         }
 
-        private static string Text<T>(Tests.Support.GameHost game, string path) where T : MonoBehaviour, Game.UI.Windows.Interfaces.IWindow
-            => game.Find<T>(path).GetComponent<Text>().text;
-
         [Fact]
-        public void LevelStart_LoadingHintAndTapToContinue_BriefingWithTheGoals_ThenThePreGameplayHint()
+        public void LevelStart_LoadingHintAndTapToContinue_TheBriefing_ThenThePreGameplayHint()
         {
             using var game = WindowKit.AtMenu();
-            var bus = game.Resolve<SignalBus>();
 
             game.ChangeState(GameState.LevelLoading);
             Assert.True(game.IsShown<LoadingLevelWindow>());
-            Assert.Matches(@"^Hint ([1-9]|10)$", Text<LoadingLevelWindow>(game, "Description"));
+            Assert.Matches(@"^Hint ([1-9]|10)$", game.Text<LoadingLevelWindow>("Description"));
             game.Click<LoadingLevelWindow>("Continue");
             Assert.True(game.Windows().GetWindow<LoadingLevelWindow>().IsShowing());
-            bus.Fire(new LevelSettingsInitializedSignal());
-            bus.Fire(new GoalCreatedSignal {IGoal = new Goal(5)});
-            bus.Fire(new GoalCreatedSignal {IGoal = new Goal(0)});
 
             Assert.True(game.RunUntil(() => game.IsShown<BriefingWindow>()));
             Assert.Equal(GameState.PreGameplay, game.State);
-            Assert.Equal("Click anywhere to start", Text<LoadingLevelWindow>(game, "Loading"));
-            Assert.Equal("Level 1.1", Text<BriefingWindow>(game, "LevelNum"));
-            Assert.Equal(("5", "", false), (Text<BriefingWindow>(game, "Goals/Goal1/Count"), Text<BriefingWindow>(game, "Goals/Goal2/Count"), game.Find<BriefingWindow>("Goals/Goal3").activeSelf));
+            Assert.Equal("Click anywhere to start", game.Text<LoadingLevelWindow>("Loading"));
+            Assert.Equal("Level 1.1", game.Text<BriefingWindow>("LevelNum"));
             game.Click<LoadingLevelWindow>("Continue");
             game.Settle();
             Assert.False(game.Windows().GetWindow<LoadingLevelWindow>().IsShowing());
@@ -76,7 +68,7 @@ namespace Game.Tests.Windows
             game.Click<BriefingWindow>("Play");
             Assert.True(game.IsShown<PreGameplayWindow>());
             Assert.False(game.IsShown<BriefingWindow>());
-            Assert.Equal("Click anywhere to start", Text<PreGameplayWindow>(game, "Text"));
+            Assert.Equal("Click anywhere to start", game.Text<PreGameplayWindow>("Text"));
             game.Settle();
             Input.PressMouse(0);
             Assert.True(game.RunUntil(() => game.State == GameState.Gameplay, 10));
@@ -87,13 +79,19 @@ namespace Game.Tests.Windows
         }
 
         [Fact]
-        public void Briefing_CancelGoesToTheMapAndEnablesThePlayButton()
+        public void Briefing_ListsTheGoalsTheLevelAnnounced_CancelGoesToTheMapAndEnablesThePlayButton()
         {
             using var game = WindowKit.AtMenu();
+            var bus = game.Resolve<SignalBus>();
             var flags = new List<bool>();
-            game.Resolve<SignalBus>().Subscribe<EnablePlayButtonSignal>(s => flags.Add(s.Flag));
+            bus.Subscribe<EnablePlayButtonSignal>(s => flags.Add(s.Flag));
+            bus.Fire(new GoalCreatedSignal {IGoal = new Goal(7)});
+            bus.Fire(new LevelSettingsInitializedSignal());
+            bus.Fire(new GoalCreatedSignal {IGoal = new Goal(5)});
+            bus.Fire(new GoalCreatedSignal {IGoal = new Goal(0)});
 
             game.Windows().Show<BriefingWindow>();
+            Assert.Equal(("5", "", false), (game.Text<BriefingWindow>("Goals/Goal1/Count"), game.Text<BriefingWindow>("Goals/Goal2/Count"), game.Find<BriefingWindow>("Goals/Goal3").activeSelf));
             game.Click<BriefingWindow>("Cancel");
 
             Assert.Equal(GameState.Map, game.State);
@@ -123,12 +121,12 @@ namespace Game.Tests.Windows
             Assert.True(game.IsShown<SettingsWindow>());
             game.Click<SettingsWindow>("Save");
             game.Click<PauseWindow>("Restart");
-            Assert.Equal("Level 1.1", Text<RestartWindow>(game, "Level"));
+            Assert.Equal("Level 1.1", game.Text<RestartWindow>("Level"));
             game.Click<RestartWindow>("Exit");
             Assert.False(game.IsShown<RestartWindow>());
             game.Click<PauseWindow>("Exit");
             Assert.True(game.IsShown<ExitSimpleWindow>());
-            Assert.Equal("Leave the level?", Text<ExitSimpleWindow>(game, "Label"));
+            Assert.Equal("Leave the level?", game.Text<ExitSimpleWindow>("Label"));
             game.Click<ExitSimpleWindow>("No");
             Assert.True(game.IsShown<PauseWindow>());
             game.Click<PauseWindow>("Skip");
@@ -150,7 +148,7 @@ namespace Game.Tests.Windows
             var storage = game.Resolve<ISaveManager>().GetActiveStorage();
 
             game.Windows().Show<RestartWindow>(4);
-            Assert.Equal("Level 1.5", Text<RestartWindow>(game, "Level"));
+            Assert.Equal("Level 1.5", game.Text<RestartWindow>("Level"));
             game.Click<RestartWindow>("Replay");
             Assert.Equal(4, storage.GetCurrentLevel());
             Assert.Equal(GameState.LevelLoading, game.State);
@@ -170,7 +168,7 @@ namespace Game.Tests.Windows
             game.ChangeState(GameState.GameOver);
 
             windows.Show<FailWindow>(new FailWindowParams {CompliteTime = 75, LevelScore = 12, Resources = 7, CurrentLevel = 1, Puzzle = true});
-            Assert.Equal(("12", "7", "Level failed"), (Text<FailWindow>(game, "Score"), Text<FailWindow>(game, "Resources"), Text<FailWindow>(game, "Passed")));
+            Assert.Equal(("12", "7", "Level failed"), (game.Text<FailWindow>("Score"), game.Text<FailWindow>("Resources"), game.Text<FailWindow>("Passed")));
             Assert.True(game.Find<FailWindow>("Puzzle").activeSelf);
             game.Click<FailWindow>("Replay");
             Assert.True(game.IsShown<RestartWindow>());
@@ -205,12 +203,12 @@ namespace Game.Tests.Windows
             game.ChangeState(GameState.Victory);
 
             windows.Show<WinWindow>(new WinWindowParams {CompliteTime = 60, LevelScore = 30, Resources = 8, CurrentLevel = 1, Star = EStar.TwoStars});
-            Assert.Equal(("38", "30", "8"), (Text<WinWindow>(game, "Score"), Text<WinWindow>(game, "TimeLeft"), Text<WinWindow>(game, "Resources")));
+            Assert.Equal(("38", "30", "8"), (game.Text<WinWindow>("Score"), game.Text<WinWindow>("TimeLeft"), game.Text<WinWindow>("Resources")));
             Assert.False(game.Find<WinWindow>("Star1").activeSelf);
             Assert.True(game.RunUntil(() => windows.GetWindow<WinWindow>().IsShowing()));
             Assert.Equal((true, true, false), (game.Find<WinWindow>("Star1").activeSelf, game.Find<WinWindow>("Star2").activeSelf, game.Find<WinWindow>("Star3").activeSelf));
             game.Click<WinWindow>("Replay");
-            Assert.Equal("Level 1.1", Text<RestartWindow>(game, "Level"));
+            Assert.Equal("Level 1.1", game.Text<RestartWindow>("Level"));
             game.Click<RestartWindow>("Exit");
             game.Click<WinWindow>("LeaderBoard");
             Assert.True(game.IsShown<LeaderBoardWindow>());

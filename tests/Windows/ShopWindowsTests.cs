@@ -36,8 +36,6 @@ namespace Game.Tests.Windows
 {
     public class ShopWindowsTests
     {
-        private static string Text<T>(GameHost game, string path) where T : MonoBehaviour, IWindow => game.Find<T>(path).GetComponent<Text>().text;
-
         [Fact]
         public void PremiumShop_FullGame_StoreAnswersUnpaid_OnlyATestsPurchaseUnlocks_RestoreAsksTheStore()
         {
@@ -50,10 +48,10 @@ namespace Game.Tests.Windows
             Assert.True(game.RunUntil(() => game.Resolve<Game.Systems.PremiumMarket.PremiumMarket>().IsInitialized()));
 
             windows.Show<PremiumMarketWindow>();
-            Assert.Equal("Buy the full game for $0.99", Text<PremiumMarketWindow>(game, "Price"));
+            Assert.Equal("Buy the full game for $0.99", game.Text<PremiumMarketWindow>("Price"));
             game.Click<PremiumMarketWindow>("Buy");
             Assert.True(game.RunUntil(() => game.IsShown<ErrorWindow>(), 30));
-            Assert.Equal("Purchase failed", Text<ErrorWindow>(game, "Header"));
+            Assert.Equal("Purchase failed", game.Text<ErrorWindow>("Header"));
             Assert.True(game.IsShown<PremiumMarketWindow>());
             Assert.Empty(unlocks);
             windows.Hide<ErrorWindow>();
@@ -78,9 +76,9 @@ namespace Game.Tests.Windows
             var windows = game.Windows();
 
             windows.Show<PremiumMarketWindow>();
-            Assert.Equal("Full version", Text<PremiumMarketWindow>(game, "Price"));
+            Assert.Equal("Full version", game.Text<PremiumMarketWindow>("Price"));
             game.Click<PremiumMarketWindow>("Buy");
-            Assert.Equal("No connection", Text<ErrorWindow>(game, "Header"));
+            Assert.Equal("No connection", game.Text<ErrorWindow>("Header"));
             game.Settle();
             Assert.False(game.IsShown<PremiumMarketWindow>());
             windows.Hide<ErrorWindow>();
@@ -106,7 +104,7 @@ namespace Game.Tests.Windows
             coins.Increase(100 - coins.GetCount() + 100);
 
             windows.Show<BuyBoosterWindow>(BoosterType.Acceleration);
-            Assert.Equal(("x1", "100"), (Text<BuyBoosterWindow>(game, "Count"), Text<BuyBoosterWindow>(game, "Price")));
+            Assert.Equal(("x1", "100"), (game.Text<BuyBoosterWindow>("Count"), game.Text<BuyBoosterWindow>("Price")));
             game.Click<BuyBoosterWindow>("Buy");
             Assert.Equal((100, boosters + 1), (coins.GetCount(), booster.Settings.CountBooster));
             Assert.False(game.IsShown<BuyBoosterWindow>());
@@ -144,7 +142,7 @@ namespace Game.Tests.Windows
 
             coins.Decrease(coins.GetCount());
             windows.Show<BuyLifeWindow>();
-            Assert.Equal("50", Text<BuyLifeWindow>(game, "Price"));
+            Assert.Equal("50", game.Text<BuyLifeWindow>("Price"));
             game.Click<BuyLifeWindow>("Restore");
             Assert.True(game.RunUntil(() => game.IsShown<GenericPopupWindow>(), 60));
             game.Click<GenericPopupWindow>("Exit");
@@ -173,7 +171,7 @@ namespace Game.Tests.Windows
             using var game = WindowKit.AtMenu();
             game.Windows().Show<UnlockBoosterWindow>(BoosterType.StartPack, 1);
             Assert.Equal("New booster", game.Find<UnlockBoosterWindow>("Header").GetComponent<TMPro.TextMeshProUGUI>().text);
-            Assert.Equal("ui.window.buybooster.label.startpack", Text<UnlockBoosterWindow>(game, "Label"));
+            Assert.Equal("ui.window.buybooster.label.startpack", game.Text<UnlockBoosterWindow>("Label"));
             game.Click<UnlockBoosterWindow>("Get");
             Assert.False(game.IsShown<UnlockBoosterWindow>());
         }

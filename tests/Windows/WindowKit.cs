@@ -26,6 +26,9 @@ namespace Game.Tests.Windows
 
         public static WindowManager Windows(this GameHost game) => game.Resolve<WindowManager>();
 
+        /// <summary>The text of a Text child of a registered window.</summary>
+        public static string Text<T>(this GameHost game, string path) where T : UnityEngine.MonoBehaviour, Game.UI.Windows.Interfaces.IWindow => game.Find<T>(path).GetComponent<Text>().text;
+
         /// <summary>Changes the game state as the game's own code does (GameManager.ChangeState is internal).</summary>
         public static void ChangeState(this GameHost game, GameState state)
         {
