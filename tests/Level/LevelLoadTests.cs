@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Game.Managers.GameManager;
 using Game.Managers.LevelSettingsManager;
 using Game.Managers.LevelSettingsManager.Signals;
@@ -43,8 +42,7 @@ namespace Game.Tests.Level
             Assert.Equal("Assets/Levels/3/level_3.unity", scene.path);
             Assert.True(game.IsShown<BriefingWindow>());
             Assert.True(game.Resolve<GamePauseManager>().IsPaused());
-            var level = Object.FindObjectsOfType<SceneContext>().Single(c => c.gameObject.scene == scene).Container;
-            var settings = level.Resolve<LevelSettingsManager>();
+            var settings = LevelHost.LoadedLevel().Resolve<LevelSettingsManager>();
             Assert.Equal((3, 150, 70, 25, 1), (settings.GetCurrentLevel(), settings.GetLevelSettings().FullTime,
                 settings.GetLevelSettings().GoldTime, settings.GetLevelSettings().SilverTime, settings.GetLevelSettings().FailCount));
 

@@ -31,9 +31,11 @@ namespace Game.Tests.Support
     ///   ChangeState([game,] state)      as the game's buttons and handlers do (GameManager.ChangeState is internal)
     ///   Load(), Play()                  the play button's LevelLoading up to PreGameplay; the loading window's and
     ///                                   the briefing's buttons and a tap, up to Gameplay
+    ///   Tap(target)                     a TestInputManager click on the object's place, and a frame
     ///   AutoPlay(frames)                the game's GameSimulationController, ticked each frame until it is done
     /// Map helpers, also for a GameHost level (a "level_N" scene of the player's scene table):
-    ///   OnLevelScene(build)             chains build(wayPoints) to the scene table for the level scenes loaded next
+    ///   OnLevelScene(build)             chains build(wayPoints) to the scene table for the level scenes loaded next;
+    ///   LoadedLevel()                   the container of the loaded "level_N" scene
     ///   Point(wayPoints, x, y, links)   a WayPoint linked both ways; Place(resource, x, y) a prefab from Resources
     ///   SmallLevel(wayPoints)           a worker house with one worker, two wood piles (5 wood each) on a path, an exit
     /// </summary>
@@ -106,6 +108,12 @@ namespace Game.Tests.Support
             return RunUntil(() => State == GameState.Gameplay, 60);
         }
 
+        public void Tap(GameObject target)
+        {
+            ((TestInputManager) Resolve<IInputManager>()).Click(0f, target.transform.position);
+            EngineLoop.Frame();
+        }
+
         public bool AutoPlay(int maxFrames)
         {
             var player = Scene.Instantiate<GameSimulationController>();
@@ -140,6 +148,11 @@ namespace Game.Tests.Support
                 populate(scene);
                 if (scene.name.StartsWith("level_")) build(UnityEngine.Object.FindObjectsOfType<PathServiceInstaller>().First(p => p.gameObject.scene == scene).transform);
             };
+        }
+
+        public static DiContainer LoadedLevel()
+        {
+            return UnityEngine.Object.FindObjectsOfType<SceneContext>().Single(c => c.gameObject.scene.name.StartsWith("level_")).Container;
         }
 
         public static WayPoint Point(Transform wayPoints, float x, float y, params WayPoint[] links)

@@ -98,7 +98,7 @@ namespace Game.Entities.Worker
 
         protected virtual void BindWorkerView()
         {
-            Container.BindInterfacesAndSelfTo<WorkerView>().FromMethod(x => GetComponentInChildren<WorkerView>(true)).AsSingle();
+            Container.BindInterfacesAndSelfTo<WorkerView>().FromMethod(x => GetComponentInChildren<WorkerView>()).AsSingle();
             // Effects are bound only when set in the inspector, so WorkerView has to treat them as
             // optional.
             if (RunEffect != null) Container.BindInstance(RunEffect).WithId("RunEffect").WhenInjectedInto<WorkerView>();

@@ -247,12 +247,14 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             EnsureAlive();
-            return FindInChildren(this, type, includeInactive || activeInHierarchy, includeInactive);
+            return FindInChildren(this, type, true, includeInactive, true);
         }
 
-        private static Component FindInChildren(GameObject go, Type type, bool parentActive, bool includeInactive)
+        // The object asked is always searched and activity is judged below it, so that the game's installers find
+        // the parts of a prefab copy that Zenject keeps inactive while it injects it.
+        private static Component FindInChildren(GameObject go, Type type, bool parentActive, bool includeInactive, bool asked = false)
         {
-            bool active = parentActive && go.m_ActiveSelf;
+            bool active = parentActive && (asked || go.m_ActiveSelf);
             if (!includeInactive && !active) return null;
             foreach (Component c in go.m_Components)
             {
@@ -287,7 +289,7 @@ namespace UnityEngine
         {
             EnsureAlive();
             results.Clear();
-            CollectInChildren(this, typeof(T), includeInactive || activeInHierarchy, includeInactive, results);
+            CollectInChildren(this, typeof(T), true, includeInactive, results, true);
         }
 
         public Component[] GetComponentsInChildren(Type type)
@@ -299,13 +301,13 @@ namespace UnityEngine
         {
             EnsureAlive();
             var list = new List<Component>();
-            CollectInChildren(this, type, includeInactive || activeInHierarchy, includeInactive, list);
+            CollectInChildren(this, type, true, includeInactive, list, true);
             return list.ToArray();
         }
 
-        private static void CollectInChildren<T>(GameObject go, Type type, bool parentActive, bool includeInactive, List<T> results)
+        private static void CollectInChildren<T>(GameObject go, Type type, bool parentActive, bool includeInactive, List<T> results, bool asked = false)
         {
-            bool active = parentActive && go.m_ActiveSelf;
+            bool active = parentActive && (asked || go.m_ActiveSelf);
             if (!includeInactive && !active) return;
             foreach (Component c in go.m_Components)
             {
