@@ -179,7 +179,7 @@ namespace Game.Managers.TaskManager
                     break;
                 }
 
-                if (task.GetStatus() is ETaskStatus.Running or ETaskStatus.Preparing or ETaskStatus.WaitingOthers)
+                if (task.GetStatus() is ETaskStatus.Pending or ETaskStatus.Running or ETaskStatus.Preparing or ETaskStatus.WaitingOthers)
                 {
                     // C# binds && tighter than ||. So a drag-and-drop target is promoted no matter
                     // the resources, the worker's busy state or the path. Every other target needs
