@@ -1,11 +1,15 @@
+using System.Collections.Generic;
+using System.Linq;
 using Game.Entities.Enums;
 using Game.Managers.GameManager;
+using Game.Managers.GameManager.Signals;
 using Game.Managers.LevelCompletedManager;
 using Game.Managers.ResourceManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Tests.Support;
 using Game.UI.Windows.WinWindow;
 using Xunit;
+using Zenject;
 
 namespace Game.Tests.Level
 {
@@ -27,6 +31,24 @@ namespace Game.Tests.Level
             var result = level.Resolve<LevelCompletedManager>().GetProfileInfo(saves.GetActiveStorageReference().DisplayName).ProfileData[0];
             Assert.Equal(3, result.IsStar);
             Assert.Equal(1, saves.GetActiveStorage().GetCurrentLevel());
+        }
+
+        [Fact]
+        public void WhenTheTimeRunsOut_TheAutoPlayerBuysFifteenSeconds_AndStillWins()
+        {
+            // TightSettings: 3 s (3.45 on the default difficulty) for the same wood goal.
+            using var level = new LevelHost("LevelSettings/TightSettings", LevelHost.SmallLevel);
+            Assert.True(level.Load());
+            Assert.True(level.Play());
+            var states = new List<GameState>();
+            level.Resolve<SignalBus>().Subscribe<GameStateChangedSignal>(s => states.Add(s.NewGameState));
+
+            Assert.True(level.AutoPlay(60 * 60));
+
+            // The order under way at the time out is given again after the revival.
+            Assert.Equal(new[] {GameState.GameOver, GameState.Gameplay, GameState.Victory}, states);
+            Assert.Equal(10, level.Resolve<ResourceManager>().GetCollected().Single(s => s.ResourceType == EResourceType.Wood).ResourceCount);
+            Assert.Equal(1, level.Resolve<ISaveManager>().GetActiveStorage().GetFailLevelCount(0));
         }
     }
 }

@@ -1,5 +1,6 @@
 using Game.Managers.GameManager;
 using Game.Managers.GameManager.Signals;
+using Game.Managers.TaskManager;
 using Zenject;
 
 namespace Game.Entities.Worker.Handlers
@@ -11,9 +12,11 @@ namespace Game.Entities.Worker.Handlers
     {
         private readonly SignalBus    _signalBus;
         private readonly WorkerFacade _workerFacade;
+        private readonly TaskManager  _taskManager;
 
-        public WorkerGameOverHandler(SignalBus signalBus, WorkerFacade workerFacade)
+        public WorkerGameOverHandler(SignalBus signalBus, WorkerFacade workerFacade, TaskManager taskManager)
         {
+            _taskManager  = taskManager;
             _signalBus    = signalBus;
             _signalBus?.Subscribe<GameStateChangedSignal>(OnGameStateChanged);
             _workerFacade = workerFacade;
@@ -28,7 +31,11 @@ namespace Game.Entities.Worker.Handlers
         {
             if(signal.NewGameState == GameState.GameOver)
             {
-                _workerFacade.CancelTask();
+                // The order is cancelled in the task manager too (which frees its workers), so its
+                // target can be ordered again when extra time revives the level.
+                var task = _taskManager.GetTaskForWorker(_workerFacade);
+                if (task == null || !_taskManager.TryForceCancelTask(task.GetTarget()))
+                    _workerFacade.CancelTask();
             }
         }
     }
