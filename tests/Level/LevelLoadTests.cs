@@ -7,6 +7,7 @@ using Game.Managers.SaveManager.Interfaces;
 using Game.Tests.Support;
 using Game.UI.Windows.BriefingWindow;
 using Game.UI.Windows.LoadingLevelWindow;
+using InControl;
 using UnityEngine;
 using Xunit;
 using Zenject;
@@ -55,6 +56,27 @@ namespace Game.Tests.Level
             Input.ReleaseMouse(0);
             Assert.False(game.Resolve<GamePauseManager>().IsPaused());
             Assert.Contains(log, line => line.Contains("level_start level_number=4"));
+        }
+
+        [Fact]
+        public void BeforePlay_InputCountsOnlyOnceTheLoadingWindowAndTheBriefingAreClosed_AGamepadAsMuchAsATap()
+        {
+            using var level = new LevelHost(build: LevelHost.SmallLevel);
+            Assert.True(level.Load());
+            var gamepad = new InputDevice();
+            InputManager.AttachDevice(gamepad);
+            gamepad.Press(InputControlType.DPadLeft);
+            level.RunUntil(() => false, 30);
+            Assert.Equal(GameState.PreGameplay, level.State);
+            gamepad.Release(InputControlType.DPadLeft);
+
+            level.Click<LoadingLevelWindow>("Continue");
+            level.Click<BriefingWindow>("Play");
+            level.RunUntil(() => false, 60);
+            Assert.Equal(GameState.PreGameplay, level.State);
+            gamepad.Press(InputControlType.DPadLeft);
+
+            Assert.True(level.RunUntil(() => level.State == GameState.Gameplay, 5));
         }
     }
 }
