@@ -24,6 +24,7 @@ namespace Game.Managers.CancelManager
             
             _signalBus.Subscribe<CancelCommandCreatedSignal>(OnCancelCommandCreated);
             _signalBus.Subscribe<WorkerFreeSignal>(OnWorkerFree);
+            _signalBus.Subscribe<StartBonusSignal>(OnStartBonus);
         }
 
         public void Tick()
@@ -101,6 +102,7 @@ namespace Game.Managers.CancelManager
         {
             _signalBus.Unsubscribe<CancelCommandCreatedSignal>(OnCancelCommandCreated);
             _signalBus.Unsubscribe<WorkerFreeSignal>(OnWorkerFree);
+            _signalBus.Unsubscribe<StartBonusSignal>(OnStartBonus);
         }
 
         private readonly List<CancelCommand> _stackCommands = new List<CancelCommand>();

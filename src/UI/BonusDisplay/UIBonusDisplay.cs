@@ -82,8 +82,10 @@ namespace Game.UI.BonusDisplay
 
 		public void OnLevelSettingsInitialized(LevelSettingsInitializedSignal signal)
 		{
-			// The result is discarded here. Slots are not created in this method.
-			_bonusManager.GetBonuses();
+			foreach (var bonus in _bonusManager.GetBonuses())
+			{
+				CreateUIBonus(bonus);
+			}
 			// Hands this panel to whoever listens, so slots can be registered for the current
 			// bonuses.
 			_signalBus.Fire(new BonusDisplayRegisterSignal {UIBonusDisplay = this});

@@ -12,6 +12,7 @@ namespace Game.UI.BonusDisplay
         public override void InstallBindings()
         {
             Container.DeclareSignal<ToggleBonusSlotSignal>();
+            Container.BindInterfacesAndSelfTo<Managers.BonusManager.BonusAviabilityHandler>().AsSingle();
             
             // Each slot is built in its own sub-container from SlotPrefab and parented under the
             // resolved UIBonusDisplay. So UIBonusDisplay must be resolvable whenever a slot is

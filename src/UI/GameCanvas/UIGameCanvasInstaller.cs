@@ -1,3 +1,4 @@
+using Game.UI.BonusDisplay;
 using Game.UI.CancelButton;
 using Game.UI.ErrorSignal;
 using Game.UI.GoalDisplay;
@@ -24,6 +25,7 @@ namespace Game.UI.GameCanvas
     [CreateAssetMenu(fileName = "UIGameCanvasInstaller", menuName = "Installers/UIGameCanvasInstaller")]
     public class UIGameCanvasInstaller : ScriptableObjectInstaller<UIGameCanvasInstaller>
     {
+        public GameObject BonusSlotPrefab;
         public GameObject CancelButtonPrefab;
         public GameObject GameCanvasPrefab;
         public GameObject GoalSlotPrefab;
@@ -96,6 +98,8 @@ namespace Game.UI.GameCanvas
             Container.BindInstance(SelectableResourcesPrefab).WithId("SelectableResourcesPrefab").WhenInjectedInto<UISelectableResourcesManagerInstaller>();
             Container.BindInstance(SelectableResourcesButtonPrefab).WithId("SelectableResourcesButtonPrefab").WhenInjectedInto<UISelectableResourcesManagerInstaller>();
             UISelectableResourcesManagerInstaller.Install(Container);
+            Container.BindInstance(BonusSlotPrefab).WhenInjectedInto<UIBonusDisplayInstaller>();
+            UIBonusDisplayInstaller.Install(Container);
         }
     }
 }

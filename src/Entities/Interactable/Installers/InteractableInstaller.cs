@@ -33,6 +33,8 @@ namespace Game.Entities.Interactable.Installers
             Container.BindInterfacesAndSelfTo<AviabilityHandler>().AsSingle().NonLazy();
             Container.BindInterfacesAndSelfTo<SpellHandler>().AsSingle().NonLazy();
             Container.BindInterfacesAndSelfTo<LightHandler>().AsSingle().NonLazy();
+            Container.BindInstance(BonusAcceleration).WithId("BonusAcceleration");
+            Container.BindInterfacesAndSelfTo<InteractableBonusHandler>().AsSingle().NonLazy();
 
             BindInputHandler();
 

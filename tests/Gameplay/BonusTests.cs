@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.Linq;
+using Game.Entities.Enums;
+using Game.Entities.Interactable;
+using Game.Managers.BonusManager;
+using Game.Managers.BonusManager.Interfaces;
+using Game.Managers.BonusManager.Signals;
+using Game.Managers.ResourceManager;
+using Game.Managers.SaveManager.Interfaces;
+using Game.Managers.TaskManager;
+using Game.Tests.Support;
+using Game.UI.BonusDisplay;
+using Game.UI.GameCanvas;
+using Player;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests.Gameplay
+{
+    public class BonusTests
+    {
+        private static UIBonusDisplaySlot Slot(BonusType type) => LevelHost.LoadedLevel().Resolve<UIBonusDisplay>().GetBonusSlot(type);
+
+        private static bool Shows(UIBonusDisplaySlot slot, string image) => slot.transform.Find(image).gameObject.activeSelf;
+
+        private static void Press(UIBonusDisplaySlot slot) => Program.Click(slot.transform.Find(Shows(slot, "IconOn") ? "IconOn" : "IconOff").gameObject);
+
+        [Fact]
+        public void TheUndoSlot_CancelsTheLastOrder_AndTheHammerSlot_SpendsAChargeOnTheTappedBuilding()
+        {
+            // Level 5: both bonuses are unlocked (the undo at 3, the hammer at 5).
+            using var game = PackLevel.Play(5);
+            var scene = LevelHost.LoadedLevel();
+            var resources = scene.Resolve<ResourceManager>();
+            var house = Object.FindObjectOfType<WorkerBuilding>();
+            var piles = Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).ToArray();
+            var undo = Slot(BonusType.CancelTask);
+            var hammer = Slot(BonusType.MultifunctionalHammer);
+            Assert.True(Shows(hammer, "IconOn") && Shows(undo, "IconOff"));
+
+            foreach (var pile in piles)
+            {
+                int wood = resources.GetResourceCount(EResourceType.Wood) + 5;
+                PackLevel.Tap(pile.gameObject);
+                Assert.True(game.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == wood, 60 * 10));
+            }
+
+            // An order for the next worker takes the 10 wood; the undo slot lights up and cancels it.
+            PackLevel.Tap(house.gameObject);
+            Assert.Equal(0, resources.GetResourceCount(EResourceType.Wood));
+            Assert.True(Shows(undo, "IconOn"));
+            game.RunUntil(() => false, 30);
+            Press(undo);
+            Assert.Equal(10, resources.GetResourceCount(EResourceType.Wood));
+            Assert.Equal(ETaskStatus.Cancelled, scene.Resolve<TaskManager>().GetTaskForTarget(house).GetStatus());
+            Assert.True(Shows(undo, "IconOff"));
+
+            // The hammer: armed from its slot, a hammer over the building, a tap swings it.
+            var applied = new List<HammerBonusApplied>();
+            game.Resolve<SignalBus>().Subscribe<HammerBonusApplied>(s => applied.Add(s));
+            Press(hammer);
+            Assert.True(Shows(hammer, "IconActive"));
+            var icon = scene.Resolve<UIGameCanvas>().transform.Find("FXHammer").GetComponentsInChildren<SpriteRenderer>().Single();
+            Assert.Equal(house.transform.position, icon.transform.position);
+            PackLevel.Tap(house.gameObject);
+            Assert.True(game.RunUntil(() => applied.Count == 1, 60));
+            Assert.Same(house, applied[0].Target);
+            Assert.Equal(10, resources.GetResourceCount(EResourceType.Wood));
+            Assert.Equal(2, game.Resolve<BonusManager>().GetBonus(BonusType.MultifunctionalHammer).Settings.CountBonus);
+            Assert.Equal("2", hammer.transform.Find("CountContent/Count").GetComponent<Text>().text);
+
+            // Counts are saved when the game pauses.
+            EngineLoop.ApplicationPause(true);
+            var saved = game.Resolve<ISaveManager>().GetActiveStorage().GetBonusesSettings();
+            Assert.Equal(2, saved.Single(s => s.Type == BonusType.MultifunctionalHammer).CountBonus);
+        }
+    }
+}
