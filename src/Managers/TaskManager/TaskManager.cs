@@ -265,7 +265,7 @@ namespace Game.Managers.TaskManager
             {
                 var task = _waitingTasks[i].Value;
 
-                if (task.GetStatus() is ETaskStatus.Running or ETaskStatus.Preparing or ETaskStatus.WaitingOthers)
+                if (task.GetStatus() is ETaskStatus.Pending or ETaskStatus.Running or ETaskStatus.Preparing or ETaskStatus.WaitingOthers)
                 {
                     if (!CheckWorkerPathHomeAvailable(task.GetTarget()))
                     {
@@ -281,7 +281,7 @@ namespace Game.Managers.TaskManager
             {
                 var task = _tasks[i];
 
-                if (task.GetStatus() is ETaskStatus.Running or ETaskStatus.Preparing or ETaskStatus.WaitingOthers)
+                if (task.GetStatus() is ETaskStatus.Pending or ETaskStatus.Running or ETaskStatus.Preparing or ETaskStatus.WaitingOthers)
                 {
                     // Only tasks with no worker assigned yet are checked. A task whose worker is
                     // already on the way is not cancelled by a path change.

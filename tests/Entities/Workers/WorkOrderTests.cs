@@ -18,15 +18,15 @@ namespace Game.Tests.Entities.Workers
     /// <summary>Job 1: a tap on a map object gives a work order that the task manager checks and a worker carries out.</summary>
     public class WorkOrderTests
     {
-        /// <summary>A house with its door at (0,-1), a path to the left (-1.5, -3) and one to the right (1.5, 3); a wood pile at each end.</summary>
+        /// <summary>A house with its door at (0,-1), a path to the left (x -1.5, -3) and one to the right (1.5, 3, 4.5); a wood pile at each end.</summary>
         internal static void TwoWays(Transform wayPoints)
         {
             var door = LevelHost.Point(wayPoints, 0, -1);
             LevelHost.Point(wayPoints, -3, -1, LevelHost.Point(wayPoints, -1.5f, -1, door));
-            LevelHost.Point(wayPoints, 3, -1, LevelHost.Point(wayPoints, 1.5f, -1, door));
+            LevelHost.Point(wayPoints, 4.5f, -1, LevelHost.Point(wayPoints, 3, -1, LevelHost.Point(wayPoints, 1.5f, -1, door)));
             LevelHost.Place("Level/WorkerHouse", 0, 0);
             LevelHost.Place("Level/WoodPile", -3, -0.5f).name = "Left";
-            LevelHost.Place("Level/WoodPile", 3, -0.5f).name = "Right";
+            LevelHost.Place("Level/WoodPile", 4.5f, -0.5f).name = "Right";
         }
 
         internal static LevelHost Playing(System.Action<Transform> build, string settings = "LevelSettings/ResourcesSettings")
