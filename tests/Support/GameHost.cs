@@ -5,6 +5,8 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Game.Managers.GameManager;
 using Game.Managers.GameManager.Signals;
+using Game.Managers.PackManager;
+using Game.Managers.PromoSeviceManager;
 using Game.UI.Windows;
 using Game.UI.Windows.Interfaces;
 using Player;
@@ -81,6 +83,9 @@ namespace Game.Tests.Support
         {
             EngineLoop.Reset();
             Application.SetPersistentDataPath(DataPath);
+            // No server answers a test unless it serves one (tests/Services/ServiceHost): port 9 of this machine is closed.
+            PackServer.Installer<PackManagerInstaller>().UrlPackServer = "http://127.0.0.1:9/levelpacks/";
+            PackServer.Installer<PromoServiceManagerInstaller>().UrlPromo = "http://127.0.0.1:9/promo/promo2.xml";
             _configure?.Invoke();
             Container = GameScenes.Boot().Container;
         }

@@ -33,7 +33,7 @@ namespace UnityEngine
             if (s_InFrame) throw new InvalidOperationException("EngineLoop.Frame() called from inside a frame.");
             s_InFrame = true;
             s_InEndOfFrame = false;
-            System.Threading.SynchronizationContext previous = System.Threading.SynchronizationContext.Current;
+            // The thread that runs frames keeps it, as Unity's main thread does, so work started between frames posts back too.
             System.Threading.SynchronizationContext.SetSynchronizationContext(s_Context);
             try
             {
@@ -52,7 +52,6 @@ namespace UnityEngine
             }
             finally
             {
-                System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
                 s_InFrame = false;
                 s_InEndOfFrame = false;
             }

@@ -6,16 +6,35 @@ using System.Threading;
 namespace UnityEngine
 {
     /// <summary>
-    /// SynchronizationContext.Current while EngineLoop.Frame() runs, so that work started in a frame (WebClient
-    /// events, awaited tasks) posts its callbacks back to the frame loop, which runs them after Update.
+    /// SynchronizationContext.Current of the thread that runs EngineLoop.Frame() (from its first frame on), so that work
+    /// it starts (WebClient events, awaited tasks) posts its callbacks back to the frame loop, which runs them after Update.
+    /// As with the web request stand-in, a frame stands for 1/60 s: while an operation started here is still running and
+    /// nothing has been posted, the frame gives it up to that much real time.
     /// </summary>
     internal sealed class UnitySynchronizationContext : SynchronizationContext
     {
+        private static readonly TimeSpan FrameWait = TimeSpan.FromMilliseconds(1000.0 / 60.0);
+
         private readonly Queue<KeyValuePair<SendOrPostCallback, object>> m_Posted = new Queue<KeyValuePair<SendOrPostCallback, object>>();
+        private int m_Running;
 
         public override void Post(SendOrPostCallback d, object state)
         {
-            lock (m_Posted) m_Posted.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state));
+            lock (m_Posted)
+            {
+                m_Posted.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state));
+                Monitor.PulseAll(m_Posted);
+            }
+        }
+
+        public override void OperationStarted()
+        {
+            Interlocked.Increment(ref m_Running);
+        }
+
+        public override void OperationCompleted()
+        {
+            Interlocked.Decrement(ref m_Running);
         }
 
         public override SynchronizationContext CreateCopy()
@@ -29,6 +48,7 @@ namespace UnityEngine
             KeyValuePair<SendOrPostCallback, object>[] batch;
             lock (m_Posted)
             {
+                if (m_Posted.Count == 0 && Volatile.Read(ref m_Running) > 0) Monitor.Wait(m_Posted, FrameWait);
                 batch = m_Posted.ToArray();
                 m_Posted.Clear();
             }
@@ -48,6 +68,7 @@ namespace UnityEngine
         internal void Clear()
         {
             lock (m_Posted) m_Posted.Clear();
+            Interlocked.Exchange(ref m_Running, 0);
         }
     }
 }
