@@ -24,6 +24,7 @@ namespace Player
         public static void Main()
         {
             Console.WriteLine("persistentDataPath: " + Application.persistentDataPath);
+            PackServer.Start(PackServer.Port);
             DiContainer project = GameScenes.Boot().Container;
             project.Resolve<SignalBus>().Subscribe<GameStateChangedSignal>(s =>
             {
