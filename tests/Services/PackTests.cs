@@ -1,12 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using Game.Helpers.Signals;
 using Game.Managers.LevelSettingsManager;
 using Game.Managers.NetworkManager;
 using Game.Managers.PackManager;
 using Game.Managers.PackManager.Interfaces;
 using Game.Managers.PackManager.Signals;
 using Game.Managers.SaveManager.Interfaces;
+using Game.UI.Buttons;
 using Game.UI.Windows.BriefingWindow;
 using Game.UI.Windows.GenericErrorWindow;
 using Game.UI.Windows.LoadingPackWindow;
@@ -17,6 +19,7 @@ using SimpleDiskUtils;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Zenject;
 
 namespace Game.Tests.Services
 {
@@ -147,14 +150,21 @@ namespace Game.Tests.Services
         }
 
         [Fact]
-        public void LoadAll_DownloadsEveryPack_AndARestartResumesWhatWasLeft()
+        public void TheDevButtonLoadsAllPacks_AndARestartResumesWhatWasLeft()
         {
             using var host = new ServiceHost();
-            var packs = Menu(host);
+            GameObject loadAll = null;
+            host.MenuWithButtons(0, s => loadAll = s.Add<UIAllPackLoadButton>("MenuCanvas/AllPacks", "_loadButton", s.Add<Button>("MenuCanvas/AllPacks"),
+                "_text", s.Add<Text>("MenuCanvas/AllPacks/Text")).gameObject);
+            var packs = host.Resolve<PackManager>();
             var loaded = host.Signals<LoadedLevelPackSignal>();
+            Assert.False(loadAll.activeSelf);
+            host.Resolve<SignalBus>().Fire(new DevModeChangedSignal { Flag = true });
+            Assert.True(host.RunUntil(() => host.Resolve<NetworkManager>().IsNetworkAviability()));
 
-            packs.LoadAllLevelPacks();
+            Program.Click(loadAll);
             Assert.True(packs.IsLoadingAllLevelPacks());
+            Assert.False(loadAll.activeSelf);
             Assert.True(host.RunUntil(() => loaded.Any(s => s.Number == 2)));
             Assert.False(packs.IsLoadedAllLevelPacks());
             host.Game.Restart();

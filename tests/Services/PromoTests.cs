@@ -1,7 +1,7 @@
 using System.IO;
 using System.Linq;
 using Game.Managers.PromoSeviceManager;
-using Game.UI.Windows;
+using Game.UI.Buttons.Promo;
 using Game.UI.Windows.Promo;
 using Player;
 using UnityEngine;
@@ -15,20 +15,30 @@ namespace Game.Tests.Services
     {
         private static string CacheFolder => Path.Combine(PromoServiceManager.GetSaveDirectory(), ".promocache");
 
-
         [Fact]
         public void FeedAndBanners_AreDownloadedAndCached_AndTheWindowShowsThemAndOpensTheirLinks()
         {
             using var host = new ServiceHost(port: 8080);
             var promo = host.Resolve<PromoServiceManager>();
-            Assert.True(host.RunUntilFired<PromoLoadedSignal>());
+            var loaded = host.Signals<PromoLoadedSignal>();
+            GameObject button = null;
+            host.MenuWithButtons(0, s =>
+            {
+                s.Add<CanvasGroup>("MenuCanvas/Promo");
+                s.Add<Button>("MenuCanvas/Promo");
+                button = s.Add<UIPromoButton>("MenuCanvas/Promo", "_buttonText", s.Add<Text>("MenuCanvas/Promo/Text")).gameObject;
+            });
+            Assert.True(host.RunUntil(() => promo.isReady));
 
             // Valley comes as the JPEG beside its PNG, Tower only as PNG; this game itself ("Game" in main.ini) is left out.
             Assert.Equal(new[] { "Valley", "Tower" }, promo.gameDefinitions.Select(g => g.name));
             Assert.All(promo.gameDefinitions, g => Assert.Equal((64, 32), (g.loadedTexture.width, g.loadedTexture.height)));
             Assert.Equal(2, Directory.GetFiles(CacheFolder).Length);
 
-            host.Resolve<WindowManager>().Show<PromoGamesWindow>();
+            Assert.Single(loaded);
+            Assert.True(button.GetComponent<CanvasGroup>().interactable);
+            Program.Click(button);
+            Assert.True(host.Game.IsShown<PromoGamesWindow>());
             Assert.Equal(new[] { true, true, false }, new[] { "Game1", "Game2", "Game3" }.Select(b => host.Game.Find<PromoGamesWindow>(b).activeSelf));
             Assert.Equal(64, host.Game.Find<PromoGamesWindow>("Game2").GetComponent<Image>().sprite.texture.width);
             host.Game.Click<PromoGamesWindow>("Game2");

@@ -69,13 +69,17 @@ namespace Game.Tests.Services
 
         /// <summary>
         /// Past the first launch's profile window, with the menu scene's objects of the menu tests (the previous-level
-        /// button...), runs to the menu; the player's current level is set first.
+        /// button...) and more of them if given, runs to the menu; the player's current level is set first.
         /// </summary>
-        public UIPreviousLevelButton MenuWithButtons(int currentLevel)
+        public UIPreviousLevelButton MenuWithButtons(int currentLevel, Action<TestScene> more = null)
         {
             Resolve<ISaveManager>().GetCommonStorage().Set("first_start_app", true);
             Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(currentLevel);
-            TestScene.On("menu", MenuScene.Build);
+            TestScene.On("menu", s =>
+            {
+                MenuScene.Build(s);
+                more?.Invoke(s);
+            });
             UIPreviousLevelButton button = null;
             RunUntil(() => Game.State == GameState.Menu && !SceneManager.GetSceneByName("splash").isLoaded
                 && (button = UnityEngine.Object.FindObjectOfType<UIPreviousLevelButton>()) != null);
