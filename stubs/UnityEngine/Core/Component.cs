@@ -113,7 +113,8 @@ namespace UnityEngine
 
         public bool isActiveAndEnabled
         {
-            get { return !m_Destroyed && m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; }
+            // A script counts only once it has been enabled (OnEnable ran), as in Unity: false in Awake.
+            get { return !m_Destroyed && m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy && (!(this is MonoBehaviour mb) || mb.m_IsEnabledActive); }
         }
     }
 }

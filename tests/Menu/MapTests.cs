@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using Game.Managers.GameManager;
+using Game.Managers.LevelCompletedManager;
+using Game.Managers.LevelSettingsManager;
+using Game.Managers.SaveManager.Interfaces;
+using Game.Tests.Support;
+using Game.Systems.ControlSettings;
+using InControl;
+using Player;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests.Menu
+{
+    public class MapTests
+    {
+        private static void Complete(GameHost game, int from, int to)
+        {
+            for (int level = from; level < to; level++) game.Resolve<LevelCompletedManager>().LevelCompleted(level, 2, 100, "Player", 60);
+        }
+
+        private static GameObject At(string path) => GameObject.Find(path);
+
+        private static bool Shown(string path) => At(path) != null;
+
+        [Fact]
+        public void PlayButton_LoadsTheCurrentLevel()
+        {
+            using GameHost game = MapScene.Start();
+            Assert.Equal(GameState.Map, game.State);
+            Assert.True(SceneManager.GetSceneByName("map_0").isLoaded);
+            ISaveStorage storage = game.Resolve<ISaveManager>().GetActiveStorage();
+
+            GameObject play = At("MapCanvas/Play");
+            Program.Click(play);
+
+            Assert.Equal(GameState.LevelLoading, game.State);
+            Assert.Equal(0, storage.GetCurrentLevel());
+            Assert.Equal(ELevelType.Current, storage.GetTypeLevel());
+            Assert.False(play.activeSelf);
+        }
+
+        [Fact]
+        public void Stands_FirstClickSelects_SecondClickStarts_LockedOnesStayUnselected()
+        {
+            using GameHost game = MapScene.Start(prepare: g => Complete(g, 0, 2));
+            ISaveStorage storage = game.Resolve<ISaveManager>().GetActiveStorage();
+            Assert.Equal(2, storage.GetCurrentLevel());
+            Assert.True(Shown("MapCanvas/Scroll/Content/Level2/Current") && Shown("MapCanvas/Scroll/Content/Level2/Hero"));
+            Assert.Equal("1.3", At("MapCanvas/Scroll/Content/Level2/Number").GetComponent<UnityEngine.UI.Text>().text);
+
+            Program.Click(At("MapCanvas/Scroll/Content/Level3"));
+            Assert.Equal(2, storage.GetCurrentLevel());
+            Program.Click(At("MapCanvas/Scroll/Content/Level1"));
+            Assert.Equal(1, storage.GetCurrentLevel());
+            Assert.True(Shown("MapCanvas/Scroll/Content/Level1/Current"));
+            Assert.False(Shown("MapCanvas/Scroll/Content/Level2/Current"));
+            Assert.Equal(GameState.Map, game.State);
+
+            Program.Click(At("MapCanvas/Scroll/Content/Level1"));
+            Assert.Equal(GameState.LevelLoading, game.State);
+            Assert.Equal(1, storage.GetCurrentLevel());
+        }
+
+        [Fact]
+        public void GamepadSteps_WalkTheCompletedLevels_AndStopAtTheChapterComic()
+        {
+            using GameHost game = MapScene.Start(1, g =>
+            {
+                Complete(g, 0, 17);
+                g.Resolve<ControllSettings>().Gamepad = true;
+            });
+            ISaveStorage storage = game.Resolve<ISaveManager>().GetActiveStorage();
+            Assert.Equal(17, storage.GetCurrentLevel());
+            var pad = new InputDevice("Pad");
+            InputManager.AttachDevice(pad);
+            EngineLoop.Frame();
+            var steps = new List<(int, int)>();
+            void Step(InputControlType control)
+            {
+                pad.Press(control);
+                EngineLoop.Frame();
+                pad.Release(control);
+                EngineLoop.Frame();
+                steps.Add((storage.GetCurrentLevel(), storage.GetCurrentComics()));
+            }
+
+            Step(InputControlType.DPadRight);
+            Step(InputControlType.DPadLeft);
+            Step(InputControlType.DPadLeft);
+            Step(InputControlType.DPadLeft);
+            Step(InputControlType.DPadRight);
+
+            Assert.Equal(new[] { (17, -1), (16, -1), (15, -1), (14, 1), (15, -1) }, steps);
+        }
+
+        [Fact]
+        public void ChapterSwitch_OpensTheOtherChaptersMap_OrTheComicOfTheChapterJustReached()
+        {
+            using GameHost game = MapScene.Start(1, g =>
+            {
+                MapScene.On(0);
+                MapScene.On(2);
+                Complete(g, 0, 31);
+            });
+            ISaveStorage storage = game.Resolve<ISaveManager>().GetActiveStorage();
+            Assert.True(Shown("MapCanvas/NextChapter") && Shown("MapCanvas/PreviousChapter"));
+
+            Program.Click(At("MapCanvas/PreviousChapter"));
+            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("map_0").isLoaded && Shown("MapCanvas/Play")));
+            Assert.Equal((GameState.Map, 0, 0), (game.State, storage.GetCurrentChapter(), storage.GetCurrentLevel()));
+            Assert.False(Shown("MapCanvas/PreviousChapter"));
+
+            Program.Click(At("MapCanvas/NextChapter"));
+            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("map_1").isLoaded && Shown("MapCanvas/Play")));
+            Assert.Equal((GameState.Map, 1, 15), (game.State, storage.GetCurrentChapter(), storage.GetCurrentLevel()));
+
+            Program.Click(At("MapCanvas/NextChapter"));
+            Assert.Equal((GameState.Comics, 2, 2), (game.State, storage.GetCurrentChapter(), storage.GetCurrentComics()));
+        }
+    }
+}
