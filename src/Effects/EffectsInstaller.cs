@@ -8,6 +8,7 @@ using Game.Effects.FXHammer;
 using Game.Effects.FXOutline;
 using Game.Effects.FXPlayer;
 using Game.Effects.FXTaskMarkerFailed;
+using Game.Effects.FXUpgradeBuilding;
 using Game.Effects.FXWin;
 using Game.Effects.Handlers;
 using UnityEngine;
@@ -93,6 +94,7 @@ namespace Game.Effects
 
             // The start-pack installer takes no prefab from this asset.
             FXStartPackInstaller.Install(Container);
+            FXUpgradeBuildingInstaller.Install(Container);
             
         }
 

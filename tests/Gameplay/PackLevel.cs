@@ -36,7 +36,7 @@ namespace Game.Tests.Gameplay
             game.Click<BriefingWindow>("Play");
             game.RunUntil(() => !game.Resolve<Game.UI.Windows.WindowManager>().GetWindow<LoadingLevelWindow>().IsShowing(), 120);
             Input.PressMouse(0);
-            Assert.True(game.RunUntil(() => game.State == GameState.Gameplay, 60));
+            Assert.True(game.RunUntil(() => game.State == GameState.Gameplay, 60 * 10));
             Input.ReleaseMouse(0);
             EngineLoop.Frame();
         }

@@ -4,7 +4,6 @@ using System.Linq;
 using Game.Helpers;
 using Game.Managers.BoosterManager.Interfaces;
 using Game.Managers.BoosterManager.Signals;
-using Game.Managers.GameManager;
 using Game.Managers.GameManager.Signals;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Systems.AnalyticsSystem;
@@ -14,8 +13,8 @@ namespace Game.Managers.BoosterManager
 {
 #pragma warning disable 649
     /// <summary>
-    /// Owns one IBooster per type, built from saved counts, and applies them all when a level moves
-    /// from loading to booster applying.
+    /// Owns one IBooster per type, built from saved counts, and applies them all when the scene pass
+    /// of the boosters starts.
     /// </summary>
     public class BoosterManager : IInitializable, IDisposable
     {
@@ -43,21 +42,17 @@ namespace Game.Managers.BoosterManager
             _analyticsGlobalContext = analyticsGlobalContext;
             
             // Subscribing in the constructor means signals can arrive before Initialize builds the
-            // dictionary; SaveCurrentState guards this with _isInitialized, but OnGameStateChanged
-            // does not.
+            // dictionary; SaveCurrentState guards this with _isInitialized, but
+            // OnBoostersStartApplied does not.
             _signalBus?.Subscribe<ApplicationPauseSignal>(OnApplicationPause);
-            _signalBus?.Subscribe<GameStateChangedSignal>(OnGameStateChanged);
+            _signalBus?.Subscribe<BoostersStartAppliedSignal>(OnBoostersStartApplied);
         }
         
-        private void OnGameStateChanged(GameStateChangedSignal signal)
+        private void OnBoostersStartApplied()
         {
-            if (signal.OldGameState == GameState.LevelLoading &&
-                signal.NewGameState == GameState.BoosterApplying)
-            {
-                // ToArray takes a snapshot so Apply runs over a fixed list even if a booster's
-                // handlers change the dictionary.
-                _boostersDictionary.ToArray().ForEach(x => x.Value.Apply());
-            }
+            // ToArray takes a snapshot so Apply runs over a fixed list even if a booster's
+            // handlers change the dictionary.
+            _boostersDictionary.ToArray().ForEach(x => x.Value.Apply());
         }
 
         public void OnApplicationPause(ApplicationPauseSignal signal)
@@ -138,7 +133,7 @@ namespace Game.Managers.BoosterManager
             // SaveCurrentState writes only while initialized.
             SaveCurrentState();
             
-            _signalBus?.Unsubscribe<GameStateChangedSignal>(OnGameStateChanged);
+            _signalBus?.Unsubscribe<BoostersStartAppliedSignal>(OnBoostersStartApplied);
             _signalBus?.Unsubscribe<ApplicationPauseSignal>(OnApplicationPause);
             
             _isInitialized = false;

@@ -34,6 +34,7 @@ using Game.UI.Windows.Wallpapers;
 using Game.UI.Windows.WinWindow;
 using Game.Managers.GoalManager.Signals;
 using Game.Managers.LevelSettingsManager.Signals;
+using Game.UI.BoosterSlot;
 using Game.UI.Buttons.Signals;
 using Game.UI.CoinDisplay;
 using Game.UI.Hint.Signals;
@@ -57,6 +58,7 @@ namespace Game.UI.Windows
 	{
 		public GameObject AchievementPrefab;
 		public GameObject AchievWindowPrefab;
+		public GameObject BoosterSlotPrefab;
 		public GameObject BriefingWindowPrefab;
 		public GameObject CabinetConfirmWindowPrefab;
 		public GameObject ChangeProfilePrebab;
@@ -503,6 +505,9 @@ namespace Game.UI.Windows
 			Container.BindInterfacesAndSelfTo<UnlockBoosterWindow.UnlockBoosterWindow>().FromSubContainerResolve().ByInstaller<UnlockBoosterWindowInstaller>().AsSingle().NonLazy();
 			Container.BindInstance(UpdateWindowPrefab).WhenInjectedInto<UpdateWindowInstaller>();
 			Container.BindInterfacesAndSelfTo<UpdateWindow.UpdateWindow>().FromSubContainerResolve().ByInstaller<UpdateWindowInstaller>().AsSingle().NonLazy();
+			Container.BindInstance(BoosterSlotPrefab).WhenInjectedInto(typeof(UIBoosterInstaller), typeof(UIBoosterFailInstaller));
+			UIBoosterInstaller.Install(Container);
+			UIBoosterFailInstaller.Install(Container);
 		}
 	}
 }

@@ -119,7 +119,7 @@ namespace Game.Managers.BoosterManager.Handlers
             {
                 Debug.Log($"Start booster {booster}");
                 yield return _fxAdditionalWorkerManager.Show(Vector3.zero, booster);
-                _interactableManager.GetInteractableTargets().ForEach(x => (x as IBoosterProvider)?.AppliedBooster(booster, _settings));
+                _interactableManager.GetInteractableTargets().ForEach(x => (x as IBoosterProvider)?.AppliedBooster(booster, _settings.StartPack));
                 yield return null;
             }
             

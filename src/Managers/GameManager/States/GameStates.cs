@@ -365,9 +365,9 @@ namespace Game.Managers.GameManager.States
         }
 
         /// <summary>
-        /// Any pointer press or an active InControl device moves the game into play. It only does
-        /// so while the state is still PreGameplay, the scene is ready, and both the briefing and
-        /// loading windows are closed.
+        /// Any pointer press or an active InControl device moves the game on to applying the chosen
+        /// boosters, and from there into play. It only does so while the state is still
+        /// PreGameplay, the scene is ready, and both the briefing and loading windows are closed.
         /// </summary>
         public override void Tick()
         {
@@ -388,7 +388,7 @@ namespace Game.Managers.GameManager.States
 
         private void ChangeState()
         {
-            _gameManager.ChangeState(GameState.Gameplay);
+            _gameManager.ChangeState(GameState.BoosterApplying);
         }
 
         [Serializable]

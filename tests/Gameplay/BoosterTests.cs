@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using System.Linq;
+using Game.Entities.Enums;
+using Game.Entities.Interactable;
+using Game.Managers.BoosterManager;
+using Game.Managers.BoosterManager.Interfaces;
+using Game.Managers.BoosterManager.Signals;
+using Game.Managers.GameManager;
+using Game.Managers.ResourceManager;
+using Game.Managers.SaveManager.Interfaces;
+using Game.Managers.WorkerManager;
+using Game.Tests.Support;
+using Game.UI.BoosterSlot;
+using Game.UI.PauseButton;
+using Game.UI.GameCanvas;
+using Game.UI.Windows.BriefingWindow;
+using Game.UI.Windows.PauseWindow;
+using Game.UI.Windows.PremiumMarketWindow;
+using Game.UI.Windows.RestartWindow;
+using Player;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests.Gameplay
+{
+    public class BoosterTests
+    {
+        private static UIBoosterSlot[] Slots(Component window) => window.transform.Find("Content/BoostersSlots").GetComponentsInChildren<UIBoosterSlot>();
+
+        private static bool Shows(UIBoosterSlot slot, string image) => slot.transform.Find(image).gameObject.activeSelf;
+
+        [Fact]
+        public void BoostersChosenInTheBriefing_AreSpentAndApplied_WhenPlayStarts()
+        {
+            // Level 20: both boosters are unlocked (acceleration at 10, start pack at 20); one of each is owned.
+            using var game = PackLevel.Load(20);
+            var spent = new List<BoosterType>();
+            game.Resolve<SignalBus>().Subscribe<BoosterSpentSignal>(s => spent.Add(s.BoosterType));
+            var states = new List<GameState>();
+            game.OnStateChanged(s => states.Add(s.NewGameState));
+            var slots = Slots(game.Resolve<BriefingWindow>());
+            Assert.Equal(new[] {BoosterType.Acceleration, BoosterType.StartPack}, slots.Select(s => s.GetBoosterType()));
+            foreach (var slot in slots)
+            {
+                Assert.True(Shows(slot, "IconOn") && !Shows(slot, "Arrow"));
+                Program.Click(slot.gameObject);
+                Assert.True(Shows(slot, "Arrow"));
+            }
+
+            PackLevel.Start(game);
+
+            Assert.Equal(new[] {GameState.BoosterApplying, GameState.Gameplay}, states);
+            Assert.Equal(new[] {BoosterType.Acceleration, BoosterType.StartPack}, spent);
+            Assert.All(game.Resolve<BoosterManager>().GetBonuses(), b => Assert.Equal(0, b.Settings.CountBooster));
+            Assert.All(slots, s => Assert.True(Shows(s, "Buy")));
+            var scene = LevelHost.LoadedLevel();
+            // Acceleration: the worker works 1.5 times as fast (the multiplier counts twice for work).
+            Assert.Equal(2.25f, scene.Resolve<WorkerManager>().GetAllWorkers().Single().GetInteractMultiplier());
+            // Start pack: each wood pile gives 2 more.
+            var resources = scene.Resolve<ResourceManager>();
+            PackLevel.Tap(Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).First().gameObject);
+            Assert.True(game.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == 7, 60 * 10));
+
+            EngineLoop.ApplicationPause(true);
+            Assert.All(game.Resolve<ISaveManager>().GetActiveStorage().GetBoostersSettings(), b => Assert.Equal(0, b.CountBooster));
+        }
+        [Fact]
+        public void BoosterSlots_AreLockedBelowTheirLevel_ToggleTheirChoice_AndOfferTheShopWhenNoneAreLeft()
+        {
+            // Level 10: acceleration is unlocked, the start pack (20) is not.
+            using var game = PackLevel.Load(10);
+            var spent = new List<BoosterType>();
+            game.Resolve<SignalBus>().Subscribe<BoosterSpentSignal>(s => spent.Add(s.BoosterType));
+            var slots = Slots(game.Resolve<BriefingWindow>());
+            var acceleration = slots.Single(s => s.GetBoosterType() == BoosterType.Acceleration);
+            var pack = slots.Single(s => s.GetBoosterType() == BoosterType.StartPack);
+            Assert.True(Shows(pack, "Lock") && Shows(pack, "IconOff"));
+            Program.Click(pack.gameObject);
+            Program.Click(acceleration.gameObject);
+            Program.Click(acceleration.gameObject);
+            Assert.False(Shows(acceleration, "Arrow"));
+
+            PackLevel.Start(game);
+            Assert.Empty(spent);
+            Assert.Equal(1f, LevelHost.LoadedLevel().Resolve<WorkerManager>().GetAllWorkers().Single().GetInteractMultiplier());
+
+            game.Resolve<BoosterManager>().DecreaseBoosterCount(BoosterType.Acceleration, 1);
+            Assert.True(Shows(acceleration, "Buy"));
+            Program.Click(acceleration.gameObject);
+            Assert.True(game.IsShown<PremiumMarketWindow>());
+        }
+
+        [Fact]
+        public void ABoosterChosenInTheRestartWindow_IsSpentWhenTheReplayStarts()
+        {
+            using var game = PackLevel.Play(20);
+            Program.Click(LevelHost.LoadedLevel().Resolve<UIGamePauseButton>().GetComponentInChildren<Button>().gameObject);
+            game.Click<PauseWindow>("Restart");
+            Assert.True(game.IsShown<RestartWindow>());
+            var slot = Slots(game.Resolve<RestartWindow>()).Single(s => s.GetBoosterType() == BoosterType.StartPack);
+            Program.Click(slot.gameObject);
+            Assert.True(Shows(slot, "Arrow"));
+            game.Click<RestartWindow>("Replay");
+            Assert.True(game.RunUntil(() => game.State == GameState.PreGameplay));
+
+            PackLevel.Start(game);
+            Assert.Equal((1, 0), (game.Resolve<BoosterManager>().GetBooster(BoosterType.Acceleration).Settings.CountBooster,
+                game.Resolve<BoosterManager>().GetBooster(BoosterType.StartPack).Settings.CountBooster));
+        }
+
+        [Fact]
+        public void UpgradeBuildings_FliesABuildIconToEachBuilding_ThenUpgradesIt_BeforePlayStarts()
+        {
+            using var game = PackLevel.Load(20);
+            // What a booster of that kind fires when it is applied (the booster manager owns none).
+            game.Resolve<SignalBus>().Fire(new BoosterAppliedSignal {BoosterType = BoosterType.UpgradeBuildings});
+            var house = Object.FindObjectOfType<WorkerBuilding>();
+            Assert.Equal("House", house.CurrentState.GetGameObject().name);
+            var states = new List<GameState>();
+            game.OnStateChanged(s => states.Add(s.NewGameState));
+
+            PackLevel.Start(game);
+
+            Assert.Equal(new[] {GameState.BoosterApplying, GameState.Gameplay}, states);
+            Assert.Equal("House2", house.CurrentState.GetGameObject().name);
+            Assert.True(game.RunUntil(() => LevelHost.LoadedLevel().Resolve<WorkerManager>().GetAllWorkers().Length == 2, 60 * 5));
+        }
+    }
+}
