@@ -281,8 +281,7 @@ namespace Game.Managers.InputManager
                     .Where(x => x.collider != null && CheckInteractableObject(x.collider.gameObject)).ToList();
                 hits.Sort(new RaycastHit2DComparer());
 
-                // The two casts reverse their sorted order in opposite cases. A point cast
-                // reverses when workers come first, a circle cast when they do not.
+                // Both casts reverse their sorted order when workers come first.
                 if (isWorkerFirst)
                 {
                     hits.Reverse();
@@ -300,7 +299,7 @@ namespace Game.Managers.InputManager
                         .Where(x => x.collider != null && CheckInteractableObject(x.collider.gameObject)).ToList();
                     hits.Sort(new RaycastHit2DComparer());
 
-                    if (!isWorkerFirst)
+                    if (isWorkerFirst)
                     {
                         hits.Reverse();
                     }

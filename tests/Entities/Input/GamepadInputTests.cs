@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Linq;
+using Game.Entities.Interactable;
+using Game.Managers.InputManager;
+using Game.Managers.TaskManager.Signals;
+using Game.Tests.Support;
+using InControl;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests.Entities.Input
+{
+    /// <summary>Job 7, gamepad: a virtual pad selects usable map objects with the stick and gives an order with its first button.</summary>
+    public class GamepadInputTests
+    {
+        [Fact]
+        public void TheStick_MovesTheSelectionToTheNearestUsableObjectThatWay_AndTheButtonGivesItAnOrder()
+        {
+            using var level = new MouseLevel(wayPoints =>
+            {
+                LevelHost.SmallLevel(wayPoints);
+                foreach (var pile in Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).Select((p, i) => (p, i))) pile.p.name = "Pile" + pile.i;
+                Object.FindObjectOfType<WorkerBuilding>().name = "House";
+            });
+            var bus = level.Resolve<SignalBus>();
+            var selected = new List<string>();
+            var orders = new List<string>();
+            bus.Subscribe<GameobjectAvailableSignal>(s => selected.Add(s.GameObject == null ? "nothing" : s.GameObject.name));
+            bus.Subscribe<TaskCreatedSignal>(s => orders.Add(s.Task.GetTarget().GetGameObject().name));
+            var pad = new InputDevice("Pad");
+
+            // The settings window's gamepad switch (off for a new profile).
+            level.Game.Resolve<Game.Systems.ControlSettings.ControllSettings>().Gamepad = true;
+            InControl.InputManager.AttachDevice(pad);
+            level.Frames(2);
+            pad.Press(InputControlType.LeftStickLeft);
+            level.Frames(20);
+            pad.Release(InputControlType.LeftStickLeft);
+            level.Frames(20);
+            Assert.Equal("House", selected.Last());
+            pad.Press(InputControlType.LeftStickRight);
+            level.Frames(20);
+            pad.Release(InputControlType.LeftStickRight);
+            level.Frames(20);
+            // The second pile stands behind the first on the path, so it is never offered.
+            Assert.Equal("Pile0", selected.Last());
+            Assert.DoesNotContain("Pile1", selected);
+
+            pad.Press(InputControlType.Action1);
+            level.Frames(1);
+            pad.Release(InputControlType.Action1);
+            level.Frames(1);
+            Assert.Equal(new[] {"Pile0"}, orders);
+        }
+    }
+}
