@@ -2,9 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Game.Entities.Enums;
 using Game.Entities.Interactable;
+using Game.Helpers.DevModeManager;
 using Game.Managers.BonusManager;
 using Game.Managers.BonusManager.Interfaces;
 using Game.Managers.BonusManager.Signals;
+using Game.Managers.GameManager;
 using Game.Managers.ResourceManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.TaskManager;
@@ -75,6 +77,27 @@ namespace Game.Tests.Gameplay
             EngineLoop.ApplicationPause(true);
             var saved = game.Resolve<ISaveManager>().GetActiveStorage().GetBonusesSettings();
             Assert.Equal(2, saved.Single(s => s.Type == BonusType.MultifunctionalHammer).CountBonus);
+        }
+
+        [Fact]
+        public void AnArmedHammer_IsPutAwayWithoutSpendingACharge_FromItsSlot_AndWhenTheLevelIsLost()
+        {
+            using var game = PackLevel.Play(5);
+            var hammer = Slot(BonusType.MultifunctionalHammer);
+            var hammers = LevelHost.LoadedLevel().Resolve<UIGameCanvas>().transform.Find("FXHammer");
+            var bonus = game.Resolve<BonusManager>().GetBonus(BonusType.MultifunctionalHammer);
+
+            Press(hammer);
+            Assert.Single(hammers.GetComponentsInChildren<SpriteRenderer>());
+            Press(hammer);
+            Assert.Empty(hammers.GetComponentsInChildren<SpriteRenderer>());
+            Assert.True(Shows(hammer, "IconOn"));
+
+            Press(hammer);
+            game.Resolve<SignalBus>().Fire(new DevModeCommandSignal {Command = DevModeCommandSignal.ECommand.Lost});
+            Assert.True(game.RunUntil(() => game.State == GameState.GameOver, 60 * 10));
+            Assert.Equal((BonusState.Stop, 3), (bonus.Settings.State, bonus.Settings.CountBonus));
+            Assert.Empty(hammers.GetComponentsInChildren<SpriteRenderer>());
         }
     }
 }

@@ -66,6 +66,7 @@ namespace Game.Tests.Gameplay
             EngineLoop.ApplicationPause(true);
             Assert.All(game.Resolve<ISaveManager>().GetActiveStorage().GetBoostersSettings(), b => Assert.Equal(0, b.CountBooster));
         }
+
         [Fact]
         public void BoosterSlots_AreLockedBelowTheirLevel_ToggleTheirChoice_AndOfferTheShopWhenNoneAreLeft()
         {

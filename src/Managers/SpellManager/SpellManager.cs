@@ -37,6 +37,7 @@ namespace Game.Managers.SpellManager
         private int _accelerationSpellCounter;
         private float _currentSpell;
         private int _spellCounter;
+        private bool _isSpellUsed;
 
         public SpellManager(GameManager.GameManager gameManager, SpellBalanceSettings[] spellBalanceSettings, SignalBus signalBus,
             GamePauseManager gamePauseManager, LevelSettingsManager.LevelSettingsManager levelSettingsManager, Spell.Factory spellFactory, float pointPerSecond, AchievementManager.AchievementManager achievementManager)
@@ -114,6 +115,7 @@ namespace Game.Managers.SpellManager
         {
             // Throws if this type was not created for the current level.
             var spell = _spells[type];
+            _isSpellUsed = true;
             // The meter is charged before the spell starts, and the drop is spread over later
             // frames by the changed handler.
             _signalBus.Fire(new DecreaseSpellPointSignal {Point = spell.GetLevelSettings().Value});
@@ -166,8 +168,8 @@ namespace Game.Managers.SpellManager
 
         private void OnLevelCompleted(LevelCompletedSignal signal)
         {
-            // Fires only past level 10, and only when HasUsedSpell is true, that is the counter is
-            // zero.
+            // Fires only past level 10, and only when HasUsedSpell is true, that is no spell was
+            // cast in this level.
             if (signal.Level > 10 && HasUsedSpell())
             {
                 _signalBus.Fire(new AchievementProgressedSignal(){Event = "level_without_spells"});
@@ -217,8 +219,8 @@ namespace Game.Managers.SpellManager
 
         public bool HasUsedSpell()
         {
-            // True when the counter is zero, which also happens after any spell stops.
-            return _spellCounter == 0;
+            // True while no spell has been cast in this level.
+            return !_isSpellUsed;
         }
 
         public bool HasSpells()
