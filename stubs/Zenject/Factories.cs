@@ -7,7 +7,7 @@ namespace Zenject
     {
     }
 
-    public interface IFactory<TValue> : IFactory
+    public interface IFactory<out TValue> : IFactory
     {
         TValue Create();
     }

@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
-using Game.Entities;
-using Game.Managers.TaskManager;
+using Game.Managers.TaskManager.Signals;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
@@ -14,22 +13,26 @@ namespace Game.UI.ErrorSignal
     public class UIErrorSignal : MonoBehaviour, IInitializable, IDisposable
     {
         private Image _image;
+        private SignalBus _signalBus;
 
         [Inject]
-        public void Construct()
+        public void Construct(SignalBus signalBus)
         {
             _image = GetComponent<Image>();
+            _signalBus = signalBus;
         }
 
         public void Initialize()
         {
+            _signalBus.Subscribe<TaskCreationFailedNotEnoughResourcesSignal>(OnNotEnoughResources);
         }
 
         public void Dispose()
         {
+            _signalBus.Unsubscribe<TaskCreationFailedNotEnoughResourcesSignal>(OnNotEnoughResources);
         }
 
-        private void OnNotEnoughResources(ITaskTarget target, ResourceStack[] stack)
+        private void OnNotEnoughResources(TaskCreationFailedNotEnoughResourcesSignal signal)
         {
             // A flash already running is not restarted.
             if (DOTween.IsTweening(_image)) return;
