@@ -2,10 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Game.Entities.Enums;
 using Game.Entities.Interactable;
+using Game.Effects.FXDroppableItem;
 using Game.Helpers.DevModeManager;
 using Game.Managers.BonusManager;
 using Game.Managers.BonusManager.Interfaces;
 using Game.Managers.BonusManager.Signals;
+using Game.Managers.CoinManager;
 using Game.Managers.GameManager;
 using Game.Managers.ResourceManager;
 using Game.Managers.SaveManager.Interfaces;
@@ -13,6 +15,9 @@ using Game.Managers.TaskManager;
 using Game.Tests.Support;
 using Game.UI.BonusDisplay;
 using Game.UI.GameCanvas;
+using Game.UI.GlobalCanvas;
+using Game.UI.Windows;
+using Game.UI.Windows.BuyBonusWindow;
 using Player;
 using UnityEngine;
 using UnityEngine.UI;
@@ -86,11 +91,15 @@ namespace Game.Tests.Gameplay
             var hammer = Slot(BonusType.MultifunctionalHammer);
             var hammers = LevelHost.LoadedLevel().Resolve<UIGameCanvas>().transform.Find("FXHammer");
             var bonus = game.Resolve<BonusManager>().GetBonus(BonusType.MultifunctionalHammer);
+            ParticleSystem[] Glows() => Object.FindObjectsOfType<ParticleSystem>().Where(p => p.name.StartsWith("BonusSlot")).ToArray();
 
+            // Armed, the slot glows and each building that takes the hammer shows one.
             Press(hammer);
             Assert.Single(hammers.GetComponentsInChildren<SpriteRenderer>());
+            Assert.Equal(hammer.transform.position + Vector3.back, Glows().Single().transform.position);
             Press(hammer);
             Assert.Empty(hammers.GetComponentsInChildren<SpriteRenderer>());
+            Assert.Empty(Glows());
             Assert.True(Shows(hammer, "IconOn"));
 
             Press(hammer);
@@ -98,6 +107,24 @@ namespace Game.Tests.Gameplay
             Assert.True(game.RunUntil(() => game.State == GameState.GameOver, 60 * 10));
             Assert.Equal((BonusState.Stop, 3), (bonus.Settings.State, bonus.Settings.CountBonus));
             Assert.Empty(hammers.GetComponentsInChildren<SpriteRenderer>());
+        }
+
+        [Fact]
+        public void ABoughtHammer_FliesToItsSlotInTheHud_AndIsCountedWhenItArrives()
+        {
+            using var game = PackLevel.Play(5);
+            var hammer = Slot(BonusType.MultifunctionalHammer);
+            var bonus = game.Resolve<BonusManager>().GetBonus(BonusType.MultifunctionalHammer);
+            game.Resolve<CoinManager>().Increase(100);
+
+            game.Resolve<WindowManager>().Show<BuyBonusWindow>(BonusType.MultifunctionalHammer);
+            game.Click<BuyBonusWindow>("Buy");
+            var flights = game.Resolve<UIGlobalCanvas>().transform.Find("FXDroppableItems");
+            Assert.Single(flights.GetComponentsInChildren<FXDroppableItem>());
+            Assert.Equal(3, bonus.Settings.CountBonus);
+            Assert.True(game.RunUntil(() => bonus.Settings.CountBonus == 4, 60 * 3));
+            Assert.Empty(flights.GetComponentsInChildren<FXDroppableItem>());
+            Assert.Equal("4", hammer.transform.Find("CountContent/Count").GetComponent<Text>().text);
         }
     }
 }
