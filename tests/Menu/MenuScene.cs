@@ -2,6 +2,7 @@
 using Game.Managers.SaveManager.Interfaces;
 using Game.Tests.Support;
 using Game.UI.Buttons;
+using Game.UI.ChapterContainer;
 using Game.UI.CoinDisplay;
 using Game.UI.CounterLife;
 using Game.UI.LevelChest;
@@ -29,10 +30,10 @@ namespace Game.Tests.Menu
             return sprite;
         }
 
-        /// <summary>Boots the game with the menu scene built, past the first-launch profile window, and runs it until the menu scene is up; prepare runs once the managers are up, before the menu loads.</summary>
-        public static GameHost Start(System.Action<GameHost> prepare = null)
+        /// <summary>Boots the game with the menu scene built, past the first-launch profile window, and runs it until the menu scene is up; prepare runs once the managers are up, before the menu loads; configure as GameHost's.</summary>
+        public static GameHost Start(System.Action<GameHost> prepare = null, System.Action configure = null)
         {
-            var game = new GameHost();
+            var game = new GameHost(configure);
             game.Resolve<ISaveManager>().GetCommonStorage().Set("first_start_app", true);
             EngineLoop.Frame();
             prepare?.Invoke(game);
@@ -80,6 +81,7 @@ namespace Game.Tests.Menu
             s.Bind(s.Add<Button>("MenuCanvas/Chapter"), "ChapterButton");
             s.Bind(s.Add<Text>("MenuCanvas/Chapter/Text"), "ChapterText");
             s.Bind(s.Add<UIChapterButton>("MenuCanvas/Chapter"), interfaces: true);
+            Carousel(s);
 
             // The player's table gives the menu its Profile and Settings buttons; the scene binds the profile button's interfaces.
             s.Bind(s.gameObject.scene.GetRootGameObjects().Select(g => g.GetComponentInChildren<UIProfileButton>()).First(b => b != null), interfaces: true);
@@ -98,7 +100,33 @@ namespace Game.Tests.Menu
             s.Add<UIMarketButton>("MenuCanvas/Market");
             s.Add<UICabinetButton>("MenuCanvas/Cabinet", "_сabinetButton", s.Add<Button>("MenuCanvas/Cabinet"), "_сabinetText", s.Add<Text>("MenuCanvas/Cabinet/Text"));
 
+            s.Add<UIRandomLevelButton>("MenuCanvas/RandomLevel", "_playButton", s.Add<Button>("MenuCanvas/RandomLevel"), "_text", s.Add<Text>("MenuCanvas/RandomLevel/Text"));
+            s.Add<UIGetGemsButton>("MenuCanvas/Dev/Gems", "_button", s.Add<Button>("MenuCanvas/Dev/Gems"), "_text", s.Add<Text>("MenuCanvas/Dev/Gems/Text"));
+            s.Add<UIDevStarsButton>("MenuCanvas/Dev/Stars", "_button", s.Add<Button>("MenuCanvas/Dev/Stars"), "_text", s.Add<Text>("MenuCanvas/Dev/Stars/Text"));
+            s.Add<UISwitchLanguageButton>("MenuCanvas/Dev/Language", "_button", s.Add<Button>("MenuCanvas/Dev/Language"), "_text", s.Add<Text>("MenuCanvas/Dev/Language/Text"));
             s.Add<UiGameLogo>("MenuCanvas/Logo", "MainLogoImage", s.Add<Image>("MenuCanvas/Logo"), "LogoRibbonImage", s.Add<Image>("MenuCanvas/Logo/Ribbon"));
+        }
+
+        /// <summary>The chapter carousel: a cover per chapter with its clips, and the forward and backward buttons.</summary>
+        private static void Carousel(TestScene s)
+        {
+            for (int chapter = 0; chapter < 5; chapter++)
+            {
+                string path = "MenuCanvas/Chapters/Chapter" + chapter;
+                var clips = new[] { "RightDownloadChapters", "LeftUploadChapters", "FloatChapter" }.Select(name =>
+                {
+                    var clip = TestScene.Set(new AnimationClip(), "m_Length", 0.5f);
+                    clip.name = name;
+                    return clip;
+                }).ToArray();
+                s.Add<Animation>(path, "m_Clips", clips, "m_PlayAutomatically", false);
+                s.Bind(s.Add<ChapterCover>(path, "Number", chapter, "Cover", s.Add<Image>(path + "/Cover"), "Lock", s.Add<Image>(path + "/Lock")));
+            }
+            Button forward = s.Add<Button>("MenuCanvas/Chapters/Forward");
+            Button backward = s.Add<Button>("MenuCanvas/Chapters/Backward");
+            s.Bind(s.Add<UISwitchChapterButton>("MenuCanvas/Chapters/Forward", "Button", forward, "Mode", UISwitchChapterButton.eMode.Forward));
+            s.Bind(s.Add<UISwitchChapterButton>("MenuCanvas/Chapters/Backward", "Button", backward, "Mode", UISwitchChapterButton.eMode.Backward));
+            s.Bind(s.Add<ChapterContainer>("MenuCanvas/Chapters", "ChapterButtons", new[] { forward, backward }), interfaces: true);
         }
 
         private static T Chest<T>(TestScene s, string path, params object[] more) where T : Component

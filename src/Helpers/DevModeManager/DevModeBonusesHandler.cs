@@ -49,7 +49,6 @@ namespace Game.Helpers.DevModeManager
                 _bonusManager.IncreaseBonusCount(BonusType.MultifunctionalHammer, 10);
                 _boosterManager.IncreaseBoosterCount(BoosterType.Acceleration, 10);
                 _boosterManager.IncreaseBoosterCount(BoosterType.StartPack, 10);
-                _boosterManager.IncreaseBoosterCount(BoosterType.UpgradeBuildings, 10);
             }
         }
     }

@@ -17,6 +17,7 @@ namespace Game.Helpers.DevModeManager
             Container.BindInstance(ShowDevModeSwitcher).WhenInjectedInto<DevModeManager>();
             // NonLazy makes sure Initialize and Tick run without anyone asking for it.
             Container.BindInterfacesAndSelfTo<DevModeManager>().AsSingle().NonLazy();
+            Container.BindInterfacesAndSelfTo<DevModeBonusesHandler>().AsSingle().NonLazy();
         }
     }
 }

@@ -56,7 +56,8 @@ namespace Game.UI.Buttons
 		public void Construct(SignalBus signalBus, ISaveManager saveManager, GameManager gameManager,
 			WindowManager windowManager, PackManager packManager, IGameAnalyticsGroup gameAnalyticsGroup,
 			NetworkManager networkManager, LevelCompletedManager levelCompletedManager,
-			LocalizationSystem localizationSystem, Managers.FreeSpaceManager.FreeSpaceManager freeSpaceManager)
+			LocalizationSystem localizationSystem, Managers.FreeSpaceManager.FreeSpaceManager freeSpaceManager,
+			Helpers.DevModeManager.DevModeManager devModeManager)
 		{
 			_signalBus = signalBus;
 			_saveManager = saveManager;
@@ -82,9 +83,8 @@ namespace Game.UI.Buttons
 			_signalBus?.Subscribe<DevModeChangedSignal>(OnDevModeChanged);
 			_signalBus?.Subscribe<LevelSettingsUpdatedSignal>(OnLevelSettingsUpdated);
 			
+			_isDev = devModeManager.DevModeFlag;
 			OnLocalize();
-			// _isDev starts false, so the button stays hidden until a DevModeChangedSignal
-			// arrives.
 			Initialize();
 		}
 
