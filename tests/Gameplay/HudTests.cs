@@ -4,6 +4,7 @@ using Game.Entities.Interactable;
 using Game.Entities.Interactable.States;
 using Game.Entities.Settings;
 using Game.Managers.GoalManager.Signals;
+using Game.Managers.InputManager;
 using Game.Managers.ResourceManager;
 using Game.Managers.TimeManager;
 using Game.Tests.Support;
@@ -78,7 +79,7 @@ namespace Game.Tests.Gameplay
         }
 
         [Fact]
-        public void AnOrderShortOfWood_FlashesTheScreenAndItsCounterRed_AndShowsAHintForASecond_AndHoldingACounterShowsItsTooltip()
+        public void AnOrderShortOfWood_FlashesTheScreenAndItsCounterRed_AndShowsAHintForASecond_HoveringAPileShowsWhatItGives_AndHoldingACounterItsTooltip()
         {
             using var level = Playing();
             var canvas = Canvas(level);
@@ -94,6 +95,14 @@ namespace Game.Tests.Gameplay
             Assert.True(arrow.enabled);
             Assert.Single(hints.GetComponentsInChildren<UIHint>());
             Assert.True(level.RunUntil(() => flash.color.a == 0 && !arrow.enabled, 60));
+            Assert.True(level.RunUntil(() => hints.GetComponentsInChildren<UIHint>().Length == 0, 60));
+
+            // Hovering a wood pile shows what it gives; moving off it takes the hint away.
+            var pile = Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).First();
+            var bus = level.Resolve<SignalBus>();
+            bus.Fire(new InputOverSignal {GameObject = pile.gameObject});
+            Assert.True(hints.GetComponentsInChildren<UIHint>().Single().GetHintType().HasFlag(UIHint.UIHintType.Give));
+            bus.Fire(new InputOutSignal {GameObject = pile.gameObject});
             Assert.True(level.RunUntil(() => hints.GetComponentsInChildren<UIHint>().Length == 0, 60));
 
             // Held for half a second, a counter shows its tooltip; let go, it hides.
