@@ -121,10 +121,14 @@ namespace Game.Tests.Gameplay
             Assert.Equal("House", house.CurrentState.GetGameObject().name);
             var states = new List<GameState>();
             game.OnStateChanged(s => states.Add(s.NewGameState));
+            var effect = new List<string>();
+            LevelHost.LoadedLevel().Resolve<SignalBus>().Subscribe<FXUpgradeBuildingSignal>(s => effect.Add(s.Status + " " + s.Task.GetTarget().GetGameObject().name));
 
             PackLevel.Start(game);
 
             Assert.Equal(new[] {GameState.BoosterApplying, GameState.Gameplay}, states);
+            // The icon's flight ends at the house (Running), which then bounces in dust (Finished).
+            Assert.Equal(new[] {"Running WorkerHouse(Clone)", "Finished WorkerHouse(Clone)"}, effect);
             Assert.Equal("House2", house.CurrentState.GetGameObject().name);
             Assert.True(game.RunUntil(() => LevelHost.LoadedLevel().Resolve<WorkerManager>().GetAllWorkers().Length == 2, 60 * 5));
         }
