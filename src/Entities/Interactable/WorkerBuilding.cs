@@ -216,7 +216,6 @@ namespace Game.Entities.Interactable
             var workers = UnityEngine.Object.FindObjectsOfType<WorkerFacade>().Where(x => x.GetWorkerType() == WorkerType).ToArray();
             workers.ForEach(x =>
             {
-                _workerManager.RegisterWorker(x);
                 RegisteredWorker(x);
             });
             

@@ -40,7 +40,7 @@ namespace Game.Tests.Entities.Input
         }
 
         [Fact]
-        public void AnIdleWorkerDroppedOnAMill_IsLiftedWhileDragged_AndWalksIntoTheMill()
+        public void AnIdleWorkerDroppedOnAMill_IsLiftedWhileDragged_WalksIn_AndTheMillMakesFoodWhileItIsInside()
         {
             using var level = new MouseLevel(WithMill);
             var worker = level.Resolve<WorkerManager>().GetAllWorkers().Single();
@@ -52,6 +52,7 @@ namespace Game.Tests.Entities.Input
             bus.Subscribe<TaskCreatedSignal>(s => log.Add("order " + s.Task.GetTarget().GetGameObject().name));
             var view = (WorkerView) ((WorkerFacade) worker).WorkerView;
             var layers = new List<EVirtualLayer>();
+            var food = level.Resolve<ResourceManager>().GetResourceCount(EResourceType.Food);
 
             Drag(level, new Vector3(0, -0.7f, 0), new Vector3(-2.8f, -1, 0), i => layers.Add(view.Layer));
 
@@ -60,7 +61,8 @@ namespace Game.Tests.Entities.Input
             Assert.Equal(EVirtualLayer.Layer5, view.Layer);
             Assert.False(worker.GetGameObject().GetComponent<Collider2D>().enabled);
             Assert.True(level.RunUntil(() => mill.GetCurrentWorkerCount() == 1, 60 * 3));
-            Assert.False(worker.GetGameObject().GetComponentsInChildren<SpriteRenderer>().Any(r => r.enabled));
+            Assert.DoesNotContain(worker.GetGameObject().GetComponentsInChildren<SpriteRenderer>(), r => r.enabled);
+            Assert.True(level.RunUntil(() => level.Resolve<ResourceManager>().GetResourceCount(EResourceType.Food) == food + 2, 60 * 4));
         }
 
         [Fact]

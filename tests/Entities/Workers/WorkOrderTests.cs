@@ -41,13 +41,16 @@ namespace Game.Tests.Entities.Workers
         {
             var log = new List<string>();
             var bus = level.Resolve<SignalBus>();
-            bus.Subscribe<TaskCreatedSignal>(s => log.Add("created " + s.Task.GetTarget().GetGameObject().name));
-            bus.Subscribe<TaskFirstWorkerAssignedSignal>(s => log.Add("assigned " + s.Task.GetTarget().GetGameObject().name));
-            bus.Subscribe<TaskStatusChangedSignal>(s => log.Add(s.ETaskStatus + " " + s.Task.GetTarget().GetGameObject().name));
-            bus.Subscribe<TaskRemovedSignal>(s => log.Add("removed " + s.Task.GetTarget().GetGameObject().name));
-            bus.Subscribe<TaskCreationFailedNotEnoughWorkersSignal>(s => log.Add("no " + s.WorkerType + " for " + s.TaskTarget.GetGameObject().name));
-            bus.Subscribe<TaskCreationFailedNotEnoughResourcesSignal>(s => log.Add("no resources for " + s.TaskTarget.GetGameObject().name));
-            bus.Subscribe<TaskCreationFailedPathBlockedSignal>(s => log.Add("path blocked to " + s.TaskTarget.GetGameObject().name
+            // Names are kept from the first sight, as a target may be gone by the time its order is removed.
+            var names = new Dictionary<ITaskTarget, string>();
+            string Name(ITaskTarget target) => names.TryGetValue(target, out var name) ? name : names[target] = target.GetGameObject().name;
+            bus.Subscribe<TaskCreatedSignal>(s => log.Add("created " + Name(s.Task.GetTarget())));
+            bus.Subscribe<TaskFirstWorkerAssignedSignal>(s => log.Add("assigned " + Name(s.Task.GetTarget())));
+            bus.Subscribe<TaskStatusChangedSignal>(s => log.Add(s.ETaskStatus + " " + Name(s.Task.GetTarget())));
+            bus.Subscribe<TaskRemovedSignal>(s => log.Add("removed " + Name(s.Task.GetTarget())));
+            bus.Subscribe<TaskCreationFailedNotEnoughWorkersSignal>(s => log.Add("no " + s.WorkerType + " for " + Name(s.TaskTarget)));
+            bus.Subscribe<TaskCreationFailedNotEnoughResourcesSignal>(s => log.Add("no resources for " + Name(s.TaskTarget)));
+            bus.Subscribe<TaskCreationFailedPathBlockedSignal>(s => log.Add("path blocked to " + Name(s.TaskTarget)
                 + " at " + string.Join(" ", s.Path.WayPoints.Skip(1).SkipLast(1).Where(p => p.GetGameObjectsCount() > 0).Select(p => p.transform.position.x))));
             return log;
         }

@@ -18,10 +18,11 @@ namespace Game.Entities.Worker.AdditionalWorker
 
 		protected override void BindHandlers()
 		{
-			// Unlike the base installer, only these handlers plus input are bound here.
+			// The base installer's handlers plus input.
 			Container.BindInterfacesAndSelfTo<WorkerGameStartHandler>().AsSingle().NonLazy();
 			Container.BindInterfacesAndSelfTo<WorkerGameOverHandler>().AsSingle().NonLazy();
 			Container.BindInterfacesAndSelfTo<WorkerBonusHandler>().AsSingle().NonLazy();
+			Container.BindInterfacesAndSelfTo<WorkerPlayingHandler>().AsSingle().NonLazy();
 
 			BindInputHandler();
 		}
