@@ -1,6 +1,7 @@
 using System;
 using Game.Entities;
 using Game.Helpers;
+using Game.Managers.BonusManager;
 using Game.Managers.GameManager;
 using Game.Managers.GameManager.Signals;
 using Game.Managers.ResourceManager;
@@ -29,6 +30,7 @@ namespace Game.FSMCustom
         [Inject] private SignalBus _signalBus;
         [Inject] private WorkerManager _workerManager;
         [Inject] private TaskManager _taskManager;
+        [Inject] private BonusManager _bonusManager;
         [Inject] private DiContainer _diContainer;
         [Inject] private ResourceManager _resourceManager;
         [Inject] private UISpellBar _spellBar;
@@ -45,10 +47,10 @@ namespace Game.FSMCustom
             _innerfsm = GetComponent<PlayMakerFSM>();
 
             // Argument order is a contract: each action casts by fixed index, so reordering breaks
-            // them; index 6 is passed as null.
+            // them.
             _innerfsm?.FsmStates?.ForEach(x => x.Actions?.ForEach(y => (y as Interfaces.ITutorialProvider)?.SetOption(_windowManager,
                 _uiGoalDisplay, _uiResourceDisplay, _signalBus, _workerManager, _taskManager,
-                null, _diContainer, _resourceManager, _spellBar,
+                _bonusManager, _diContainer, _resourceManager, _spellBar,
                 _gameVersion, _saveManager)));
         }
 

@@ -1,0 +1,52 @@
+// A level tutorial as a scene holds one: a PlayMakerFSM of the game's actions on an object with FSMMap, its GameObjectContext and FSMInstaller.
+using System;
+using System.Linq;
+using Game.Entities.Interactable;
+using Game.Entities.Interactable.States;
+using Game.FSMCustom;
+using Game.Managers.SaveManager.Interfaces;
+using HutongGames.PlayMaker;
+using UnityEngine;
+using Zenject;
+
+namespace Game.Tests.Tutorial
+{
+    internal static class TutorialKit
+    {
+        /// <summary>A LevelHost build step: the map, then the tutorial object whose FSM the graph step fills.</summary>
+        public static Action<Transform> With(Action<Transform> map, Action<Fsm> graph)
+        {
+            return wayPoints =>
+            {
+                map?.Invoke(wayPoints);
+                var tutorial = new GameObject("Tutorial");
+                graph(tutorial.AddComponent<PlayMakerFSM>().Fsm);
+                tutorial.AddComponent<FSMMap>();
+                tutorial.AddComponent<GameObjectContext>();
+                tutorial.AddComponent<FSMInstaller>();
+            };
+        }
+
+        /// <summary>A build step: the profile stands at level n when the level scene installs, as the map's level button leaves it.</summary>
+        public static Action<Transform> AtLevel(int n, Action<Transform> build)
+        {
+            return wayPoints =>
+            {
+                Action<DiContainer> install = SceneContext.ExtraBindingsInstallMethod;
+                SceneContext.ExtraBindingsInstallMethod = container =>
+                {
+                    container.Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(n);
+                    install?.Invoke(container);
+                };
+                build(wayPoints);
+            };
+        }
+
+        /// <summary>The wood piles of the map, nearest to the worker house first.</summary>
+        public static GameObject[] Piles() => UnityEngine.Object.FindObjectsOfType<ForwardStateController>().Where(p => p.GetComponentInChildren<BaseState>(true).name == "Pile")
+            .OrderBy(p => p.transform.position.x).Select(p => p.gameObject).ToArray();
+
+        /// <summary>The active state of the level's tutorial FSM.</summary>
+        public static string Step => UnityEngine.Object.FindObjectOfType<PlayMakerFSM>().ActiveStateName;
+    }
+}

@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using System.Linq;
+using Game.Entities.Interactable;
+using Game.FSMCustom;
+using Game.Entities.Enums;
+using Game.Managers.GoalManager.Signals;
+using Game.Managers.InputManager;
+using Game.Managers.WorkerManager;
+using Game.Managers.TaskManager;
+using Game.Tests.Entities.Input;
+using Game.Tests.Support;
+using Game.UI.Windows;
+using Game.UI.Windows.TutorialWindow;
+using Player;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+using static Game.UI.Windows.TutorialWindow.ArrowTutorial;
+using static Game.UI.Windows.TutorialWindow.TutorialWindow;
+
+namespace Game.Tests.Tutorial
+{
+    public class TutorialWindowTests
+    {
+        private static GameObject FirstPile() => TutorialKit.Piles()[0];
+
+        // The window's own flag: a step opened from the previous step's callback is left off the window manager's open list.
+        private static bool Showing(LevelHost level) => level.Resolve<WindowManager>().GetWindow<TutorialWindow>().IsShowing();
+
+        [Fact]
+        public void ATargetStep_PagesItsText_PointsAtThePile_AndClosesOnTheTapThatOrdersTheWork()
+        {
+            using var level = new LevelHost(build: TutorialKit.With(LevelHost.SmallLevel, fsm =>
+            {
+                fsm.AddState("Wait").AddTransition("ON_GAME_STARTED", "Pile");
+                fsm.AddState("Pile", new TutorialFSMProvider {TargetGameObject = FirstPile(), Enum = EState.TargetClick, FSMMessage = "tutorial.pile", Arrow = EArrowType.DownRight})
+                    .AddTransition("FINISHED", "Done");
+                fsm.AddState("Done");
+            }));
+            Assert.True(level.Load());
+            Assert.True(level.Play());
+            Assert.True(level.IsShown<TutorialWindow>());
+            var window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
+            Text text = window.Find("TextContent").GetComponent<Text>();
+            Assert.Equal("Wood lies in piles.", text.text);
+            GameObject pile = FirstPile();
+
+            level.Tap(pile);
+            level.RunUntil(() => false, 30);
+            Assert.True(level.IsShown<TutorialWindow>());
+            Program.Click(window.Find("TextContent/Mask").gameObject);
+            Assert.Equal("Tap the pile!", text.text);
+            Assert.True(window.Find("Hole").gameObject.activeSelf);
+            Assert.True(window.Find("Arrow/Arrow2").gameObject.activeSelf);
+            level.Tap(pile);
+
+            Assert.False(level.IsShown<TutorialWindow>());
+            Assert.Equal("Done", TutorialKit.Step);
+            Assert.False(level.Resolve<TaskManager>().CheckTaskNotDuplicated(pile.GetComponent<ITaskTarget>()));
+        }
+
+        [Fact]
+        public void WithTheMouse_NoClickCountsWhileTheTextPages_ThenOnlyTheTargetTakesOne_AndTheStepLiftsTheFilter()
+        {
+            using var level = new MouseLevel(TutorialKit.With(LevelHost.SmallLevel, fsm =>
+            {
+                fsm.AddState("Wait").AddTransition("ON_GAME_STARTED", "Pile");
+                fsm.AddState("Pile", new TutorialFSMProvider {TargetGameObject = FirstPile(), Enum = EState.TargetClick, FSMMessage = "tutorial.pile"})
+                    .AddTransition("FINISHED", "Done");
+                fsm.AddState("Done");
+            }));
+            GameObject first = TutorialKit.Piles()[0], second = TutorialKit.Piles()[1];
+            (first.name, second.name) = ("NearPile", "FarPile");
+            var downs = new List<string>();
+            level.Resolve<SignalBus>().Subscribe<InputDownSignal>(s => downs.Add(s.GameObject == null ? "nothing" : s.GameObject.transform.root.name));
+            var windows = level.Resolve<WindowManager>();
+            Transform window = windows.GetWindow<TutorialWindow>().transform;
+            Assert.True(windows.GetWindow<TutorialWindow>().IsShowing());
+
+            level.Click(first.transform.position);
+            Assert.Empty(downs);
+            Program.Click(window.Find("TextContent/Mask").gameObject);
+            level.Click(second.transform.position);
+            Assert.Equal(new[] {"nothing"}, downs);
+            Assert.True(windows.GetWindow<TutorialWindow>().IsShowing());
+            level.Click(first.transform.position);
+
+            Assert.False(windows.GetWindow<TutorialWindow>().IsShowing());
+            Assert.Equal("Done", TutorialKit.Step);
+            Assert.False(level.Resolve<TaskManager>().CheckTaskNotDuplicated(first.GetComponent<ITaskTarget>()));
+            level.Click(second.transform.position);
+            Assert.Equal(new[] {"nothing", "NearPile", "FarPile"}, downs);
+        }
+
+        [Fact]
+        public void GoalWorkerAndTwoTargetSteps_PointAtAGoalObject_TheWorker_AndBothTargets_EachClosingOnItsOwnTrigger()
+        {
+            using var level = new LevelHost("LevelSettings/GoalsSettings", TutorialKit.With(LevelHost.SmallLevel, fsm =>
+            {
+                foreach (GameObject pile in TutorialKit.Piles()) pile.GetComponent<ForwardStateController>().GoalTag = "pile";
+                fsm.AddState("Wait").AddTransition("ON_GAME_STARTED", "Goal");
+                fsm.AddState("Goal", new TutorialGoalFSMProvider {TargetGameObject = FirstPile(), Enum = EState.Goal, FSMMessage = "tutorial.goal", Arrow = EArrowType.Down})
+                    .AddTransition("FINISHED", "Worker");
+                fsm.AddState("Worker", new TutorialWorkerFSMProvider {WorkerType = EWorkerType.Worker, FSMMessage = "tutorial.worker", Arrow = EArrowType.Up})
+                    .AddTransition("FINISHED", "Both");
+                fsm.AddState("Both", new TutorialTwoTargetFSMProvider {OneTargetGameObject = GameObject.Find("WorkerHouse(Clone)"), TwoTargetGameObject = TutorialKit.Piles()[1], Enum = EState.GoalAnyClick, FSMMessage = "tutorial.worker"})
+                    .AddTransition("FINISHED", "Done");
+                fsm.AddState("Done");
+            }));
+            var highlights = 0;
+            level.Resolve<SignalBus>().Subscribe<HighlightGoalsSignal>(() => highlights++);
+            Assert.True(level.Load());
+            Assert.True(level.Play());
+            Transform window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
+            Assert.True(Showing(level));
+            Assert.True(window.Find("Arrow/Arrow1").gameObject.activeSelf);
+            Assert.Single(window.GetComponentsInChildren<TutorialStroke>());
+
+            level.Tap(TutorialKit.Piles()[1]);
+            Assert.Equal("Goal", TutorialKit.Step);
+            level.Tap(FirstPile());
+            Assert.Equal((1, "Worker"), (highlights, TutorialKit.Step));
+            Assert.True(Showing(level));
+            Assert.True(window.Find("Arrow/Arrow5").gameObject.activeSelf);
+            Assert.False(window.Find("Arrow2").gameObject.activeSelf);
+            GameObject worker = level.Resolve<WorkerManager>().GetWorker(EWorkerType.Worker).GetGameObject();
+
+            level.Tap(worker);
+            Assert.Equal("Both", TutorialKit.Step);
+            Assert.True(window.Find("Arrow/Arrow2").gameObject.activeSelf);
+            Assert.True(window.Find("Arrow2/Arrow2").gameObject.activeSelf);
+            level.RunUntil(() => false, 30);
+            level.Tap(worker);
+
+            Assert.Equal("Done", TutorialKit.Step);
+            Assert.False(Showing(level));
+        }
+    }
+}
