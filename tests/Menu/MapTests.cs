@@ -57,6 +57,8 @@ namespace Game.Tests.Menu
             Assert.True(Shown("MapCanvas/Scroll/Content/Level1/Current"));
             Assert.False(Shown("MapCanvas/Scroll/Content/Level2/Current"));
             Assert.Equal(GameState.Map, game.State);
+            var content = (RectTransform)At("MapCanvas/Scroll/Content").transform;
+            Assert.True(game.RunUntil(() => content.anchoredPosition.x == -300, 60));
 
             Program.Click(At("MapCanvas/Scroll/Content/Level1"));
             Assert.Equal(GameState.LevelLoading, game.State);
@@ -118,6 +120,18 @@ namespace Game.Tests.Menu
 
             Program.Click(At("MapCanvas/NextChapter"));
             Assert.Equal((GameState.Comics, 2, 2), (game.State, storage.GetCurrentChapter(), storage.GetCurrentComics()));
+        }
+
+        [Fact]
+        public void MenuButton_ReturnsToTheMenu_WhoseBackgroundFollowsTheProgress()
+        {
+            using GameHost game = MapScene.Start(1, g => Complete(g, 0, 20));
+
+            Program.Click(At("MapCanvas/Menu"));
+
+            Assert.Equal(GameState.Menu, game.State);
+            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("menu").isLoaded && At("MenuCanvas/MenuBackground") != null));
+            Assert.Equal("Desert", At("MenuCanvas/MenuBackground").GetComponent<UnityEngine.UI.Image>().sprite.name);
         }
     }
 }
