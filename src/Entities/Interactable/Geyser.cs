@@ -128,6 +128,7 @@ namespace Game.Entities.Interactable
             worker.GetGameObject().name = $"Cloud{_workers.Count}";
             _workers.Add(worker);
             (worker as WorkerFacade)?.SetSpeedMultiplier(_boosterMultiplier);
+            worker.BuildingRegister(this);
         }
 
         public void WorkerEnter(IWorker worker)

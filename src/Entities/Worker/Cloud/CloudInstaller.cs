@@ -35,8 +35,7 @@ namespace Game.Entities.Worker.Cloud
 		{
 			base.SetupTaskFactories();
 
-			// These bindings add to the base factories, so Create arguments must keep this order.
-			Container.BindFactory<Vector2, AITeleportToPositionTask, AITeleportToPositionTask.Factory>();
+			// The base installer already binds the teleport factory; the slide factory is added here.
 			Container.BindFactory<IAIFacade, Vector3, float, float, float, AIDragAndDropTask, AIDragAndDropTask.Factory>();
 		}
 
