@@ -1,4 +1,7 @@
 // The scene table: what each scene the game loads by name holds that the code needs (no scene files exist).
+using System.Linq;
+using Game.Managers.ComicsManager;
+using Game.UI.ComicsSwitcher;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -27,8 +30,26 @@ namespace Player
                     animation.MenuAnimator = menu.AddComponent<Animator>();
                     animation.MenuAnimator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("MainMenuAnimator");
                     Object.Instantiate(Resources.Load<GameObject>("MainMenuButtons"));
+                    Add(scene, "Scenes/MenuChapter");
                     break;
             }
+            // A chapter's map; a comic (no pictures: it goes straight on to what follows it in the game's comics settings).
+            if (scene.name.StartsWith("map_")) Add(scene, "Scenes/Map");
+            if (scene.name.StartsWith("comics_"))
+            {
+                var comics = Add(scene, "Scenes/Comics").GetComponent<ComicsSwitcher>();
+                comics.ComicsKey = scene.name;
+                comics.NextLevel = ProjectContext.Instance.Container.Resolve<ComicsManager>().GetComicsForChapter(int.Parse(scene.name.Substring(7)))?.LevelAfterPlay ?? -1;
+            }
+        }
+
+        /// <summary>A scene prefab of Assets/Resources/Scenes; its SceneBindings join the installers of the scene's context.</summary>
+        private static GameObject Add(Scene scene, string prefab)
+        {
+            GameObject instance = Object.Instantiate(Resources.Load<GameObject>(prefab));
+            SceneContext context = Object.FindObjectsOfType<SceneContext>().First(c => c.gameObject.scene == scene);
+            context.Installers = context.Installers.Concat(instance.GetComponents<MonoInstaller>());
+            return instance;
         }
 
         /// <summary>Hooks the table in and creates the project context from Assets/Resources/ProjectContext.json.</summary>

@@ -31,11 +31,11 @@ namespace Game.Tests.Menu
             using GameHost game = Menu(20, 1);
             MapScene.On(1);
 
-            Program.Click(At("MenuCanvas/Chapter"));
+            Program.Click(At(MenuScene.Chapter));
 
             Assert.Equal(GameState.Map, game.State);
             Assert.Equal(20, game.Resolve<ISaveManager>().GetActiveStorage().GetCurrentLevel());
-            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("map_1").isLoaded && At("MapCanvas/Play") != null));
+            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("map_1").isLoaded && At(MapScene.Play) != null));
         }
 
         [Fact]
@@ -43,16 +43,16 @@ namespace Game.Tests.Menu
         {
             using (GameHost game = Menu(20, 2))
             {
-                Button chapter = At("MenuCanvas/Chapter").GetComponent<Button>();
+                Button chapter = At(MenuScene.Chapter).GetComponent<Button>();
                 Assert.False(chapter.interactable);
                 chapter.onClick.Invoke();
                 Assert.Equal(GameState.Menu, game.State);
                 game.RunUntil(() => false, 10);
-                Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 0.6f), At("MenuCanvas/Chapter/Text").GetComponent<Text>().color);
+                Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 0.6f), At(MenuScene.Chapter + "/Text").GetComponent<Text>().color);
             }
             using (GameHost game = Menu(60, 4))
             {
-                Program.Click(At("MenuCanvas/Chapter"));
+                Program.Click(At(MenuScene.Chapter));
                 Assert.Equal(GameState.Map, game.State);
                 Assert.Equal(64, game.Resolve<ISaveManager>().GetActiveStorage().GetCurrentLevel());
             }
@@ -81,10 +81,10 @@ namespace Game.Tests.Menu
             Assert.True(game.RunUntil(() => forward.interactable, 60));
             Assert.True(At("MenuCanvas/Chapters/Chapter1").GetComponent<Animation>().IsPlaying("FloatChapter"));
             Assert.NotNull(At("MenuCanvas/Chapters/Backward"));
-            Assert.True(At("MenuCanvas/Chapter").GetComponent<Button>().interactable);
+            Assert.True(At(MenuScene.Chapter).GetComponent<Button>().interactable);
 
             Press("MenuCanvas/Chapters/Forward");
-            Assert.False(At("MenuCanvas/Chapter").GetComponent<Button>().interactable);
+            Assert.False(At(MenuScene.Chapter).GetComponent<Button>().interactable);
             Press("MenuCanvas/Chapters/Forward");
             Press("MenuCanvas/Chapters/Forward");
             Assert.Equal(4, storage.GetCurrentChapter());

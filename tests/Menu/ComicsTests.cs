@@ -1,3 +1,4 @@
+using System.Linq;
 using Game.Managers.ComicsManager;
 using Game.Managers.GameManager;
 using Game.Managers.SaveManager.Interfaces;
@@ -13,8 +14,8 @@ namespace Game.Tests.Menu
 {
     public class ComicsTests
     {
-        /// <summary>comics_{number}: two pictures, each a 4 s animation over 2 s of narration, with the skip and next buttons.</summary>
-        private static void On(int number, int nextLevel)
+        /// <summary>comics_{number}: the table's comic gets two pictures (its children, as they are injected first), each a 4 s animation over 2 s of narration.</summary>
+        private static void On(int number)
         {
             TestScene.On("comics_" + number, s =>
             {
@@ -23,31 +24,29 @@ namespace Game.Tests.Menu
                 {
                     var controller = TestScene.Set(new RuntimeAnimatorController(), "m_States",
                         new[] { new RuntimeAnimatorController.State { name = "Play", length = 4 } });
-                    Animator animator = s.Add<Animator>($"Comics/Picture{i}/Animation");
+                    Animator animator = s.Add<Animator>($"Comics(Clone)/Pictures/Picture{i}/Animation");
                     animator.runtimeAnimatorController = controller;
-                    AudioSource audio = s.Add<AudioSource>($"Comics/Narration{i}");
+                    AudioSource audio = s.Add<AudioSource>($"Comics(Clone)/Pictures/Narration{i}");
                     audio.clip = AudioClip.Create("Narration" + i, 2 * 8000, 1, 8000, false);
-                    pictures[i] = s.Add<Comics>($"Comics/Picture{i}", "_animator", animator, "_audio", audio, "_text", $"comics.{number}.{i}");
+                    pictures[i] = s.Add<Comics>($"Comics(Clone)/Pictures/Picture{i}", "_animator", animator, "_audio", audio, "_text", $"comics.{number}.{i}");
                 }
-                s.Add<ComicsSwitcher>("Comics", "_fade", s.Add<Image>("Comics/Fade"), "_text", s.Add<Text>("Comics/Text"),
-                    "_skip", s.Add<Button>("Comics/Skip"), "_next1", s.Add<Button>("Comics/Next"), "_next2", s.Add<Button>("Comics/Picture1/Next"),
-                    "Comics", pictures, "ComicsKey", "comics_" + number, "NextLevel", nextLevel);
+                s.gameObject.scene.GetRootGameObjects().Select(g => g.GetComponent<ComicsSwitcher>()).First(c => c != null).Comics = pictures;
             });
         }
 
         [Fact]
         public void FirstComic_PlaysPictureByPicture_ThenTheFirstLevelLoads()
         {
-            using GameHost game = MenuScene.Start(g => On(0, 0));
-            Program.Click(GameObject.Find("MenuCanvas/Chapter"));
+            using GameHost game = MenuScene.Start(g => On(0));
+            Program.Click(GameObject.Find(MenuScene.Chapter));
             Assert.Equal(GameState.Comics, game.State);
-            Assert.True(game.RunUntil(() => GameObject.Find("Comics/Picture0") != null));
-            Assert.Equal("comics.0.0", GameObject.Find("Comics/Text").GetComponent<Text>().text);
+            Assert.True(game.RunUntil(() => GameObject.Find("Comics(Clone)/Pictures/Picture0") != null));
+            Assert.Equal("comics.0.0", GameObject.Find("Comics(Clone)/Text").GetComponent<Text>().text);
 
-            Program.Click(GameObject.Find("Comics/Next"));
-            Assert.True(game.RunUntil(() => GameObject.Find("Comics/Picture1") != null, 10));
-            Assert.Null(GameObject.Find("Comics/Picture0"));
-            Assert.Equal("comics.0.1", GameObject.Find("Comics/Text").GetComponent<Text>().text);
+            Program.Click(GameObject.Find("Comics(Clone)/Next"));
+            Assert.True(game.RunUntil(() => GameObject.Find("Comics(Clone)/Pictures/Picture1") != null, 10));
+            Assert.Null(GameObject.Find("Comics(Clone)/Pictures/Picture0"));
+            Assert.Equal("comics.0.1", GameObject.Find("Comics(Clone)/Text").GetComponent<Text>().text);
 
             Assert.True(game.RunUntil(() => game.State == GameState.LevelLoading, 3 * 60));
             ISaveStorage storage = game.Resolve<ISaveManager>().GetActiveStorage();
@@ -60,15 +59,15 @@ namespace Game.Tests.Menu
         {
             using GameHost game = MapScene.Start(1, g =>
             {
-                On(1, 15);
+                On(1);
                 for (int level = 0; level < 15; level++) g.Resolve<Game.Managers.LevelCompletedManager.LevelCompletedManager>().LevelCompleted(level, 2, 100, "Player", 60);
                 g.Resolve<ISaveManager>().GetActiveStorage().Set("comics_1", true);
             });
             Program.Click(GameObject.Find("MapCanvas/Scroll/Content/Comics1/Button"));
             Assert.Equal(GameState.Comics, game.State);
-            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("comics_1").isLoaded && GameObject.Find("Comics/Skip") != null));
+            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("comics_1").isLoaded && GameObject.Find("Comics(Clone)/Skip") != null));
 
-            Program.Click(GameObject.Find("Comics/Skip"));
+            Program.Click(GameObject.Find("Comics(Clone)/Skip"));
 
             Assert.True(game.RunUntil(() => game.State == GameState.Map, 60));
             ISaveStorage storage = game.Resolve<ISaveManager>().GetActiveStorage();

@@ -1,4 +1,4 @@
-// The map scenes' objects for the tests (map_0, map_1...): the first stands of the chapter, the comic stand, the play, chapter, puzzle and menu buttons.
+// The map scenes' objects for the tests (map_0, map_1...), beside the table's play and menu buttons: the first stands of the chapter, the comic stand, the chapter and puzzle buttons.
 using Game.Managers.GameManager;
 using Game.UI.Buttons;
 using Game.UI.LevelButton;
@@ -10,6 +10,9 @@ namespace Game.Tests.Menu
 {
     public static class MapScene
     {
+        /// <summary>The play and menu buttons of the player's table (Assets/Resources/Scenes/Map).</summary>
+        public const string Play = "Map(Clone)/Play", Menu = "Map(Clone)/Menu";
+
         /// <summary>Builds map_{chapter} each time the game loads it, with stands for the first levels of the chapter.</summary>
         public static void On(int chapter, int stands = 4)
         {
@@ -35,15 +38,11 @@ namespace Game.Tests.Menu
                 "_hero", s.Add<Image>(comics + "/Hero"), "_image", s.Add<Image>(comics + "/Image"), "_lockImage", s.Add<Image>(comics + "/Lock"),
                 "_number", s.Add<Text>(comics + "/Number"), "Comics", chapter), interfaces: true);
 
-            s.Bind(s.Add<Button>("MapCanvas/Play"), "PlayButton");
-            s.Bind(s.Add<Text>("MapCanvas/Play/Text"), "LevelText");
-            s.Add<UIPlayButton>("MapCanvas/Play");
             s.Add<UILevelSwitch>("MapCanvas/LevelSwitch");
             Switch(s, "MapCanvas/NextChapter", UIChapterMapSwitchButton.eMode.Forward);
             Switch(s, "MapCanvas/PreviousChapter", UIChapterMapSwitchButton.eMode.Backward);
             s.Add<Button>("MapCanvas/Puzzle");
             s.Bind(s.Add<UIPuzzleButton>("MapCanvas/Puzzle"), interfaces: true);
-            s.Add<UIMenuButton>("MapCanvas/Menu", "_button", s.Add<Button>("MapCanvas/Menu"));
         }
 
         private static void Switch(TestScene s, string path, UIChapterMapSwitchButton.eMode mode)
@@ -61,8 +60,8 @@ namespace Game.Tests.Menu
             saves.GetActiveStorage().SetFirstEvent();
             saves.GetActiveStorage().SetCurrentChapter(chapter);
             saves.GetActiveStorage().SetCurrentComics(-1);
-            Player.Program.Click(GameObject.Find("MenuCanvas/Chapter"));
-            Xunit.Assert.True(game.RunUntil(() => GameObject.Find("MapCanvas/Play") != null));
+            Player.Program.Click(GameObject.Find(MenuScene.Chapter));
+            Xunit.Assert.True(game.RunUntil(() => GameObject.Find(MapScene.Play) != null));
             return game;
         }
     }

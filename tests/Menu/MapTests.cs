@@ -32,7 +32,7 @@ namespace Game.Tests.Menu
             Assert.True(SceneManager.GetSceneByName("map_0").isLoaded);
             ISaveStorage storage = game.Resolve<ISaveManager>().GetActiveStorage();
 
-            GameObject play = At("MapCanvas/Play");
+            GameObject play = At(MapScene.Play);
             Program.Click(play);
 
             Assert.Equal(GameState.LevelLoading, game.State);
@@ -110,12 +110,12 @@ namespace Game.Tests.Menu
             Assert.True(Shown("MapCanvas/NextChapter") && Shown("MapCanvas/PreviousChapter"));
 
             Program.Click(At("MapCanvas/PreviousChapter"));
-            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("map_0").isLoaded && Shown("MapCanvas/Play")));
+            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("map_0").isLoaded && Shown(MapScene.Play)));
             Assert.Equal((GameState.Map, 0, 0), (game.State, storage.GetCurrentChapter(), storage.GetCurrentLevel()));
             Assert.False(Shown("MapCanvas/PreviousChapter"));
 
             Program.Click(At("MapCanvas/NextChapter"));
-            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("map_1").isLoaded && Shown("MapCanvas/Play")));
+            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("map_1").isLoaded && Shown(MapScene.Play)));
             Assert.Equal((GameState.Map, 1, 15), (game.State, storage.GetCurrentChapter(), storage.GetCurrentLevel()));
 
             Program.Click(At("MapCanvas/NextChapter"));
@@ -127,7 +127,7 @@ namespace Game.Tests.Menu
         {
             using GameHost game = MapScene.Start(1, g => Complete(g, 0, 20));
 
-            Program.Click(At("MapCanvas/Menu"));
+            Program.Click(At(MapScene.Menu));
 
             Assert.Equal(GameState.Menu, game.State);
             Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("menu").isLoaded && At("MenuCanvas/MenuBackground") != null));

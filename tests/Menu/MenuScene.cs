@@ -22,6 +22,9 @@ namespace Game.Tests.Menu
 {
     public static class MenuScene
     {
+        /// <summary>The chapter button of the player's table (Assets/Resources/Scenes/MenuChapter).</summary>
+        public const string Chapter = "MenuChapter(Clone)/Chapter";
+
         /// <summary>A blank sprite standing in for missing art.</summary>
         public static Sprite Sprite(string name)
         {
@@ -78,9 +81,6 @@ namespace Game.Tests.Menu
             s.Bind((RectTransform)s.At("MenuCanvas/PreviousLevel/StarBack").transform, "PreviousStarBack");
             s.Bind(s.Add<UIPreviousLevelButton>("MenuCanvas/PreviousLevel"));
 
-            s.Bind(s.Add<Button>("MenuCanvas/Chapter"), "ChapterButton");
-            s.Bind(s.Add<Text>("MenuCanvas/Chapter/Text"), "ChapterText");
-            s.Bind(s.Add<UIChapterButton>("MenuCanvas/Chapter"), interfaces: true);
             Carousel(s);
 
             // The player's table gives the menu its Profile and Settings buttons; the scene binds the profile button's interfaces.

@@ -75,7 +75,7 @@ namespace Game.Tests.Menu
             Assert.Null(GameObject.Find("PuzzleCanvas/Previous"));
 
             Program.Click(GameObject.Find("PuzzleCanvas/Exit"));
-            Assert.True(game.RunUntil(() => GameObject.Find("MapCanvas/Play") != null));
+            Assert.True(game.RunUntil(() => GameObject.Find(MapScene.Play) != null));
             Assert.Equal(GameState.Map, game.State);
             Assert.False(SceneManager.GetSceneByName("puzzle_0").isLoaded);
         }
