@@ -29,7 +29,7 @@ namespace Player
                     animation._MenuCanvasGroup = menu.AddComponent<CanvasGroup>();
                     animation.MenuAnimator = menu.AddComponent<Animator>();
                     animation.MenuAnimator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("MainMenuAnimator");
-                    Object.Instantiate(Resources.Load<GameObject>("MainMenuButtons"));
+                    Add(scene, "MainMenuButtons");
                     Add(scene, "Scenes/MenuChapter");
                     break;
             }

@@ -83,8 +83,7 @@ namespace Game.Tests.Menu
 
             Carousel(s);
 
-            // The player's table gives the menu its Profile and Settings buttons; the scene binds the profile button's interfaces.
-            s.Bind(s.gameObject.scene.GetRootGameObjects().Select(g => g.GetComponentInChildren<UIProfileButton>()).First(b => b != null), interfaces: true);
+            // The player's table gives the menu its Chapter, Profile and Settings buttons.
             s.Add<Button>("MenuCanvas/Achievements");
             s.Add<UiAchievementsButton>("MenuCanvas/Achievements");
             s.Add<Button>("MenuCanvas/LeaderBoard");
