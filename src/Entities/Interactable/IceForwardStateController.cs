@@ -136,6 +136,7 @@ namespace Game.Entities.Interactable
         protected override void OnDestroy()
         {
             _signalBus.Unsubscribe<Managers.PathFinding.Signals.PathChangedSignal>(OnPathChanged);
+            base.OnDestroy();
         }
     }
 }

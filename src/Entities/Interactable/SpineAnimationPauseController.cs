@@ -15,6 +15,7 @@ namespace Game.Entities.Interactable
         private readonly Transform _transform;
         private SkeletonAnimation[] _spineAnimations;
         private float[] _spineAnimationTimeScales;
+        private bool _isPaused;
 
         public SpineAnimationPauseController(SignalBus signalBus, Transform transform)
         {
@@ -38,6 +39,10 @@ namespace Game.Entities.Interactable
 
         private void OnGamePauseChanged(GamePauseChangedSignal obj)
         {
+            // The pause manager repeats the signal on every set; only a change is acted on, so a
+            // second pause does not save the already stopped scales.
+            if (obj.Flag == _isPaused) return;
+            _isPaused = obj.Flag;
             if (_spineAnimations != null)
             {
                 for (var index = 0; index < _spineAnimations.Length; index++)

@@ -10,6 +10,7 @@ namespace Game.Entities.Interactable.Installers
         public override void InstallBindings()
         {
             base.InstallBindings();
+            Container.BindInterfacesAndSelfTo<Handlers.ScaryHandler>().AsSingle();
         }
 
         protected override void BindController()

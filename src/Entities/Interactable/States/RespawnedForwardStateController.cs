@@ -38,13 +38,12 @@ namespace Game.Entities.Interactable.States
         }
         
         /// <summary>
-        /// Clears the waypoint set during base initialization, so the unit starts with no waypoint
-        /// until GoToPoint or CompleteMoving sets one.
+        /// Keeps the waypoint that GoToPoint may already have set (a spawner moves the unit before
+        /// its context initializes it), so the unit detaches from it once cleared.
         /// </summary>
         public override void Initialize()
         {
             base.Initialize();
-            _wayPoint = null;
         }
 
         /// <summary>
