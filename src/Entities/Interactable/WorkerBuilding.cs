@@ -292,9 +292,6 @@ namespace Game.Entities.Interactable
             // Unlike Initialize, PreGameplay is not a state where the new worker is registered.
             worker.GetGameObject().transform.position = WorkerBuildingSettings?.WorkerStartPositions != null ? GetWorkerPosition(_workers.Count) : transform.position;
             CreatedWorker(worker);
-            // CreatedWorker has already added the worker once, so this adds it to the in-building
-            // list a second time.
-            WorkerEnter(worker);
         }
 
         public override bool IsInteractable()

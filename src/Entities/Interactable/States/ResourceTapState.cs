@@ -1,3 +1,4 @@
+using System.Linq;
 using DG.Tweening;
 using Game.Entities.Enums;
 using Game.Managers.AudioManager;
@@ -57,12 +58,8 @@ namespace Game.Entities.Interactable.States
 			// handling.
 			if (_stack != null)
 			{
-				foreach (var resourceStack in _stack)
-				{
-					// Scales the stored stacks in place, so a second finish multiplies the already
-					// scaled counts again.
-					resourceStack.ResourceCount *= multiplier;
-				}
+				// Scaled copies: the stacks may be the provider's own settings.
+				_stack = _stack.Select(x => x * multiplier).ToArray();
 
 				base.OnInteractionFinished(multiplier);
 				DropResources(_stack);

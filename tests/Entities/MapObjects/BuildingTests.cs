@@ -1,0 +1,102 @@
+using System.Linq;
+using Game.Entities.Enums;
+using Game.Entities.Interactable;
+using Game.Managers.ResourceManager;
+using Game.Managers.TaskManager;
+using Game.Managers.WorkerManager;
+using Game.Tests.Support;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Entities.MapObjects.MapObjectLevel;
+using static Game.Tests.Entities.Workers.WorkOrderTests;
+
+namespace Game.Tests.Entities.MapObjects
+{
+    /// <summary>Job 6, buildings: houses that give workers, and buildings that produce, store or trade resources.</summary>
+    public class BuildingTests
+    {
+        private static int Count(LevelHost level, EResourceType type) => level.Resolve<ResourceManager>().GetResourceCount(type);
+
+        [Fact]
+        public void AnUpgradedHouse_GivesAWorkerOutside_AFarmGrowsFoodOnceBuilt_AndAWorkshopMakesGoldWhileAWorkerIsInside()
+        {
+            using var level = Playing(Hub(("Level/Farm", "Farm", -3, -1), ("Level/Workshop", "Workshop", -3, -2.5f)));
+            level.Resolve<ResourceManager>().Push(Stack(EResourceType.Wood, 11));
+            var house = Object.FindObjectOfType<WorkerBuilding>();
+            var workers = level.Resolve<WorkerManager>();
+
+            Assert.True(Order(level, "WorkerHouse(Clone)"));
+            Assert.True(level.RunUntil(() => workers.GetAllWorkers().Length == 2, 60));
+            var second = workers.GetAllWorkers().Single(w => w.GetGameObject().name == "Worker1");
+            // The second start slot is outside: the new worker stands there, seen, and is not counted in the house.
+            Assert.Equal(EWorkerState.Free, second.GetWorkerState());
+            Assert.Contains(second.GetGameObject().GetComponentsInChildren<SpriteRenderer>(), r => r.enabled);
+            Assert.True(level.RunUntil(() => workers.GetAllWorkers()[0].GetWorkerState() == EWorkerState.InBuilding, 60 * 5));
+            Assert.Equal(1, house.WorkerInBuildingCount());
+
+            var food = Count(level, EResourceType.Food);
+            Assert.True(Order(level, "Farm"));
+            Assert.Equal((1, food + 3), (Find<ResourceBuilding>("Farm").GetCurrentStateIndex(), Count(level, EResourceType.Food)));
+            Assert.True(level.RunUntil(() => Count(level, EResourceType.Food) == food + 6, 121));
+            Assert.False(Find<ResourceBuilding>("Farm").IsInteractable());
+
+            Assert.True(Order(level, "Workshop"));
+            level.Tap(GameObject.Find("Workshop"));
+            Assert.True(level.RunUntil(() => level.Resolve<TaskManager>().GetTaskForTarget(Find<ProducingBuilding>("Workshop"))?.GetStatus() == ETaskStatus.WaitingCancel, 60 * 5));
+            var inside = workers.GetAllWorkers().Single(w => w.GetCurrentTask()?.GetTarget() == Find<ProducingBuilding>("Workshop"));
+            Assert.DoesNotContain(inside.GetGameObject().GetComponentsInChildren<SpriteRenderer>(), r => r.enabled);
+            Assert.True(level.RunUntil(() => Count(level, EResourceType.Gold) == 2, 60 * 5));
+            level.Tap(GameObject.Find("Workshop"));
+            Assert.True(level.RunUntil(() => inside.GetWorkerState() == EWorkerState.InBuilding, 60 * 5));
+            level.RunUntil(() => false, 60 * 3);
+            Assert.Equal(2, Count(level, EResourceType.Gold));
+        }
+
+        [Fact]
+        public void CratesAreEmptiedOneLoadAtATime_ATraderTradesItsCount_AndATreeDropsApplesToTap()
+        {
+            using var level = Playing(Hub(("Level/Crates", "Crates", -3, -1), ("Level/Trader", "Trader", -3, -2.5f), ("Level/AppleTree", "Tree", -1.5f, -2.5f)));
+            var crates = Find<StorageStateController>("Crates");
+            var shown = crates.transform.Find("Counter").GetComponentsInChildren<SpriteRenderer>().Where(r => r.name != "background");
+            Assert.Equal(3, shown.Count(r => r.enabled));
+
+            var wood = Count(level, EResourceType.Wood);
+            Assert.True(Order(level, "Crates"));
+            Assert.Equal((0, 2), (crates.GetCurrentStateIndex(), shown.Count(r => r.enabled)));
+            Assert.True(Order(level, "Crates"));
+            Assert.Equal(1, crates.GetCurrentStateIndex());
+            Assert.True(Order(level, "Crates"));
+            Assert.Equal((2, 0), (crates.GetCurrentStateIndex(), shown.Count(r => r.enabled)));
+            Assert.True(level.RunUntil(() => Count(level, EResourceType.Wood) == wood + 3, 60 * 3));
+            Assert.False(crates.IsInteractable());
+
+            level.Resolve<ResourceManager>().Push(Stack(EResourceType.Food, 10));
+            var trader = Find<TraderStateController>("Trader");
+            Assert.True(Order(level, "Trader"));
+            Assert.True(Order(level, "Trader"));
+            Assert.True(level.RunUntil(() => Count(level, EResourceType.Gold) == 2, 60 * 3));
+            Assert.Equal(0, trader.CountTrading);
+            Assert.Null(level.Resolve<Game.Managers.PathFinding.Interfaces.IPathGraph>().GetWayPoint(trader.gameObject));
+
+            // An apple falls beside the tree every 2 s of play while none lies there; a tap picks it up.
+            var food = Count(level, EResourceType.Food);
+            Assert.True(level.RunUntil(() => Object.FindObjectOfType<ResourceTap>() != null, 60 * 3));
+            var apple = Object.FindObjectOfType<ResourceTap>();
+            level.RunUntil(() => false, 30);
+            Assert.True(Vector2.Distance(new Vector2(-1.5f + 0.8f, -2.5f - 0.8f), apple.transform.position) < 0.01f);
+            level.Tap(apple.gameObject);
+            Assert.Equal(food + 2, Count(level, EResourceType.Food));
+            level.RunUntil(() => false, 1);
+            Assert.True(apple == null);
+            // A hammer on an apple doubles that apple only.
+            Assert.True(level.RunUntil(() => Object.FindObjectOfType<ResourceTap>() != null, 60 * 3));
+            Object.FindObjectOfType<ResourceTap>().ApplyHammerBonus(2);
+            Assert.Equal(food + 6, Count(level, EResourceType.Food));
+            level.RunUntil(() => false, 1);
+            Assert.True(level.RunUntil(() => Object.FindObjectOfType<ResourceTap>() != null, 60 * 3));
+            level.RunUntil(() => false, 30);
+            level.Tap(Object.FindObjectOfType<ResourceTap>().gameObject);
+            Assert.Equal(food + 8, Count(level, EResourceType.Food));
+        }
+    }
+}
