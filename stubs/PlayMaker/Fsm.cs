@@ -50,7 +50,8 @@ namespace HutongGames.PlayMaker
 
     /// <summary>
     /// A named state: its actions are entered in order, updated every frame until they finish,
-    /// and when all have finished the state sends FINISHED.
+    /// and when all have finished the state sends FINISHED (at the end of its enter or of an
+    /// update, so an action finished from a callback moves the FSM on at its next update).
     /// </summary>
     [Serializable]
     public class FsmState
@@ -60,7 +61,6 @@ namespace HutongGames.PlayMaker
         public FsmTransition[] transitions = new FsmTransition[0];
 
         [NonSerialized] private Fsm _fsm;
-        [NonSerialized] private bool _busy;
 
         public FsmState()
         {
@@ -134,29 +134,21 @@ namespace HutongGames.PlayMaker
 
         internal void OnEnter(int version)
         {
-            _busy = true;
-            try
+            foreach (var action in actions)
             {
-                foreach (var action in actions)
-                {
-                    if (action == null)
-                        continue;
-                    action.Finished = false;
-                    action.Entered = true;
-                }
-
-                foreach (var action in actions)
-                {
-                    if (action == null || !action.Enabled)
-                        continue;
-                    action.OnEnter();
-                    if (_fsm.Version != version)
-                        return;
-                }
+                if (action == null)
+                    continue;
+                action.Finished = false;
+                action.Entered = true;
             }
-            finally
+
+            foreach (var action in actions)
             {
-                _busy = false;
+                if (action == null || !action.Enabled)
+                    continue;
+                action.OnEnter();
+                if (_fsm.Version != version)
+                    return;
             }
 
             CheckFinished(version);
@@ -164,21 +156,13 @@ namespace HutongGames.PlayMaker
 
         internal void OnUpdate(int version)
         {
-            _busy = true;
-            try
+            foreach (var action in actions)
             {
-                foreach (var action in actions)
-                {
-                    if (action == null || !action.Enabled || action.Finished || !action.Entered)
-                        continue;
-                    action.OnUpdate();
-                    if (_fsm.Version != version)
-                        return;
-                }
-            }
-            finally
-            {
-                _busy = false;
+                if (action == null || !action.Enabled || action.Finished || !action.Entered)
+                    continue;
+                action.OnUpdate();
+                if (_fsm.Version != version)
+                    return;
             }
 
             CheckFinished(version);
@@ -194,13 +178,6 @@ namespace HutongGames.PlayMaker
                 if (action.Enabled)
                     action.OnExit();
             }
-        }
-
-        /// <summary>Called by an action's Finish outside of the enter/update loop (e.g. from a callback).</summary>
-        internal void ActionFinished()
-        {
-            if (!_busy && _fsm != null && _fsm.ActiveState == this)
-                CheckFinished(_fsm.Version);
         }
 
         private void CheckFinished(int version)

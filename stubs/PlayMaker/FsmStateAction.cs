@@ -61,7 +61,6 @@ namespace HutongGames.PlayMaker
             if (Finished)
                 return;
             Finished = true;
-            _state?.ActionFinished();
         }
     }
 }

@@ -4,6 +4,8 @@ using System.Linq;
 using Game.Entities.Interactable;
 using Game.Entities.Interactable.States;
 using Game.FSMCustom;
+using Game.Managers.TutorialRecordManager;
+using Game.Tests.Support;
 using Game.Managers.SaveManager.Interfaces;
 using HutongGames.PlayMaker;
 using UnityEngine;
@@ -27,19 +29,39 @@ namespace Game.Tests.Tutorial
             };
         }
 
-        /// <summary>A build step: the profile stands at level n when the level scene installs, as the map's level button leaves it.</summary>
-        public static Action<Transform> AtLevel(int n, Action<Transform> build)
+        /// <summary>A build step whose install step runs on the level scene's container just before the level's installers.</summary>
+        public static Action<Transform> BeforeInstall(Action<DiContainer> install, Action<Transform> build)
         {
             return wayPoints =>
             {
-                Action<DiContainer> install = SceneContext.ExtraBindingsInstallMethod;
+                Action<DiContainer> installers = SceneContext.ExtraBindingsInstallMethod;
                 SceneContext.ExtraBindingsInstallMethod = container =>
                 {
-                    container.Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(n);
-                    install?.Invoke(container);
+                    install(container);
+                    installers?.Invoke(container);
                 };
                 build(wayPoints);
             };
+        }
+
+        /// <summary>A build step: the profile stands at level n when the level scene installs, as the map's level button leaves it.</summary>
+        public static Action<Transform> AtLevel(int n, Action<Transform> build) => BeforeInstall(container => container.Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(n), build);
+
+        /// <summary>The tutorial recorder's installer asset, as the level scenes install it (its fields may be set before the level installs).</summary>
+        public static TutorialRecordManagerInstaller Recorder => Resources.Load<GameObject>("GameSceneContext").GetComponent<SceneContext>()
+            .ScriptableObjectInstallers.OfType<TutorialRecordManagerInstaller>().Single();
+
+        /// <summary>
+        /// The small level with its piles named NearPile and FarPile, the level's puzzle part over the path, the guide button
+        /// and the recorded-move arrows (scene objects of a level).
+        /// </summary>
+        public static void RecordedLevel(Transform wayPoints)
+        {
+            LevelHost.SmallLevel(wayPoints);
+            (Piles()[0].name, Piles()[1].name) = ("NearPile", "FarPile");
+            LevelHost.Place("Level/PuzzlePart", 2, 1);
+            LevelHost.Place("Level/GuideButton", 0, 4);
+            LevelHost.Place("Level/RecArrows", -2, 3);
         }
 
         /// <summary>The wood piles of the map, nearest to the worker house first.</summary>

@@ -9,6 +9,7 @@ using Game.Managers.WorkerManager;
 using Game.Managers.TaskManager;
 using Game.Tests.Entities.Input;
 using Game.Tests.Support;
+using Game.Tests.Utils;
 using Game.UI.Windows;
 using Game.UI.Windows.TutorialWindow;
 using Player;
@@ -24,9 +25,6 @@ namespace Game.Tests.Tutorial
     public class TutorialWindowTests
     {
         private static GameObject FirstPile() => TutorialKit.Piles()[0];
-
-        // The window's own flag: a step opened from the previous step's callback is left off the window manager's open list.
-        private static bool Showing(LevelHost level) => level.Resolve<WindowManager>().GetWindow<TutorialWindow>().IsShowing();
 
         [Fact]
         public void ATargetStep_PagesItsText_PointsAtThePile_AndClosesOnTheTapThatOrdersTheWork()
@@ -96,7 +94,8 @@ namespace Game.Tests.Tutorial
         [Fact]
         public void GoalWorkerAndTwoTargetSteps_PointAtAGoalObject_TheWorker_AndBothTargets_EachClosingOnItsOwnTrigger()
         {
-            using var level = new LevelHost("LevelSettings/GoalsSettings", TutorialKit.With(LevelHost.SmallLevel, fsm =>
+            // A mill on the map: the worker takes taps only where there is somewhere to drop it.
+            using var level = new LevelHost("LevelSettings/GoalsSettings", TutorialKit.With(DragDropTests.WithMill, fsm =>
             {
                 foreach (GameObject pile in TutorialKit.Piles()) pile.GetComponent<ForwardStateController>().GoalTag = "pile";
                 fsm.AddState("Wait").AddTransition("ON_GAME_STARTED", "Goal");
@@ -113,28 +112,62 @@ namespace Game.Tests.Tutorial
             Assert.True(level.Load());
             Assert.True(level.Play());
             Transform window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
-            Assert.True(Showing(level));
+            Assert.True(level.IsShown<TutorialWindow>());
             Assert.True(window.Find("Arrow/Arrow1").gameObject.activeSelf);
             Assert.Single(window.GetComponentsInChildren<TutorialStroke>());
 
             level.Tap(TutorialKit.Piles()[1]);
             Assert.Equal("Goal", TutorialKit.Step);
             level.Tap(FirstPile());
-            Assert.Equal((1, "Worker"), (highlights, TutorialKit.Step));
-            Assert.True(Showing(level));
+            Assert.True(level.RunUntil(() => TutorialKit.Step == "Worker", 5));
+            Assert.Equal(1, highlights);
+            Assert.True(level.IsShown<TutorialWindow>());
             Assert.True(window.Find("Arrow/Arrow5").gameObject.activeSelf);
             Assert.False(window.Find("Arrow2").gameObject.activeSelf);
             GameObject worker = level.Resolve<WorkerManager>().GetWorker(EWorkerType.Worker).GetGameObject();
 
-            level.Tap(worker);
-            Assert.Equal("Both", TutorialKit.Step);
+            ((TestInputManager) level.Resolve<IInputManager>()).Click(0f, worker.transform.position + Vector3.up * 0.4f);
+            Assert.True(level.RunUntil(() => TutorialKit.Step == "Both", 5));
             Assert.True(window.Find("Arrow/Arrow2").gameObject.activeSelf);
             Assert.True(window.Find("Arrow2/Arrow2").gameObject.activeSelf);
             level.RunUntil(() => false, 30);
             level.Tap(worker);
 
-            Assert.Equal("Done", TutorialKit.Step);
-            Assert.False(Showing(level));
+            Assert.True(level.RunUntil(() => TutorialKit.Step == "Done", 5));
+            Assert.False(level.IsShown<TutorialWindow>());
+        }
+
+        [Fact]
+        public void TheGuideSteps_OfANonReleaseBuild_PointAtTheGuideButton_ThenAtTheRecordedMoveArrowWithTheButtonLocked()
+        {
+            using var level = new LevelHost(build: TutorialKit.With(TutorialKit.RecordedLevel, fsm =>
+            {
+                fsm.AddState("Wait").AddTransition("ON_GAME_STARTED", "Check");
+                fsm.AddState("Check", new GuideCheckGameVersionFSMProvider()).AddTransition("GUIDE_TUTORIAL", "Guide").AddTransition("SKIP_GUIDE_TUTORIAL", "Skip");
+                fsm.AddState("Guide", new TutorialGuideFSMProvider {FSMMessage = "tutorial.worker"}).AddTransition("FINISHED", "Arrow");
+                fsm.AddState("Arrow", new TutorialGuideFSMProvider {FSMMessage = "tutorial.worker", ShowArrow = true, LockGuideButton = true}).AddTransition("FINISHED", "Done");
+                fsm.AddState("Skip");
+                fsm.AddState("Done");
+            }));
+            Assert.True(level.Load());
+            Assert.True(level.Play());
+            level.RunUntil(() => false, 2);
+            Transform window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
+            Button guide = Object.FindObjectOfType<LevelRecButton>().GetButton();
+            Assert.Equal("Guide", TutorialKit.Step);
+            Assert.True(level.IsShown<TutorialWindow>());
+            Assert.True(window.Find("Arrow/Arrow4").gameObject.activeSelf);
+
+            Program.Click(guide.gameObject);
+            level.RunUntil(() => false, 2);
+            Assert.Equal("Arrow", TutorialKit.Step);
+            Assert.True(level.IsShown<TutorialWindow>());
+            Assert.False(Object.FindObjectOfType<LevelRecButton>().GetButton().interactable);
+            level.Tap(Object.FindObjectOfType<RecArrowAnimation>().gameObject);
+
+            Assert.True(level.RunUntil(() => TutorialKit.Step == "Done", 5));
+            Assert.False(level.IsShown<TutorialWindow>());
+            Assert.True(Object.FindObjectOfType<LevelRecButton>().GetButton().interactable);
         }
     }
 }
