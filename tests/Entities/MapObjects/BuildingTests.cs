@@ -98,5 +98,30 @@ namespace Game.Tests.Entities.MapObjects
             level.Tap(Object.FindObjectOfType<ResourceTap>().gameObject);
             Assert.Equal(food + 8, Count(level, EResourceType.Food));
         }
+
+        [Fact]
+        public void ARaft_PushedByAWorker_MovesFromOneOfItsWayPointsToTheOther_AndBack()
+        {
+            Game.Managers.PathFinding.WayPoint near = null, far = null;
+            using var level = Playing(wayPoints =>
+            {
+                Hub()(wayPoints);
+                var hub = wayPoints.GetChild(1).GetComponent<Game.Managers.PathFinding.WayPoint>();
+                near = LevelHost.Point(wayPoints, -3, -1, hub);
+                far = LevelHost.Point(wayPoints, -3, -2.5f, hub);
+                var raft = LevelHost.Place("Level/Raft", -3, -1);
+                raft.name = "Raft";
+                raft.transform.Find("Across").position = far.transform.position;
+                near.ConnectedGameObjects = far.ConnectedGameObjects = new[] {raft};
+            });
+            var raft = Find<SwitchingBuilding>("Raft");
+            Assert.Equal((1, 0), (near.GetGameObjectsCount(), far.GetGameObjectsCount()));
+            Assert.True(Order(level, "Raft"));
+            Assert.Equal(1, raft.GetCurrentStateIndex());
+            Assert.Equal((0, 1), (near.GetGameObjectsCount(), far.GetGameObjectsCount()));
+            Assert.True(Order(level, "Raft"));
+            Assert.Equal(0, raft.GetCurrentStateIndex());
+            Assert.Equal((1, 0), (near.GetGameObjectsCount(), far.GetGameObjectsCount()));
+        }
     }
 }

@@ -30,7 +30,7 @@ namespace Game.Tests.Entities.MapObjects
 
         public static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 
-        /// <summary>Taps the object and runs until its order is removed (done or cancelled); false if no order came or it did not end in time.</summary>
+        /// <summary>Taps the object's current state and runs until its order is removed (done or cancelled); false if no order came or it did not end in time.</summary>
         public static bool Order(LevelHost level, string name, int maxFrames = 60 * 10)
         {
             var target = GameObject.Find(name).GetComponent<ITaskTarget>();
@@ -40,7 +40,7 @@ namespace Game.Tests.Entities.MapObjects
             bus.Subscribe(onRemoved);
             try
             {
-                level.Tap(GameObject.Find(name));
+                level.Tap((target as StateController)?.GetCurrentState().GetGameObject() ?? GameObject.Find(name));
                 return level.Resolve<TaskManager>().GetTaskForTarget(target) != null && level.RunUntil(() => removed, maxFrames);
             }
             finally
