@@ -43,7 +43,7 @@ namespace Game.Tests.Entities.MapObjects
             Assert.True(Order(level, "Workshop"));
             level.Tap(GameObject.Find("Workshop"));
             Assert.True(level.RunUntil(() => level.Resolve<TaskManager>().GetTaskForTarget(Find<ProducingBuilding>("Workshop"))?.GetStatus() == ETaskStatus.WaitingCancel, 60 * 5));
-            var inside = workers.GetAllWorkers().Single(w => w.GetCurrentTask()?.GetTarget() == Find<ProducingBuilding>("Workshop"));
+            var inside = workers.GetAllWorkers().Single(w => (Object) w.GetCurrentTask()?.GetTarget() == Find<ProducingBuilding>("Workshop"));
             Assert.DoesNotContain(inside.GetGameObject().GetComponentsInChildren<SpriteRenderer>(), r => r.enabled);
             Assert.True(level.RunUntil(() => Count(level, EResourceType.Gold) == 2, 60 * 5));
             level.Tap(GameObject.Find("Workshop"));
