@@ -149,7 +149,7 @@ namespace Game.Entities.GameItem
             
             // Stops the jump so a tap during it cannot run the collect flight a second time from
             // OnComplete.
-            _sequence.Kill(true);
+            _sequence.Kill();
             transform.localRotation = Quaternion.identity;
             _spawnTime = -1;
             // Flies to the spell bar in 0.5 seconds; the points are granted and the item despawned
