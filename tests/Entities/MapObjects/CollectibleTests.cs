@@ -11,7 +11,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.MapObjects
 {
-    /// <summary>Job 6, collectibles: stars that a finished job leaves on a level with spells, worth spell points.</summary>
+    /// <summary>Job 6, collectibles: stars that a finished job leaves on a level with spells, worth spell points, and hidden puzzle pieces.</summary>
     public class CollectibleTests
     {
         private static StarSpellPoints Star() => Object.FindObjectsOfType<StarSpellPoints>().SingleOrDefault(s => s.gameObject.activeInHierarchy);
@@ -37,6 +37,26 @@ namespace Game.Tests.Entities.MapObjects
             level.RunUntil(() => false, 60);
             Assert.Null(Star());
             Assert.Equal(new[] {2}, points);
+        }
+
+        [Fact]
+        public void AHiddenPuzzlePiece_ClickedWithTheMouse_IsCollectedForTheProfilesLevel_AndFades()
+        {
+            using var level = new Game.Tests.Entities.Input.MouseLevel(wayPoints =>
+            {
+                LevelHost.SmallLevel(wayPoints);
+                LevelHost.Place("Level/PuzzlePart", 2, 1).name = "Piece";
+            });
+            var puzzles = level.Game.Resolve<Game.Managers.PuzzleManager.PuzzleManager>();
+            var profile = level.Game.Resolve<Game.Managers.SaveManager.Interfaces.ISaveManager>().GetActiveStorageReference().DisplayName;
+            var piece = GameObject.Find("Piece");
+            Assert.False(puzzles.CheckPuzzleCollectedOnLevel(profile, 3));
+
+            level.Click(piece.transform.position);
+
+            Assert.True(puzzles.CheckPuzzleCollectedOnLevel(profile, 3));
+            Assert.False(piece.GetComponent<Collider2D>().enabled);
+            Assert.True(level.RunUntil(() => piece.GetComponent<SpriteRenderer>().color.a == 0, 70));
         }
     }
 }
