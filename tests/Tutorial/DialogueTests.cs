@@ -22,8 +22,7 @@ namespace Game.Tests.Tutorial
                 fsm.AddState("Talk", new OpenDialogue {DialogueId = "level_1_intro"}).AddTransition("FINISHED", "Done");
                 fsm.AddState("Done");
             }));
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            TutorialKit.Start(level);
             Assert.True(level.IsShown<DialogueWindow>());
             Assert.True(level.Resolve<GamePauseManager>().IsPaused());
             Assert.Equal("The storm took our wood. Help us!", Line(level));
@@ -48,8 +47,7 @@ namespace Game.Tests.Tutorial
                 fsm.AddState("Outro", new OpenDialogue {DialogueId = "level_1_outro"}).AddTransition("FINISHED", "Done");
                 fsm.AddState("Done");
             }));
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            TutorialKit.Start(level);
 
             level.Click<DialogueWindow>("Close");
             Assert.True(level.RunUntil(() => TutorialKit.Step == "Outro", 60));

@@ -39,8 +39,7 @@ namespace Game.Tests.Tutorial
                 fsm.AddState("Free", new TutorialModeToggle {Toggle = false, AllowBonuses = false, AllowCancel = false}).AddTransition("FINISHED", "Done");
                 fsm.AddState("Done");
             })));
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            TutorialKit.Start(level);
             level.RunUntil(() => false, 2);
             GameObject hammer = level.Resolve<UIBonusDisplay>().GetBonusSlot(BonusType.MultifunctionalHammer).gameObject;
             GameObject[] piles = TutorialKit.Piles();

@@ -36,8 +36,7 @@ namespace Game.Tests.Tutorial
                 TutorialKit.Recorder.IsRecording = true;
             })))
             {
-                Assert.True(level.Load());
-                Assert.True(level.Play());
+                TutorialKit.Start(level);
                 var wood = level.Resolve<ResourceManager>();
                 level.Tap(Pile("NearPile"));
                 Assert.True(level.RunUntil(() => wood.GetResourceCount(EResourceType.Wood) == 5, 60 * 10));
@@ -56,8 +55,7 @@ namespace Game.Tests.Tutorial
             {
                 var saves = level.Resolve<ISaveManager>();
                 level.Resolve<PuzzleManager>().CollectPuzzleOnLevel(1, saves.GetActiveStorageReference().DisplayName);
-                Assert.True(level.Load());
-                Assert.True(level.Play());
+                TutorialKit.Start(level);
                 Assert.Equal(0, Alpha(""));
 
                 Program.Click(GameObject.Find("GuideButton(Clone)/Off"));
@@ -84,8 +82,7 @@ namespace Game.Tests.Tutorial
                 fsm.AddState("Guide");
                 fsm.AddState("Skip");
             })));
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            TutorialKit.Start(level);
             level.RunUntil(() => false, 2);
 
             Assert.Equal("Skip", TutorialKit.Step);

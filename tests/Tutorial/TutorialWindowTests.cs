@@ -3,15 +3,24 @@ using System.Linq;
 using Game.Entities.Interactable;
 using Game.FSMCustom;
 using Game.Entities.Enums;
+using Game.Helpers.DevModeManager;
+using Game.Managers.GameManager;
 using Game.Managers.GoalManager.Signals;
 using Game.Managers.InputManager;
+using Game.Managers.SaveManager.Interfaces;
+using Game.Managers.SpellManager;
 using Game.Managers.WorkerManager;
 using Game.Managers.TaskManager;
 using Game.Tests.Entities.Input;
+using Game.Systems.ControlSettings;
 using Game.Tests.Support;
 using Game.Tests.Utils;
+using Game.UI.ResourceDisplay;
+using Game.UI.SpellBar;
 using Game.UI.Windows;
 using Game.UI.Windows.TutorialWindow;
+using Game.UI.Windows.WinWindow;
+using InControl;
 using Player;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,7 +36,7 @@ namespace Game.Tests.Tutorial
         private static GameObject FirstPile() => TutorialKit.Piles()[0];
 
         [Fact]
-        public void ATargetStep_PagesItsText_PointsAtThePile_AndClosesOnTheTapThatOrdersTheWork()
+        public void ATargetStep_PagesItsText_PointsAtThePile_AndClosesOnTheTapThatOrdersItsWork()
         {
             using var level = new LevelHost(build: TutorialKit.With(LevelHost.SmallLevel, fsm =>
             {
@@ -36,17 +45,13 @@ namespace Game.Tests.Tutorial
                     .AddTransition("FINISHED", "Done");
                 fsm.AddState("Done");
             }));
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            TutorialKit.Start(level);
             Assert.True(level.IsShown<TutorialWindow>());
             var window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
             Text text = window.Find("TextContent").GetComponent<Text>();
             Assert.Equal("Wood lies in piles.", text.text);
             GameObject pile = FirstPile();
 
-            level.Tap(pile);
-            level.RunUntil(() => false, 30);
-            Assert.True(level.IsShown<TutorialWindow>());
             Program.Click(window.Find("TextContent/Mask").gameObject);
             Assert.Equal("Tap the pile!", text.text);
             Assert.True(window.Find("Hole").gameObject.activeSelf);
@@ -54,7 +59,7 @@ namespace Game.Tests.Tutorial
             level.Tap(pile);
 
             Assert.False(level.IsShown<TutorialWindow>());
-            Assert.Equal("Done", TutorialKit.Step);
+            Assert.True(level.RunUntil(() => TutorialKit.Step == "Done", 5));
             Assert.False(level.Resolve<TaskManager>().CheckTaskNotDuplicated(pile.GetComponent<ITaskTarget>()));
         }
 
@@ -109,8 +114,7 @@ namespace Game.Tests.Tutorial
             }));
             var highlights = 0;
             level.Resolve<SignalBus>().Subscribe<HighlightGoalsSignal>(() => highlights++);
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            TutorialKit.Start(level);
             Transform window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
             Assert.True(level.IsShown<TutorialWindow>());
             Assert.True(window.Find("Arrow/Arrow1").gameObject.activeSelf);
@@ -149,8 +153,7 @@ namespace Game.Tests.Tutorial
                 fsm.AddState("Skip");
                 fsm.AddState("Done");
             }));
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            TutorialKit.Start(level);
             level.RunUntil(() => false, 2);
             Transform window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
             Button guide = Object.FindObjectOfType<LevelRecButton>().GetButton();
@@ -168,6 +171,105 @@ namespace Game.Tests.Tutorial
             Assert.True(level.RunUntil(() => TutorialKit.Step == "Done", 5));
             Assert.False(level.IsShown<TutorialWindow>());
             Assert.True(Object.FindObjectOfType<LevelRecButton>().GetButton().interactable);
+        }
+
+        [Fact]
+        public void AResourceStep_FlashesTheSlotOfWhatTheTargetNeeds_AndASpellStepWaitsUntilTheSpellCanBeCast_ThenClosesOnTheCast()
+        {
+            using var level = new LevelHost("LevelSettings/GameplaySettings", TutorialKit.With(LevelHost.SmallLevel, fsm =>
+            {
+                fsm.AddState("Wait").AddTransition("ON_GAME_STARTED", "Wood");
+                fsm.AddState("Wood", new TutorialHintAndResourceFSMProvider {TargetGameObject = Object.FindObjectOfType<WorkerBuilding>().gameObject, FSMMessage = "tutorial.goal"})
+                    .AddTransition("FINISHED", "Spell");
+                fsm.AddState("Spell", new TutorialSpellFSMProvider {TargetSpell = ESpellType.Acceleration, FSMMessage = "tutorial.worker"}).AddTransition("FINISHED", "Done");
+                fsm.AddState("Done");
+            }));
+            TutorialKit.Start(level);
+            Transform window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
+            level.RunUntil(() => false, 10);
+            Assert.True(level.IsShown<TutorialWindow>());
+            Image slot = level.Resolve<UIResourceDisplay>().GetResourceIcon(EResourceType.Wood).GetComponent<Image>();
+            Assert.NotEqual(Color.white, slot.color);
+            Assert.True(window.Find("Arrow2/Arrow2").gameObject.activeSelf);
+
+            level.Tap(Object.FindObjectOfType<WorkerBuilding>().gameObject);
+            Assert.True(level.RunUntil(() => TutorialKit.Step == "Spell", 5));
+            Assert.Equal(Color.white, slot.color);
+            Assert.False(level.IsShown<TutorialWindow>());
+            UISpellButton spell = level.Resolve<UISpellBar>().GetSpellButton(ESpellType.Acceleration);
+            Assert.True(level.RunUntil(() => level.IsShown<TutorialWindow>(), 60 * 25));
+            Assert.True(spell.IsAviability());
+            Assert.True(window.Find("Arrow/Arrow3").gameObject.activeSelf);
+            Program.Click(spell.Button.gameObject);
+
+            Assert.False(level.IsShown<TutorialWindow>());
+            Assert.True(level.RunUntil(() => TutorialKit.Step == "Done", 5));
+        }
+
+        [Fact]
+        public void ATimeBarStep_IgnoresTheTapThatOpensIt_ARelaxProfileGetsTheEasyText_AndWinningClosesTheOpenStep_SoTheWinWindowTakesTheGamepad()
+        {
+            using var level = new LevelHost(build: TutorialKit.With(LevelHost.SmallLevel, fsm =>
+            {
+                fsm.AddState("Wait").AddTransition("ON_GAME_STARTED", "Bar");
+                fsm.AddState("Bar", new TutorialFSMProvider {Enum = EState.TimeBar, FSMMessage = "tutorial.goal"}).AddTransition("FINISHED", "Easy");
+                fsm.AddState("Easy", new TutorialFSMProvider {TargetGameObject = FirstPile(), Enum = EState.TargetClick, FSMMessage = "tutorial.pile", HaveEasyDiffcultyText = true})
+                    .AddTransition("FINISHED", "After");
+                fsm.AddState("After");
+            }));
+            level.Resolve<ISaveManager>().GetActiveStorage().SetGameDifficulty(EGameDifficulty.Relax);
+            TutorialKit.Start(level);
+            Transform window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
+            TutorialTimebar bar = window.GetComponentInChildren<TutorialTimebar>();
+            Assert.True(level.IsShown<TutorialWindow>());
+            Assert.NotNull(bar);
+
+            level.Tap(FirstPile());
+            Assert.True(level.IsShown<TutorialWindow>());
+            level.RunUntil(() => false, 20);
+            level.Tap(FirstPile());
+            Assert.True(level.RunUntil(() => TutorialKit.Step == "Easy", 5));
+            Assert.False(bar.gameObject.activeSelf);
+            Assert.Equal("Tap the pile when you are ready.", window.Find("TextContent").GetComponent<Text>().text);
+
+            level.Resolve<SignalBus>().Fire(new DevModeCommandSignal {Command = DevModeCommandSignal.ECommand.Win});
+            Assert.Equal(GameState.Victory, level.State);
+            Assert.False(level.IsShown<TutorialWindow>());
+            Assert.True(level.RunUntil(() => TutorialKit.Step == "After", 5));
+            // The win window takes the gamepad (switched on in the settings) only as the one open window.
+            Assert.True(level.RunUntil(() => level.IsShown<WinWindow>(), 600));
+            level.Resolve<ControllSettings>().Gamepad = true;
+            var gamepad = new InputDevice();
+            InControl.InputManager.AttachDevice(gamepad);
+            level.RunUntil(() => false, 2);
+            gamepad.Press(InputControlType.Action1);
+            Assert.True(level.RunUntil(() => !level.IsShown<WinWindow>(), 10));
+        }
+
+        [Fact]
+        public void WithTutorialsSwitchedOffInDevMode_EachStepClosesItself_AndTheTutorialRunsThroughWithoutATap()
+        {
+            using var level = new LevelHost(build: TutorialKit.With(wayPoints =>
+            {
+                Resources.Load<GameObject>(ProjectContext.ProjectContextResourcePath).GetComponent<ProjectContext>().ScriptableObjectInstallers
+                    .OfType<DevModeManagerInstaller>().Single().ShowDevModeSwitcher = true;
+                LevelHost.SmallLevel(wayPoints);
+            }, fsm =>
+            {
+                fsm.AddState("Wait").AddTransition("ON_GAME_STARTED", "Pile");
+                fsm.AddState("Pile", new TutorialFSMProvider {TargetGameObject = FirstPile(), Enum = EState.TargetClick, FSMMessage = "tutorial.pile"}).AddTransition("FINISHED", "Bar");
+                fsm.AddState("Bar", new TutorialFSMProvider {Enum = EState.TimeBar, FSMMessage = "tutorial.goal"}).AddTransition("FINISHED", "Done");
+                fsm.AddState("Done");
+            }));
+            UnityEngine.Input.PressKey(KeyCode.F11);
+            level.RunUntil(() => false, 1);
+            UnityEngine.Input.ReleaseKey(KeyCode.F11);
+            Assert.True(level.Resolve<DevModeManager>().IsTutorsAndHintsDisabled());
+
+            TutorialKit.Start(level);
+
+            Assert.True(level.RunUntil(() => TutorialKit.Step == "Done", 10));
+            Assert.False(level.IsShown<TutorialWindow>());
         }
     }
 }

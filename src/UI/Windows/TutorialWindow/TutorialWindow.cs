@@ -722,7 +722,7 @@ namespace Game.UI.Windows.TutorialWindow
             {
                 if (IsShowing())
                 {
-                    Hide();
+                    _windowManager.Hide(this);
                 }
             }
         }
