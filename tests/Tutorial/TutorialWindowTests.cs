@@ -7,11 +7,14 @@ using Game.Helpers.DevModeManager;
 using Game.Managers.GameManager;
 using Game.Managers.GoalManager.Signals;
 using Game.Managers.InputManager;
+using Game.Managers.PathFinding;
+using Game.Managers.ResourceManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.SpellManager;
 using Game.Managers.WorkerManager;
 using Game.Managers.TaskManager;
 using Game.Tests.Entities.Input;
+using Game.Tests.Entities.MapObjects;
 using Game.Systems.ControlSettings;
 using Game.Tests.Support;
 using Game.Tests.Utils;
@@ -270,6 +273,70 @@ namespace Game.Tests.Tutorial
 
             Assert.True(level.RunUntil(() => TutorialKit.Step == "Done", 10));
             Assert.False(level.IsShown<TutorialWindow>());
+        }
+
+        [Fact]
+        public void ATapStep_WaitsForTheFirstAppleToFall_PointsAtIt_AndClosesOnTheTapThatPicksItUp()
+        {
+            using var level = new LevelHost(build: TutorialKit.With(MapObjectLevel.Hub(("Level/AppleTree", "Tree", -1.5f, -2.5f)), fsm =>
+            {
+                fsm.AddState("Wait").AddTransition("ON_GAME_STARTED", "Apple");
+                fsm.AddState("Apple", new TutorialTapFSMProvider {FSMMessage = "tutorial.apple"}).AddTransition("FINISHED", "Done");
+                fsm.AddState("Done");
+            }));
+            TutorialKit.Start(level);
+            var food = level.Resolve<ResourceManager>();
+            int before = food.GetResourceCount(EResourceType.Food);
+            Assert.Equal("Apple", TutorialKit.Step);
+            Assert.False(level.IsShown<TutorialWindow>());
+
+            Assert.True(level.RunUntil(() => level.IsShown<TutorialWindow>(), 60 * 5));
+            GameObject apple = Object.FindObjectOfType<ResourceTap>().gameObject;
+            Assert.Equal("An apple fell: tap it!", level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform.Find("TextContent").GetComponent<Text>().text);
+            level.Tap(apple);
+
+            Assert.True(level.RunUntil(() => TutorialKit.Step == "Done", 5));
+            Assert.False(level.IsShown<TutorialWindow>());
+            Assert.Equal(before + 2, food.GetResourceCount(EResourceType.Food));
+        }
+
+        [Fact]
+        public void ADragStep_PointsFromTheDroppableWorkerToItsMill_AndClosesOnceTheWorkerIsIn()
+        {
+            using var level = new MouseLevel(TutorialKit.With(wayPoints =>
+            {
+                LevelHost.SmallLevel(wayPoints);
+                // Left of the worker house's door: a mill for droppable workers, and below the way there their house.
+                WayPoint fork = LevelHost.Point(wayPoints, -1.5f, -1, wayPoints.GetChild(0).GetComponent<WayPoint>());
+                LevelHost.Point(wayPoints, -3, -1, fork);
+                LevelHost.Point(wayPoints, -1.5f, -3.5f, fork);
+                LevelHost.Place("Level/DroppableWorkerMill", -3, -1);
+                LevelHost.Place("Level/DroppableWorkerHouse", -1.5f, -2.5f);
+            }, fsm =>
+            {
+                fsm.AddState("Wait").AddTransition("ON_GAME_STARTED", "Drag");
+                fsm.AddState("Drag", new TutorialDragAndDropFSMProvider {DropTargetGameObject = Object.FindObjectOfType<DroppableStateController>().gameObject, FSMMessage = "tutorial.worker"})
+                    .AddTransition("FINISHED", "Done");
+                fsm.AddState("Done");
+            }));
+            var windows = level.Resolve<WindowManager>();
+            Transform window = windows.GetWindow<TutorialWindow>().transform;
+            var mill = Object.FindObjectOfType<DroppableStateController>();
+            Assert.True(windows.OpenedWindows.Contains(windows.GetWindow<TutorialWindow>()));
+            Assert.True(window.Find("Arrow/Arrow2").gameObject.activeSelf);
+            Assert.True(window.Find("Arrow2/Arrow2").gameObject.activeSelf);
+
+            // The step holds input back for half a second.
+            level.Frames(30);
+            Vector3 from = new Vector3(-1.5f, -3.2f, 0), to = new Vector3(-2.8f, -1, 0);
+            level.Point(from);
+            level.Press();
+            for (var i = 1; i <= 10; i++) level.Point(Vector3.Lerp(from, to, i / 10f));
+            level.Release();
+
+            Assert.True(level.RunUntil(() => mill.GetCurrentWorkerCount() == 1, 60 * 3));
+            Assert.True(level.RunUntil(() => TutorialKit.Step == "Done", 5));
+            Assert.False(windows.GetWindow<TutorialWindow>().IsShowing());
         }
     }
 }
