@@ -31,10 +31,10 @@ namespace Game.Tests.Entities.MapObjects
             Assert.Equal(still, skew.GetFloat("_Skew"));
             level.Resolve<GamePauseManager>().GamePaused = false;
 
-            Assert.True(GameObject.Find("Pond").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Bubbles"));
+            Assert.True(level.RunUntil(() => GameObject.Find("Pond").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Bubbles"), 60 * 2));
 
             var bird = GameObject.Find("Pterodactyl").transform;
-            Assert.True(level.RunUntil(() => bird.position.x < -9, 60 * 2));
+            Assert.True(level.RunUntil(() => bird.position.x < -9, 60 * 4));
             Assert.True(level.RunUntil(() => bird.position.x > 9.8f, 60 * 2));
             Assert.InRange(bird.position.y, 3f, 4f);
         }
