@@ -123,5 +123,22 @@ namespace Game.Tests.Entities.MapObjects
             Assert.Equal(0, raft.GetCurrentStateIndex());
             Assert.Equal((1, 0), (near.GetGameObjectsCount(), far.GetGameObjectsCount()));
         }
+
+        [Fact]
+        public void AKilnFiredByAWorker_BurnsForItsTime_AndIsReadyToFireAgain()
+        {
+            using var level = Playing(Hub(("Level/Kiln", "Kiln", -3, -1)));
+            var kiln = Find<SelectStateController>("Kiln");
+            var bars = 0;
+            level.Resolve<Zenject.SignalBus>().Subscribe<Game.UI.ProducingBar.Signals.ProducingStartSignal>(() => bars++);
+
+            Assert.True(Order(level, "Kiln"));
+            Assert.Equal((1, 1), (kiln.GetCurrentStateIndex(), bars));
+            Assert.False(kiln.IsInteractable());
+            Assert.True(level.RunUntil(() => kiln.GetCurrentStateIndex() == 0, 60 * 2 + 2));
+            Assert.True(kiln.IsInteractable());
+            Assert.True(Order(level, "Kiln"));
+            Assert.Equal(1, kiln.GetCurrentStateIndex());
+        }
     }
 }
