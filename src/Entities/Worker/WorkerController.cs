@@ -516,6 +516,8 @@ namespace Game.Entities.Worker
                 // The task is read before CancelTask clears it from the model, so the queued step
                 // can still cancel it at the task manager.
                 var task = _model.GetCurrentTask();
+                // The loot is only in hand on the walk home; CancelTask clears it.
+                var resources = _isReturningHome ? _isContainsResources : null;
                 CancelTask();
                 _aiController.PushTask(_aiFunctionTaskFactory.Create(facade =>
                 {
@@ -531,9 +533,7 @@ namespace Game.Entities.Worker
                     _signalBus.Fire(new WorkerBusySignal { Worker = _workerFacade });
                     _model.SetWorkerState(EWorkerState.Busy);
                 }));
-                // CancelTask has already set _isContainsResources to default, so this check sees
-                // that value and not the loot held before the scare.
-                if (_isContainsResources == null)
+                if (resources == null)
                 {
                     _aiController.PushTask(
                         _aiMoveToPositionTaskFactory.Create(
@@ -547,7 +547,7 @@ namespace Game.Entities.Worker
                     var home = _workerFacade.WorkerProviderBuilding.GetWorkerPosition(_workerFacade);
                     _aiController.PushTask(_aiFunctionTaskFactory.Create(x =>
                     {
-                        DropResources(home, _isContainsResources);
+                        DropResources(home, resources);
                         _isContainsResources = default;
                     }));
                 }

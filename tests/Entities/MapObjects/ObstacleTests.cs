@@ -151,5 +151,36 @@ namespace Game.Tests.Entities.MapObjects
             level.RunUntil(() => false, 1);
             Assert.Equal(1f - 100, weed2.transform.position.z);
         }
+
+        [Fact]
+        public void AWorkerScaredOnItsWayHome_StillBringsTheWoodItCarries()
+        {
+            // The pile lies down a long way from the hub (-1.5,-1): the worker comes back over the hub with the wood just as the wolf goes by.
+            using var level = Playing(wayPoints =>
+            {
+                Hub(("Level/Den", "Den", -3, 2))(wayPoints);
+                var hub = wayPoints.GetChild(1).GetComponent<WayPoint>();
+                LevelHost.Point(wayPoints, -3, -1, hub);
+                GameObject.Find("Den").GetComponentInChildren<Game.Entities.Interactable.States.EnemySpawnState>(true).ResourceDropSettings.EndDropPosition = new Vector3(0, -3, 0);
+                LevelHost.Point(wayPoints, -1.5f, -5.5f, LevelHost.Point(wayPoints, -1.5f, -4, hub));
+                LevelHost.Place("Level/WoodPile", -1.5f, -5.5f).name = "Pile";
+            });
+            var log = Record(level);
+            var worker = level.Resolve<Game.Managers.WorkerManager.WorkerManager>().GetAllWorkers().Single();
+            var resources = level.Resolve<Game.Managers.ResourceManager.ResourceManager>();
+            var wood = resources.GetResourceCount(Game.Entities.Enums.EResourceType.Wood);
+
+            level.Tap(GameObject.Find("Pile"));
+            Assert.True(level.RunUntil(() => log.Contains("Finished Pile"), 60 * 5));
+            var wolf = Object.FindObjectOfType<EnemyMovingController>();
+            var scared = false;
+            Assert.True(level.RunUntil(() =>
+            {
+                scared |= Vector2.Distance(wolf.transform.position, worker.GetGameObject().transform.position) <= 1.5f;
+                return worker.GetWorkerState() == Game.Entities.Enums.EWorkerState.InBuilding;
+            }, 60 * 5));
+            Assert.True(scared);
+            Assert.Equal(wood + 5, resources.GetResourceCount(Game.Entities.Enums.EResourceType.Wood));
+        }
     }
 }
