@@ -8,6 +8,7 @@ using Game.Managers.TutorialRecordManager;
 using Game.Tests.Support;
 using Game.Managers.GameManager;
 using Game.Managers.GameManager.Signals;
+using Game.Managers.PathFinding;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.SceneManager.Signals;
 using HutongGames.PlayMaker;
@@ -66,6 +67,15 @@ namespace Game.Tests.Tutorial
             LevelHost.Place("Level/PuzzlePart", 2, 1);
             LevelHost.Place("Level/GuideButton", 0, 4);
             LevelHost.Place("Level/RecArrows", -2, 3);
+        }
+
+        /// <summary>The small level and a way left of the worker house's door: a fork at (-1.5,-1), one end at (-3,-1) and one at (-1.5,y).</summary>
+        public static void LeftOfTheDoor(Transform wayPoints, float y)
+        {
+            LevelHost.SmallLevel(wayPoints);
+            WayPoint fork = LevelHost.Point(wayPoints, -1.5f, -1, wayPoints.GetChild(0).GetComponent<WayPoint>());
+            LevelHost.Point(wayPoints, -3, -1, fork);
+            LevelHost.Point(wayPoints, -1.5f, y, fork);
         }
 
         /// <summary>The wood piles of the map, nearest to the worker house first.</summary>

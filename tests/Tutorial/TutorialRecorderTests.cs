@@ -1,14 +1,18 @@
 using System.Collections.Generic;
 using System.Linq;
 using Game.Entities.Enums;
+using Game.Managers.LevelCompletedManager;
 using Game.Managers.PuzzleManager;
 using Game.Managers.ResourceManager;
+using Game.Managers.SpellManager;
+using Game.Managers.TaskManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.TutorialRecordManager;
 using Game.FSMCustom;
 using Game.Managers.VersionManager;
 using Game.Tests.Support;
 using Game.UI.RecArrows;
+using Game.UI.SpellBar;
 using Game.UI.Windows.WinWindow;
 using Player;
 using UnityEngine;
@@ -90,6 +94,57 @@ namespace Game.Tests.Tutorial
             Assert.Null(Object.FindObjectOfType<LevelRecButton>());
             var arrows = SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<TutorialRecArrowManager>(true)).Single();
             Assert.False(arrows.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void WhileRecording_ACancelledOrderIsDropped_ACastSpellIsAMove_AndARunBelowThreeStarsLeavesTheRecordAsItWas()
+        {
+            List<ObjectRec> moves;
+            using (var level = Recording())
+            {
+                level.Tap(Pile("NearPile"));
+                level.RunUntil(() => false, 30);
+                level.Tap(Pile("NearPile"));
+                Assert.Null(level.Resolve<TaskManager>().GetTaskForTarget(Pile("NearPile").GetComponent<ITaskTarget>()));
+                level.Tap(Pile("NearPile"));
+                UISpellButton spell = level.Resolve<UISpellBar>().GetSpellButton(ESpellType.Acceleration);
+                Assert.True(level.RunUntil(() => spell.IsAviability(), 60 * 25));
+                Program.Click(spell.Button.gameObject);
+                Assert.True(level.RunUntil(() => level.Resolve<ResourceManager>().GetResourceCount(EResourceType.Wood) == 5, 60 * 10));
+                level.Tap(Pile("FarPile"));
+                Assert.True(level.RunUntil(() => level.IsShown<WinWindow>(), 60 * 20));
+                moves = TutorialKit.Recorder.TutorialRecs.Single()._RecsList;
+                Assert.Equal(new[] {("NearPile", ERecordType.Task), ("PuzzlePart(Clone)", ERecordType.Puzzle), ("Acceleration", ERecordType.Bonus), ("FarPile", ERecordType.Task)},
+                    moves.Select(m => (m.Object, m.RecordType)));
+            }
+
+            using (var level = Recording(moves))
+            {
+                var stars = 0;
+                level.Resolve<SignalBus>().Subscribe<LevelCompletedSignal>(s => stars = s.Stars);
+                // Well past the gold time (what is left on the map at the end flies back into the clock): fewer stars.
+                level.RunUntil(() => false, 60 * 85);
+                level.Tap(Pile("NearPile"));
+                Assert.True(level.RunUntil(() => level.Resolve<ResourceManager>().GetResourceCount(EResourceType.Wood) == 5, 60 * 10));
+                level.Tap(Pile("FarPile"));
+                Assert.True(level.RunUntil(() => level.IsShown<WinWindow>(), 60 * 20));
+                Assert.Equal(2, stars);
+                Assert.Same(moves, TutorialKit.Recorder.TutorialRecs.Single()._RecsList);
+                Assert.Equal(4, moves.Count);
+            }
+        }
+
+        // Level 1 of the recorded level with recording on, started; the level's record holds the moves given.
+        private static LevelHost Recording(List<ObjectRec> moves = null)
+        {
+            var level = new LevelHost("LevelSettings/RecordSettings", TutorialKit.AtLevel(1, wayPoints =>
+            {
+                TutorialKit.RecordedLevel(wayPoints);
+                TutorialKit.Recorder.IsRecording = true;
+                if (moves != null) TutorialKit.Recorder.TutorialRecs.Single()._RecsList = moves;
+            }));
+            TutorialKit.Start(level);
+            return level;
         }
     }
 }

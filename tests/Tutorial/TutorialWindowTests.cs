@@ -7,7 +7,6 @@ using Game.Helpers.DevModeManager;
 using Game.Managers.GameManager;
 using Game.Managers.GoalManager.Signals;
 using Game.Managers.InputManager;
-using Game.Managers.PathFinding;
 using Game.Managers.ResourceManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.SpellManager;
@@ -305,11 +304,8 @@ namespace Game.Tests.Tutorial
         {
             using var level = new MouseLevel(TutorialKit.With(wayPoints =>
             {
-                LevelHost.SmallLevel(wayPoints);
-                // Left of the worker house's door: a mill for droppable workers, and below the way there their house.
-                WayPoint fork = LevelHost.Point(wayPoints, -1.5f, -1, wayPoints.GetChild(0).GetComponent<WayPoint>());
-                LevelHost.Point(wayPoints, -3, -1, fork);
-                LevelHost.Point(wayPoints, -1.5f, -3.5f, fork);
+                // A mill for droppable workers at one end of the way, their house above the other.
+                TutorialKit.LeftOfTheDoor(wayPoints, -3.5f);
                 LevelHost.Place("Level/DroppableWorkerMill", -3, -1);
                 LevelHost.Place("Level/DroppableWorkerHouse", -1.5f, -2.5f);
             }, fsm =>
