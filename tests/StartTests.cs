@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Game.Managers.GameManager;
 using Game.Managers.GameManager.Signals;
 using Game.Managers.SaveManager.Interfaces;
@@ -17,8 +16,7 @@ namespace Game.Tests
         public void FirstLaunch_RunsFromSplashToTheMenuAndAsksForAProfile()
         {
             using var game = new GameHost();
-            var changes = new List<GameStateChangedSignal>();
-            game.OnStateChanged(changes.Add);
+            var changes = game.Signals<GameStateChangedSignal>();
 
             Assert.True(game.RunUntil(() => game.State == GameState.Menu && game.IsShown<CreateProfileWindow>()));
 

@@ -6,6 +6,7 @@ using Game.Managers.BoosterManager;
 using Game.Managers.BoosterManager.Interfaces;
 using Game.Managers.BoosterManager.Signals;
 using Game.Managers.GameManager;
+using Game.Managers.GameManager.Signals;
 using Game.Managers.ResourceManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.WorkerManager;
@@ -38,8 +39,7 @@ namespace Game.Tests.Gameplay
             using var game = PackLevel.Load(20);
             var spent = new List<BoosterType>();
             game.Resolve<SignalBus>().Subscribe<BoosterSpentSignal>(s => spent.Add(s.BoosterType));
-            var states = new List<GameState>();
-            game.OnStateChanged(s => states.Add(s.NewGameState));
+            var states = game.Signals<GameStateChangedSignal>();
             var slots = Slots(game.Resolve<BriefingWindow>());
             Assert.Equal(new[] {BoosterType.Acceleration, BoosterType.StartPack}, slots.Select(s => s.GetBoosterType()));
             foreach (var slot in slots)
@@ -51,7 +51,7 @@ namespace Game.Tests.Gameplay
 
             PackLevel.Start(game);
 
-            Assert.Equal(new[] {GameState.BoosterApplying, GameState.Gameplay}, states);
+            Assert.Equal(new[] {GameState.BoosterApplying, GameState.Gameplay}, states.Select(s => s.NewGameState));
             Assert.Equal(new[] {BoosterType.Acceleration, BoosterType.StartPack}, spent);
             Assert.All(game.Resolve<BoosterManager>().GetBonuses(), b => Assert.Equal(0, b.Settings.CountBooster));
             Assert.All(slots, s => Assert.True(Shows(s, "Buy")));
@@ -119,14 +119,13 @@ namespace Game.Tests.Gameplay
             game.Resolve<SignalBus>().Fire(new BoosterAppliedSignal {BoosterType = BoosterType.UpgradeBuildings});
             var house = Object.FindObjectOfType<WorkerBuilding>();
             Assert.Equal("House", house.CurrentState.GetGameObject().name);
-            var states = new List<GameState>();
-            game.OnStateChanged(s => states.Add(s.NewGameState));
+            var states = game.Signals<GameStateChangedSignal>();
             var effect = new List<string>();
             LevelHost.LoadedLevel().Resolve<SignalBus>().Subscribe<FXUpgradeBuildingSignal>(s => effect.Add(s.Status + " " + s.Task.GetTarget().GetGameObject().name));
 
             PackLevel.Start(game);
 
-            Assert.Equal(new[] {GameState.BoosterApplying, GameState.Gameplay}, states);
+            Assert.Equal(new[] {GameState.BoosterApplying, GameState.Gameplay}, states.Select(s => s.NewGameState));
             // The icon's flight ends at the house (Running), which then bounces in dust (Finished).
             Assert.Equal(new[] {"Running WorkerHouse(Clone)", "Finished WorkerHouse(Clone)"}, effect);
             Assert.Equal("House2", house.CurrentState.GetGameObject().name);

@@ -24,7 +24,7 @@ namespace Game.Tests.Gameplay
             storage.SetCurrentLevel(n);
             game.Resolve<SignalBus>().Fire(new LevelSettingsUpdatedSignal {Level = n});
             storage.SetTypeLevel(ELevelType.Current);
-            LevelHost.ChangeState(game.Resolve<GameManager>(), GameState.LevelLoading);
+            game.ChangeState(GameState.LevelLoading);
             Assert.True(game.RunUntil(() => game.State == GameState.PreGameplay));
             return game;
         }

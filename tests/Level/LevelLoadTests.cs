@@ -20,10 +20,8 @@ namespace Game.Tests.Level
         [Fact]
         public void PlayFromTheMap_LoadsThePacksLevelScene_WithItsSettings_AndATapAfterTheBriefingStartsPlay()
         {
-            var log = new List<string>();
             using var game = new GameHost(() =>
             {
-                Application.logMessageReceived += (message, trace, type) => log.Add(message);
                 File.WriteAllText(Path.Combine(Application.persistentDataPath, "patch_level.json"), "{\"levels\": {\"3\": {\"level_time\": 150, \"level_gold_time\": 70}}}");
                 RemoteSettings.SetValue("level_3_silver_time", 25);
             });
@@ -35,7 +33,7 @@ namespace Game.Tests.Level
             storage.SetCurrentLevel(3);
             game.Resolve<SignalBus>().Fire(new LevelSettingsUpdatedSignal {Level = 3});
             storage.SetTypeLevel(ELevelType.Current);
-            LevelHost.ChangeState(game.Resolve<GameManager>(), GameState.LevelLoading);
+            game.ChangeState(GameState.LevelLoading);
 
             Assert.True(game.IsShown<LoadingLevelWindow>());
             Assert.True(game.RunUntil(() => game.State == GameState.PreGameplay));
@@ -55,7 +53,7 @@ namespace Game.Tests.Level
             Assert.True(game.RunUntil(() => game.State == GameState.Gameplay, 5));
             Input.ReleaseMouse(0);
             Assert.False(game.Resolve<GamePauseManager>().IsPaused());
-            Assert.Contains(log, line => line.Contains("level_start level_number=4"));
+            Assert.Contains(game.Log, line => line.Contains("level_start level_number=4"));
         }
 
         [Fact]

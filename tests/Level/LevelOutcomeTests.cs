@@ -34,7 +34,7 @@ namespace Game.Tests.Level
         private static int Playing(GameHost game)
         {
             Assert.True(game.RunUntil(() => game.State == GameState.PreGameplay));
-            LevelHost.ChangeState(game.Resolve<GameManager>(), GameState.Gameplay);
+            game.ChangeState(GameState.Gameplay);
             return LevelHost.LoadedLevel().Resolve<LevelSettingsManager>().GetCurrentLevel();
         }
 
@@ -58,7 +58,7 @@ namespace Game.Tests.Level
             using var game = AtTheMap(3);
             var coins = game.Resolve<CoinManager>();
             int before = coins.GetCount();
-            LevelHost.ChangeState(game.Resolve<GameManager>(), GameState.LevelLoading);
+            game.ChangeState(GameState.LevelLoading);
             Assert.Equal(3, Playing(game));
             LevelHost.LoadedLevel().Resolve<SignalBus>().Fire(new AllGoalsCompletedSignal());
             Assert.True(Showing<WinWindow>(game));
@@ -81,7 +81,7 @@ namespace Game.Tests.Level
         public void ALostLevel_IsReplayedFromTheFailWindow_OrLeftForTheMap()
         {
             using var game = AtTheMap(3);
-            LevelHost.ChangeState(game.Resolve<GameManager>(), GameState.LevelLoading);
+            game.ChangeState(GameState.LevelLoading);
             Playing(game);
             var bus = game.Resolve<SignalBus>();
             bus.Fire(new DevModeCommandSignal {Command = DevModeCommandSignal.ECommand.Lost});

@@ -89,9 +89,9 @@ namespace Game.Tests.Level
             foreach (var difficulty in new[] {EGameDifficulty.Relax, EGameDifficulty.Hard})
             {
                 storage.SetGameDifficulty(difficulty);
-                LevelHost.ChangeState(game.Resolve<GameManager>(), GameState.LevelLoading);
+                game.ChangeState(GameState.LevelLoading);
                 Assert.True(game.RunUntil(() => game.State == GameState.PreGameplay));
-                LevelHost.ChangeState(game.Resolve<GameManager>(), GameState.Gameplay);
+                game.ChangeState(GameState.Gameplay);
                 game.RunUntil(() => false, 60 * 10);
                 // Level 0 of the shipped pack lasts 180 s.
                 Assert.Equal(difficulty == EGameDifficulty.Relax ? 180 : 170, LevelHost.LoadedLevel().Resolve<TimeManager>().GetRestTime());

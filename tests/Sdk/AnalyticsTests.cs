@@ -6,6 +6,7 @@ using Game.Managers.BonusManager;
 using Game.Managers.BonusManager.Interfaces;
 using Game.Managers.CoinManager;
 using Game.Systems.AnalyticsSystem;
+using Game.Tests.Support;
 using UnityEngine.Analytics;
 using Xunit;
 
@@ -16,7 +17,7 @@ namespace Game.Tests.Sdk
         [Fact]
         public void LevelStart_ReachesEveryAnalyticsSystem_OnceTheSdksHaveStarted()
         {
-            using var game = MenuBoot.Start();
+            using var game = GameHost.ToMenu();
             Assert.Equal(AdjustEnvironment.Production, Adjust.StandInConfig.Environment);
             Assert.Equal(1, FB.StandInActivateAppCount);
 
@@ -31,7 +32,7 @@ namespace Game.Tests.Sdk
         [Fact]
         public void LevelResultsAndRatings_EachSystemSendsItsOwnShare()
         {
-            using var game = MenuBoot.Start();
+            using var game = GameHost.ToMenu();
             var analytics = game.Resolve<IGameAnalyticsGroup>();
 
             analytics.LevelWon(7, 2, 40, 55, 10);
@@ -62,7 +63,7 @@ namespace Game.Tests.Sdk
         [Fact]
         public void Screens_DeadlocksAndTutorialSteps_OnlyWhatTheSystemsKnowIsSent()
         {
-            using var game = MenuBoot.Start();
+            using var game = GameHost.ToMenu();
             var analytics = game.Resolve<IGameAnalyticsGroup>();
 
             analytics.ScreenVisit(EScreenType.PremiumMarket);
@@ -82,7 +83,7 @@ namespace Game.Tests.Sdk
         [Fact]
         public void CoinsAndHammers_UpdateTheUserProperties()
         {
-            using var game = MenuBoot.Start();
+            using var game = GameHost.ToMenu();
 
             game.Resolve<CoinManager>().Increase(25);
             game.Resolve<BonusManager>().IncreaseBonusCount(BonusType.MultifunctionalHammer, 2);

@@ -4,6 +4,7 @@ using Game.Managers.BoosterManager.Interfaces;
 using Game.Managers.CoinManager;
 using Game.Systems.AnalyticsSystem;
 using Game.Systems.CoinMarket;
+using Game.Tests.Support;
 using UnityEngine.Analytics;
 using Xunit;
 
@@ -15,7 +16,7 @@ namespace Game.Tests.Sdk
         [Fact]
         public void Hammer_BoughtForCoins_TakesItsPriceAndIsLogged()
         {
-            using var game = MenuBoot.Start();
+            using var game = GameHost.ToMenu();
 
             Assert.True(game.Resolve<CoinMarket>().PurchaseBonus(BonusType.MultifunctionalHammer));
 
@@ -27,7 +28,7 @@ namespace Game.Tests.Sdk
         [Fact]
         public void ExtraTime_CostsMoreEachTry_AndALifeCostsAFlatPrice()
         {
-            using var game = MenuBoot.Start();
+            using var game = GameHost.ToMenu();
             var market = game.Resolve<CoinMarket>();
             var coins = game.Resolve<CoinManager>();
             coins.Increase(1000);
@@ -47,7 +48,7 @@ namespace Game.Tests.Sdk
         [Fact]
         public void ShortOfCoins_NothingIsTakenOrLogged()
         {
-            using var game = MenuBoot.Start();
+            using var game = GameHost.ToMenu();
             var market = game.Resolve<CoinMarket>();
 
             Assert.True(market.PurchaseBooster(BoosterType.Acceleration));

@@ -1,5 +1,6 @@
 using System.Linq;
 using Game.Managers.SocialPlatformManager.Signals;
+using Game.Tests.Support;
 using Game.UI.AchievementDisplay;
 using Game.UI.Windows.AchievementDisplay;
 using Xunit;
@@ -13,7 +14,7 @@ namespace Game.Tests.Sdk
         [Fact]
         public void UnlockedAchievement_ReachesItsSlotInTheAchievementsWindow()
         {
-            using var game = MenuBoot.Start();
+            using var game = GameHost.ToMenu();
             var slot = game.Find<UiAchievementsWindow>("AchievementsWindow/Window/ScrollView/Viewport/AchievementSlots")
                 .GetComponentsInChildren<UIAchivementDisplaySlot>(true).Single(s => s.AchievementID == "level_1");
             Assert.Equal((0f, 1f), (slot.IconUnblocked.color.a, slot.IconBlocked.color.a));

@@ -15,7 +15,7 @@ namespace Game.Tests.Sdk
     {
         private static GameHost BootWithStore()
         {
-            var game = MenuBoot.Start();
+            var game = GameHost.ToMenu();
             Assert.True(game.Resolve<PremiumMarket>().IsInitialized());
             return game;
         }
@@ -27,18 +27,6 @@ namespace Game.Tests.Sdk
             var outcome = new string[1];
             market.PurchaseProduct(market.GetProduct(productId), () => outcome[0] = "paid", () => outcome[0] = "failed");
             return outcome;
-        }
-
-        /// <summary>Collects the game's log lines from now on, until disposed.</summary>
-        private sealed class LogLines : System.IDisposable
-        {
-            public readonly List<string> Lines = new List<string>();
-
-            public LogLines() => Application.logMessageReceived += Add;
-
-            private void Add(string message, string stackTrace, LogType type) => Lines.Add(message);
-
-            public void Dispose() => Application.logMessageReceived -= Add;
         }
 
         [Fact]
@@ -68,7 +56,7 @@ namespace Game.Tests.Sdk
         public void Purchases_TheStoreDoesNotPayFor_FailWithTheirReason()
         {
             using var game = BootWithStore();
-            using var log = new LogLines();
+            game.Log.Clear();
             var inApp = game.Resolve<InAppManager>();
             var reasons = new List<BuyRequestFailureReason>();
             inApp.RestorePurchases();
@@ -84,7 +72,7 @@ namespace Game.Tests.Sdk
             Assert.False(game.Resolve<ISaveManager>().GetCommonStorage().GetFullGameStatus());
             Assert.Empty(Amplitude.Instance.StandInRevenues);
             Assert.Equal(new[] {"full_game_discounted", "full_game"}, StandInStore.InitiatedPurchases);
-            Assert.Contains(log.Lines, l => l.StartsWith("RestorePurchases FAIL. Not supported on this platform"));
+            Assert.Contains(game.Log, l => l.StartsWith("RestorePurchases FAIL. Not supported on this platform"));
         }
 
         [Fact]
@@ -92,12 +80,12 @@ namespace Game.Tests.Sdk
         {
             using var game = new GameHost();
             StandInStore.InitializationFailure = InitializationFailureReason.PurchasingUnavailable;
-            using var log = new LogLines();
+            game.Log.Clear();
             var starts = new List<int>();
             for (var frame = 0; frame < 1300; frame++)
             {
                 EngineLoop.Frame();
-                if (log.Lines.Remove("[Store] Initialize with 2 product(s): full_game, full_game_discounted")) starts.Add(frame);
+                if (game.Log.Remove("[Store] Initialize with 2 product(s): full_game, full_game_discounted")) starts.Add(frame);
             }
 
             var market = game.Resolve<PremiumMarket>();

@@ -1,4 +1,4 @@
-// Boots the game with its server URL settings pointed at a server of its own on a free port (started and stopped at will) and keeps the game's log.
+// Boots the game with its server URL settings pointed at a server of its own on a free port (started and stopped at will).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -12,9 +12,7 @@ using Game.Tests.Menu;
 using Game.Tests.Support;
 using Game.UI.Buttons;
 using Player;
-using UnityEngine;
 using UnityEngine.SceneManagement;
-using Zenject;
 
 namespace Game.Tests.Services
 {
@@ -26,9 +24,6 @@ namespace Game.Tests.Services
 
         public GameHost Game { get; }
 
-        /// <summary>Every message the game logged, in order.</summary>
-        public List<string> Log { get; } = new List<string>();
-
         /// <summary>
         /// up: the server answers from the start, else the network is down until ServerUp(). configure runs after the
         /// URLs are set, before each boot. port: a fixed port (the promo feed names the asset's one) instead of a free one.
@@ -39,7 +34,6 @@ namespace Game.Tests.Services
             if (up) ServerUp();
             Game = new GameHost(() =>
             {
-                Application.logMessageReceived += OnLog;
                 PackServer.Installer<PackManagerInstaller>().UrlPackServer = $"http://127.0.0.1:{Port}/levelpacks/";
                 PackServer.Installer<PromoServiceManagerInstaller>().UrlPromo = $"http://127.0.0.1:{Port}/promo/promo2.xml";
                 configure?.Invoke();
@@ -50,22 +44,14 @@ namespace Game.Tests.Services
 
         public bool RunUntil(Func<bool> condition, int maxFrames = 3600) => Game.RunUntil(condition, maxFrames);
 
-        public bool Logged(string text) => Log.Exists(line => line.Contains(text));
+        /// <summary>Every message the game logged, in order.</summary>
+        public List<string> Log => Game.Log;
 
-        /// <summary>The signals of that type the game fires from now on (in the running container).</summary>
-        public List<T> Signals<T>()
-        {
-            var fired = new List<T>();
-            Resolve<SignalBus>().Subscribe<T>(fired.Add);
-            return fired;
-        }
+        public bool Logged(string text) => Game.Logged(text);
 
-        /// <summary>Runs frames until the game fires a signal of that type.</summary>
-        public bool RunUntilFired<T>()
-        {
-            List<T> fired = Signals<T>();
-            return RunUntil(() => fired.Count > 0);
-        }
+        public List<T> Signals<T>() => Game.Signals<T>();
+
+        public bool RunUntilFired<T>() => Game.RunUntilFired<T>();
 
         /// <summary>
         /// Past the first launch's profile window, with the menu scene's objects of the menu tests (the previous-level
@@ -95,8 +81,6 @@ namespace Game.Tests.Services
             Game.Dispose();
             ServerDown();
         }
-
-        private void OnLog(string message, string stackTrace, LogType type) => Log.Add(message);
 
         private static int FreePort()
         {

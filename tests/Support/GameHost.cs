@@ -1,14 +1,11 @@
 // Boots the game for a test as the player does: a reset engine, a fresh save folder, the repo's Assets/ and the player's scene table.
 using System;
+using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Runtime.CompilerServices;
 using Game.Managers.GameManager;
-using Game.Managers.GameManager.Signals;
 using Game.Managers.PackManager;
 using Game.Managers.PromoSeviceManager;
-using Game.UI.Windows;
-using Game.UI.Windows.Interfaces;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -19,7 +16,7 @@ using Zenject;
 
 namespace Game.Tests.Support
 {
-    public sealed class GameHost : IDisposable
+    public sealed class GameHost : Host
     {
         /// <summary>Points the asset loader at the repo's Assets/ before any test loads one.</summary>
         [ModuleInitializer]
@@ -30,11 +27,11 @@ namespace Game.Tests.Support
 
         private static string SourceDir([CallerFilePath] string file = "") => Path.GetDirectoryName(file);
 
-        /// <summary>The save folder (persistentDataPath), fresh for each host and deleted on Dispose.</summary>
-        public string DataPath { get; } = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-
         /// <summary>The project container of the running game.</summary>
         public DiContainer Container { get; private set; }
+
+        /// <summary>Every message the game logged since the first boot, in order (a test clears it to listen from a point on).</summary>
+        public List<string> Log { get; } = new List<string>();
 
         private readonly Action _configure;
 
@@ -48,35 +45,32 @@ namespace Game.Tests.Support
             Start();
         }
 
-        public T Resolve<T>() => Container.Resolve<T>();
+        /// <summary>A booted game run until it is in the menu (on a first launch, with the profile window open).</summary>
+        public static GameHost ToMenu(Action configure = null)
+        {
+            var game = new GameHost(configure);
+            Assert.True(game.RunUntil(() => game.State == GameState.Menu));
+            return game;
+        }
 
-        public GameState State => Resolve<GameManager>().GetCurrentState();
+        public override T Resolve<T>() => Container.Resolve<T>();
 
-        public bool IsShown<T>() where T : IWindow => Resolve<WindowManager>().OpenedWindows.OfType<T>().Any();
+        public bool Logged(string text) => Log.Exists(line => line.Contains(text));
 
-        /// <summary>A child of a registered window, by its path under the window (prefab names in Assets/Prefabs/Windows).</summary>
-        public GameObject Find<T>(string path) where T : MonoBehaviour, IWindow => Resolve<WindowManager>().GetWindow<T>().transform.Find(path).gameObject;
+        /// <summary>From the briefing, as the player starts a level: the loading window's and the briefing's buttons, then a mouse click; true once in Gameplay.</summary>
+        public bool Play()
+        {
+            bool playing = Play(() => Input.PressMouse(0));
+            Input.ReleaseMouse(0);
+            EngineLoop.Frame();
+            return playing;
+        }
 
-        public void Click<T>(string path) where T : MonoBehaviour, IWindow => Program.Click(Find<T>(path));
-
-        /// <summary>Runs frames until the condition holds; false if it did not within maxFrames (60 frames a game second).</summary>
-        public bool RunUntil(Func<bool> condition, int maxFrames = 3600) => EngineLoop.RunUntil(condition, maxFrames);
-
-        /// <summary>Calls back with each GameStateChangedSignal the game fires from now on.</summary>
-        public void OnStateChanged(Action<GameStateChangedSignal> listener) => Resolve<SignalBus>().Subscribe(listener);
-
-        /// <summary>Quits as the player does (OnApplicationQuit, then everything destroyed and disposed) and boots again on the same save folder.</summary>
+        /// <summary>Quits as the player does and boots again on the same save folder.</summary>
         public void Restart()
         {
             Stop();
             Start();
-        }
-
-        public void Dispose()
-        {
-            Stop();
-            Application.SetPersistentDataPath(null);
-            if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
         }
 
         private void Start()
@@ -86,14 +80,9 @@ namespace Game.Tests.Support
             // No server answers a test unless it serves one (tests/Services/ServiceHost): port 9 of this machine is closed.
             PackServer.Installer<PackManagerInstaller>().UrlPackServer = "http://127.0.0.1:9/levelpacks/";
             PackServer.Installer<PromoServiceManagerInstaller>().UrlPromo = "http://127.0.0.1:9/promo/promo2.xml";
+            Application.logMessageReceived += (message, trace, type) => Log.Add(message);
             _configure?.Invoke();
             Container = GameScenes.Boot().Container;
-        }
-
-        private static void Stop()
-        {
-            EngineLoop.Quit();
-            EngineLoop.Reset();
         }
     }
 }

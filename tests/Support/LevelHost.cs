@@ -1,15 +1,9 @@
 // Runs a level as the project's own test utilities (src/Tests/Utils) expect: an "InitTest" scene holds the level.
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Game.Managers.GameManager;
 using Game.Managers.InputManager;
 using Game.Tests.Utils;
-using Game.UI.Windows;
-using Game.UI.Windows.BriefingWindow;
-using Game.UI.Windows.Interfaces;
-using Game.UI.Windows.LoadingLevelWindow;
 using Player;
 using UnityEngine;
 using Zenject;
@@ -27,8 +21,7 @@ namespace Game.Tests.Support
     ///   new LevelHost(settings, build)  fresh save folder; build(wayPoints) makes the map before anything wakes:
     ///                                   WayPoint children go under wayPoints (the level's PathServiceInstaller)
     ///   Project, Scene, Resolve&lt;T&gt;()   the containers; Resolve asks the scene container (then the project)
-    ///   State, IsShown&lt;T&gt;(), Click&lt;T&gt;(path), RunUntil(cond, frames)   as in GameHost
-    ///   ChangeState([game,] state)      as the game's buttons and handlers do (GameManager.ChangeState is internal)
+    ///   State, IsShown&lt;T&gt;(), Click&lt;T&gt;(path), RunUntil(cond, frames), ChangeState(state), Signals&lt;T&gt;()   as in GameHost (Host)
     ///   Load(), Play()                  the play button's LevelLoading up to PreGameplay; the loading window's and
     ///                                   the briefing's buttons and a tap, up to Gameplay
     ///   Tap(target)                     a TestInputManager click on the object's place, and a frame
@@ -39,11 +32,9 @@ namespace Game.Tests.Support
     ///   Point(wayPoints, x, y, links)   a WayPoint linked both ways; Place(resource, x, y) a prefab from Resources
     ///   SmallLevel(wayPoints)           a worker house with one worker, two wood piles (5 wood each) on a path, an exit
     /// </summary>
-    public sealed class LevelHost : IDisposable
+    public sealed class LevelHost : Host
     {
         public const string SceneName = "InitTestLevel";
-
-        public string DataPath { get; } = Path.Combine(Path.GetTempPath(), "game-level-" + Guid.NewGuid().ToString("N"));
 
         public DiContainer Project { get; }
 
@@ -76,22 +67,7 @@ namespace Game.Tests.Support
             Scene = level.Container;
         }
 
-        public T Resolve<T>() => Scene.Resolve<T>();
-
-        public GameState State => Resolve<GameManager>().GetCurrentState();
-
-        public bool IsShown<T>() where T : IWindow => Resolve<WindowManager>().OpenedWindows.OfType<T>().Any();
-
-        public void Click<T>(string path) where T : MonoBehaviour, IWindow => Program.Click(Resolve<WindowManager>().GetWindow<T>().transform.Find(path).gameObject);
-
-        public bool RunUntil(Func<bool> condition, int maxFrames = 3600) => EngineLoop.RunUntil(condition, maxFrames);
-
-        public void ChangeState(GameState state) => ChangeState(Resolve<GameManager>(), state);
-
-        public static void ChangeState(GameManager game, GameState state)
-        {
-            typeof(GameManager).GetMethod("ChangeState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(game, new object[] {state});
-        }
+        public override T Resolve<T>() => Scene.Resolve<T>();
 
         public bool Load()
         {
@@ -99,14 +75,7 @@ namespace Game.Tests.Support
             return RunUntil(() => State == GameState.PreGameplay, 600);
         }
 
-        public bool Play()
-        {
-            Click<LoadingLevelWindow>("Continue");
-            Click<BriefingWindow>("Play");
-            RunUntil(() => !Resolve<WindowManager>().GetWindow<LoadingLevelWindow>().IsShowing(), 120);
-            ((TestInputManager) Resolve<IInputManager>()).Click(0.1f, new Vector3(-100, -100, 0));
-            return RunUntil(() => State == GameState.Gameplay, 60);
-        }
+        public bool Play() => Play(() => ((TestInputManager) Resolve<IInputManager>()).Click(0.1f, new Vector3(-100, -100, 0)));
 
         public void Tap(GameObject target)
         {
@@ -130,14 +99,6 @@ namespace Game.Tests.Support
             {
                 player.Dispose();
             }
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.Quit();
-            EngineLoop.Reset();
-            Application.SetPersistentDataPath(null);
-            if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
         }
 
         public static void OnLevelScene(Action<Transform> build)

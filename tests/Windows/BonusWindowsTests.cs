@@ -25,8 +25,7 @@ namespace Game.Tests.Windows
         {
             using var game = WindowKit.AtMenu();
             var windows = game.Windows();
-            var log = new List<string>();
-            Application.logMessageReceived += (message, trace, type) => log.Add(message);
+            game.Log.Clear();
 
             windows.Show<WallpaperBonusWindow>();
             game.Click<WallpaperBonusWindow>("Wallpaper2");
@@ -37,7 +36,7 @@ namespace Game.Tests.Windows
             game.Click<WallpaperConfirmWindow>("Yes");
 
             Assert.False(game.IsShown<WallpaperConfirmWindow>());
-            Assert.Contains(log, l => l.Contains("Wallpapers/2.jpg") || l.Contains("Exception"));
+            Assert.Contains(game.Log, l => l.Contains("Wallpapers/2.jpg") || l.Contains("Exception"));
             game.Click<WallpaperBonusWindow>("Exit");
             Assert.Empty(windows.OpenedWindows);
         }

@@ -43,8 +43,7 @@ namespace Game.Tests.Windows
             var windows = game.Windows();
             var unlocks = new List<FullGameUnlockSignal>();
             game.Resolve<SignalBus>().Subscribe<FullGameUnlockSignal>(unlocks.Add);
-            var log = new List<string>();
-            Application.logMessageReceived += (message, trace, type) => log.Add(message);
+            game.Log.Clear();
             Assert.True(game.RunUntil(() => game.Resolve<Game.Systems.PremiumMarket.PremiumMarket>().IsInitialized()));
 
             windows.Show<PremiumMarketWindow>();
@@ -57,7 +56,7 @@ namespace Game.Tests.Windows
             windows.Hide<ErrorWindow>();
 
             game.Click<PremiumMarketWindow>("Restore");
-            Assert.Contains(log, l => l.StartsWith("RestorePurchases"));
+            Assert.Contains(game.Log, l => l.StartsWith("RestorePurchases"));
 
             game.Click<PremiumMarketWindow>("Buy");
             StandInStore.CompletePurchaseForTest("full_game");

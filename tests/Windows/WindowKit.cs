@@ -1,6 +1,4 @@
-// Shared steps of the window tests: a booted game with a first profile made through the windows, the game state as the game's own code sets it.
-using System.Reflection;
-using Game.Managers.GameManager;
+// Shared steps of the window tests: a booted game with a first profile made through the windows.
 using Game.Tests.Support;
 using Game.UI.Windows;
 using Game.UI.Windows.DifficultySwitchWindow;
@@ -28,12 +26,6 @@ namespace Game.Tests.Windows
 
         /// <summary>The text of a Text child of a registered window.</summary>
         public static string Text<T>(this GameHost game, string path) where T : UnityEngine.MonoBehaviour, Game.UI.Windows.Interfaces.IWindow => game.Find<T>(path).GetComponent<Text>().text;
-
-        /// <summary>Changes the game state as the game's own code does (GameManager.ChangeState is internal).</summary>
-        public static void ChangeState(this GameHost game, GameState state)
-        {
-            typeof(GameManager).GetMethod("ChangeState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(game.Resolve<GameManager>(), new object[] {state});
-        }
 
         /// <summary>Runs the half second that window fades take.</summary>
         public static void Settle(this GameHost game) => game.RunUntil(() => false, 60);

@@ -31,7 +31,7 @@ namespace Game.Tests.Entities.Input
             storage.SetCurrentLevel(3);
             Game.Resolve<SignalBus>().Fire(new LevelSettingsUpdatedSignal {Level = 3});
             storage.SetTypeLevel(ELevelType.Current);
-            LevelHost.ChangeState(Game.Resolve<GameManager>(), GameState.LevelLoading);
+            Game.ChangeState(GameState.LevelLoading);
             Assert.True(Game.RunUntil(() => Game.State == GameState.PreGameplay));
             Level = LevelHost.LoadedLevel();
             Game.Click<LoadingLevelWindow>("Continue");
