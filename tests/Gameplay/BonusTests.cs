@@ -38,7 +38,8 @@ namespace Game.Tests.Gameplay
         public void TheUndoSlot_CancelsTheLastOrder_AndTheHammerSlot_SpendsAChargeOnTheTappedBuilding()
         {
             // Level 5: both bonuses are unlocked (the undo at 3, the hammer at 5).
-            using var game = PackLevel.Play(5);
+            using var level = new MouseLevel(LevelHost.SmallLevel, 5);
+            var game = level.Game;
             var scene = LevelHost.LoadedLevel();
             var resources = scene.Resolve<ResourceManager>();
             var house = Object.FindObjectOfType<WorkerBuilding>();
@@ -50,12 +51,12 @@ namespace Game.Tests.Gameplay
             foreach (var pile in piles)
             {
                 int wood = resources.GetResourceCount(EResourceType.Wood) + 5;
-                PackLevel.Tap(pile.gameObject);
+                level.Click(pile.transform.position);
                 Assert.True(game.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == wood, 60 * 10));
             }
 
             // An order for the next worker takes the 10 wood; the undo slot lights up and cancels it.
-            PackLevel.Tap(house.gameObject);
+            level.Click(house.transform.position);
             Assert.Equal(0, resources.GetResourceCount(EResourceType.Wood));
             Assert.True(Shows(undo, "IconOn"));
             game.RunUntil(() => false, 30);
@@ -71,7 +72,7 @@ namespace Game.Tests.Gameplay
             Assert.True(Shows(hammer, "IconActive"));
             var icon = scene.Resolve<UIGameCanvas>().transform.Find("FXHammer").GetComponentsInChildren<SpriteRenderer>().Single();
             Assert.Equal(house.transform.position, icon.transform.position);
-            PackLevel.Tap(house.gameObject);
+            level.Click(house.transform.position);
             Assert.True(game.RunUntil(() => applied.Count == 1, 60));
             Assert.Same(house, applied[0].Target);
             Assert.Equal(10, resources.GetResourceCount(EResourceType.Wood));
@@ -87,7 +88,8 @@ namespace Game.Tests.Gameplay
         [Fact]
         public void AnArmedHammer_IsPutAwayWithoutSpendingACharge_FromItsSlot_AndWhenTheLevelIsLost()
         {
-            using var game = PackLevel.Play(5);
+            using var level = new MouseLevel(LevelHost.SmallLevel, 5);
+            var game = level.Game;
             var hammer = Slot(BonusType.MultifunctionalHammer);
             var hammers = LevelHost.LoadedLevel().Resolve<UIGameCanvas>().transform.Find("FXHammer");
             var bonus = game.Resolve<BonusManager>().GetBonus(BonusType.MultifunctionalHammer);
@@ -112,7 +114,8 @@ namespace Game.Tests.Gameplay
         [Fact]
         public void ABoughtHammer_FliesToItsSlotInTheHud_AndIsCountedWhenItArrives()
         {
-            using var game = PackLevel.Play(5);
+            using var level = new MouseLevel(LevelHost.SmallLevel, 5);
+            var game = level.Game;
             var hammer = Slot(BonusType.MultifunctionalHammer);
             var bonus = game.Resolve<BonusManager>().GetBonus(BonusType.MultifunctionalHammer);
             game.Resolve<CoinManager>().Increase(100);

@@ -36,7 +36,8 @@ namespace Game.Tests.Gameplay
         public void BoostersChosenInTheBriefing_AreSpentAndApplied_WhenPlayStarts()
         {
             // Level 20: both boosters are unlocked (acceleration at 10, start pack at 20); one of each is owned.
-            using var game = PackLevel.Load(20);
+            using var level = new MouseLevel(LevelHost.SmallLevel, 20, play: false);
+            var game = level.Game;
             var spent = new List<BoosterType>();
             game.Resolve<SignalBus>().Subscribe<BoosterSpentSignal>(s => spent.Add(s.BoosterType));
             var states = game.Signals<GameStateChangedSignal>();
@@ -49,7 +50,7 @@ namespace Game.Tests.Gameplay
                 Assert.True(Shows(slot, "Arrow"));
             }
 
-            PackLevel.Start(game);
+            level.Play();
 
             Assert.Equal(new[] {GameState.BoosterApplying, GameState.Gameplay}, states.Select(s => s.NewGameState));
             Assert.Equal(new[] {BoosterType.Acceleration, BoosterType.StartPack}, spent);
@@ -60,7 +61,7 @@ namespace Game.Tests.Gameplay
             Assert.Equal(2.25f, scene.Resolve<WorkerManager>().GetAllWorkers().Single().GetInteractMultiplier());
             // Start pack: each wood pile gives 2 more.
             var resources = scene.Resolve<ResourceManager>();
-            PackLevel.Tap(Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).First().gameObject);
+            level.Click(Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).First().transform.position);
             Assert.True(game.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == 7, 60 * 10));
 
             EngineLoop.ApplicationPause(true);
@@ -71,7 +72,8 @@ namespace Game.Tests.Gameplay
         public void BoosterSlots_AreLockedBelowTheirLevel_ToggleTheirChoice_AndOfferTheShopWhenNoneAreLeft()
         {
             // Level 10: acceleration is unlocked, the start pack (20) is not.
-            using var game = PackLevel.Load(10);
+            using var level = new MouseLevel(LevelHost.SmallLevel, 10, play: false);
+            var game = level.Game;
             var spent = new List<BoosterType>();
             game.Resolve<SignalBus>().Subscribe<BoosterSpentSignal>(s => spent.Add(s.BoosterType));
             var slots = Slots(game.Resolve<BriefingWindow>());
@@ -83,7 +85,7 @@ namespace Game.Tests.Gameplay
             Program.Click(acceleration.gameObject);
             Assert.False(Shows(acceleration, "Arrow"));
 
-            PackLevel.Start(game);
+            level.Play();
             Assert.Empty(spent);
             Assert.Equal(1f, LevelHost.LoadedLevel().Resolve<WorkerManager>().GetAllWorkers().Single().GetInteractMultiplier());
 
@@ -96,7 +98,8 @@ namespace Game.Tests.Gameplay
         [Fact]
         public void ABoosterChosenInTheRestartWindow_IsSpentWhenTheReplayStarts()
         {
-            using var game = PackLevel.Play(20);
+            using var level = new MouseLevel(LevelHost.SmallLevel, 20);
+            var game = level.Game;
             Program.Click(LevelHost.LoadedLevel().Resolve<UIGamePauseButton>().GetComponentInChildren<Button>().gameObject);
             game.Click<PauseWindow>("Restart");
             Assert.True(game.IsShown<RestartWindow>());
@@ -106,7 +109,7 @@ namespace Game.Tests.Gameplay
             game.Click<RestartWindow>("Replay");
             Assert.True(game.RunUntil(() => game.State == GameState.PreGameplay));
 
-            PackLevel.Start(game);
+            level.Play();
             Assert.Equal((1, 0), (game.Resolve<BoosterManager>().GetBooster(BoosterType.Acceleration).Settings.CountBooster,
                 game.Resolve<BoosterManager>().GetBooster(BoosterType.StartPack).Settings.CountBooster));
         }
@@ -114,7 +117,8 @@ namespace Game.Tests.Gameplay
         [Fact]
         public void UpgradeBuildings_FliesABuildIconToEachBuilding_ThenUpgradesIt_BeforePlayStarts()
         {
-            using var game = PackLevel.Load(20);
+            using var level = new MouseLevel(LevelHost.SmallLevel, 20, play: false);
+            var game = level.Game;
             // What a booster of that kind fires when it is applied (the booster manager owns none).
             game.Resolve<SignalBus>().Fire(new BoosterAppliedSignal {BoosterType = BoosterType.UpgradeBuildings});
             var house = Object.FindObjectOfType<WorkerBuilding>();
@@ -123,7 +127,7 @@ namespace Game.Tests.Gameplay
             var effect = new List<string>();
             LevelHost.LoadedLevel().Resolve<SignalBus>().Subscribe<FXUpgradeBuildingSignal>(s => effect.Add(s.Status + " " + s.Task.GetTarget().GetGameObject().name));
 
-            PackLevel.Start(game);
+            level.Play();
 
             Assert.Equal(new[] {GameState.BoosterApplying, GameState.Gameplay}, states.Select(s => s.NewGameState));
             // The icon's flight ends at the house (Running), which then bounces in dust (Finished).

@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using System.IO;
 using Game.Managers.GameManager;
 using Game.Managers.LevelSettingsManager;
-using Game.Managers.LevelSettingsManager.Signals;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Tests.Support;
 using Game.UI.Windows.BriefingWindow;
@@ -10,7 +8,6 @@ using Game.UI.Windows.LoadingLevelWindow;
 using InControl;
 using UnityEngine;
 using Xunit;
-using Zenject;
 using SceneManager = UnityEngine.SceneManagement.SceneManager;
 
 namespace Game.Tests.Level
@@ -20,19 +17,15 @@ namespace Game.Tests.Level
         [Fact]
         public void PlayFromTheMap_LoadsThePacksLevelScene_WithItsSettings_AndATapAfterTheBriefingStartsPlay()
         {
-            using var game = new GameHost(() =>
+            using var game = GameHost.ToMenu(() =>
             {
                 File.WriteAllText(Path.Combine(Application.persistentDataPath, "patch_level.json"), "{\"levels\": {\"3\": {\"level_time\": 150, \"level_gold_time\": 70}}}");
                 RemoteSettings.SetValue("level_3_silver_time", 25);
             });
             LevelHost.OnLevelScene(LevelHost.SmallLevel);
-            Assert.True(game.RunUntil(() => game.State == GameState.Menu));
-            var storage = game.Resolve<ISaveManager>().GetActiveStorage();
-            storage.IncreaseFailLevelCount(3);
+            game.Resolve<ISaveManager>().GetActiveStorage().IncreaseFailLevelCount(3);
             // The map's level button and then the play button.
-            storage.SetCurrentLevel(3);
-            game.Resolve<SignalBus>().Fire(new LevelSettingsUpdatedSignal {Level = 3});
-            storage.SetTypeLevel(ELevelType.Current);
+            game.SelectLevel(3);
             game.ChangeState(GameState.LevelLoading);
 
             Assert.True(game.IsShown<LoadingLevelWindow>());

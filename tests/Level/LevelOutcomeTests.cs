@@ -4,7 +4,6 @@ using Game.Managers.GameManager;
 using Game.Managers.GoalManager.Signals;
 using Game.Managers.LevelCompletedManager;
 using Game.Managers.LevelSettingsManager;
-using Game.Managers.LevelSettingsManager.Signals;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Tests.Support;
 using Game.UI.Windows;
@@ -21,12 +20,9 @@ namespace Game.Tests.Level
     {
         private static GameHost AtTheMap(int level)
         {
-            var game = new GameHost();
-            Assert.True(game.RunUntil(() => game.State == GameState.Menu));
+            var game = GameHost.ToMenu();
             LevelHost.OnLevelScene(LevelHost.SmallLevel);
-            // The map's level button.
-            game.Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(level);
-            game.Resolve<SignalBus>().Fire(new LevelSettingsUpdatedSignal {Level = level});
+            game.SelectLevel(level);
             return game;
         }
 

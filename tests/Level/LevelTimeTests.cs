@@ -81,8 +81,7 @@ namespace Game.Tests.Level
         [Fact]
         public void TheDifficultyChosenInTheMenu_StopsTheClockOnRelax_AndKeepsTheLevelsTimeOnHard()
         {
-            using var game = new GameHost();
-            Assert.True(game.RunUntil(() => game.State == GameState.Menu));
+            using var game = GameHost.ToMenu();
             var storage = game.Resolve<ISaveManager>().GetActiveStorage();
             LevelHost.OnLevelScene(LevelHost.SmallLevel);
 

@@ -4,8 +4,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Game.Managers.GameManager;
+using Game.Managers.LevelSettingsManager;
+using Game.Managers.LevelSettingsManager.Signals;
 using Game.Managers.PackManager;
 using Game.Managers.PromoSeviceManager;
+using Game.Managers.SaveManager.Interfaces;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -56,6 +59,15 @@ namespace Game.Tests.Support
         public override T Resolve<T>() => Container.Resolve<T>();
 
         public bool Logged(string text) => Log.Exists(line => line.Contains(text));
+
+        /// <summary>What the map's level button does before the play button loads the level: n saved as the current level, its settings asked for.</summary>
+        public void SelectLevel(int n)
+        {
+            var storage = Resolve<ISaveManager>().GetActiveStorage();
+            storage.SetCurrentLevel(n);
+            Resolve<SignalBus>().Fire(new LevelSettingsUpdatedSignal {Level = n});
+            storage.SetTypeLevel(ELevelType.Current);
+        }
 
         /// <summary>From the briefing, as the player starts a level: the loading window's and the briefing's buttons, then a mouse click; true once in Gameplay.</summary>
         public bool Play()

@@ -7,7 +7,6 @@ using Game.Managers.BonusManager.Interfaces;
 using Game.Managers.ResourceManager;
 using Game.Managers.TaskManager;
 using Game.Managers.WorkerManager;
-using Game.Tests.Entities.Input;
 using Game.Tests.Support;
 using Game.UI.CooldownBar;
 using Game.UI.BonusDisplay;

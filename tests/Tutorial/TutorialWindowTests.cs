@@ -324,11 +324,7 @@ namespace Game.Tests.Tutorial
 
             // The step holds input back for half a second.
             level.Frames(30);
-            Vector3 from = new Vector3(-1.5f, -3.2f, 0), to = new Vector3(-2.8f, -1, 0);
-            level.Point(from);
-            level.Press();
-            for (var i = 1; i <= 10; i++) level.Point(Vector3.Lerp(from, to, i / 10f));
-            level.Release();
+            level.Drag(new Vector3(-1.5f, -3.2f, 0), new Vector3(-2.8f, -1, 0));
 
             Assert.True(level.RunUntil(() => mill.GetCurrentWorkerCount() == 1, 60 * 3));
             Assert.True(level.RunUntil(() => TutorialKit.Step == "Done", 5));

@@ -27,18 +27,6 @@ namespace Game.Tests.Entities.Input
             LevelHost.Point(wayPoints, -3, -1, LevelHost.Point(wayPoints, -1.5f, -1, wayPoints.GetChild(0).GetComponent<WayPoint>()));
         }
 
-        private static void Drag(MouseLevel level, Vector3 from, Vector3 to, System.Action<int> during = null)
-        {
-            level.Point(from);
-            level.Press();
-            for (var i = 0; i <= 10; i++)
-            {
-                level.Point(Vector3.Lerp(from, to, i / 10f));
-                during?.Invoke(i);
-            }
-            level.Release();
-        }
-
         [Fact]
         public void AnIdleWorkerDroppedOnAMill_IsLiftedWhileDragged_WalksIn_AndTheMillMakesFoodWhileItIsInside()
         {
@@ -54,7 +42,7 @@ namespace Game.Tests.Entities.Input
             var layers = new List<EVirtualLayer>();
             var food = level.Resolve<ResourceManager>().GetResourceCount(EResourceType.Food);
 
-            Drag(level, new Vector3(0, -0.7f, 0), new Vector3(-2.8f, -1, 0), i => layers.Add(view.Layer));
+            level.Drag(new Vector3(0, -0.7f, 0), new Vector3(-2.8f, -1, 0), i => layers.Add(view.Layer));
 
             Assert.Equal(new[] {"dragged", "dropped", "order Mill(Clone)"}, log);
             Assert.All(layers, l => Assert.Equal(EVirtualLayer.Layer10, l));
@@ -74,7 +62,7 @@ namespace Game.Tests.Entities.Input
             level.Resolve<SignalBus>().Subscribe<TaskCreationFailedPathBlockedSignal>(s => blocked.Add(s.TaskTarget.GetGameObject().name));
             var start = worker.GetGameObject().transform.position;
 
-            Drag(level, new Vector3(0, -0.7f, 0), new Vector3(3, -4, 0));
+            level.Drag(new Vector3(0, -0.7f, 0), new Vector3(3, -4, 0));
             Assert.NotEqual(start, worker.GetGameObject().transform.position);
             Assert.True(level.RunUntil(() => worker.GetGameObject().transform.position == start, 30));
             level.Frames(1);
@@ -83,7 +71,7 @@ namespace Game.Tests.Entities.Input
             var boulder = new GameObject("Boulder");
             level.Resolve<Game.Managers.PathFinding.Interfaces.IPathGraph>().ToggleGameObjectAttachment(
                 Object.FindObjectsOfType<WayPoint>().Single(p => p.transform.position.x == -1.5f), boulder, true);
-            Drag(level, new Vector3(0, -0.7f, 0), new Vector3(-2.8f, -1, 0));
+            level.Drag(new Vector3(0, -0.7f, 0), new Vector3(-2.8f, -1, 0));
             Assert.Equal(new[] {"Mill(Clone)"}, blocked);
             Assert.True(level.RunUntil(() => worker.GetGameObject().transform.position == start, 30));
             Assert.Empty(level.Resolve<Game.Managers.TaskManager.TaskManager>().GetCurrentTasks());
@@ -97,7 +85,7 @@ namespace Game.Tests.Entities.Input
             var dragged = 0;
             level.Resolve<SignalBus>().Subscribe<WorkerDragedSignal>(() => dragged++);
 
-            Drag(level, new Vector3(0, -0.7f, 0), new Vector3(-2, -1, 0));
+            level.Drag(new Vector3(0, -0.7f, 0), new Vector3(-2, -1, 0));
 
             Assert.False(worker.GetGameObject().GetComponent<Collider2D>().enabled);
             Assert.Equal(0, dragged);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Game.Entities.Interactable;
 using Game.Managers.InputManager;
 using Game.Managers.TaskManager.Signals;
 using Game.Tests.Support;
@@ -17,12 +16,7 @@ namespace Game.Tests.Entities.Input
         [Fact]
         public void TheStick_MovesTheSelectionToTheNearestUsableObjectThatWay_AndTheButtonGivesItAnOrder()
         {
-            using var level = new MouseLevel(wayPoints =>
-            {
-                LevelHost.SmallLevel(wayPoints);
-                foreach (var pile in Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).Select((p, i) => (p, i))) pile.p.name = "Pile" + pile.i;
-                Object.FindObjectOfType<WorkerBuilding>().name = "House";
-            });
+            using var level = new MouseLevel(MouseInputTests.Named);
             var bus = level.Resolve<SignalBus>();
             var selected = new List<string>();
             var orders = new List<string>();

@@ -36,7 +36,8 @@ namespace Game.Tests.Entities.Input
             return log;
         }
 
-        private static void Named(Transform wayPoints)
+        /// <summary>The small level with its piles named Pile0 and Pile1 from the house out, and the house named House.</summary>
+        internal static void Named(Transform wayPoints)
         {
             LevelHost.SmallLevel(wayPoints);
             foreach (var pile in Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).Select((p, i) => (p, i))) pile.p.name = "Pile" + pile.i;

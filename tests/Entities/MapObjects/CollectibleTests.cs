@@ -42,7 +42,7 @@ namespace Game.Tests.Entities.MapObjects
         [Fact]
         public void AHiddenPuzzlePiece_ClickedWithTheMouse_IsCollectedForTheProfilesLevel_AndFades()
         {
-            using var level = new Game.Tests.Entities.Input.MouseLevel(wayPoints =>
+            using var level = new MouseLevel(wayPoints =>
             {
                 LevelHost.SmallLevel(wayPoints);
                 LevelHost.Place("Level/PuzzlePart", 2, 1).name = "Piece";

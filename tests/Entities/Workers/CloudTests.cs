@@ -5,7 +5,6 @@ using Game.Entities.Interactable;
 using Game.Managers.PathFinding;
 using Game.Managers.TaskManager.Signals;
 using Game.Managers.WorkerManager;
-using Game.Tests.Entities.Input;
 using Game.Tests.Support;
 using UnityEngine;
 using Xunit;
