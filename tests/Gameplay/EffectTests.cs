@@ -16,14 +16,6 @@ namespace Game.Tests.Gameplay
 {
     public class EffectTests
     {
-        private static LevelHost Playing(string settings)
-        {
-            var level = new LevelHost(settings, LevelHost.SmallLevel);
-            Assert.True(level.Load());
-            Assert.True(level.Play());
-            return level;
-        }
-
         private static ForwardStateController[] Piles() => Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).ToArray();
 
         private static string[] Floating(Transform canvas) => canvas.Find("FXFloatingResources").GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
@@ -32,7 +24,7 @@ namespace Game.Tests.Gameplay
         public void GatheredWood_FliesToItsCounter_WithAFloatingPlusFive_AndAnOrdersCostFloatsUpAsMinusTen()
         {
             // GameplaySettings: 12 wood on start.
-            using var level = Playing("LevelSettings/GameplaySettings");
+            using var level = LevelHost.Playing("LevelSettings/GameplaySettings", LevelHost.SmallLevel);
             var canvas = level.Resolve<UIGameCanvas>().transform;
             var resources = level.Resolve<ResourceManager>();
             var counter = level.Resolve<UIResourceDisplay>().GetResourceIconPosition(EResourceType.Wood);
@@ -55,7 +47,7 @@ namespace Game.Tests.Gameplay
         public void AnOrderThatCannotStart_GetsAFailedMarkerForASecond_AndABlockedOneAnArrowOverTheBlockerAndATrailAlongTheWay()
         {
             // The first pile stands on the way to the second one.
-            using var level = Playing("LevelSettings/Level1Settings");
+            using var level = LevelHost.Playing(build: LevelHost.SmallLevel);
             var canvas = level.Resolve<UIGameCanvas>().transform;
             var piles = Piles();
             FXTaskMarkerFailed[] Failed() => Object.FindObjectsOfType<FXTaskMarkerFailed>();

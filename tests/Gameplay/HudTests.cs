@@ -7,6 +7,7 @@ using Game.Managers.GoalManager.Signals;
 using Game.Managers.InputManager;
 using Game.Managers.ResourceManager;
 using Game.Managers.TimeManager;
+using Game.Tests.Level;
 using Game.Tests.Support;
 using Game.UI.CooldownBar.Signals;
 using Game.UI.DroppableBar.Signals;
@@ -31,17 +32,7 @@ namespace Game.Tests.Gameplay
     public class HudTests
     {
         // GoalsSettings: 120 s (138 on the default difficulty), gold lost at 60 s of play; goals: clear 2 piles, ring 2 bells, 10 wood.
-        private static LevelHost Playing()
-        {
-            var level = new LevelHost("LevelSettings/GoalsSettings", wayPoints =>
-            {
-                LevelHost.SmallLevel(wayPoints);
-                foreach (var pile in Object.FindObjectsOfType<ForwardStateController>()) pile.GoalTag = "pile";
-            });
-            Assert.True(level.Load());
-            Assert.True(level.Play());
-            return level;
-        }
+        private static LevelHost Playing() => LevelHost.Playing("LevelSettings/GoalsSettings", GoalTests.TaggedPiles);
 
         private static Transform Canvas(LevelHost level) => level.Resolve<UIGameCanvas>().transform;
 

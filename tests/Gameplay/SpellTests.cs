@@ -19,13 +19,7 @@ namespace Game.Tests.Gameplay
     {
         // GameplaySettings: acceleration at 10 points of the meter, an extra worker at 20, bonus resources at 100;
         // the meter fills by half a point a second.
-        internal static LevelHost Playing()
-        {
-            var level = new LevelHost("LevelSettings/GameplaySettings", LevelHost.SmallLevel);
-            Assert.True(level.Load());
-            Assert.True(level.Play());
-            return level;
-        }
+        internal static LevelHost Playing() => LevelHost.Playing("LevelSettings/GameplaySettings", LevelHost.SmallLevel);
 
         private static UISpellButton Button(LevelHost level, ESpellType type) => level.Resolve<UISpellBar>().GetSpellButton(type);
 

@@ -45,9 +45,7 @@ namespace Game.Tests.Gameplay
         [Fact]
         public void RaisedTotems_SpeedUpTheWalkAndTheWorkOfEveryWorker_AndOfWorkersThatComeLater()
         {
-            using var level = new LevelHost("LevelSettings/GameplaySettings", TwoTotems);
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            using var level = LevelHost.Playing("LevelSettings/GameplaySettings", TwoTotems);
             var workers = level.Resolve<WorkerManager>();
             var worker = workers.GetAllWorkers().Single();
             var totems = Object.FindObjectsOfType<ForwardStateController>();
@@ -82,8 +80,7 @@ namespace Game.Tests.Gameplay
                     .OfType<DeadlockManagerInstaller>().Single().EnableDeadlockHandler = true;
             });
             level.Resolve<SignalBus>().Subscribe<DeadlockSignal>(s => deadlocks.Add(s));
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            level.Start();
             var resources = level.Resolve<ResourceManager>();
             level.RunUntil(() => false, 60 * 3);
             Assert.Empty(deadlocks);

@@ -18,9 +18,7 @@ namespace Game.Tests.Level
         [Fact]
         public void TheGamesAutoPlayer_GathersTheWoodGoalOfASmallLevel_AndWins()
         {
-            using var level = new LevelHost(build: LevelHost.SmallLevel);
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            using var level = LevelHost.Playing(build: LevelHost.SmallLevel);
 
             Assert.True(level.AutoPlay(60 * 60));
 
@@ -37,9 +35,7 @@ namespace Game.Tests.Level
         public void WhenTheTimeRunsOut_TheAutoPlayerBuysFifteenSeconds_AndStillWins()
         {
             // TightSettings: 3 s (3.45 on the default difficulty) for the same wood goal.
-            using var level = new LevelHost("LevelSettings/TightSettings", LevelHost.SmallLevel);
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            using var level = LevelHost.Playing("LevelSettings/TightSettings", LevelHost.SmallLevel);
             var states = new List<GameState>();
             level.Resolve<SignalBus>().Subscribe<GameStateChangedSignal>(s => states.Add(s.NewGameState));
 

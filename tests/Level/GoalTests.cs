@@ -27,19 +27,14 @@ namespace Game.Tests.Level
 {
     public class GoalTests
     {
-        private static void TaggedPiles(Transform wayPoints)
+        /// <summary>The small level with its piles tagged "pile" for a task goal.</summary>
+        internal static void TaggedPiles(Transform wayPoints)
         {
             LevelHost.SmallLevel(wayPoints);
             foreach (var pile in Object.FindObjectsOfType<ForwardStateController>()) pile.GoalTag = "pile";
         }
 
-        private static LevelHost Playing(string settings = "LevelSettings/Level1Settings")
-        {
-            var level = new LevelHost(settings, TaggedPiles);
-            Assert.True(level.Load());
-            Assert.True(level.Play());
-            return level;
-        }
+        private static LevelHost Playing(string settings = LevelHost.Level1) => LevelHost.Playing(settings, TaggedPiles);
 
         private static LevelCompletedManager.LevelInfo Result(LevelHost level, int number)
         {

@@ -26,8 +26,7 @@ namespace Game.Tests.Level
             var bus = level.Resolve<SignalBus>();
             var refused = new List<ResourceStack[]>();
             bus.Subscribe<TaskCreationFailedNotEnoughResourcesSignal>(s => refused.Add(s.Stacks));
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            level.Start();
             var resources = level.Resolve<ResourceManager>();
             Assert.Equal(new[] {(EResourceType.Food, 5), (EResourceType.Wood, 3)}, Counts(resources.GetStack()));
             var house = Object.FindObjectOfType<WorkerBuilding>().gameObject;

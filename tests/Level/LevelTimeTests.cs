@@ -19,10 +19,8 @@ namespace Game.Tests.Level
         // ShortSettings: 40 s, gold kept above 30 s, silver above 20 s; the default difficulty (Challenge) adds 15 %.
         private static LevelHost Playing(Dictionary<string, float> firedAt)
         {
-            var level = new LevelHost("LevelSettings/ShortSettings", LevelHost.SmallLevel);
+            var level = LevelHost.Playing("LevelSettings/ShortSettings", LevelHost.SmallLevel);
             var bus = level.Resolve<SignalBus>();
-            Assert.True(level.Load());
-            Assert.True(level.Play());
             float start = Time.time;
             bus.Subscribe<GoldTimeoutSignal>(() => firedAt["gold lost"] = Time.time - start);
             bus.Subscribe<ThirtySecondTimeoutSignal>(() => firedAt["silver lost"] = Time.time - start);

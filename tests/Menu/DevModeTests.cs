@@ -54,9 +54,7 @@ namespace Game.Tests.Menu
         [Fact]
         public void TheDevRestart_ClosesThePauseWindow_AndLoadsTheLevelAgain()
         {
-            using var level = new LevelHost(build: LevelHost.SmallLevel);
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            using var level = LevelHost.Playing(build: LevelHost.SmallLevel);
             level.Resolve<WindowManager>().Show<PauseWindow>();
 
             level.Resolve<SignalBus>().Fire(new DevModeCommandSignal { Command = DevModeCommandSignal.ECommand.Restart });

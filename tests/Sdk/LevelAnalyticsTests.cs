@@ -19,9 +19,7 @@ namespace Game.Tests.Sdk
         public void LevelLeftByClosingTheAppOrForTheMenu_IsReportedWithItsProgress()
         {
             // ResourcesSettings: 3 wood on start; the worker house's next worker costs 10 of the 30 wood its states cost.
-            using var level = new LevelHost("LevelSettings/ResourcesSettings", LevelHost.SmallLevel);
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            using var level = LevelHost.Playing("LevelSettings/ResourcesSettings", LevelHost.SmallLevel);
             var resources = level.Resolve<ResourceManager>();
             var piles = Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).ToArray();
             level.Tap(piles[0].gameObject);

@@ -3,9 +3,11 @@ using System;
 using System.Linq;
 using Game.Managers.GameManager;
 using Game.Managers.InputManager;
+using Game.Managers.SceneManager.Signals;
 using Game.Tests.Utils;
 using Player;
 using UnityEngine;
+using Xunit;
 using Zenject;
 using PathServiceInstaller = Game.Managers.PathFinding.PathServiceInstaller;
 using WayPoint = Game.Managers.PathFinding.WayPoint;
@@ -22,8 +24,10 @@ namespace Game.Tests.Support
     ///                                   WayPoint children go under wayPoints (the level's PathServiceInstaller)
     ///   Project, Scene, Resolve&lt;T&gt;()   the containers; Resolve asks the scene container (then the project)
     ///   State, IsShown&lt;T&gt;(), Click&lt;T&gt;(path), RunUntil(cond, frames), ChangeState(state), Signals&lt;T&gt;()   as in GameHost (Host)
-    ///   Load(), Play()                  the play button's LevelLoading up to PreGameplay; the loading window's and
-    ///                                   the briefing's buttons and a tap, up to Gameplay
+    ///   Load(), Play()                  the play button's LevelLoading up to PreGameplay, with the unload of the scene
+    ///                                   left (the test mode switches no scene); the loading window's and the briefing's
+    ///                                   buttons and a tap, up to Gameplay
+    ///   Start(), Playing(settings, build)   Load and Play asserted; a new LevelHost started
     ///   Tap(target)                     a TestInputManager click on the object's place, and a frame
     ///   AutoPlay(frames)                the game's GameSimulationController, ticked each frame until it is done
     /// Map helpers, also for a GameHost level (a "level_N" scene of the player's scene table):
@@ -36,11 +40,13 @@ namespace Game.Tests.Support
     {
         public const string SceneName = "InitTestLevel";
 
+        public const string Level1 = "LevelSettings/Level1Settings";
+
         public DiContainer Project { get; }
 
         public DiContainer Scene { get; }
 
-        public LevelHost(string levelSettings = "LevelSettings/Level1Settings", Action<Transform> build = null)
+        public LevelHost(string levelSettings = Level1, Action<Transform> build = null)
         {
             EngineLoop.Reset();
             Application.SetPersistentDataPath(DataPath);
@@ -72,10 +78,27 @@ namespace Game.Tests.Support
         public bool Load()
         {
             ChangeState(GameState.LevelLoading);
+            // Loading a level switches scenes, and the unload makes the window manager forget the windows open at that point
+            // (the loading window, which closes itself; left open, it keeps the game paused after any window closes in play).
+            Resolve<SignalBus>().Fire(new SceneUnloadSignal());
             return RunUntil(() => State == GameState.PreGameplay, 600);
         }
 
         public bool Play() => Play(() => ((TestInputManager) Resolve<IInputManager>()).Click(0.1f, new Vector3(-100, -100, 0)));
+
+        public void Start()
+        {
+            Assert.True(Load());
+            Assert.True(Play());
+        }
+
+        /// <summary>A new level, as the constructor makes it, started up to Gameplay.</summary>
+        public static LevelHost Playing(string levelSettings = Level1, Action<Transform> build = null)
+        {
+            var level = new LevelHost(levelSettings, build);
+            level.Start();
+            return level;
+        }
 
         public void Tap(GameObject target)
         {

@@ -22,7 +22,7 @@ namespace Game.Tests.Tutorial
                 fsm.AddState("Talk", new OpenDialogue {DialogueId = "level_1_intro"}).AddTransition("FINISHED", "Done");
                 fsm.AddState("Done");
             }));
-            TutorialKit.Start(level);
+            level.Start();
             Assert.True(level.IsShown<DialogueWindow>());
             Assert.True(level.Resolve<GamePauseManager>().IsPaused());
             Assert.Equal("The storm took our wood. Help us!", Line(level));
@@ -47,7 +47,7 @@ namespace Game.Tests.Tutorial
                 fsm.AddState("Outro", new OpenDialogue {DialogueId = "level_1_outro"}).AddTransition("FINISHED", "Done");
                 fsm.AddState("Done");
             }));
-            TutorialKit.Start(level);
+            level.Start();
 
             level.Click<DialogueWindow>("Close");
             Assert.True(level.RunUntil(() => TutorialKit.Step == "Outro", 60));

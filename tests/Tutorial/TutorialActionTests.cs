@@ -41,7 +41,7 @@ namespace Game.Tests.Tutorial
                 fsm.AddState("Free", new TutorialModeToggle {Toggle = false, AllowBonuses = false, AllowCancel = false}).AddTransition("FINISHED", "Done");
                 fsm.AddState("Done");
             })));
-            TutorialKit.Start(level);
+            level.Start();
             level.RunUntil(() => false, 2);
             GameObject hammer = level.Resolve<UIBonusDisplay>().GetBonusSlot(BonusType.MultifunctionalHammer).gameObject;
             GameObject[] piles = TutorialKit.Piles();
@@ -137,7 +137,7 @@ namespace Game.Tests.Tutorial
                     .AddTransition("FINISHED", "Done");
                 fsm.AddState("Done");
             }));
-            TutorialKit.Start(level);
+            level.Start();
             level.RunUntil(() => false, 2);
             GameObject first = TutorialKit.Piles()[0];
             Assert.Equal("Look", TutorialKit.Step);

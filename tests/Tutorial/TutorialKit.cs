@@ -6,14 +6,10 @@ using Game.Entities.Interactable.States;
 using Game.FSMCustom;
 using Game.Managers.TutorialRecordManager;
 using Game.Tests.Support;
-using Game.Managers.GameManager;
-using Game.Managers.GameManager.Signals;
 using Game.Managers.PathFinding;
 using Game.Managers.SaveManager.Interfaces;
-using Game.Managers.SceneManager.Signals;
 using HutongGames.PlayMaker;
 using UnityEngine;
-using Xunit;
 using Zenject;
 
 namespace Game.Tests.Tutorial
@@ -81,21 +77,6 @@ namespace Game.Tests.Tutorial
         /// <summary>The wood piles of the map, nearest to the worker house first.</summary>
         public static GameObject[] Piles() => UnityEngine.Object.FindObjectsOfType<ForwardStateController>().Where(p => p.GetComponentInChildren<BaseState>(true).name == "Pile")
             .OrderBy(p => p.transform.position.x).Select(p => p.gameObject).ToArray();
-
-        /// <summary>
-        /// LevelHost's Load and Play, with the menu scene's unload that loading a level brings: the test mode's one scene skips it,
-        /// and the window manager forgets the windows open at that point (the loading window, which closes itself without it).
-        /// </summary>
-        public static void Start(LevelHost level)
-        {
-            var bus = level.Resolve<SignalBus>();
-            bus.Subscribe<GameStateChangedSignal>(s =>
-            {
-                if (s.NewGameState == GameState.LevelLoading) bus.Fire(new SceneUnloadSignal());
-            });
-            Assert.True(level.Load());
-            Assert.True(level.Play());
-        }
 
         /// <summary>The active state of the level's tutorial FSM.</summary>
         public static string Step => UnityEngine.Object.FindObjectOfType<PlayMakerFSM>().ActiveStateName;

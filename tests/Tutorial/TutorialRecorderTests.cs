@@ -40,7 +40,7 @@ namespace Game.Tests.Tutorial
                 TutorialKit.Recorder.IsRecording = true;
             })))
             {
-                TutorialKit.Start(level);
+                level.Start();
                 var wood = level.Resolve<ResourceManager>();
                 level.Tap(Pile("NearPile"));
                 Assert.True(level.RunUntil(() => wood.GetResourceCount(EResourceType.Wood) == 5, 60 * 10));
@@ -59,7 +59,7 @@ namespace Game.Tests.Tutorial
             {
                 var saves = level.Resolve<ISaveManager>();
                 level.Resolve<PuzzleManager>().CollectPuzzleOnLevel(1, saves.GetActiveStorageReference().DisplayName);
-                TutorialKit.Start(level);
+                level.Start();
                 Assert.Equal(0, Alpha(""));
 
                 Program.Click(GameObject.Find("GuideButton(Clone)/Off"));
@@ -86,7 +86,7 @@ namespace Game.Tests.Tutorial
                 fsm.AddState("Guide");
                 fsm.AddState("Skip");
             })));
-            TutorialKit.Start(level);
+            level.Start();
             level.RunUntil(() => false, 2);
 
             Assert.Equal("Skip", TutorialKit.Step);
@@ -143,7 +143,7 @@ namespace Game.Tests.Tutorial
                 TutorialKit.Recorder.IsRecording = true;
                 if (moves != null) TutorialKit.Recorder.TutorialRecs.Single()._RecsList = moves;
             }));
-            TutorialKit.Start(level);
+            level.Start();
             return level;
         }
     }

@@ -47,7 +47,7 @@ namespace Game.Tests.Tutorial
                     .AddTransition("FINISHED", "Done");
                 fsm.AddState("Done");
             }));
-            TutorialKit.Start(level);
+            level.Start();
             Assert.True(level.IsShown<TutorialWindow>());
             var window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
             Text text = window.Find("TextContent").GetComponent<Text>();
@@ -116,7 +116,7 @@ namespace Game.Tests.Tutorial
             }));
             var highlights = 0;
             level.Resolve<SignalBus>().Subscribe<HighlightGoalsSignal>(() => highlights++);
-            TutorialKit.Start(level);
+            level.Start();
             Transform window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
             Assert.True(level.IsShown<TutorialWindow>());
             Assert.True(window.Find("Arrow/Arrow1").gameObject.activeSelf);
@@ -155,7 +155,7 @@ namespace Game.Tests.Tutorial
                 fsm.AddState("Skip");
                 fsm.AddState("Done");
             }));
-            TutorialKit.Start(level);
+            level.Start();
             level.RunUntil(() => false, 2);
             Transform window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
             Button guide = Object.FindObjectOfType<LevelRecButton>().GetButton();
@@ -186,7 +186,7 @@ namespace Game.Tests.Tutorial
                 fsm.AddState("Spell", new TutorialSpellFSMProvider {TargetSpell = ESpellType.Acceleration, FSMMessage = "tutorial.worker"}).AddTransition("FINISHED", "Done");
                 fsm.AddState("Done");
             }));
-            TutorialKit.Start(level);
+            level.Start();
             Transform window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
             level.RunUntil(() => false, 10);
             Assert.True(level.IsShown<TutorialWindow>());
@@ -220,7 +220,7 @@ namespace Game.Tests.Tutorial
                 fsm.AddState("After");
             }));
             level.Resolve<ISaveManager>().GetActiveStorage().SetGameDifficulty(EGameDifficulty.Relax);
-            TutorialKit.Start(level);
+            level.Start();
             Transform window = level.Resolve<WindowManager>().GetWindow<TutorialWindow>().transform;
             TutorialTimebar bar = window.GetComponentInChildren<TutorialTimebar>();
             Assert.True(level.IsShown<TutorialWindow>());
@@ -268,7 +268,7 @@ namespace Game.Tests.Tutorial
             UnityEngine.Input.ReleaseKey(KeyCode.F11);
             Assert.True(level.Resolve<DevModeManager>().IsTutorsAndHintsDisabled());
 
-            TutorialKit.Start(level);
+            level.Start();
 
             Assert.True(level.RunUntil(() => TutorialKit.Step == "Done", 10));
             Assert.False(level.IsShown<TutorialWindow>());
@@ -283,7 +283,7 @@ namespace Game.Tests.Tutorial
                 fsm.AddState("Apple", new TutorialTapFSMProvider {FSMMessage = "tutorial.apple"}).AddTransition("FINISHED", "Done");
                 fsm.AddState("Done");
             }));
-            TutorialKit.Start(level);
+            level.Start();
             var food = level.Resolve<ResourceManager>();
             int before = food.GetResourceCount(EResourceType.Food);
             Assert.Equal("Apple", TutorialKit.Step);

@@ -64,8 +64,7 @@ namespace Game.Tests.Entities.MapObjects
             level.Resolve<SignalBus>().Subscribe<CameraShakedSignal>(() => shakes++);
             var meteor = Find<MeteorStateController>("Meteor");
             Assert.False(Blocks(level, "Meteor"));
-            Assert.True(level.Load());
-            Assert.True(level.Play());
+            level.Start();
 
             Assert.True(level.RunUntil(() => meteor.GetCurrentStateIndex() == 1, 60 * 3));
             Assert.Equal(new Vector3(-3, -1), (Vector3) (Vector2) meteor.transform.position);

@@ -29,13 +29,7 @@ namespace Game.Tests.Entities.Workers
             LevelHost.Place("Level/WoodPile", 4.5f, -0.5f).name = "Right";
         }
 
-        internal static LevelHost Playing(System.Action<Transform> build, string settings = "LevelSettings/ResourcesSettings")
-        {
-            var level = new LevelHost(settings, build);
-            Assert.True(level.Load());
-            Assert.True(level.Play());
-            return level;
-        }
+        internal static LevelHost Playing(System.Action<Transform> build, string settings = "LevelSettings/ResourcesSettings") => LevelHost.Playing(settings, build);
 
         internal static List<string> Record(LevelHost level)
         {
