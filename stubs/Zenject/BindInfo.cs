@@ -249,6 +249,9 @@ namespace Zenject
                 {
                     // A method's result is handed out as it is: an object of the context still waiting for injection
                     // (e.g. a GetComponent of the worker prefab) is injected with the others when the roots resolve.
+                    // Injected on demand it would close circles, as NonLazy bindings resolve first: the NonLazy
+                    // AviabilityHandler takes the StateController whose injection takes it, and WorkerMovementController
+                    // (for the NonLazy WorkerAnimationController) the WorkerFacade whose injection takes it.
                     AssertNoArgs(allArgs);
                     return new List<object> { _spec.Method(context) };
                 }

@@ -169,8 +169,9 @@ namespace Zenject
         }
 
         /// <summary>
-        /// The MonoBehaviours of a tree in injection order (children before parents). A GameObjectContext
-        /// other than the owner stands for its whole subtree, which it injects itself.
+        /// The MonoBehaviours of a tree in injection order: parents before children (a GameObject's components in
+        /// order, then its children in order), so a map object's states find their controller injected. A
+        /// GameObjectContext other than the owner stands for its whole subtree, which it injects itself.
         /// </summary>
         internal static List<MonoBehaviour> GetInjectableMonoBehaviours(GameObject root, Context owner)
         {
@@ -191,14 +192,14 @@ namespace Zenject
                     return;
                 }
             }
-            for (int i = 0; i < gameObject.transform.childCount; i++)
-            {
-                Collect(gameObject.transform.GetChild(i).gameObject, owner, result);
-            }
             foreach (MonoBehaviour behaviour in behaviours)
             {
                 if (behaviour == null || behaviour is Context || behaviour is MonoKernel) continue;
                 result.Add(behaviour);
+            }
+            for (int i = 0; i < gameObject.transform.childCount; i++)
+            {
+                Collect(gameObject.transform.GetChild(i).gameObject, owner, result);
             }
         }
     }

@@ -839,7 +839,7 @@ namespace Zenject
             return copy;
         }
 
-        /// <summary>Injects every MonoBehaviour of the tree (bottom-up); GameObjectContexts in it build their own sub-containers.</summary>
+        /// <summary>Injects every MonoBehaviour of the tree (parents first); GameObjectContexts in it build their own sub-containers.</summary>
         public void InjectGameObject(GameObject gameObject)
         {
             foreach (MonoBehaviour behaviour in Context.GetInjectableMonoBehaviours(gameObject, null))

@@ -14,7 +14,10 @@ namespace Game.Tests.Menu
 {
     public class ComicsTests
     {
-        /// <summary>comics_{number}: the table's comic gets two pictures (its children, as they are injected first), each a 4 s animation over 2 s of narration.</summary>
+        /// <summary>
+        /// comics_{number}: the table's comic gets two pictures, each a 4 s animation over 2 s of narration, on a root of their own ahead of
+        /// the comic's: a picture hides itself when injected, so it must be injected before the comic, which starts the first one.
+        /// </summary>
         private static void On(int number)
         {
             TestScene.On("comics_" + number, s =>
@@ -24,12 +27,13 @@ namespace Game.Tests.Menu
                 {
                     var controller = TestScene.Set(new RuntimeAnimatorController(), "m_States",
                         new[] { new RuntimeAnimatorController.State { name = "Play", length = 4 } });
-                    Animator animator = s.Add<Animator>($"Comics(Clone)/Pictures/Picture{i}/Animation");
+                    Animator animator = s.Add<Animator>($"Pictures/Picture{i}/Animation");
                     animator.runtimeAnimatorController = controller;
-                    AudioSource audio = s.Add<AudioSource>($"Comics(Clone)/Pictures/Narration{i}");
+                    AudioSource audio = s.Add<AudioSource>($"Pictures/Narration{i}");
                     audio.clip = AudioClip.Create("Narration" + i, 2 * 8000, 1, 8000, false);
-                    pictures[i] = s.Add<Comics>($"Comics(Clone)/Pictures/Picture{i}", "_animator", animator, "_audio", audio, "_text", $"comics.{number}.{i}");
+                    pictures[i] = s.Add<Comics>($"Pictures/Picture{i}", "_animator", animator, "_audio", audio, "_text", $"comics.{number}.{i}");
                 }
+                s.At("Pictures").transform.SetAsFirstSibling();
                 s.gameObject.scene.GetRootGameObjects().Select(g => g.GetComponent<ComicsSwitcher>()).First(c => c != null).Comics = pictures;
             });
         }
@@ -40,12 +44,13 @@ namespace Game.Tests.Menu
             using GameHost game = MenuScene.Start(g => On(0));
             Program.Click(GameObject.Find(MenuScene.Chapter));
             Assert.Equal(GameState.Comics, game.State);
-            Assert.True(game.RunUntil(() => GameObject.Find("Comics(Clone)/Pictures/Picture0") != null));
+            Assert.True(game.RunUntil(() => GameObject.Find("Pictures/Picture0") != null));
+            Assert.Null(GameObject.Find("Pictures/Picture1"));
             Assert.Equal("comics.0.0", GameObject.Find("Comics(Clone)/Text").GetComponent<Text>().text);
 
             Program.Click(GameObject.Find("Comics(Clone)/Next"));
-            Assert.True(game.RunUntil(() => GameObject.Find("Comics(Clone)/Pictures/Picture1") != null, 10));
-            Assert.Null(GameObject.Find("Comics(Clone)/Pictures/Picture0"));
+            Assert.True(game.RunUntil(() => GameObject.Find("Pictures/Picture1") != null, 10));
+            Assert.Null(GameObject.Find("Pictures/Picture0"));
             Assert.Equal("comics.0.1", GameObject.Find("Comics(Clone)/Text").GetComponent<Text>().text);
 
             Assert.True(game.RunUntil(() => game.State == GameState.LevelLoading, 3 * 60));
