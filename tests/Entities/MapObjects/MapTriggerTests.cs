@@ -11,9 +11,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 namespace Game.Tests.Entities.MapObjects
 {
     /// <summary>
-    /// Job 6, map triggers: a map object that raises a hidden part of the map. (The goal-reporting state, GoalProviderState, reads its
-    /// controller's states in its [Inject] method; the Zenject stand-in injects a context's children before their parent and hands
-    /// out the controller uninjected, so that state cannot be built here.)
+    /// Job 6, map triggers: a map object that raises a hidden part of the map (the goal-reporting one is in GoalTriggerTests).
     /// </summary>
     public class MapTriggerTests
     {
