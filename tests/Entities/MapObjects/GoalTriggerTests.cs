@@ -20,19 +20,13 @@ namespace Game.Tests.Entities.MapObjects
     public class GoalTriggerTests
     {
         /// <summary>The goals level with a bell at (-3,-2.5) tagged with the tag, and a particle wave at (-5,2); setUp gets the bell's goal state.</summary>
-        private static LevelHost BellLevel(string tag, Action<GoalProviderState> setUp)
+        private static LevelHost BellLevel(string tag, Action<GoalProviderState> setUp) => LevelHost.Playing("LevelSettings/GoalsSettings", wayPoints =>
         {
-            var level = new LevelHost("LevelSettings/GoalsSettings", wayPoints =>
-            {
-                Hub(("Level/Bell", "Bell", -3, -2.5f))(wayPoints);
-                LevelHost.Place("Level/ParticleWave", -5, 2).name = "Wave";
-                Find<StateController>("Bell").GoalTag = tag;
-                setUp(GameObject.Find("Bell").GetComponentInChildren<GoalProviderState>(true));
-            });
-            Assert.True(level.Load());
-            Assert.True(level.Play());
-            return level;
-        }
+            Hub(("Level/Bell", "Bell", -3, -2.5f))(wayPoints);
+            LevelHost.Place("Level/ParticleWave", -5, 2).name = "Wave";
+            Find<StateController>("Bell").GoalTag = tag;
+            setUp(GameObject.Find("Bell").GetComponentInChildren<GoalProviderState>(true));
+        });
 
         [Fact]
         public void ABellRungByAWorker_ReportsItsGoal_AndStartsTheParticleWaveWhereItStands()
