@@ -47,10 +47,13 @@ namespace Player
         private static GameObject Add(Scene scene, string prefab)
         {
             GameObject instance = Object.Instantiate(Resources.Load<GameObject>(prefab));
-            SceneContext context = Object.FindObjectsOfType<SceneContext>().First(c => c.gameObject.scene == scene);
+            SceneContext context = Context(scene);
             context.Installers = context.Installers.Concat(instance.GetComponents<MonoInstaller>());
             return instance;
         }
+
+        /// <summary>The scene's SceneContext, which the table gives every scene.</summary>
+        public static SceneContext Context(Scene scene) => Object.FindObjectsOfType<SceneContext>().First(c => c.gameObject.scene == scene);
 
         /// <summary>Hooks the table in and creates the project context from Assets/Resources/ProjectContext.json.</summary>
         public static ProjectContext Boot()

@@ -43,7 +43,7 @@ namespace Game.Tests.Gameplay
             var scene = LevelHost.LoadedLevel();
             var resources = scene.Resolve<ResourceManager>();
             var house = Object.FindObjectOfType<WorkerBuilding>();
-            var piles = Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).ToArray();
+            var piles = LevelHost.Piles();
             var undo = Slot(BonusType.CancelTask);
             var hammer = Slot(BonusType.MultifunctionalHammer);
             Assert.True(Shows(hammer, "IconOn") && Shows(undo, "IconOff"));
@@ -66,8 +66,7 @@ namespace Game.Tests.Gameplay
             Assert.True(Shows(undo, "IconOff"));
 
             // The hammer: armed from its slot, a hammer over the building, a tap swings it.
-            var applied = new List<HammerBonusApplied>();
-            game.Resolve<SignalBus>().Subscribe<HammerBonusApplied>(s => applied.Add(s));
+            var applied = game.Signals<HammerBonusApplied>();
             Press(hammer);
             Assert.True(Shows(hammer, "IconActive"));
             var icon = scene.Resolve<UIGameCanvas>().transform.Find("FXHammer").GetComponentsInChildren<SpriteRenderer>().Single();

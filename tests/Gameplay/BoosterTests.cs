@@ -61,7 +61,7 @@ namespace Game.Tests.Gameplay
             Assert.Equal(2.25f, scene.Resolve<WorkerManager>().GetAllWorkers().Single().GetInteractMultiplier());
             // Start pack: each wood pile gives 2 more.
             var resources = scene.Resolve<ResourceManager>();
-            level.Click(Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).First().transform.position);
+            level.Click(LevelHost.Piles()[0].transform.position);
             Assert.True(game.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == 7, 60 * 10));
 
             EngineLoop.ApplicationPause(true);

@@ -16,8 +16,6 @@ namespace Game.Tests.Gameplay
 {
     public class EffectTests
     {
-        private static ForwardStateController[] Piles() => Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).ToArray();
-
         private static string[] Floating(Transform canvas) => canvas.Find("FXFloatingResources").GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
 
         [Fact]
@@ -29,7 +27,7 @@ namespace Game.Tests.Gameplay
             var resources = level.Resolve<ResourceManager>();
             var counter = level.Resolve<UIResourceDisplay>().GetResourceIconPosition(EResourceType.Wood);
 
-            level.Tap(Piles()[0].gameObject);
+            level.Tap(LevelHost.Piles()[0].gameObject);
             Assert.True(level.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == 17, 60 * 10));
             Assert.Contains("+5", Floating(canvas));
             // Seven wood icons, 0.05 s apart, each flying half a second to the counter.
@@ -49,7 +47,7 @@ namespace Game.Tests.Gameplay
             // The first pile stands on the way to the second one.
             using var level = LevelHost.Playing(build: LevelHost.SmallLevel);
             var canvas = level.Resolve<UIGameCanvas>().transform;
-            var piles = Piles();
+            var piles = LevelHost.Piles();
             FXTaskMarkerFailed[] Failed() => Object.FindObjectsOfType<FXTaskMarkerFailed>();
 
             level.Tap(piles[1].gameObject);

@@ -53,7 +53,7 @@ namespace Game.Tests.Gameplay
             var gold = canvas.Find("VerticalScalarCanvas/Safe/TimeDisplay/GoldStar");
 
             // An order puts a marker over its target until the work starts.
-            var pile = Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).First();
+            var pile = LevelHost.Piles()[0];
             level.Tap(pile.gameObject);
             var marker = canvas.root.GetComponentsInChildren<TaskMarker>().Single();
             Assert.Equal(pile.transform.position.x, marker.transform.position.x);
@@ -89,7 +89,7 @@ namespace Game.Tests.Gameplay
             Assert.True(level.RunUntil(() => hints.GetComponentsInChildren<UIHint>().Length == 0, 60));
 
             // Hovering a wood pile shows what it gives; moving off it takes the hint away.
-            var pile = Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).First();
+            var pile = LevelHost.Piles()[0];
             var bus = level.Resolve<SignalBus>();
             bus.Fire(new InputOverSignal {GameObject = pile.gameObject});
             Assert.True(hints.GetComponentsInChildren<UIHint>().Single().GetHintType().HasFlag(UIHint.UIHintType.Give));

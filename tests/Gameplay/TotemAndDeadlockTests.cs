@@ -68,7 +68,6 @@ namespace Game.Tests.Gameplay
         public void OnceTheLastWoodPileIsGathered_TheHouseLacksWoodNoOneOffers_AndTheDeadlockHandlerHandsItOver()
         {
             // ResourcesSettings: 3 wood; the house's next worker costs 10; one pile of 5. The handler is on in this level.
-            var deadlocks = new List<DeadlockSignal>();
             using var level = new LevelHost("LevelSettings/ResourcesSettings", wayPoints =>
             {
                 var door = LevelHost.Point(wayPoints, 0, -1);
@@ -76,10 +75,9 @@ namespace Game.Tests.Gameplay
                 LevelHost.Place("Level/WorkerHouse", 0, 0);
                 LevelHost.Place("Level/WoodPile", 4, -0.5f);
                 new GameObject("Exit") {tag = "Finish"}.transform.position = new Vector3(8, -1, 0);
-                Resources.Load<GameObject>("GameSceneContext").GetComponent<SceneContext>().ScriptableObjectInstallers
-                    .OfType<DeadlockManagerInstaller>().Single().EnableDeadlockHandler = true;
+                LevelHost.Installer<DeadlockManagerInstaller>().EnableDeadlockHandler = true;
             });
-            level.Resolve<SignalBus>().Subscribe<DeadlockSignal>(s => deadlocks.Add(s));
+            var deadlocks = level.Signals<DeadlockSignal>();
             level.Start();
             var resources = level.Resolve<ResourceManager>();
             level.RunUntil(() => false, 60 * 3);

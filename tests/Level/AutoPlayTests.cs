@@ -3,7 +3,6 @@ using System.Linq;
 using Game.Entities.Enums;
 using Game.Managers.GameManager;
 using Game.Managers.GameManager.Signals;
-using Game.Managers.LevelCompletedManager;
 using Game.Managers.ResourceManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Tests.Support;
@@ -25,10 +24,8 @@ namespace Game.Tests.Level
             Assert.Equal(GameState.Victory, level.State);
             Assert.Equal(10, level.Resolve<ResourceManager>().GetResourceCount(EResourceType.Wood));
             Assert.True(level.RunUntil(() => level.IsShown<WinWindow>(), 600));
-            var saves = level.Resolve<ISaveManager>();
-            var result = level.Resolve<LevelCompletedManager>().GetProfileInfo(saves.GetActiveStorageReference().DisplayName).ProfileData[0];
-            Assert.Equal(3, result.IsStar);
-            Assert.Equal(1, saves.GetActiveStorage().GetCurrentLevel());
+            Assert.Equal(3, LevelHost.Result(level, 0).IsStar);
+            Assert.Equal(1, level.Resolve<ISaveManager>().GetActiveStorage().GetCurrentLevel());
         }
 
         [Fact]

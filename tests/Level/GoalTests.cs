@@ -36,12 +36,6 @@ namespace Game.Tests.Level
 
         private static LevelHost Playing(string settings = LevelHost.Level1) => LevelHost.Playing(settings, TaggedPiles);
 
-        private static LevelCompletedManager.LevelInfo Result(LevelHost level, int number)
-        {
-            var profile = level.Resolve<ISaveManager>().GetActiveStorageReference().DisplayName;
-            return level.Resolve<LevelCompletedManager>().GetProfileInfo(profile)?.ProfileData[number];
-        }
-
         [Fact]
         public void TaskEventAndCountGoals_AreMetInPlay_AndTheLastOneWinsTheLevel()
         {
@@ -71,7 +65,7 @@ namespace Game.Tests.Level
             // The wood and food left fly into the time bar: one second each, up to the full time.
             var time = level.Resolve<TimeManager>();
             Assert.Equal(0, level.Resolve<ResourceManager>().GetResourceCount(EResourceType.Wood));
-            var result = Result(level, 0);
+            var result = LevelHost.Result(level, 0);
             Assert.Equal((3, time.GetRestTime() + 15, time.GetFullTime() - time.GetPlayTime()), (result.IsStar, result.Score, result.Time));
             Assert.Equal(coins + 10, level.Resolve<CoinManager>().GetCount());
             Assert.Equal(stars + 1, level.Resolve<StarManager>().GetCount());
@@ -91,7 +85,7 @@ namespace Game.Tests.Level
 
             Assert.Equal(GameState.Victory, level.State);
             Assert.True(level.RunUntil(() => level.IsShown<WinWindow>(), 600));
-            var result = Result(level, 0);
+            var result = LevelHost.Result(level, 0);
             // The score is the resources collected: the five food the level starts with.
             Assert.Equal((0, 5), (result.IsStar, result.Score));
             Assert.Equal(1, level.Resolve<ISaveManager>().GetActiveStorage().GetCurrentLevel());
@@ -109,7 +103,7 @@ namespace Game.Tests.Level
             Assert.False(level.IsShown<PauseWindow>());
             Assert.Equal(GameState.Victory, level.State);
             Assert.True(level.RunUntil(() => level.IsShown<WinWindow>(), 600));
-            Assert.Equal(3, Result(level, 0).IsStar);
+            Assert.Equal(3, LevelHost.Result(level, 0).IsStar);
         }
 
         [Fact]

@@ -42,12 +42,6 @@ namespace Game.Tests.Level
             return shown;
         }
 
-        private static LevelCompletedManager.LevelInfo Result(GameHost game, int level)
-        {
-            var profile = game.Resolve<ISaveManager>().GetActiveStorageReference().DisplayName;
-            return game.Resolve<LevelCompletedManager>().GetProfileInfo(profile).ProfileData[level];
-        }
-
         [Fact]
         public void AWin_IsKeptAtItsBest_PaysTheLevelsCoins_AndTheWinWindowReplaysItOrLoadsTheNextLevel()
         {
@@ -58,14 +52,14 @@ namespace Game.Tests.Level
             Assert.Equal(3, Playing(game));
             LevelHost.LoadedLevel().Resolve<SignalBus>().Fire(new AllGoalsCompletedSignal());
             Assert.True(Showing<WinWindow>(game));
-            Assert.Equal((3, before + 10), (Result(game, 3).IsStar, coins.GetCount()));
+            Assert.Equal((3, before + 10), (LevelHost.Result(game, 3).IsStar, coins.GetCount()));
 
             game.Click<WinWindow>("Replay");
             game.Click<RestartWindow>("Replay");
             Assert.Equal(3, Playing(game));
             LevelHost.LoadedLevel().Resolve<SignalBus>().Fire(new AllGoalsSkipSignal());
             Assert.True(Showing<WinWindow>(game));
-            Assert.Equal((3, before + 10), (Result(game, 3).IsStar, coins.GetCount()));
+            Assert.Equal((3, before + 10), (LevelHost.Result(game, 3).IsStar, coins.GetCount()));
 
             game.Click<WinWindow>("Play");
             Assert.Equal(4, Playing(game));

@@ -8,6 +8,7 @@ using Game.Managers.SocialPlatformManager.Signals;
 using Game.Managers.TaskManager.Signals;
 using Game.Managers.WorkerManager;
 using Game.Tests.Support;
+using static Game.Tests.Entities.Workers.WorkOrderTests;
 using UnityEngine;
 using Xunit;
 using Zenject;
@@ -30,7 +31,7 @@ namespace Game.Tests.Level
             var resources = level.Resolve<ResourceManager>();
             Assert.Equal(new[] {(EResourceType.Food, 5), (EResourceType.Wood, 3)}, Counts(resources.GetStack()));
             var house = Object.FindObjectOfType<WorkerBuilding>().gameObject;
-            var piles = Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).ToArray();
+            var piles = LevelHost.Piles();
 
             level.Tap(house);
             Assert.Equal(new[] {(EResourceType.Wood, 7)}, Counts(resources.GetNotEnoughResources(refused.Single())));
@@ -57,7 +58,6 @@ namespace Game.Tests.Level
             var progressed = new List<(string, int)>();
             level.Resolve<SignalBus>().Subscribe<AchievementProgressedSignal>(s => progressed.Add((s.Event, s.Count)));
             var resources = level.Resolve<ResourceManager>();
-            ResourceStack[] Stack(EResourceType type, int count) => new[] {new ResourceStack {ResourceType = type, ResourceCount = count}};
 
             resources.Push(Stack(EResourceType.Food, 40));
             resources.Push(Stack(EResourceType.Wood, 46));

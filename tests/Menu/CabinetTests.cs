@@ -1,6 +1,5 @@
 using Game.Managers.Cabinet;
 using Game.Managers.GameManager;
-using Game.Managers.LevelCompletedManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Tests.Support;
 using Game.UI.Cabinet;
@@ -60,17 +59,12 @@ namespace Game.Tests.Menu
             return game;
         }
 
-        private static void EarnStars(GameHost game, int levels)
-        {
-            for (int level = 0; level < levels; level++) game.Resolve<LevelCompletedManager>().LevelCompleted(level, 3, 100, "Player", 60);
-        }
-
         private static string Balance => GameObject.Find("CabinetCanvas/Header/Balance").GetComponent<Text>().text;
 
         [Fact]
         public void ADecoration_IsBoughtWithEarnedStars_ThroughTheConfirmWindow()
         {
-            using GameHost game = OpenCabinet(g => EarnStars(g, 4));
+            using GameHost game = OpenCabinet(g => MenuScene.Complete(g, 0, 4, 3));
             Assert.Equal("12", Balance);
             GameObject lamp = GameObject.Find("CabinetCanvas/Items/Lamp");
             Assert.Equal("5", GameObject.Find("CabinetCanvas/Items/Lamp/Price").GetComponent<Text>().text);
@@ -93,7 +87,7 @@ namespace Game.Tests.Menu
         [Fact]
         public void TooFewStars_OpenNoConfirmWindow()
         {
-            using GameHost game = OpenCabinet(g => EarnStars(g, 3));
+            using GameHost game = OpenCabinet(g => MenuScene.Complete(g, 0, 3, 3));
 
             Program.Click(GameObject.Find("CabinetCanvas/Items/Carpet"));
 
@@ -105,7 +99,7 @@ namespace Game.Tests.Menu
         [Fact]
         public void BoughtDecorations_StayBoughtForTheirProfileOnly()
         {
-            using GameHost game = OpenCabinet(g => EarnStars(g, 4));
+            using GameHost game = OpenCabinet(g => MenuScene.Complete(g, 0, 4, 3));
             Program.Click(GameObject.Find("CabinetCanvas/Items/Lamp"));
             game.Click<CabinetConfirmWindow>("Yes");
 

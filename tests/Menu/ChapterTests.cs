@@ -1,5 +1,4 @@
 using Game.Managers.GameManager;
-using Game.Managers.LevelCompletedManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Tests.Support;
 using Player;
@@ -16,7 +15,7 @@ namespace Game.Tests.Menu
         {
             return MenuScene.Start(g =>
             {
-                for (int level = 0; level < completed; level++) g.Resolve<LevelCompletedManager>().LevelCompleted(level, 2, 100, "Player", 60);
+                MenuScene.Complete(g, 0, completed);
                 ISaveManager saves = g.Resolve<ISaveManager>();
                 saves.GetCommonStorage().SetFirstEvent();
                 saves.GetActiveStorage().SetCurrentChapter(chapter);

@@ -65,7 +65,7 @@ namespace Game.Tests.Menu
             using GameHost game = MapScene.Start(1, g =>
             {
                 On(1);
-                for (int level = 0; level < 15; level++) g.Resolve<Game.Managers.LevelCompletedManager.LevelCompletedManager>().LevelCompleted(level, 2, 100, "Player", 60);
+                MenuScene.Complete(g, 0, 15);
                 g.Resolve<ISaveManager>().GetActiveStorage().Set("comics_1", true);
             });
             Program.Click(GameObject.Find("MapCanvas/Scroll/Content/Comics1/Button"));

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Game.Managers.GameManager;
-using Game.Managers.LevelCompletedManager;
 using Game.Managers.LevelSettingsManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Tests.Support;
@@ -15,11 +14,6 @@ namespace Game.Tests.Menu
 {
     public class MapTests
     {
-        private static void Complete(GameHost game, int from, int to)
-        {
-            for (int level = from; level < to; level++) game.Resolve<LevelCompletedManager>().LevelCompleted(level, 2, 100, "Player", 60);
-        }
-
         private static GameObject At(string path) => GameObject.Find(path);
 
         private static bool Shown(string path) => At(path) != null;
@@ -44,7 +38,7 @@ namespace Game.Tests.Menu
         [Fact]
         public void Stands_FirstClickSelects_SecondClickStarts_LockedOnesStayUnselected()
         {
-            using GameHost game = MapScene.Start(prepare: g => Complete(g, 0, 2));
+            using GameHost game = MapScene.Start(prepare: g => MenuScene.Complete(g, 0, 2));
             ISaveStorage storage = game.Resolve<ISaveManager>().GetActiveStorage();
             Assert.Equal(2, storage.GetCurrentLevel());
             Assert.True(Shown("MapCanvas/Scroll/Content/Level2/Current") && Shown("MapCanvas/Scroll/Content/Level2/Hero"));
@@ -70,7 +64,7 @@ namespace Game.Tests.Menu
         {
             using GameHost game = MapScene.Start(1, g =>
             {
-                Complete(g, 0, 17);
+                MenuScene.Complete(g, 0, 17);
                 g.Resolve<ControllSettings>().Gamepad = true;
             });
             ISaveStorage storage = game.Resolve<ISaveManager>().GetActiveStorage();
@@ -104,7 +98,7 @@ namespace Game.Tests.Menu
             {
                 MapScene.On(0);
                 MapScene.On(2);
-                Complete(g, 0, 31);
+                MenuScene.Complete(g, 0, 31);
             });
             ISaveStorage storage = game.Resolve<ISaveManager>().GetActiveStorage();
             Assert.True(Shown("MapCanvas/NextChapter") && Shown("MapCanvas/PreviousChapter"));
@@ -125,7 +119,7 @@ namespace Game.Tests.Menu
         [Fact]
         public void MenuButton_ReturnsToTheMenu_WhoseBackgroundFollowsTheProgress()
         {
-            using GameHost game = MapScene.Start(1, g => Complete(g, 0, 20));
+            using GameHost game = MapScene.Start(1, g => MenuScene.Complete(g, 0, 20));
 
             Program.Click(At(MapScene.Menu));
 

@@ -1,4 +1,5 @@
 // The menu scene's objects for the tests: the menu canvas with its widgets and the menu buttons, with the installers and ids the scripts look up.
+using Game.Managers.LevelCompletedManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Tests.Support;
 using Game.UI.Buttons;
@@ -37,12 +38,28 @@ namespace Game.Tests.Menu
         public static GameHost Start(System.Action<GameHost> prepare = null, System.Action configure = null)
         {
             var game = new GameHost(configure);
-            game.Resolve<ISaveManager>().GetCommonStorage().Set("first_start_app", true);
             EngineLoop.Frame();
             prepare?.Invoke(game);
-            TestScene.On("menu", Build);
+            On(game);
             Xunit.Assert.True(game.RunUntil(() => GameObject.Find("MenuCanvas") != null));
             return game;
+        }
+
+        /// <summary>Past the first launch's profile window, the menu scenes loaded from now on get the menu tests' objects, and more if given.</summary>
+        public static void On(GameHost game, System.Action<TestScene> more = null)
+        {
+            game.Resolve<ISaveManager>().GetCommonStorage().Set("first_start_app", true);
+            TestScene.On("menu", s =>
+            {
+                Build(s);
+                more?.Invoke(s);
+            });
+        }
+
+        /// <summary>Levels from up to to completed by the first launch's profile, with that many stars each.</summary>
+        public static void Complete(GameHost game, int from, int to, int stars = 2)
+        {
+            for (int level = from; level < to; level++) game.Resolve<LevelCompletedManager>().LevelCompleted(level, stars, 100, "Player", 60);
         }
 
         public static void Build(TestScene s)

@@ -1,6 +1,5 @@
 using Game.Managers.CoinManager;
 using Game.Managers.GameManager;
-using Game.Managers.LevelCompletedManager;
 using Game.Managers.LifesManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.StarManager;
@@ -33,11 +32,6 @@ namespace Game.Tests.Menu
         private static string TextAt(string path) => At(path).GetComponent<Text>().text;
 
         private static string Localized(GameHost game, string key, params string[] args) => game.Resolve<LocalizationSystem>()._(key, args);
-
-        private static void Complete(GameHost game, int from, int to)
-        {
-            for (int level = from; level < to; level++) game.Resolve<LevelCompletedManager>().LevelCompleted(level, 2, 100, "Player", 60);
-        }
 
         [Fact]
         public void CoinDisplay_ShowsTheBalance_FollowsIt_AndOpensTheMarket()
@@ -79,11 +73,11 @@ namespace Game.Tests.Menu
         [Fact]
         public void LevelChest_OpensOnceEveryTenCompletedLevels()
         {
-            using GameHost game = MenuScene.Start(g => Complete(g, 0, 5));
+            using GameHost game = MenuScene.Start(g => MenuScene.Complete(g, 0, 5));
             Assert.Equal(Localized(game, "ui.window.chest.needlevel", "10"), TextAt("MenuCanvas/Safe/LevelChest/Count"));
             Assert.Null(At("MenuCanvas/Safe/LevelChest/OpenButton"));
 
-            Complete(game, 5, 9);
+            MenuScene.Complete(game, 5, 9);
             game.Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(3);
             game.ChangeState(GameState.Map);
             game.ChangeState(GameState.Menu);

@@ -1,6 +1,5 @@
 using Game.Entities.Puzzle;
 using Game.Managers.GameManager;
-using Game.Managers.LevelCompletedManager;
 using Game.Managers.PuzzleManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Systems.LocalizationSystem;
@@ -51,7 +50,7 @@ namespace Game.Tests.Menu
             {
                 On(0);
                 On(1);
-                for (int level = 0; level < completed; level++) g.Resolve<LevelCompletedManager>().LevelCompleted(level, 2, 100, "Player", 60);
+                MenuScene.Complete(g, 0, completed);
                 g.Resolve<PuzzleManager>().CollectPuzzleOnLevel(1, "Player");
                 g.Resolve<PuzzleManager>().CollectPuzzleOnLevel(5, "Player");
             });

@@ -61,8 +61,7 @@ namespace Game.Tests.Meta
         {
             using var game = new GameHost();
             var results = game.Resolve<LevelCompletedManager>();
-            var completed = new List<LevelCompletedSignal>();
-            game.Resolve<Zenject.SignalBus>().Subscribe<LevelCompletedSignal>(completed.Add);
+            var completed = game.Signals<LevelCompletedSignal>();
             game.Resolve<ISaveManager>().GetActiveStorage().SetCurrentChapter(1);
 
             results.LevelCompleted(15, 3, 400, "Player", 90f);

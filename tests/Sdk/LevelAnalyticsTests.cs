@@ -21,7 +21,7 @@ namespace Game.Tests.Sdk
             // ResourcesSettings: 3 wood on start; the worker house's next worker costs 10 of the 30 wood its states cost.
             using var level = LevelHost.Playing("LevelSettings/ResourcesSettings", LevelHost.SmallLevel);
             var resources = level.Resolve<ResourceManager>();
-            var piles = Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).ToArray();
+            var piles = LevelHost.Piles();
             level.Tap(piles[0].gameObject);
             Assert.True(level.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == 8, 60 * 10));
             level.Tap(piles[1].gameObject);

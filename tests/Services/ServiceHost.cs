@@ -59,13 +59,8 @@ namespace Game.Tests.Services
         /// </summary>
         public UIPreviousLevelButton MenuWithButtons(int currentLevel, Action<TestScene> more = null)
         {
-            Resolve<ISaveManager>().GetCommonStorage().Set("first_start_app", true);
             Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(currentLevel);
-            TestScene.On("menu", s =>
-            {
-                MenuScene.Build(s);
-                more?.Invoke(s);
-            });
+            MenuScene.On(Game, more);
             UIPreviousLevelButton button = null;
             RunUntil(() => Game.State == GameState.Menu && !SceneManager.GetSceneByName("splash").isLoaded
                 && (button = UnityEngine.Object.FindObjectOfType<UIPreviousLevelButton>()) != null);

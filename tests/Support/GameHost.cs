@@ -11,6 +11,7 @@ using Game.Managers.PromoSeviceManager;
 using Game.Managers.SaveManager.Interfaces;
 using Player;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
 
@@ -76,6 +77,17 @@ namespace Game.Tests.Support
             Input.ReleaseMouse(0);
             EngineLoop.Frame();
             return playing;
+        }
+
+        /// <summary>From now on, each time the game loads a scene whose name passes which, build runs on it after the player's scene table, before its objects wake.</summary>
+        public static void OnScene(Func<string, bool> which, Action<Scene> build)
+        {
+            Action<Scene> populate = SceneManager.Populate;
+            SceneManager.Populate = scene =>
+            {
+                populate(scene);
+                if (which(scene.name)) build(scene);
+            };
         }
 
         /// <summary>Quits as the player does and boots again on the same save folder.</summary>

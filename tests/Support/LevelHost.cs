@@ -1,8 +1,12 @@
 // Runs a level as the project's own test utilities (src/Tests/Utils) expect: an "InitTest" scene holds the level.
 using System;
 using System.Linq;
+using Game.Entities.Interactable;
+using Game.Entities.Interactable.States;
 using Game.Managers.GameManager;
 using Game.Managers.InputManager;
+using Game.Managers.LevelCompletedManager;
+using Game.Managers.SaveManager.Interfaces;
 using Game.Managers.SceneManager.Signals;
 using Game.Tests.Utils;
 using Player;
@@ -33,8 +37,11 @@ namespace Game.Tests.Support
     /// Map helpers, also for a GameHost level (a "level_N" scene of the player's scene table):
     ///   OnLevelScene(build)             chains build(wayPoints) to the scene table for the level scenes loaded next;
     ///   LoadedLevel()                   the container of the loaded "level_N" scene
+    ///   Result(game, n)                 the saved result of level n for the active profile
+    ///   Installer&lt;T&gt;()                 an installer asset of the level scenes' context, to change before a level installs
     ///   Point(wayPoints, x, y, links)   a WayPoint linked both ways; Place(resource, x, y) a prefab from Resources
     ///   SmallLevel(wayPoints)           a worker house with one worker, two wood piles (5 wood each) on a path, an exit
+    ///   Piles()                         the map's wood piles, nearest to the house first
     /// </summary>
     public sealed class LevelHost : Host
     {
@@ -57,16 +64,15 @@ namespace Game.Tests.Support
                 TestContextInstaller.RebindLevelSettingsTo(container, levelSettings);
             };
             SceneContext level = null;
-            UnityEngine.SceneManagement.SceneManager.Populate = scene =>
+            UnityEngine.SceneManagement.SceneManager.Populate = GameScenes.Populate;
+            GameHost.OnScene(name => name == SceneName, scene =>
             {
-                GameScenes.Populate(scene);
-                if (scene.name != SceneName) return;
-                level = UnityEngine.Object.FindObjectsOfType<SceneContext>().First(c => c.gameObject.scene == scene);
+                level = GameScenes.Context(scene);
                 level.ParentNewObjectsUnderSceneContext = true;
                 var wayPoints = new GameObject("WayPoints").AddComponent<PathServiceInstaller>();
                 level.Installers = level.Installers.Append(wayPoints);
                 build?.Invoke(wayPoints.transform);
-            };
+            });
             UnityEngine.SceneManagement.SceneManager.LoadScene(SceneName);
             EngineLoop.Frame();
             Project = ProjectContext.Instance.Container;
@@ -126,12 +132,20 @@ namespace Game.Tests.Support
 
         public static void OnLevelScene(Action<Transform> build)
         {
-            Action<UnityEngine.SceneManagement.Scene> populate = UnityEngine.SceneManagement.SceneManager.Populate;
-            UnityEngine.SceneManagement.SceneManager.Populate = scene =>
-            {
-                populate(scene);
-                if (scene.name.StartsWith("level_")) build(UnityEngine.Object.FindObjectsOfType<PathServiceInstaller>().First(p => p.gameObject.scene == scene).transform);
-            };
+            GameHost.OnScene(name => name.StartsWith("level_"), scene => build(UnityEngine.Object.FindObjectsOfType<PathServiceInstaller>().First(p => p.gameObject.scene == scene).transform));
+        }
+
+        /// <summary>An installer asset of the level scenes' context (Resources/GameSceneContext) as loaded: a change made before a level installs is what it installs.</summary>
+        public static T Installer<T>() where T : ScriptableObjectInstaller
+        {
+            return Resources.Load<GameObject>("GameSceneContext").GetComponent<SceneContext>().ScriptableObjectInstallers.OfType<T>().Single();
+        }
+
+        /// <summary>The saved result of level n for the active profile (null before any).</summary>
+        public static LevelCompletedManager.LevelInfo Result(Host game, int n)
+        {
+            var profile = game.Resolve<ISaveManager>().GetActiveStorageReference().DisplayName;
+            return game.Resolve<LevelCompletedManager>().GetProfileInfo(profile)?.ProfileData[n];
         }
 
         public static DiContainer LoadedLevel()
@@ -156,6 +170,10 @@ namespace Game.Tests.Support
         {
             return UnityEngine.Object.Instantiate(Resources.Load<GameObject>(resource), new Vector3(x, y, 0), Quaternion.identity);
         }
+
+        /// <summary>The wood piles of the map, nearest to the worker house first.</summary>
+        public static ForwardStateController[] Piles() => UnityEngine.Object.FindObjectsOfType<ForwardStateController>()
+            .Where(p => p.GetComponentInChildren<BaseState>(true).name == "Pile").OrderBy(p => p.transform.position.x).ToArray();
 
         public static void SmallLevel(Transform wayPoints)
         {

@@ -49,8 +49,7 @@ namespace Game.Tests.Tutorial
         public static Action<Transform> AtLevel(int n, Action<Transform> build) => BeforeInstall(container => container.Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(n), build);
 
         /// <summary>The tutorial recorder's installer asset, as the level scenes install it (its fields may be set before the level installs).</summary>
-        public static TutorialRecordManagerInstaller Recorder => Resources.Load<GameObject>("GameSceneContext").GetComponent<SceneContext>()
-            .ScriptableObjectInstallers.OfType<TutorialRecordManagerInstaller>().Single();
+        public static TutorialRecordManagerInstaller Recorder => LevelHost.Installer<TutorialRecordManagerInstaller>();
 
         /// <summary>
         /// The small level with its piles named NearPile and FarPile, the level's puzzle part over the path, the guide button
@@ -75,8 +74,7 @@ namespace Game.Tests.Tutorial
         }
 
         /// <summary>The wood piles of the map, nearest to the worker house first.</summary>
-        public static GameObject[] Piles() => UnityEngine.Object.FindObjectsOfType<ForwardStateController>().Where(p => p.GetComponentInChildren<BaseState>(true).name == "Pile")
-            .OrderBy(p => p.transform.position.x).Select(p => p.gameObject).ToArray();
+        public static GameObject[] Piles() => LevelHost.Piles().Select(p => p.gameObject).ToArray();
 
         /// <summary>The active state of the level's tutorial FSM.</summary>
         public static string Step => UnityEngine.Object.FindObjectOfType<PlayMakerFSM>().ActiveStateName;

@@ -253,8 +253,7 @@ namespace Game.Tests.Tutorial
         {
             using var level = new LevelHost(build: TutorialKit.With(wayPoints =>
             {
-                Resources.Load<GameObject>(ProjectContext.ProjectContextResourcePath).GetComponent<ProjectContext>().ScriptableObjectInstallers
-                    .OfType<DevModeManagerInstaller>().Single().ShowDevModeSwitcher = true;
+                PackServer.Installer<DevModeManagerInstaller>().ShowDevModeSwitcher = true;
                 LevelHost.SmallLevel(wayPoints);
             }, fsm =>
             {

@@ -11,6 +11,7 @@ using Game.UI.Windows.DialogueWindow;
 using Game.UI.Windows.Interfaces;
 using Game.UI.Windows.MenuTutorialWindow;
 using Game.UI.Windows.Wallpapers;
+using Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -60,8 +61,7 @@ namespace Game.Tests.Windows
         public void Dialogue_PagesThroughItsNodes_ThenTheOpeningActionFinishes()
         {
             using var game = WindowKit.AtMenu();
-            Resources.Load<GameObject>(ProjectContext.ProjectContextResourcePath).GetComponent<ProjectContext>().ScriptableObjectInstallers
-                .OfType<DialogueSystemInstaller>().Single().DialogueAsset.Dialogues.Add(new Dialogue {Id = "camp", Nodes = new[]
+            PackServer.Installer<DialogueSystemInstaller>().DialogueAsset.Dialogues.Add(new Dialogue {Id = "camp", Nodes = new[]
                 {
                     new DialogueNode {LocalKit = "ui.window.pause.pause", Character = ECharacter.Left, Background = "Camp", LeftCharacter = "Ann", RightCharacter = "Bob"},
                     new DialogueNode {LocalKit = "ui.mainmenu.profiles", Character = ECharacter.Right, Background = "Camp", LeftCharacter = "Ann", RightCharacter = "Bob"}

@@ -41,8 +41,7 @@ namespace Game.Tests.Windows
         {
             using var game = WindowKit.AtMenu();
             var windows = game.Windows();
-            var unlocks = new List<FullGameUnlockSignal>();
-            game.Resolve<SignalBus>().Subscribe<FullGameUnlockSignal>(unlocks.Add);
+            var unlocks = game.Signals<FullGameUnlockSignal>();
             game.Log.Clear();
             Assert.True(game.RunUntil(() => game.Resolve<Game.Systems.PremiumMarket.PremiumMarket>().IsInitialized()));
 

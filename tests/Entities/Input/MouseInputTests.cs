@@ -40,7 +40,7 @@ namespace Game.Tests.Entities.Input
         internal static void Named(Transform wayPoints)
         {
             LevelHost.SmallLevel(wayPoints);
-            foreach (var pile in Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).Select((p, i) => (p, i))) pile.p.name = "Pile" + pile.i;
+            foreach (var pile in LevelHost.Piles().Select((p, i) => (p, i))) pile.p.name = "Pile" + pile.i;
             Object.FindObjectOfType<WorkerBuilding>().name = "House";
         }
 

@@ -135,7 +135,7 @@ namespace Game.Tests.Entities.Workers
         public void ClearingAnObstacle_OpensThePathToWhatItBlocked()
         {
             using var level = Playing(LevelHost.SmallLevel);
-            var piles = Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).ToArray();
+            var piles = LevelHost.Piles();
             var changes = new List<bool>();
             piles[1].GetComponent<GameObjectContext>().Container.Resolve<SignalBus>().Subscribe<PathAviabilityChangedSignal>(s => changes.Add(s.Flag));
             Assert.False(piles[1].IsPathAvailable());

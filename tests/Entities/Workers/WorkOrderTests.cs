@@ -56,7 +56,7 @@ namespace Game.Tests.Entities.Workers
         {
             using var level = Playing(LevelHost.SmallLevel, "LevelSettings/Level1Settings");
             var log = Record(level);
-            var pile = Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).First();
+            var pile = LevelHost.Piles()[0];
             var worker = level.Resolve<WorkerManager>().GetAllWorkers().Single();
             var resources = level.Resolve<ResourceManager>();
             var visited = new List<float>();
@@ -90,7 +90,7 @@ namespace Game.Tests.Entities.Workers
                 LevelHost.Point(wayPoints, -2, -1, wayPoints.GetChild(0).GetComponent<Game.Managers.PathFinding.WayPoint>());
             });
             var log = Record(level);
-            var piles = Object.FindObjectsOfType<ForwardStateController>().Where(p => p.name.StartsWith("Wood")).OrderBy(p => p.transform.position.x).ToArray();
+            var piles = LevelHost.Piles();
             piles[1].name = "FarPile";
 
             level.Tap(Object.FindObjectsOfType<ForwardStateController>().Single(p => p.name == "Fern").gameObject);

@@ -65,7 +65,7 @@ namespace Game.Tests.Entities.Workers
             Assert.True(view.Find("down").GetComponent<SpriteRenderer>().enabled);
             Assert.False(view.Find("down_right").GetComponent<SpriteRenderer>().enabled);
 
-            level.Tap(Object.FindObjectsOfType<ForwardStateController>().OrderBy(p => p.transform.position.x).First().gameObject);
+            level.Tap(LevelHost.Piles()[0].gameObject);
             Assert.True(level.RunUntil(() => level.Resolve<ResourceManager>().GetResourceCount(EResourceType.Wood) == 8, 60 * 10));
             Assert.True(level.RunUntil(() => worker.GetWorkerState() == EWorkerState.InBuilding, 60 * 5));
             Assert.DoesNotContain(view.GetComponentsInChildren<SpriteRenderer>(), r => r.enabled);
