@@ -41,6 +41,7 @@ namespace Game.Tests.Support
     ///   Installer&lt;T&gt;()                 an installer asset of the level scenes' context, to change before a level installs
     ///   Point(wayPoints, x, y, links)   a WayPoint linked both ways; Place(resource, x, y) a prefab from Resources
     ///   SmallLevel(wayPoints)           a worker house with one worker, two wood piles (5 wood each) on a path, an exit
+    ///   LeftOfTheDoor(wayPoints)        the small level and a way left of the house's door: a fork and an end
     ///   Piles()                         the map's wood piles, nearest to the house first
     /// </summary>
     public sealed class LevelHost : Host
@@ -169,6 +170,14 @@ namespace Game.Tests.Support
         public static GameObject Place(string resource, float x, float y)
         {
             return UnityEngine.Object.Instantiate(Resources.Load<GameObject>(resource), new Vector3(x, y, 0), Quaternion.identity);
+        }
+
+        /// <summary>The small level and a way left of the worker house's door: a fork at (-1.5,-1) and an end at (-3,-1).</summary>
+        public static (WayPoint fork, WayPoint end) LeftOfTheDoor(Transform wayPoints)
+        {
+            SmallLevel(wayPoints);
+            WayPoint fork = Point(wayPoints, -1.5f, -1, wayPoints.GetChild(0).GetComponent<WayPoint>());
+            return (fork, Point(wayPoints, -3, -1, fork));
         }
 
         /// <summary>The wood piles of the map, nearest to the worker house first.</summary>

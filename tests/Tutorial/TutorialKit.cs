@@ -1,12 +1,9 @@
 // A level tutorial as a scene holds one: a PlayMakerFSM of the game's actions on an object with FSMMap, its GameObjectContext and FSMInstaller.
 using System;
 using System.Linq;
-using Game.Entities.Interactable;
-using Game.Entities.Interactable.States;
 using Game.FSMCustom;
 using Game.Managers.TutorialRecordManager;
 using Game.Tests.Support;
-using Game.Managers.PathFinding;
 using Game.Managers.SaveManager.Interfaces;
 using HutongGames.PlayMaker;
 using UnityEngine;
@@ -64,14 +61,8 @@ namespace Game.Tests.Tutorial
             LevelHost.Place("Level/RecArrows", -2, 3);
         }
 
-        /// <summary>The small level and a way left of the worker house's door: a fork at (-1.5,-1), one end at (-3,-1) and one at (-1.5,y).</summary>
-        public static void LeftOfTheDoor(Transform wayPoints, float y)
-        {
-            LevelHost.SmallLevel(wayPoints);
-            WayPoint fork = LevelHost.Point(wayPoints, -1.5f, -1, wayPoints.GetChild(0).GetComponent<WayPoint>());
-            LevelHost.Point(wayPoints, -3, -1, fork);
-            LevelHost.Point(wayPoints, -1.5f, y, fork);
-        }
+        /// <summary>LevelHost.LeftOfTheDoor with a second end at (-1.5,y).</summary>
+        public static void LeftOfTheDoor(Transform wayPoints, float y) => LevelHost.Point(wayPoints, -1.5f, y, LevelHost.LeftOfTheDoor(wayPoints).fork);
 
         /// <summary>The wood piles of the map, nearest to the worker house first.</summary>
         public static GameObject[] Piles() => LevelHost.Piles().Select(p => p.gameObject).ToArray();

@@ -22,9 +22,8 @@ namespace Game.Tests.Entities.Input
         /// <summary>The small level and a mill for two workers at (-3,-1), on the way left of the door over (-1.5,-1).</summary>
         internal static void WithMill(Transform wayPoints)
         {
-            LevelHost.SmallLevel(wayPoints);
+            LevelHost.LeftOfTheDoor(wayPoints);
             LevelHost.Place("Level/Mill", -3, -1);
-            LevelHost.Point(wayPoints, -3, -1, LevelHost.Point(wayPoints, -1.5f, -1, wayPoints.GetChild(0).GetComponent<WayPoint>()));
         }
 
         [Fact]

@@ -20,17 +20,11 @@ namespace Game.Tests.Entities.MapObjects
         [Fact]
         public void AHousesIcons_ShowItsWorkersFreeOrOut_AndItsFiguresThoseInside_ABuildingsIconShowsWhetherItCanBeBuilt_AndATraderCountsDown()
         {
-            using var level = Playing(wayPoints =>
+            using var level = Playing(WithTwoWorkers(wayPoints =>
             {
-                var hub = LevelHost.Point(wayPoints, -1.5f, -1, LevelHost.Point(wayPoints, 0, -1));
-                LevelHost.Place("Level/Barracks", 0, 0).name = "Barracks";
-                foreach (var (prefab, name, x, y) in new[] {("Level/Farm", "Farm", -3f, -1f), ("Level/Trader", "Trader", -3f, -2.5f), ("Level/WoodPile", "Pile", -1.5f, -2.5f)})
-                {
-                    LevelHost.Point(wayPoints, x, y, hub);
-                    LevelHost.Place(prefab, x, y).name = name;
-                }
-                Object.FindObjectOfType<WorkerBuilding>().StartState = 2;
-            }, "LevelSettings/Level1Settings");
+                Hub("Level/Barracks", ("Level/Farm", "Farm", -3f, -1f), ("Level/Trader", "Trader", -3f, -2.5f), ("Level/WoodPile", "Pile", -1.5f, -2.5f))(wayPoints);
+                Object.FindObjectOfType<WorkerBuilding>().name = "Barracks";
+            }), LevelHost.Level1);
             var workers = level.Resolve<WorkerManager>().GetAllWorkers();
             // The figures follow the house's current state (the counter is moved under it).
             int Figures() => Object.FindObjectOfType<Game.Entities.Interactable.Components.WorkerCounter>().GetComponentsInChildren<Spine.Unity.SkeletonAnimation>(true).Count(s => s.gameObject.activeSelf);

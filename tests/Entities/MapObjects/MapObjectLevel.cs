@@ -17,15 +17,25 @@ namespace Game.Tests.Entities.MapObjects
         /// The worker house at (0,0) with its door at (-0,-1) and a hub at (-1.5,-1) beside it; each object gets a waypoint of its own
         /// at its place, linked to the hub, so no object stands on the way to another.
         /// </summary>
-        public static Action<Transform> Hub(params (string prefab, string name, float x, float y)[] objects) => wayPoints =>
+        public static Action<Transform> Hub(params (string prefab, string name, float x, float y)[] objects) => Hub("Level/WorkerHouse", objects);
+
+        /// <summary>As Hub, with another house prefab at (0,0).</summary>
+        public static Action<Transform> Hub(string house, params (string prefab, string name, float x, float y)[] objects) => wayPoints =>
         {
             var hub = LevelHost.Point(wayPoints, -1.5f, -1, LevelHost.Point(wayPoints, 0, -1));
-            LevelHost.Place("Level/WorkerHouse", 0, 0);
+            LevelHost.Place(house, 0, 0);
             foreach (var (prefab, name, x, y) in objects)
             {
                 LevelHost.Point(wayPoints, x, y, hub);
                 LevelHost.Place(prefab, x, y).name = name;
             }
+        };
+
+        /// <summary>The build with the worker house starting at its state of two workers.</summary>
+        public static Action<Transform> WithTwoWorkers(Action<Transform> build) => wayPoints =>
+        {
+            build(wayPoints);
+            UnityEngine.Object.FindObjectOfType<WorkerBuilding>().StartState = 2;
         };
 
         public static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();

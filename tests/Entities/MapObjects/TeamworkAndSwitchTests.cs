@@ -20,12 +20,6 @@ namespace Game.Tests.Entities.MapObjects
     {
         private static bool Blocks(LevelHost level, string name) => level.Resolve<IPathGraph>().GetWayPoint(GameObject.Find(name)) != null;
 
-        private static System.Action<Transform> WithTwoWorkers(System.Action<Transform> build) => wayPoints =>
-        {
-            build(wayPoints);
-            Object.FindObjectOfType<WorkerBuilding>().StartState = 2;
-        };
-
         [Fact]
         public void ARockForManyHands_IsStartedByTheFirstWorker_AndFinishedSoonerWithAHelper_AndAStatueWaitsForBothBearers()
         {

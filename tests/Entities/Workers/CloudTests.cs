@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Game.Entities.Enums;
 using Game.Entities.Interactable;
-using Game.Managers.PathFinding;
 using Game.Managers.TaskManager.Signals;
 using Game.Managers.WorkerManager;
 using Game.Tests.Support;
@@ -21,9 +20,8 @@ namespace Game.Tests.Entities.Workers
             // The geyser at (-3,0) on the way left of the door; a field at (-1.5,-3) and one nearer the geyser at (-3,-3), each on its own way.
             using var level = new MouseLevel(wayPoints =>
             {
-                LevelHost.SmallLevel(wayPoints);
-                var way = LevelHost.Point(wayPoints, -1.5f, -1, wayPoints.GetChild(0).GetComponent<WayPoint>());
-                LevelHost.Point(wayPoints, -3, -2.5f, LevelHost.Point(wayPoints, -3, -1, way));
+                var (way, end) = LevelHost.LeftOfTheDoor(wayPoints);
+                LevelHost.Point(wayPoints, -3, -2.5f, end);
                 LevelHost.Point(wayPoints, -1.5f, -2.5f, way);
                 LevelHost.Place("Level/Geyser", -3, 0).name = "Geyser";
                 LevelHost.Place("Level/DryField", -1.5f, -3).name = "FarField";

@@ -4,7 +4,6 @@ using Game.Entities.Enums;
 using Game.Entities.Interactable;
 using Game.Entities.Worker;
 using Game.Entities.Worker.AdditionalWorker;
-using Game.Managers.PathFinding;
 using Game.Managers.ResourceManager;
 using Game.Managers.SpellManager;
 using Game.Managers.SpellManager.Signals;
@@ -25,8 +24,7 @@ namespace Game.Tests.Entities.Workers
         /// <summary>The small level's way with a second house at (-3,0) whose door is (-3,-1), and a map object at (-1.5,-1.5) on the way between.</summary>
         private static System.Action<Transform> SecondHouse(string house, string target) => wayPoints =>
         {
-            LevelHost.SmallLevel(wayPoints);
-            LevelHost.Point(wayPoints, -3, -1, LevelHost.Point(wayPoints, -1.5f, -1, wayPoints.GetChild(0).GetComponent<WayPoint>()));
+            LevelHost.LeftOfTheDoor(wayPoints);
             LevelHost.Place(house, -3, 0);
             LevelHost.Place(target, -1.5f, -1.5f).name = "Target";
         };
@@ -77,9 +75,7 @@ namespace Game.Tests.Entities.Workers
             // The nest at (-3,0) as the second house; two ferns on side ways below (-1.5,-1).
             using var level = Playing(wayPoints =>
             {
-                LevelHost.SmallLevel(wayPoints);
-                var way = LevelHost.Point(wayPoints, -1.5f, -1, wayPoints.GetChild(0).GetComponent<WayPoint>());
-                LevelHost.Point(wayPoints, -3, -1, way);
+                var way = LevelHost.LeftOfTheDoor(wayPoints).fork;
                 LevelHost.Point(wayPoints, -1.5f, -2.5f, way);
                 LevelHost.Point(wayPoints, -0.5f, -2.5f, way);
                 LevelHost.Place("Level/DinoNest", -3, 0);
