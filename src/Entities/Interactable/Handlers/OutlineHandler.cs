@@ -93,13 +93,13 @@ namespace Game.Entities.Interactable.Handlers
     }
 
     /// <summary>
-    /// Path starts as available when the provider does not check paths. Worker flags start true, so
-    /// the first outline depends only on path, resources, light and task state until a worker
-    /// signal arrives.
+    /// Path is available when the provider does not check paths or a path signal before Initialize
+    /// said so. Worker flags start true, so the first outline depends only on path, resources,
+    /// light and task state until a worker signal arrives.
     /// </summary>
     public virtual void Initialize()
     {
-      _isPathAvailable = !_outlineProvider.IsCheckPath();
+      _isPathAvailable |= !_outlineProvider.IsCheckPath();
       _isWorkerAvailable = true;
       _isWorkerPathAvailable = true;
       CheckOutline();
