@@ -12,18 +12,14 @@ namespace com.adjust.sdk
         {
             AppToken = appToken;
             Environment = environment;
-            AllowSuppressLogLevel = allowSuppressLogLevel;
         }
 
         /// <summary>Stand-in only: what the config was given, for tests to read back.</summary>
         public string AppToken { get; }
         public AdjustEnvironment Environment { get; }
-        public bool AllowSuppressLogLevel { get; }
-        public AdjustLogLevel? LogLevel { get; private set; }
 
         public void setLogLevel(AdjustLogLevel logLevel)
         {
-            LogLevel = logLevel;
         }
 
         public void setLogDelegate(Action<string> logDelegate)

@@ -29,12 +29,6 @@ public class Amplitude
     /// <summary>When false, calls are still kept but not written to the console.</summary>
     public bool logging;
 
-    /// <summary>Stand-in only: the key given to init, or null before init.</summary>
-    public string StandInApiKey { get; private set; }
-
-    /// <summary>Stand-in only: the user id last set, or null.</summary>
-    public string StandInUserId { get; private set; }
-
     /// <summary>Stand-in only: logged events, oldest first.</summary>
     public IReadOnlyList<StandInEvent> StandInEvents
     {
@@ -55,7 +49,6 @@ public class Amplitude
 
     public void init(string apiKey)
     {
-        StandInApiKey = apiKey;
         Log("init apiKey=" + apiKey);
     }
 
@@ -76,7 +69,6 @@ public class Amplitude
 
     public void setUserId(string userId)
     {
-        StandInUserId = userId;
         Log("setUserId " + userId);
     }
 
@@ -145,16 +137,10 @@ public class Amplitude
         public StandInRevenue(string productId, int quantity, double price, string receipt, string receiptSignature)
         {
             ProductId = productId;
-            Quantity = quantity;
             Price = price;
-            Receipt = receipt;
-            ReceiptSignature = receiptSignature;
         }
 
         public string ProductId { get; }
-        public int Quantity { get; }
         public double Price { get; }
-        public string Receipt { get; }
-        public string ReceiptSignature { get; }
     }
 }

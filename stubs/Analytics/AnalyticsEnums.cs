@@ -6,26 +6,20 @@ namespace UnityEngine.Analytics
         Ok
     }
 
+    // No caller names a value of the four enums below; only the types appear in signatures.
     public enum Gender
     {
-        Male,
-        Female,
-        Unknown
     }
 
-    // No caller names a value of the three enums below; only the types appear in signatures.
     public enum ShareType
     {
-        None
     }
 
     public enum SocialNetwork
     {
-        None
     }
 
     public enum AuthorizationNetwork
     {
-        None
     }
 }

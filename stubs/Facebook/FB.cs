@@ -98,12 +98,10 @@ namespace Facebook.Unity
         public StandInAppEvent(string name, float? valueToSum, Dictionary<string, object> parameters)
         {
             Name = name;
-            ValueToSum = valueToSum;
             Parameters = parameters;
         }
 
         public string Name { get; }
-        public float? ValueToSum { get; }
         public Dictionary<string, object> Parameters { get; }
     }
 }

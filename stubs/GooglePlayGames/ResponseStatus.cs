@@ -4,7 +4,5 @@ namespace GooglePlayGames.BasicApi
     // Nothing in the game implements or calls IVideoClient, so no value is ever used.
     public enum ResponseStatus
     {
-        Success,
-        InternalError
     }
 }

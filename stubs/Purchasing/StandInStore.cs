@@ -9,7 +9,7 @@ namespace UnityEngine.Purchasing
     /// <summary>
     /// The store that UnityPurchasing.Initialize talks to. Nothing is ever paid:
     /// - Initialize answers OnInitialized on the next frame with every product of the builder,
-    ///   available, priced from SetProductMetadata (default 0.99 USD); or OnInitializeFailed when
+    ///   available, priced 0.99 USD; or OnInitializeFailed when
     ///   InitializationFailure is set, or NoProductsAvailable for an empty catalogue.
     /// - InitiatePurchase answers OnPurchaseFailed(product, PurchaseFailureAnswer) on the next
     ///   frame (PaymentDeclined unless a test changes it).
@@ -23,7 +23,6 @@ namespace UnityEngine.Purchasing
     {
         public const string StoreName = "StandInStore";
 
-        private static readonly Dictionary<string, ProductMetadata> Prices = new Dictionary<string, ProductMetadata>();
         private static readonly List<KeyValuePair<int, Action>> Pending = new List<KeyValuePair<int, Action>>();
         private static readonly List<Product> PendingPurchases = new List<Product>();
         private static readonly List<string> Initiated = new List<string>();
@@ -45,22 +44,10 @@ namespace UnityEngine.Purchasing
         /// <summary>When set, Initialize fails with this reason.</summary>
         public static InitializationFailureReason? InitializationFailure { get; set; }
 
-        /// <summary>True once OnInitialized was delivered.</summary>
-        public static bool IsInitialized
-        {
-            get { return _controller != null; }
-        }
-
         /// <summary>Product ids passed to InitiatePurchase, oldest first.</summary>
         public static IReadOnlyList<string> InitiatedPurchases
         {
             get { return Initiated.AsReadOnly(); }
-        }
-
-        /// <summary>Price that the store reports for a product at the next Initialize.</summary>
-        public static void SetProductMetadata(string productId, decimal price, string isoCurrencyCode)
-        {
-            Prices[productId] = MakeMetadata(price, isoCurrencyCode);
         }
 
         /// <summary>
@@ -106,7 +93,6 @@ namespace UnityEngine.Purchasing
             Pending.Clear();
             PendingPurchases.Clear();
             Initiated.Clear();
-            Prices.Clear();
             PurchaseFailureAnswer = PurchaseFailureReason.PaymentDeclined;
             InitializationFailure = null;
         }
@@ -121,7 +107,7 @@ namespace UnityEngine.Purchasing
             var products = builder.Products
                 .Select(p => new Product(
                     new ProductDefinition(p.Id, p.StoreIds.ForStore(StoreName, p.Id), p.Type),
-                    Prices.TryGetValue(p.Id, out var metadata) ? metadata : MakeMetadata(0.99m, "USD")))
+                    MakeMetadata(0.99m, "USD")))
                 .ToArray();
             Debug.Log($"[Store] Initialize with {products.Length} product(s): " +
                       string.Join(", ", products.Select(p => p.definition.id)));
