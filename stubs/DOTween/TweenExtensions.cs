@@ -93,13 +93,6 @@ namespace DG.Tweening
             t.KillInternal(true);
         }
 
-        /// <summary>Sends the tween to its end and fires OnComplete; infinite loops cannot complete.</summary>
-        public static void Complete(this Tween t)
-        {
-            if (t != null)
-                DOTween.Safely(t, () => t.CompleteInternal(false));
-        }
-
         public static T Pause<T>(this T t) where T : Tween
         {
             if (t != null && t.active && t.parent == null)

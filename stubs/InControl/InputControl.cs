@@ -45,7 +45,7 @@ namespace InControl
 
     /// <summary>
     /// One button or half-axis, 0..1. A value set from outside (<see cref="InputDevice.SetValue"/>)
-    /// becomes visible at the next frame; WasPressed/WasReleased are true only in the frame where the
+    /// becomes visible at the next frame; WasPressed is true only in the frame where the
     /// pressed state changed.
     /// </summary>
     public class InputControl
@@ -58,10 +58,7 @@ namespace InControl
 
         internal InputControl(InputControlType target)
         {
-            Target = target;
         }
-
-        public InputControlType Target { get; }
 
         public float Value
         {
@@ -82,15 +79,6 @@ namespace InControl
             {
                 InputManager.Sync();
                 return _value > PressThreshold && !(_lastValue > PressThreshold);
-            }
-        }
-
-        public bool WasReleased
-        {
-            get
-            {
-                InputManager.Sync();
-                return !(_value > PressThreshold) && _lastValue > PressThreshold;
             }
         }
 

@@ -32,14 +32,9 @@ namespace InControl
 
         public InputDeviceStyle DeviceStyle { get; set; } = InputDeviceStyle.Unknown;
 
-        public bool IsAttached { get; internal set; }
-
         public TwoAxisInputControl Direction { get; }
 
         public InputControl Action1 => GetControl(InputControlType.Action1);
-        public InputControl Action2 => GetControl(InputControlType.Action2);
-        public InputControl Action3 => GetControl(InputControlType.Action3);
-        public InputControl Action4 => GetControl(InputControlType.Action4);
 
         /// <summary>True in a frame where any control is held or changed.</summary>
         public bool IsActive

@@ -55,21 +55,9 @@ namespace InControl
                 return;
             EnsureUpdater();
             DeviceList.Add(device);
-            device.IsAttached = true;
             if (_activeDevice == null)
                 _activeDevice = device;
             OnDeviceAttached?.Invoke(device);
-        }
-
-        public static void DetachDevice(InputDevice device)
-        {
-            if (device == null || !DeviceList.Remove(device))
-                return;
-            device.IsAttached = false;
-            device.Clear();
-            if (_activeDevice == device)
-                _activeDevice = DeviceList.Count > 0 ? DeviceList[0] : null;
-            OnDeviceDetached?.Invoke(device);
         }
 
         /// <summary>Moves every device's controls to this frame's values, once per frame.</summary>
@@ -107,7 +95,6 @@ namespace InControl
         {
             foreach (var device in DeviceList)
             {
-                device.IsAttached = false;
                 device.Clear();
             }
 

@@ -10,33 +10,13 @@ namespace InControl
 
         internal PlayerAction(string name)
         {
-            Name = name;
         }
-
-        public string Name { get; }
 
         public void AddDefaultBinding(InputControlType control)
         {
             if (!_bindings.Contains(control))
                 _bindings.Add(control);
         }
-
-        public float Value
-        {
-            get
-            {
-                float value = 0f;
-                foreach (var control in Controls())
-                {
-                    if (control.Value > value)
-                        value = control.Value;
-                }
-
-                return value;
-            }
-        }
-
-        public bool IsPressed => Pressed(false);
 
         public bool WasPressed => Pressed(false) && !Pressed(true);
 

@@ -13,10 +13,7 @@ namespace HutongGames.PlayMaker
     {
         public TooltipAttribute(string text)
         {
-            Text = text;
         }
-
-        public string Text { get; }
     }
 
     [AttributeUsage(AttributeTargets.All)]
@@ -24,10 +21,7 @@ namespace HutongGames.PlayMaker
     {
         public UIHintAttribute(UIHint hint)
         {
-            Hint = hint;
         }
-
-        public UIHint Hint { get; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -35,18 +29,7 @@ namespace HutongGames.PlayMaker
     {
         public ArrayEditorAttribute(Type objectType, string elementName = "", int fixedSize = 0, int minSize = 0, int maxSize = 65536)
         {
-            ObjectType = objectType;
-            ElementName = elementName;
-            FixedSize = fixedSize;
-            MinSize = minSize;
-            MaxSize = maxSize;
         }
-
-        public Type ObjectType { get; }
-        public string ElementName { get; }
-        public int FixedSize { get; }
-        public int MinSize { get; }
-        public int MaxSize { get; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -54,9 +37,6 @@ namespace HutongGames.PlayMaker
     {
         public ObjectTypeAttribute(Type objectType)
         {
-            ObjectType = objectType;
         }
-
-        public Type ObjectType { get; }
     }
 }

@@ -27,7 +27,7 @@ namespace HutongGames.PlayMaker
         }
     }
 
-    /// <summary>On <see cref="EventName"/> the FSM goes to the state named <see cref="ToState"/>.</summary>
+    /// <summary>On <see cref="eventName"/> the FSM goes to the state named <see cref="ToState"/>.</summary>
     [Serializable]
     public class FsmTransition
     {
@@ -44,7 +44,6 @@ namespace HutongGames.PlayMaker
             this.toState = toState;
         }
 
-        public string EventName => eventName;
         public string ToState => toState;
     }
 
@@ -83,12 +82,6 @@ namespace HutongGames.PlayMaker
         {
             get => actions;
             set => actions = value ?? new FsmStateAction[0];
-        }
-
-        public FsmTransition[] Transitions
-        {
-            get => transitions;
-            set => transitions = value ?? new FsmTransition[0];
         }
 
         /// <summary>Stand-in building call: adds actions at the end of the list.</summary>
@@ -195,7 +188,7 @@ namespace HutongGames.PlayMaker
     }
 
     /// <summary>
-    /// The state machine. <see cref="Start"/> enters <see cref="StartState"/> (the first state when
+    /// The state machine. <see cref="Start"/> enters <see cref="startState"/> (the first state when
     /// unset); <see cref="Event(string)"/> leaves the active state and enters the target of its
     /// transition for that event; <see cref="Update"/> updates the active state's actions.
     /// </summary>
@@ -205,25 +198,12 @@ namespace HutongGames.PlayMaker
         public string name = "FSM";
         public string startState;
         public FsmState[] states = new FsmState[0];
-        public FsmVariables variables = new FsmVariables();
 
         [NonSerialized] private MonoBehaviour _owner;
         [NonSerialized] private FsmState _activeState;
         [NonSerialized] private bool _started;
         [NonSerialized] private bool _exiting;
         [NonSerialized] internal int Version;
-
-        public string Name
-        {
-            get => name;
-            set => name = value;
-        }
-
-        public string StartState
-        {
-            get => startState;
-            set => startState = value;
-        }
 
         public FsmState[] States
         {
@@ -235,21 +215,11 @@ namespace HutongGames.PlayMaker
             }
         }
 
-        public FsmVariables Variables
-        {
-            get => variables ?? (variables = new FsmVariables());
-            set => variables = value;
-        }
-
         public MonoBehaviour Owner
         {
             get => _owner;
             set => _owner = value;
         }
-
-        public GameObject GameObject => _owner != null ? _owner.gameObject : null;
-
-        public bool Started => _started;
 
         public FsmState ActiveState => _activeState;
 

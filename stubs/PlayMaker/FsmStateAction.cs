@@ -1,6 +1,5 @@
 // Stand-in for HutongGames.PlayMaker.FsmStateAction (PlayMaker): base of the actions run by an FSM state.
 using System;
-using UnityEngine;
 
 namespace HutongGames.PlayMaker
 {
@@ -17,11 +16,7 @@ namespace HutongGames.PlayMaker
         [NonSerialized] private bool _finished;
         [NonSerialized] private bool _entered;
 
-        public FsmState State => _state;
-
         public Fsm Fsm => _state?.Fsm;
-
-        public GameObject Owner => Fsm?.GameObject;
 
         public bool Finished
         {

@@ -1,6 +1,5 @@
 // Stand-in for the PlayMaker variable types (HutongGames.PlayMaker.NamedVariable, FsmString, FsmInt...): named values shared by reference.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace HutongGames.PlayMaker
@@ -9,7 +8,6 @@ namespace HutongGames.PlayMaker
     public abstract class NamedVariable
     {
         public string name;
-        public bool useVariable;
 
         protected NamedVariable()
         {
@@ -18,19 +16,6 @@ namespace HutongGames.PlayMaker
         protected NamedVariable(string name)
         {
             this.name = name;
-            useVariable = !string.IsNullOrEmpty(name);
-        }
-
-        public string Name
-        {
-            get => name;
-            set => name = value;
-        }
-
-        public bool UseVariable
-        {
-            get => useVariable;
-            set => useVariable = value;
         }
 
         public abstract object RawValue { get; }
@@ -48,15 +33,6 @@ namespace HutongGames.PlayMaker
 
         public FsmString()
         {
-        }
-
-        public FsmString(string name) : base(name)
-        {
-        }
-
-        public FsmString(FsmString source) : base(source?.name)
-        {
-            value = source?.value;
         }
 
         public string Value
@@ -82,15 +58,6 @@ namespace HutongGames.PlayMaker
         {
         }
 
-        public FsmInt(string name) : base(name)
-        {
-        }
-
-        public FsmInt(FsmInt source) : base(source?.name)
-        {
-            value = source?.value ?? 0;
-        }
-
         public int Value
         {
             get => value;
@@ -111,10 +78,6 @@ namespace HutongGames.PlayMaker
         public float value;
 
         public FsmFloat()
-        {
-        }
-
-        public FsmFloat(string name) : base(name)
         {
         }
 
@@ -146,15 +109,6 @@ namespace HutongGames.PlayMaker
         {
         }
 
-        public FsmBool(string name) : base(name)
-        {
-        }
-
-        public FsmBool(FsmBool source) : base(source?.name)
-        {
-            value = source != null && source.value;
-        }
-
         public bool Value
         {
             get => value;
@@ -176,15 +130,6 @@ namespace HutongGames.PlayMaker
 
         public FsmGameObject()
         {
-        }
-
-        public FsmGameObject(string name) : base(name)
-        {
-        }
-
-        public FsmGameObject(FsmGameObject source) : base(source?.name)
-        {
-            value = source?.value;
         }
 
         public GameObject Value
@@ -211,10 +156,6 @@ namespace HutongGames.PlayMaker
         {
         }
 
-        public FsmEnum(string name) : base(name)
-        {
-        }
-
         public FsmEnum(string name, Enum value) : base(name)
         {
             _value = value;
@@ -238,58 +179,12 @@ namespace HutongGames.PlayMaker
         {
         }
 
-        public FsmArray(string name) : base(name)
-        {
-        }
-
         public object[] Values
         {
             get => _values;
             set => _values = value ?? new object[0];
         }
 
-        public int Length => _values.Length;
-
         public override object RawValue => _values;
-    }
-
-    /// <summary>
-    /// The FSM's own variables, looked up by name. An action field bound to one holds the same
-    /// object, so both see the same value.
-    /// </summary>
-    [Serializable]
-    public class FsmVariables
-    {
-        [NonSerialized] private List<NamedVariable> _variables = new List<NamedVariable>();
-
-        private List<NamedVariable> List => _variables ?? (_variables = new List<NamedVariable>());
-
-        /// <summary>Stand-in building call: adds (or replaces by name) a variable.</summary>
-        public T AddVariable<T>(T variable) where T : NamedVariable
-        {
-            List.RemoveAll(v => v.Name == variable.Name);
-            variable.UseVariable = true;
-            List.Add(variable);
-            return variable;
-        }
-
-        public NamedVariable GetVariable(string name)
-        {
-            return List.Find(v => v.Name == name);
-        }
-
-        public FsmString GetFsmString(string name) => Get<FsmString>(name);
-        public FsmInt GetFsmInt(string name) => Get<FsmInt>(name);
-        public FsmFloat GetFsmFloat(string name) => Get<FsmFloat>(name);
-        public FsmBool GetFsmBool(string name) => Get<FsmBool>(name);
-        public FsmGameObject GetFsmGameObject(string name) => Get<FsmGameObject>(name);
-
-        private T Get<T>(string name) where T : NamedVariable, new()
-        {
-            if (GetVariable(name) is T found)
-                return found;
-            // PlayMaker answers an unknown name with a fresh unnamed variable rather than null.
-            return new T {Name = name};
-        }
     }
 }

@@ -30,15 +30,7 @@ public class PlayMakerFSM : MonoBehaviour
         }
     }
 
-    public string FsmName
-    {
-        get => Fsm.Name;
-        set => Fsm.Name = value;
-    }
-
     public FsmState[] FsmStates => Fsm.States;
-
-    public FsmVariables FsmVariables => Fsm.Variables;
 
     public string ActiveStateName => Fsm.ActiveStateName;
 

@@ -13,14 +13,7 @@ namespace Sirenix.OdinInspector
     {
         public ValidateInputAttribute(string condition, string message = null, InfoMessageType messageType = InfoMessageType.Error)
         {
-            Condition = condition;
-            Message = message;
-            MessageType = messageType;
         }
-
-        public string Condition { get; }
-        public string Message { get; }
-        public InfoMessageType MessageType { get; }
     }
 
     [AttributeUsage(AttributeTargets.All)]
@@ -43,12 +36,7 @@ namespace Sirenix.OdinInspector
     {
         public WrapAttribute(double min, double max)
         {
-            Min = min;
-            Max = max;
         }
-
-        public double Min { get; }
-        public double Max { get; }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
@@ -56,10 +44,7 @@ namespace Sirenix.OdinInspector
     {
         public HideIfAttribute(string condition)
         {
-            Condition = condition;
         }
-
-        public string Condition { get; }
     }
 
     [AttributeUsage(AttributeTargets.All)]
@@ -67,9 +52,6 @@ namespace Sirenix.OdinInspector
     {
         public MultiLinePropertyAttribute(int lines = 5)
         {
-            Lines = lines;
         }
-
-        public int Lines { get; }
     }
 }

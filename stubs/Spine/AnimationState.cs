@@ -10,22 +10,18 @@ namespace Spine
     /// </summary>
     public class TrackEntry
     {
-        internal AnimationState state;
         internal TrackEntry next;
         internal float trackLast = -1f;
         internal float nextTrackLast = -1f;
 
         internal TrackEntry(AnimationState state, int trackIndex, Animation animation, bool loop)
         {
-            this.state = state;
-            TrackIndex = trackIndex;
             Animation = animation;
             Loop = loop;
             AnimationStart = 0f;
             AnimationEnd = animation.Duration;
         }
 
-        public int TrackIndex { get; }
         public Animation Animation { get; }
         public bool Loop { get; set; }
 

@@ -23,8 +23,6 @@ namespace Spine.Unity
         [NonSerialized] private bool _valid;
         [NonSerialized] private readonly Dictionary<Material, Material> _customMaterialOverride = new Dictionary<Material, Material>();
 
-        public SkeletonDataAsset SkeletonDataAsset => skeletonDataAsset;
-
         public bool valid => _valid;
 
         public AnimationState AnimationState

@@ -42,7 +42,6 @@ namespace Spine.Unity
 
     public interface ISkeletonComponent
     {
-        SkeletonDataAsset SkeletonDataAsset { get; }
     }
 
     internal static class SkeletonDataUtility

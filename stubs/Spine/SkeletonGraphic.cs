@@ -21,8 +21,6 @@ namespace Spine.Unity
         [NonSerialized] private AnimationState _state;
         [NonSerialized] private bool _isValid;
 
-        public SkeletonDataAsset SkeletonDataAsset => skeletonDataAsset;
-
         public bool IsValid => _isValid;
 
         public AnimationState AnimationState
