@@ -7,40 +7,25 @@ namespace UnityEngine
 {
     public enum WrapMode
     {
-        Once = 1,
         Loop = 2,
         PingPong = 4,
         Default = 0,
         ClampForever = 8,
-        Clamp = 1,
     }
 
     public enum AnimatorUpdateMode
     {
         Normal = 0,
-        AnimatePhysics = 1,
         UnscaledTime = 2,
-    }
-
-    public enum AnimatorCullingMode
-    {
-        AlwaysAnimate = 0,
-        CullUpdateTransforms = 1,
-        CullCompletely = 2,
     }
 
     public class AnimationClip : Object
     {
         [SerializeField] internal float m_Length = 1f;
         [SerializeField] private WrapMode m_WrapMode = WrapMode.Default;
-        [SerializeField] private float m_FrameRate = 60f;
-        [SerializeField] private bool m_Legacy;
 
         public float length { get { return m_Length; } }
-        public float frameRate { get { return m_FrameRate; } set { m_FrameRate = value; } }
         public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
-        public bool isLooping { get { return m_WrapMode == WrapMode.Loop || m_WrapMode == WrapMode.PingPong; } }
-        public bool legacy { get { return m_Legacy; } set { m_Legacy = value; } }
     }
 
     /// <summary>
@@ -92,24 +77,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public AnimationClip[] animationClips
-        {
-            get
-            {
-                var list = new List<AnimationClip>();
-                foreach (State s in States)
-                {
-                    if (s == null) continue;
-                    var clip = (AnimationClip)Activator.CreateInstance(typeof(AnimationClip), true);
-                    clip.name = s.name;
-                    clip.m_Length = s.length;
-                    clip.wrapMode = s.loop ? WrapMode.Loop : WrapMode.Once;
-                    list.Add(clip);
-                }
-                return list.ToArray();
-            }
-        }
     }
 
     public struct AnimatorStateInfo
@@ -124,22 +91,14 @@ namespace UnityEngine
         internal bool m_Loop;
 
         public int fullPathHash { get { return m_FullPath; } }
-        public int shortNameHash { get { return m_Name; } }
-        public int nameHash { get { return m_FullPath; } }
-        public int tagHash { get { return m_Tag; } }
         public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
-        public float speed { get { return m_Speed; } }
-        public float speedMultiplier { get { return m_SpeedMultiplier; } }
-        public bool loop { get { return m_Loop; } }
 
         public bool IsName(string name)
         {
             int hash = Animator.StringToHash(name);
             return hash == m_FullPath || hash == m_Name;
         }
-
-        public bool IsTag(string tag) { return Animator.StringToHash(tag) == m_Tag; }
     }
 
     public class Animator : Behaviour, IEngineTicked
@@ -156,8 +115,6 @@ namespace UnityEngine
         [SerializeField] private RuntimeAnimatorController m_Controller;
         [SerializeField] private float m_Speed = 1f;
         [SerializeField] private AnimatorUpdateMode m_UpdateMode = AnimatorUpdateMode.Normal;
-        [SerializeField] private AnimatorCullingMode m_CullingMode = AnimatorCullingMode.AlwaysAnimate;
-        [SerializeField] private bool m_ApplyRootMotion;
         [SerializeField] private bool m_KeepAnimatorControllerStateOnDisable;
 
         [NonSerialized] private Dictionary<int, LayerState> m_Layers = new Dictionary<int, LayerState>();
@@ -194,59 +151,22 @@ namespace UnityEngine
         }
 
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
-        public AnimatorUpdateMode updateMode { get { return m_UpdateMode; } set { m_UpdateMode = value; } }
-        public AnimatorCullingMode cullingMode { get { return m_CullingMode; } set { m_CullingMode = value; } }
-        public bool applyRootMotion { get { return m_ApplyRootMotion; } set { m_ApplyRootMotion = value; } }
-        public bool keepAnimatorControllerStateOnDisable { get { return m_KeepAnimatorControllerStateOnDisable; } set { m_KeepAnimatorControllerStateOnDisable = value; } }
-        public bool isInitialized { get { return m_Initialized; } }
-        public bool hasBoundPlayables { get { return m_Controller; } }
-        public int layerCount { get { return 1; } }
 
         // ---- parameters ----
 
-        public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
         public void SetFloat(int id, float value) { m_Floats[id] = value; }
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
-        public void SetFloat(int id, float value, float dampTime, float deltaTime) { SetFloat(id, value); }
         public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
         public float GetFloat(int id) { float v; return m_Floats.TryGetValue(id, out v) ? v : 0f; }
 
-        public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-        public void SetInteger(int id, int value) { m_Ints[id] = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { int v; return m_Ints.TryGetValue(id, out v) ? v : 0; }
-
-        public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value) { m_Bools[id] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-        public bool GetBool(int id) { bool v; return (m_Bools.TryGetValue(id, out v) && v) || m_Triggers.Contains(id); }
 
-        // A trigger stays set until reset (there is no transition graph to consume it).
-        public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+        // A trigger stays set (there is no transition graph to consume it).
         public void SetTrigger(int id) { m_Triggers.Add(id); }
-        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-        public void ResetTrigger(int id) { m_Triggers.Remove(id); }
 
         // ---- states ----
 
         public void Play(string stateName) { Play(StringToHash(stateName), -1, float.NegativeInfinity, stateName); }
-        public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, float.NegativeInfinity, stateName); }
-        public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime, stateName); }
-        public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity, null); }
-        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity, null); }
         public void Play(int stateNameHash, int layer, float normalizedTime) { Play(stateNameHash, layer, normalizedTime, null); }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName); }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { Play(stateName, layer); }
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration) { Play(stateHashName); }
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer) { Play(stateHashName, layer); }
-
-        public bool HasState(int layerIndex, int stateID)
-        {
-            return m_Controller && m_Controller.FindByHash(stateID) != null;
-        }
-
-        public bool IsInTransition(int layerIndex) { return false; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -266,22 +186,6 @@ namespace UnityEngine
                 m_SpeedMultiplier = 1f,
                 m_Loop = s.loop,
             };
-        }
-
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
-
-        public void Rebind()
-        {
-            m_Layers.Clear();
-            m_Initialized = false;
-            EnsureInitialized();
-        }
-
-        // Advances the animator by deltaTime seconds at once.
-        public void Update(float deltaTime)
-        {
-            EnsureInitialized();
-            Advance(deltaTime);
         }
 
         private void Play(int hash, int layer, float normalizedTime, string name)
@@ -389,19 +293,10 @@ namespace UnityEngine
         internal bool m_Playing;
 
         public string name { get; set; }
-        public AnimationClip clip { get { return m_Clip; } }
         public float length { get { return m_Clip ? m_Clip.length : 0f; } }
         public float speed { get; set; } = 1f;
         public float time { get; set; }
-        public float weight { get; set; } = 1f;
-        public bool enabled { get { return m_Playing; } set { m_Playing = value; } }
         public WrapMode wrapMode { get; set; }
-
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
-        }
     }
 
     public sealed class Animation : Behaviour, IEngineTicked, System.Collections.IEnumerable
@@ -418,10 +313,6 @@ namespace UnityEngine
         {
             EngineTicker.Register(this);
         }
-
-        public AnimationClip clip { get { return m_Clip; } set { m_Clip = value; } }
-        public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
-        public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
 
         private Dictionary<string, AnimationState> States
         {
@@ -451,15 +342,7 @@ namespace UnityEngine
             }
         }
 
-        public int GetClipCount() { return States.Count; }
-
         public System.Collections.IEnumerator GetEnumerator() { return States.Values.GetEnumerator(); }
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            if (!clip) throw new NullReferenceException("clip");
-            States[newName] = new AnimationState { name = newName, m_Clip = clip, wrapMode = clip.wrapMode };
-        }
 
         public bool isPlaying
         {

@@ -5,20 +5,10 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public enum AudioDataLoadState
-    {
-        Unloaded = 0,
-        Loading = 1,
-        Loaded = 2,
-        Failed = 3,
-    }
-
     public sealed class AudioClip : Object
     {
         // Seconds. A blank placeholder (missing art) is a silent clip of this length.
         [SerializeField] private float m_Length = 1f;
-        [SerializeField] private int m_Frequency = 44100;
-        [SerializeField] private int m_Channels = 1;
 
         private AudioClip() { }
 
@@ -28,39 +18,27 @@ namespace UnityEngine
             if (frequency <= 0) throw new ArgumentException("Frequency must be greater than zero.");
             var clip = new AudioClip();
             clip.name = name;
-            clip.m_Channels = channels;
-            clip.m_Frequency = frequency;
             clip.m_Length = (float)lengthSamples / frequency;
             return clip;
         }
 
         public float length { get { return m_Length; } }
-        public int samples { get { return (int)Math.Round(m_Length * m_Frequency); } }
-        public int frequency { get { return m_Frequency; } }
-        public int channels { get { return m_Channels; } }
-        public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
-        public bool LoadAudioData() { return true; }
-        public bool UnloadAudioData() { return true; }
     }
 
     public sealed class AudioListener : Behaviour
     {
         private static bool s_Pause;
-        private static float s_Volume = 1f;
 
         static AudioListener()
         {
             EngineLoop.Resetting += () =>
             {
                 s_Pause = false;
-                s_Volume = 1f;
             };
         }
 
         // While true, sources that do not ignore listener pause keep their position.
         public static bool pause { get { return s_Pause; } set { s_Pause = value; } }
-
-        public static float volume { get { return s_Volume; } set { s_Volume = Mathf.Clamp01(value); } }
     }
 
     public sealed class AudioSource : Behaviour, IEngineTicked
@@ -70,12 +48,8 @@ namespace UnityEngine
         [SerializeField] private float m_Volume = 1f;
         [SerializeField] private float m_Pitch = 1f;
         [SerializeField] private bool m_Loop;
-        [SerializeField] private bool m_Mute;
         [SerializeField] private bool m_PlayOnAwake = true;
         [SerializeField] private bool m_IgnoreListenerPause;
-        [SerializeField] private bool m_IgnoreListenerVolume;
-        [SerializeField] private int m_Priority = 128;
-        [SerializeField] private float m_SpatialBlend;
 
         [NonSerialized] private bool m_Playing;
         [NonSerialized] private bool m_Paused;
@@ -105,14 +79,7 @@ namespace UnityEngine
 
         public AudioMixerGroup outputAudioMixerGroup { get { return m_OutputAudioMixerGroup; } set { m_OutputAudioMixerGroup = value; } }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-        public float pitch { get { return m_Pitch; } set { m_Pitch = Mathf.Clamp(value, -3f, 3f); } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-        public bool mute { get { return m_Mute; } set { m_Mute = value; } }
-        public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-        public bool ignoreListenerPause { get { return m_IgnoreListenerPause; } set { m_IgnoreListenerPause = value; } }
-        public bool ignoreListenerVolume { get { return m_IgnoreListenerVolume; } set { m_IgnoreListenerVolume = value; } }
-        public int priority { get { return m_Priority; } set { m_Priority = Mathf.Clamp(value, 0, 256); } }
-        public float spatialBlend { get { return m_SpatialBlend; } set { m_SpatialBlend = Mathf.Clamp01(value); } }
 
         // True from Play until the clip has run its length of simulated (unscaled) time, unless looping.
         public bool isPlaying
@@ -129,12 +96,6 @@ namespace UnityEngine
                 float length = m_Clip ? m_Clip.length : 0f;
                 m_Time = Mathf.Clamp(value, 0f, length);
             }
-        }
-
-        public int timeSamples
-        {
-            get { return m_Clip ? (int)(m_Time * m_Clip.frequency) : 0; }
-            set { time = m_Clip ? (float)value / m_Clip.frequency : 0f; }
         }
 
         public void Play()
@@ -154,15 +115,6 @@ namespace UnityEngine
             m_Playing = true;
             m_Paused = false;
             if (m_Clip.length <= 0f && !m_Loop) m_Playing = false;
-        }
-
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            m_TouchedSinceTick = true;
-            if (!clip || !isActiveAndEnabled) return;
-            if (clip.length > 0f) m_OneShotsLeft.Add(clip.length);
         }
 
         public void Stop()
@@ -235,22 +187,11 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public enum AudioMixerUpdateMode
-    {
-        Normal = 0,
-        UnscaledTime = 1,
-    }
-
     public class AudioMixer : Object
     {
         // Exposed parameter names; null = unknown (a placeholder mixer), every name is accepted.
         [SerializeField] private string[] m_ExposedParameters;
-        [SerializeField] private AudioMixerGroup m_OutputAudioMixerGroup;
         [NonSerialized] private Dictionary<string, float> m_Values = new Dictionary<string, float>();
-
-        public AudioMixerGroup outputAudioMixerGroup { get { return m_OutputAudioMixerGroup; } set { m_OutputAudioMixerGroup = value; } }
-
-        public AudioMixerUpdateMode updateMode { get; set; }
 
         private bool IsExposed(string name)
         {
@@ -271,17 +212,6 @@ namespace UnityEngine.Audio
             m_Values.TryGetValue(name, out value);
             return true;
         }
-
-        public bool ClearFloat(string name)
-        {
-            if (name == null || !IsExposed(name)) return false;
-            m_Values.Remove(name);
-            return true;
-        }
-
-        public AudioMixerSnapshot FindSnapshot(string name) { return null; }
-
-        public AudioMixerGroup[] FindMatchingGroups(string subPath) { return new AudioMixerGroup[0]; }
     }
 
     public class AudioMixerGroup : Object
@@ -301,14 +231,5 @@ namespace UnityEngine.Audio
                 return m_AudioMixer;
             }
         }
-    }
-
-    public class AudioMixerSnapshot : Object
-    {
-        [SerializeField] private AudioMixer m_AudioMixer;
-
-        public AudioMixer audioMixer { get { return m_AudioMixer; } }
-
-        public void TransitionTo(float timeToReach) { }
     }
 }

@@ -6,10 +6,6 @@ namespace UnityEngine
     public enum CameraClearFlags
     {
         Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4,
     }
 
     public struct Ray
@@ -24,9 +20,6 @@ namespace UnityEngine
         }
 
         public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-
-        public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
 
         public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
     }
@@ -63,34 +56,11 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current { get { return null; } }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                var list = new System.Collections.Generic.List<Camera>();
-                foreach (Camera c in FindObjectsOfType<Camera>())
-                {
-                    if (c.isActiveAndEnabled) list.Add(c);
-                }
-                return list.ToArray();
-            }
-        }
-
-        public static int allCamerasCount { get { return allCameras.Length; } }
-
         // ---- settings ----
 
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = Mathf.Clamp(value, 1e-5f, 179f); } }
-        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-        public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
-        public float depth { get { return m_Depth; } set { m_Depth = value; } }
         public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
-        public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
-        public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
         public RenderTexture targetTexture { get { return m_TargetTexture; } set { m_TargetTexture = value; } }
 
         public Rect rect
@@ -118,11 +88,6 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth { get { return (int)Math.Round(pixelRect.width); } }
-        public int pixelHeight { get { return (int)Math.Round(pixelRect.height); } }
-        public int scaledPixelWidth { get { return pixelWidth; } }
-        public int scaledPixelHeight { get { return pixelHeight; } }
-
         // Width over height of the pixel rect, unless set explicitly.
         public float aspect
         {
@@ -134,8 +99,6 @@ namespace UnityEngine
             }
             set { m_Aspect = value; }
         }
-
-        public void ResetAspect() { m_Aspect = -1f; }
 
         private float TargetWidth { get { return m_TargetTexture ? m_TargetTexture.width : Screen.width; } }
         private float TargetHeight { get { return m_TargetTexture ? m_TargetTexture.height : Screen.height; } }
@@ -159,9 +122,6 @@ namespace UnityEngine
             transform.SetPositionAndRotation(other.transform.position, other.transform.rotation);
             gameObject.layer = other.gameObject.layer;
         }
-
-        // No renderer: rendering does nothing.
-        public void Render() { }
 
         // ---- mapping ----
 

@@ -62,8 +62,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isSupported { get { return true; } }
-
         internal bool Declares(int id)
         {
             if (m_Properties == null) return true;
@@ -120,42 +118,13 @@ namespace UnityEngine
 
         internal void SetVector(int id, Vector4 v) { Vectors[id] = v; Colors.Remove(id); }
 
-        internal Vector4 GetVector(int id)
-        {
-            Vector4 v;
-            if (Vectors.TryGetValue(id, out v)) return v;
-            Color c;
-            if (Colors.TryGetValue(id, out c)) return new Vector4(c.r, c.g, c.b, c.a);
-            float f;
-            if (Floats.TryGetValue(id, out f)) return new Vector4(f, f, f, f);
-            return Vector4.zero;
-        }
-
         internal void SetColor(int id, Color c) { Colors[id] = c; Vectors.Remove(id); }
 
-        internal Color GetColor(int id, Color fallback)
-        {
-            Color c;
-            if (Colors.TryGetValue(id, out c)) return c;
-            Vector4 v;
-            if (Vectors.TryGetValue(id, out v)) return new Color(v.x, v.y, v.z, v.w);
-            return fallback;
-        }
-
         internal void SetTexture(int id, Texture t) { Textures[id] = t; }
-
-        internal Texture GetTexture(int id)
-        {
-            Texture t;
-            return Textures.TryGetValue(id, out t) ? t : null;
-        }
     }
 
     public class Material : Object
     {
-        private static readonly int s_colorId = Shader.PropertyToID("_Color");
-        private static readonly int s_mainTexId = Shader.PropertyToID("_MainTex");
-
         [SerializeField] private Shader m_Shader;
         [SerializeField] private int m_RenderQueue = -1;
         [SerializeField] private string[] m_ShaderKeywords = new string[0];
@@ -189,23 +158,6 @@ namespace UnityEngine
             }
         }
 
-        public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
-
-        public int renderQueue { get { return m_RenderQueue; } set { m_RenderQueue = value; } }
-
-        public string[] shaderKeywords
-        {
-            get { return (string[])(m_ShaderKeywords ?? new string[0]).Clone(); }
-            set { m_ShaderKeywords = value == null ? new string[0] : (string[])value.Clone(); }
-        }
-
-        public Color color { get { return GetColor(s_colorId); } set { SetColor(s_colorId, value); } }
-
-        public Texture mainTexture { get { return GetTexture(s_mainTexId); } set { SetTexture(s_mainTexId, value); } }
-
-        public Vector2 mainTextureOffset { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
-
         // True when the material's shader has the property (a placeholder shader has all) or a value was set.
         public bool HasProperty(string name) { return HasProperty(Shader.PropertyToID(name)); }
 
@@ -220,52 +172,15 @@ namespace UnityEngine
         public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
         public float GetFloat(int nameID) { return Values.GetFloat(nameID); }
 
-        public void SetInt(string name, int value) { SetFloat(name, value); }
         public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
-        public int GetInt(int nameID) { return (int)GetFloat(nameID); }
 
-        public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
         public void SetColor(int nameID, Color value) { Values.SetColor(nameID, value); }
-        public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
-        public Color GetColor(int nameID) { return Values.GetColor(nameID, nameID == s_colorId ? Color.white : new Color(0f, 0f, 0f, 0f)); }
 
         public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
         public void SetVector(int nameID, Vector4 value) { Values.SetVector(nameID, value); }
-        public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
-        public Vector4 GetVector(int nameID) { return Values.GetVector(nameID); }
 
         public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
         public void SetTexture(int nameID, Texture value) { Values.SetTexture(nameID, value); }
-        public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
-        public Texture GetTexture(int nameID) { return Values.GetTexture(nameID); }
-
-        public void EnableKeyword(string keyword)
-        {
-            if (IsKeywordEnabled(keyword)) return;
-            var list = new List<string>(m_ShaderKeywords ?? new string[0]);
-            list.Add(keyword);
-            m_ShaderKeywords = list.ToArray();
-        }
-
-        public void DisableKeyword(string keyword)
-        {
-            var list = new List<string>(m_ShaderKeywords ?? new string[0]);
-            list.Remove(keyword);
-            m_ShaderKeywords = list.ToArray();
-        }
-
-        public bool IsKeywordEnabled(string keyword)
-        {
-            return m_ShaderKeywords != null && Array.IndexOf(m_ShaderKeywords, keyword) >= 0;
-        }
-
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            if (ReferenceEquals(mat, null)) throw new ArgumentNullException("mat");
-            Values.CopyFrom(mat.Values);
-            m_ShaderKeywords = (string[])(mat.m_ShaderKeywords ?? new string[0]).Clone();
-        }
     }
 
     public sealed class MaterialPropertyBlock
@@ -276,33 +191,12 @@ namespace UnityEngine
 
         public void Clear() { Values.Clear(); }
 
-        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
         public void SetFloat(int nameID, float value) { Values.SetFloat(nameID, value); }
-        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
         public float GetFloat(int nameID) { return Values.GetFloat(nameID); }
-
-        public void SetInt(string name, int value) { SetFloat(name, value); }
-        public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
-        public int GetInt(int nameID) { return (int)GetFloat(nameID); }
 
         public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
         public void SetColor(int nameID, Color value) { Values.SetColor(nameID, value); }
-        public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
-        public Color GetColor(int nameID) { return Values.GetColor(nameID, new Color(0f, 0f, 0f, 0f)); }
 
-        public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
         public void SetVector(int nameID, Vector4 value) { Values.SetVector(nameID, value); }
-        public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
-        public Vector4 GetVector(int nameID) { return Values.GetVector(nameID); }
-
-        public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
-        public void SetTexture(int nameID, Texture value) { Values.SetTexture(nameID, value); }
-        public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
-        public Texture GetTexture(int nameID) { return Values.GetTexture(nameID); }
-
-        public bool HasProperty(string name) { return Values.Has(Shader.PropertyToID(name)); }
-        public bool HasProperty(int nameID) { return Values.Has(nameID); }
-        public bool HasFloat(int nameID) { return Values.Floats.ContainsKey(nameID); }
     }
 }

@@ -5,7 +5,6 @@ namespace UnityEngine.Assertions
 {
     public class AssertionException : Exception
     {
-        public AssertionException(string message, string userMessage) : base(userMessage == null ? message : message + "\n" + userMessage) { }
     }
 }
 
@@ -14,9 +13,6 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
     public class FormerlySerializedAsAttribute : Attribute
     {
-        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
-
-        public string oldName { get; private set; }
     }
 }
 
@@ -33,10 +29,5 @@ namespace UnityEngine.Rendering
     // Sorts a group of renderers together; only its settings are kept.
     public sealed class SortingGroup : Behaviour
     {
-        [SerializeField] private int m_SortingOrder;
-        [SerializeField] private string m_SortingLayerName = "Default";
-
-        public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-        public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
     }
 }

@@ -21,8 +21,6 @@ namespace UnityEngine.Networking
 
         public string text { get { return GetText(); } }
 
-        public string error { get; internal set; }
-
         protected virtual byte[] GetData() { return m_Data; }
 
         protected virtual string GetText()
@@ -51,10 +49,6 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-        public static string GetContent(UnityWebRequest www)
-        {
-            return www.downloadHandler == null ? null : www.downloadHandler.text;
-        }
     }
 
     public abstract class UploadHandler : IDisposable
@@ -95,11 +89,7 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
-        public const string kHttpVerbDELETE = "DELETE";
 
         public enum Result
         {
@@ -107,7 +97,6 @@ namespace UnityEngine.Networking
             Success = 1,
             ConnectionError = 2,
             ProtocolError = 3,
-            DataProcessingError = 4,
         }
 
         private static readonly TimeSpan FrameWait = TimeSpan.FromMilliseconds(1000.0 / 60.0);
@@ -137,16 +126,10 @@ namespace UnityEngine.Networking
         private bool m_Disposed;
         private Result m_Result = Result.InProgress;
         private string m_Error;
-        private long m_ResponseCode;
-        private Dictionary<string, string> m_ResponseHeaders;
 
         public UnityWebRequest() : this(null, kHttpVerbGET, null, null) { }
 
         public UnityWebRequest(string url) : this(url, kHttpVerbGET, null, null) { }
-
-        public UnityWebRequest(Uri uri) : this(uri == null ? null : uri.AbsoluteUri, kHttpVerbGET, null, null) { }
-
-        public UnityWebRequest(string url, string method) : this(url, method, null, null) { }
 
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         {
@@ -163,86 +146,19 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
         }
 
-        public static UnityWebRequest Get(Uri uri) { return Get(uri.AbsoluteUri); }
-
-        // Sends postData as a url-encoded form body.
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            var upload = new UploadHandlerRaw(string.IsNullOrEmpty(postData) ? null : Encoding.UTF8.GetBytes(postData))
-            {
-                contentType = "application/x-www-form-urlencoded"
-            };
-            return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), upload);
-        }
-
-        public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
-        {
-            var sb = new StringBuilder();
-            foreach (var kv in formFields)
-            {
-                if (sb.Length > 0) sb.Append('&');
-                sb.Append(Uri.EscapeDataString(kv.Key)).Append('=').Append(Uri.EscapeDataString(kv.Value ?? string.Empty));
-            }
-            return Post(uri, sb.ToString());
-        }
-
         public string url { get; set; }
-        public Uri uri { get { return new Uri(url); } set { url = value == null ? null : value.AbsoluteUri; } }
         public string method { get; set; }
         // Seconds; 0 = no time limit.
         public int timeout { get; set; }
-        public int redirectLimit { get; set; } = 32;
-        public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; } = true;
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public bool disposeDownloadHandlerOnDispose { get; set; }
         public bool disposeUploadHandlerOnDispose { get; set; }
 
         public bool isDone { get { return m_Done; } }
-        public bool isModifiable { get { return m_Task == null; } }
-        public Result result { get { return m_Result; } }
         public bool isNetworkError { get { return m_Result == Result.ConnectionError; } }
         public bool isHttpError { get { return m_Result == Result.ProtocolError; } }
         public string error { get { return m_Error; } }
-        public long responseCode { get { return m_ResponseCode; } }
-
-        public float downloadProgress
-        {
-            get
-            {
-                if (m_Done) return 1f;
-                Transfer t = m_Transfer;
-                if (t == null) return -1f;
-                long expected = Interlocked.Read(ref t.Expected);
-                long received = Interlocked.Read(ref t.Received);
-                return expected > 0 ? Math.Min(1f, (float)received / expected) : 0f;
-            }
-        }
-
-        public float uploadProgress
-        {
-            get
-            {
-                if (m_Done) return 1f;
-                if (m_Transfer == null) return -1f;
-                return uploadHandler == null || uploadHandler.data == null || Interlocked.Read(ref m_Transfer.Sent) > 0 ? 1f : 0f;
-            }
-        }
-
-        public ulong downloadedBytes
-        {
-            get
-            {
-                Transfer t = m_Transfer;
-                return t == null ? 0UL : (ulong)Interlocked.Read(ref t.Received);
-            }
-        }
-
-        public ulong uploadedBytes
-        {
-            get { return uploadHandler != null && uploadHandler.data != null && m_Done ? (ulong)uploadHandler.data.Length : 0UL; }
-        }
 
         public void SetRequestHeader(string name, string value)
         {
@@ -250,23 +166,6 @@ namespace UnityEngine.Networking
             if (value == null) throw new ArgumentException("Cannot set a request header with a null value");
             if (m_Task != null) throw new InvalidOperationException("UnityWebRequest has already been sent and its request headers cannot be altered");
             m_RequestHeaders[name] = value;
-        }
-
-        public string GetRequestHeader(string name)
-        {
-            string v;
-            return m_RequestHeaders.TryGetValue(name, out v) ? v : null;
-        }
-
-        public string GetResponseHeader(string name)
-        {
-            string v;
-            return m_ResponseHeaders != null && m_ResponseHeaders.TryGetValue(name, out v) ? v : null;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders()
-        {
-            return m_ResponseHeaders == null ? null : new Dictionary<string, string>(m_ResponseHeaders);
         }
 
         // Starts the transfer on a worker thread; the returned operation finishes on the first frame
@@ -292,9 +191,6 @@ namespace UnityEngine.Networking
             return m_Operation;
         }
 
-        [Obsolete("Use SendWebRequest.")]
-        public UnityWebRequestAsyncOperation Send() { return SendWebRequest(); }
-
         public void Abort()
         {
             if (m_Cancel != null && !m_Done) m_Cancel.Cancel();
@@ -319,8 +215,6 @@ namespace UnityEngine.Networking
             if (!m_Task.IsCompleted && waitFrameTime) m_Task.Wait(FrameWait);
             if (!m_Task.IsCompleted) return false;
             Transfer t = m_Transfer;
-            m_ResponseHeaders = t.Headers;
-            m_ResponseCode = t.ResponseCode;
             if (t.NetworkError != null)
             {
                 m_Result = Result.ConnectionError;

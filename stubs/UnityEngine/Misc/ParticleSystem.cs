@@ -6,22 +6,9 @@ namespace UnityEngine
 {
     public enum ParticleSystemShapeType
     {
-        Sphere = 0,
-        Hemisphere = 2,
         Cone = 4,
-        Box = 5,
-        Mesh = 6,
-        ConeVolume = 7,
         Circle = 10,
-        SingleSidedEdge = 12,
-        MeshRenderer = 13,
-        SkinnedMeshRenderer = 14,
-        BoxShell = 15,
-        BoxEdge = 16,
         Donut = 17,
-        Rectangle = 18,
-        Sprite = 19,
-        SpriteRenderer = 20,
     }
 
     public enum ParticleSystemStopBehavior
@@ -36,22 +23,6 @@ namespace UnityEngine
         Curve = 1,
         TwoCurves = 2,
         TwoConstants = 3,
-    }
-
-    public enum ParticleSystemGradientMode
-    {
-        Color = 0,
-        Gradient = 1,
-        TwoColors = 2,
-        TwoGradients = 3,
-        RandomColor = 4,
-    }
-
-    public enum ParticleSystemSimulationSpace
-    {
-        Local = 0,
-        World = 1,
-        Custom = 2,
     }
 
     public sealed class ParticleSystem : Component, IEngineTicked
@@ -74,20 +45,6 @@ namespace UnityEngine
                 m_ConstantMax = constant;
             }
 
-            public MinMaxCurve(float min, float max)
-            {
-                m_Mode = ParticleSystemCurveMode.TwoConstants;
-                m_CurveMultiplier = 0f;
-                m_ConstantMin = min;
-                m_ConstantMax = max;
-            }
-
-            public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
-            public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
-            public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public float curveMultiplier { get { return m_CurveMultiplier; } set { m_CurveMultiplier = value; } }
-
             // No curves are kept, so a curve mode uses its multiplier.
             public float Evaluate(float time, float lerpFactor)
             {
@@ -100,38 +57,7 @@ namespace UnityEngine
                 }
             }
 
-            public float Evaluate(float time) { return Evaluate(time, 1f); }
-
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
-        }
-
-        [Serializable]
-        public struct MinMaxGradient
-        {
-            [SerializeField] private ParticleSystemGradientMode m_Mode;
-            [SerializeField] private Color m_ColorMin;
-            [SerializeField] private Color m_ColorMax;
-
-            public MinMaxGradient(Color color)
-            {
-                m_Mode = ParticleSystemGradientMode.Color;
-                m_ColorMin = Color.black;
-                m_ColorMax = color;
-            }
-
-            public MinMaxGradient(Color min, Color max)
-            {
-                m_Mode = ParticleSystemGradientMode.TwoColors;
-                m_ColorMin = min;
-                m_ColorMax = max;
-            }
-
-            public ParticleSystemGradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
-            public Color color { get { return m_ColorMax; } set { m_ColorMax = value; } }
-            public Color colorMin { get { return m_ColorMin; } set { m_ColorMin = value; } }
-            public Color colorMax { get { return m_ColorMax; } set { m_ColorMax = value; } }
-
-            public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
         }
 
         [Serializable]
@@ -142,16 +68,6 @@ namespace UnityEngine
             [SerializeField] private int m_RepetitionCount;
             [SerializeField] private float m_RepetitionInterval;
 
-            public Burst(float time, short count) : this(time, (float)count) { }
-
-            public Burst(float time, MinMaxCurve count)
-            {
-                m_Time = time;
-                m_Count = count;
-                m_RepetitionCount = 1;
-                m_RepetitionInterval = 0.01f;
-            }
-
             public float time { get { return m_Time; } set { m_Time = value; } }
             public MinMaxCurve count { get { return m_Count; } set { m_Count = value; } }
             public int cycleCount { get { return Math.Max(1, m_RepetitionCount); } set { m_RepetitionCount = value; } }
@@ -160,26 +76,6 @@ namespace UnityEngine
 
         // ---- module handles: structs that write through to the system ----
 
-        public struct MainModule
-        {
-            internal ParticleSystem m_ParticleSystem;
-
-            internal MainModule(ParticleSystem ps) { m_ParticleSystem = ps; }
-
-            public float duration { get { return m_ParticleSystem.m_Duration; } set { m_ParticleSystem.m_Duration = Math.Max(0.05f, value); } }
-            public bool loop { get { return m_ParticleSystem.m_Looping; } set { m_ParticleSystem.m_Looping = value; } }
-            public MinMaxCurve startDelay { get { return m_ParticleSystem.m_StartDelay; } set { m_ParticleSystem.m_StartDelay = value; } }
-            public MinMaxCurve startLifetime { get { return m_ParticleSystem.m_StartLifetime; } set { m_ParticleSystem.m_StartLifetime = value; } }
-            public MinMaxCurve startSpeed { get { return m_ParticleSystem.m_StartSpeed; } set { m_ParticleSystem.m_StartSpeed = value; } }
-            public MinMaxCurve startSize { get { return m_ParticleSystem.m_StartSize; } set { m_ParticleSystem.m_StartSize = value; } }
-            public MinMaxGradient startColor { get { return m_ParticleSystem.m_StartColor; } set { m_ParticleSystem.m_StartColor = value; } }
-            public int maxParticles { get { return m_ParticleSystem.m_MaxParticles; } set { m_ParticleSystem.m_MaxParticles = Math.Max(0, value); } }
-            public bool playOnAwake { get { return m_ParticleSystem.m_PlayOnAwake; } set { m_ParticleSystem.m_PlayOnAwake = value; } }
-            public float simulationSpeed { get { return m_ParticleSystem.m_SimulationSpeed; } set { m_ParticleSystem.m_SimulationSpeed = value; } }
-            public bool useUnscaledTime { get { return m_ParticleSystem.m_UseUnscaledTime; } set { m_ParticleSystem.m_UseUnscaledTime = value; } }
-            public ParticleSystemSimulationSpace simulationSpace { get { return m_ParticleSystem.m_SimulationSpace; } set { m_ParticleSystem.m_SimulationSpace = value; } }
-        }
-
         public struct EmissionModule
         {
             internal ParticleSystem m_ParticleSystem;
@@ -187,18 +83,6 @@ namespace UnityEngine
             internal EmissionModule(ParticleSystem ps) { m_ParticleSystem = ps; }
 
             public bool enabled { get { return m_ParticleSystem.m_EmissionEnabled; } set { m_ParticleSystem.m_EmissionEnabled = value; } }
-            public MinMaxCurve rateOverTime { get { return m_ParticleSystem.m_RateOverTime; } set { m_ParticleSystem.m_RateOverTime = value; } }
-            public int burstCount { get { return m_ParticleSystem.m_Bursts == null ? 0 : m_ParticleSystem.m_Bursts.Length; } }
-
-            public void SetBursts(Burst[] bursts) { m_ParticleSystem.m_Bursts = bursts == null ? new Burst[0] : (Burst[])bursts.Clone(); }
-
-            public int GetBursts(Burst[] bursts)
-            {
-                Burst[] own = m_ParticleSystem.m_Bursts ?? new Burst[0];
-                int n = Math.Min(bursts.Length, own.Length);
-                Array.Copy(own, bursts, n);
-                return n;
-            }
         }
 
         public struct ShapeModule
@@ -207,13 +91,8 @@ namespace UnityEngine
 
             internal ShapeModule(ParticleSystem ps) { m_ParticleSystem = ps; }
 
-            public bool enabled { get { return m_ParticleSystem.m_ShapeEnabled; } set { m_ParticleSystem.m_ShapeEnabled = value; } }
             public ParticleSystemShapeType shapeType { get { return m_ParticleSystem.m_ShapeType; } set { m_ParticleSystem.m_ShapeType = value; } }
             public float radius { get { return m_ParticleSystem.m_Radius; } set { m_ParticleSystem.m_Radius = value; } }
-            public float radiusThickness { get { return m_ParticleSystem.m_RadiusThickness; } set { m_ParticleSystem.m_RadiusThickness = value; } }
-            public float arc { get { return m_ParticleSystem.m_Arc; } set { m_ParticleSystem.m_Arc = value; } }
-            public float angle { get { return m_ParticleSystem.m_Angle; } set { m_ParticleSystem.m_Angle = value; } }
-            public float donutRadius { get { return m_ParticleSystem.m_DonutRadius; } set { m_ParticleSystem.m_DonutRadius = value; } }
         }
 
         // ---- settings (Unity's defaults for a new system) ----
@@ -222,24 +101,15 @@ namespace UnityEngine
         [SerializeField] private bool m_Looping = true;
         [SerializeField] private MinMaxCurve m_StartDelay = 0f;
         [SerializeField] private MinMaxCurve m_StartLifetime = 5f;
-        [SerializeField] private MinMaxCurve m_StartSpeed = 5f;
-        [SerializeField] private MinMaxCurve m_StartSize = 1f;
-        [SerializeField] private MinMaxGradient m_StartColor = Color.white;
         [SerializeField] private int m_MaxParticles = 1000;
         [SerializeField] private bool m_PlayOnAwake = true;
         [SerializeField] private float m_SimulationSpeed = 1f;
         [SerializeField] private bool m_UseUnscaledTime;
-        [SerializeField] private ParticleSystemSimulationSpace m_SimulationSpace = ParticleSystemSimulationSpace.Local;
         [SerializeField] private bool m_EmissionEnabled = true;
         [SerializeField] private MinMaxCurve m_RateOverTime = 10f;
         [SerializeField] private Burst[] m_Bursts = new Burst[0];
-        [SerializeField] private bool m_ShapeEnabled = true;
         [SerializeField] private ParticleSystemShapeType m_ShapeType = ParticleSystemShapeType.Cone;
         [SerializeField] private float m_Radius = 1f;
-        [SerializeField] private float m_RadiusThickness = 1f;
-        [SerializeField] private float m_Arc = 360f;
-        [SerializeField] private float m_Angle = 25f;
-        [SerializeField] private float m_DonutRadius = 0.2f;
 
         // ---- run state ----
 
@@ -261,7 +131,7 @@ namespace UnityEngine
         // Remaining life of each live particle, in seconds.
         [NonSerialized] private List<float> m_Particles = new List<float>();
         [NonSerialized] private bool m_WasActive;
-        // Set by the game's own Play/Stop/Pause/Clear calls since the last frame tick.
+        // Set by the game's own Play/Stop/Clear calls since the last frame tick.
         [NonSerialized] private bool m_TouchedSinceTick;
 
         public ParticleSystem()
@@ -269,40 +139,13 @@ namespace UnityEngine
             EngineTicker.Register(this);
         }
 
-        public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
         public ShapeModule shape { get { return new ShapeModule(this); } }
 
         public int particleCount { get { return m_Particles.Count; } }
 
         public bool isPlaying { get { return m_State == RunState.Playing; } }
-        public bool isEmitting { get { return m_State == RunState.Playing && m_Emitting; } }
-        public bool isPaused { get { return m_State == RunState.Paused; } }
         public bool isStopped { get { return m_State == RunState.Stopped; } }
-
-        // Playback position within the current cycle, in seconds.
-        public float time
-        {
-            get
-            {
-                float t = Math.Max(0f, m_PlayTime - m_Delay);
-                return m_Looping && m_Duration > 0f ? t % m_Duration : Math.Min(t, m_Duration);
-            }
-            set { m_PlayTime = m_Delay + Math.Max(0f, value); }
-        }
-
-        public float duration { get { return m_Duration; } }
-
-        public bool IsAlive() { return IsAlive(true); }
-
-        public bool IsAlive(bool withChildren)
-        {
-            foreach (ParticleSystem ps in Systems(withChildren))
-            {
-                if (ps.m_State == RunState.Playing || ps.m_State == RunState.Paused || ps.m_Particles.Count > 0) return true;
-            }
-            return false;
-        }
 
         public void Play() { Play(true); }
 
@@ -320,21 +163,6 @@ namespace UnityEngine
             foreach (ParticleSystem ps in Systems(withChildren)) ps.StopSelf(stopBehavior);
         }
 
-        public void Pause() { Pause(true); }
-
-        public void Pause(bool withChildren)
-        {
-            foreach (ParticleSystem ps in Systems(withChildren))
-            {
-                ps.m_TouchedSinceTick = true;
-                if (ps.m_State == RunState.Paused) continue;
-                ps.m_StateBeforePause = ps.m_State == RunState.Stopped ? RunState.Playing : ps.m_State;
-                ps.m_State = RunState.Paused;
-            }
-        }
-
-        public void Clear() { Clear(true); }
-
         public void Clear(bool withChildren)
         {
             foreach (ParticleSystem ps in Systems(withChildren))
@@ -342,42 +170,6 @@ namespace UnityEngine
                 ps.m_TouchedSinceTick = true;
                 ps.m_Particles.Clear();
                 if (ps.m_State == RunState.Stopping) ps.m_State = RunState.Stopped;
-            }
-        }
-
-        public void Emit(int count)
-        {
-            EmitParticles(count);
-        }
-
-        // Runs the system forward by t seconds at once.
-        public void Simulate(float t) { Simulate(t, true, true); }
-
-        public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
-
-        public void Simulate(float t, bool withChildren, bool restart)
-        {
-            foreach (ParticleSystem ps in Systems(withChildren))
-            {
-                if (restart)
-                {
-                    ps.m_Particles.Clear();
-                    ps.m_State = RunState.Stopped;
-                    ps.PlaySelf();
-                }
-                else if (ps.m_State == RunState.Stopped)
-                {
-                    ps.PlaySelf();
-                }
-                float left = t;
-                while (left > 0f)
-                {
-                    float step = Math.Min(left, 1f / 60f);
-                    ps.Step(step);
-                    left -= step;
-                }
-                ps.m_StateBeforePause = ps.m_State == RunState.Stopped ? RunState.Playing : ps.m_State;
-                ps.m_State = RunState.Paused;
             }
         }
 

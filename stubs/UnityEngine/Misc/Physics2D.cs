@@ -6,84 +6,36 @@ namespace UnityEngine
 {
     public struct LayerMask
     {
-        private static readonly string[] s_BuiltinNames = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
-
         [SerializeField] private int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask mask;
-            mask.m_Mask = intVal;
-            return mask;
-        }
-
-        // Only Unity's built-in layer names are known (no project settings exist).
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < s_BuiltinNames.Length ? (s_BuiltinNames[layer] ?? string.Empty) : string.Empty;
-        }
-
-        public static int NameToLayer(string layerName)
-        {
-            return Array.IndexOf(s_BuiltinNames, layerName);
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            if (layerNames == null) throw new ArgumentNullException("layerNames");
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
-        }
     }
 
     public struct Ray2D
     {
         private Vector2 m_Origin;
-        private Vector2 m_Direction;
 
         public Ray2D(Vector2 origin, Vector2 direction)
         {
             m_Origin = origin;
-            m_Direction = direction.normalized;
         }
 
         public Vector2 origin { get { return m_Origin; } set { m_Origin = value; } }
-        public Vector2 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-
-        public Vector2 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
     }
 
     public struct RaycastHit2D
     {
         internal Collider2D m_Collider;
 
-        public Vector2 centroid { get; set; }
-        public Vector2 point { get; set; }
-        public Vector2 normal { get; set; }
         public float distance { get; set; }
-        public float fraction { get; set; }
         public Collider2D collider { get { return m_Collider; } }
-        public Transform transform { get { return m_Collider ? m_Collider.transform : null; } }
-
-        public static implicit operator bool(RaycastHit2D hit) { return hit.m_Collider != null; }
     }
 
     public abstract class Collider2D : Behaviour
     {
         [SerializeField] private Vector2 m_Offset;
-        [SerializeField] private bool m_IsTrigger;
 
         public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
-        public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
         // World-space axis-aligned bounds of the shape.
         public Bounds bounds
@@ -106,11 +58,6 @@ namespace UnityEngine
                 b.SetMinMax(new Vector3(min.x, min.y, z), new Vector3(max.x, max.y, z));
                 return b;
             }
-        }
-
-        public bool OverlapPoint(Vector2 point)
-        {
-            return Physics2D.Overlaps(GetWorldShape(), point, 0f);
         }
 
         internal abstract Physics2D.Shape GetWorldShape();
@@ -139,7 +86,6 @@ namespace UnityEngine
         [SerializeField] private float m_EdgeRadius;
 
         public Vector2 size { get { return m_Size; } set { m_Size = value; } }
-        public float edgeRadius { get { return m_EdgeRadius; } set { m_EdgeRadius = Math.Max(0f, value); } }
 
         // The box's corners through the object's transform (rotation and scale), counter-clockwise.
         internal override Physics2D.Shape GetWorldShape()
@@ -168,22 +114,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = -1;
-
-        private static bool s_QueriesHitTriggers = true;
-        private static bool s_QueriesStartInColliders = true;
-
-        static Physics2D()
-        {
-            EngineLoop.Resetting += () =>
-            {
-                s_QueriesHitTriggers = true;
-                s_QueriesStartInColliders = true;
-            };
-        }
-
-        public static bool queriesHitTriggers { get { return s_QueriesHitTriggers; } set { s_QueriesHitTriggers = value; } }
-        public static bool queriesStartInColliders { get { return s_QueriesStartInColliders; } set { s_QueriesStartInColliders = value; } }
 
         // A circle (Points == null) or a convex polygon, counter-clockwise, with a rounding radius.
         internal struct Shape
@@ -236,7 +166,6 @@ namespace UnityEngine
             foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
             {
                 if (!c.enabled) continue;
-                if (c.isTrigger && !s_QueriesHitTriggers) continue;
                 GameObject go = c.gameObject;
                 if ((layerMask & (1 << go.layer)) == 0) continue;
                 float z = c.transform.position.z;
@@ -245,7 +174,6 @@ namespace UnityEngine
                 if (CastShape(c.GetWorldShape(), origin, radius, dir, maxDistance, out hit))
                 {
                     hit.m_Collider = c;
-                    hit.fraction = float.IsInfinity(maxDistance) || maxDistance <= 0f ? 0f : hit.distance / maxDistance;
                     found.Add(new KeyValuePair<float, RaycastHit2D>(hit.distance, hit));
                 }
             }
@@ -268,18 +196,12 @@ namespace UnityEngine
             // Start inside (or touching).
             if (Overlaps(s, origin, radius))
             {
-                if (!s_QueriesStartInColliders && dir != Vector2.zero) return false;
-                hit.point = radius > 0f ? ClosestPoint(s, origin) : origin;
-                hit.centroid = origin;
-                hit.normal = dir == Vector2.zero ? Vector2.zero : -dir;
                 hit.distance = 0f;
                 return true;
             }
             if (dir == Vector2.zero) return false;
 
             float best = float.PositiveInfinity;
-            Vector2 bestNormal = Vector2.zero;
-            Vector2 bestPoint = Vector2.zero;
             float inflate = radius + s.Radius;
             if (s.Points == null)
             {
@@ -287,9 +209,6 @@ namespace UnityEngine
                 if (RayCircle(origin, dir, s.Center, s.Radius + radius, out t))
                 {
                     best = t;
-                    Vector2 c = origin + dir * t;
-                    bestNormal = (c - s.Center).normalized;
-                    bestPoint = s.Center + bestNormal * s.Radius;
                 }
             }
             else
@@ -306,23 +225,15 @@ namespace UnityEngine
                     if (RaySegment(origin, dir, a + n * inflate, b + n * inflate, out t) && t < best)
                     {
                         best = t;
-                        bestNormal = n;
-                        bestPoint = origin + dir * t - n * radius;
                     }
                     if (inflate > 0f && RayCircle(origin, dir, a, inflate, out t) && t < best)
                     {
                         best = t;
-                        Vector2 c = origin + dir * t;
-                        bestNormal = (c - a).normalized;
-                        bestPoint = c - bestNormal * radius;
                     }
                 }
             }
             if (float.IsPositiveInfinity(best) || best > maxDistance) return false;
             hit.distance = best;
-            hit.centroid = origin + dir * best;
-            hit.normal = bestNormal;
-            hit.point = bestPoint;
             return true;
         }
 
@@ -333,18 +244,6 @@ namespace UnityEngine
             if (InsideConvex(s.Points, point)) return true;
             float r = radius + s.Radius;
             return (ClosestPointOnOutline(s.Points, point) - point).sqrMagnitude <= r * r;
-        }
-
-        private static Vector2 ClosestPoint(Shape s, Vector2 point)
-        {
-            if (s.Points == null)
-            {
-                Vector2 d = point - s.Center;
-                if (d.sqrMagnitude <= s.Radius * s.Radius) return point;
-                return s.Center + d.normalized * s.Radius;
-            }
-            if (InsideConvex(s.Points, point)) return point;
-            return ClosestPointOnOutline(s.Points, point);
         }
 
         private static bool InsideConvex(Vector2[] p, Vector2 point)

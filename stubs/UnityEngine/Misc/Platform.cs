@@ -6,8 +6,6 @@ namespace UnityEngine
     public static class Caching
     {
         public static bool ready { get { return true; } }
-        public static bool compressionEnabled { get; set; } = true;
-        public static bool ClearCache() { return true; }
     }
 
     // Editor drawing helpers; nothing is drawn.
@@ -15,26 +13,15 @@ namespace UnityEngine
     {
         public static Color color { get; set; } = Color.white;
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 
     // There is no Java VM here: creating one fails as it does in Unity outside Android.
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            throw new Exception("AndroidJavaObject is only available on Android (class '" + className + "')");
-        }
-
         protected AndroidJavaObject() { }
 
         public T Call<T>(string methodName, params object[] args) { throw new Exception("AndroidJavaObject is only available on Android"); }
-        public void Call(string methodName, params object[] args) { throw new Exception("AndroidJavaObject is only available on Android"); }
         public T GetStatic<T>(string fieldName) { throw new Exception("AndroidJavaObject is only available on Android"); }
-        public T CallStatic<T>(string methodName, params object[] args) { throw new Exception("AndroidJavaObject is only available on Android"); }
-        public void CallStatic(string methodName, params object[] args) { throw new Exception("AndroidJavaObject is only available on Android"); }
 
         public void Dispose() { }
     }

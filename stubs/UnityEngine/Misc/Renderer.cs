@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Renderer, SpriteRenderer, MeshRenderer, ParticleSystemRenderer and TextMesh (Unity engine): drawing state kept for the game to read back, no renderer.
+// Stand-in for UnityEngine.Renderer, SpriteRenderer, ParticleSystemRenderer and TextMesh (Unity engine): drawing state kept for the game to read back, no renderer.
 using System;
 
 namespace UnityEngine
@@ -6,33 +6,16 @@ namespace UnityEngine
     public enum SpriteDrawMode
     {
         Simple = 0,
-        Sliced = 1,
-        Tiled = 2,
     }
 
     public class Renderer : Component
     {
         [SerializeField] private bool m_Enabled = true;
         [SerializeField] private Material[] m_Materials = new Material[0];
-        [SerializeField] private int m_SortingOrder;
-        [SerializeField] private string m_SortingLayerName = "Default";
         [NonSerialized] private bool[] m_OwnsInstance = new bool[0];
         [NonSerialized] private MaterialPropertyBlock m_PropertyBlock;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-
-        // Always true while enabled on an active object: there is no view to leave.
-        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
-
-        public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-
-        public string sortingLayerName
-        {
-            get { return m_SortingLayerName; }
-            set { m_SortingLayerName = string.IsNullOrEmpty(value) ? "Default" : value; }
-        }
-
-        public int sortingLayerID { get { return m_SortingLayerName == "Default" ? 0 : m_SortingLayerName.GetHashCode(); } }
 
         // The material used when none is assigned (SpriteRenderer has a default one).
         internal virtual Material DefaultMaterial { get { return null; } }
@@ -52,37 +35,11 @@ namespace UnityEngine
             }
         }
 
-        public Material[] sharedMaterials
-        {
-            get
-            {
-                if ((m_Materials == null || m_Materials.Length == 0) && DefaultMaterial != null) return new[] { DefaultMaterial };
-                return m_Materials == null ? new Material[0] : (Material[])m_Materials.Clone();
-            }
-            set
-            {
-                m_Materials = value == null ? new Material[0] : (Material[])value.Clone();
-                m_OwnsInstance = new bool[m_Materials.Length];
-            }
-        }
-
         // Gives this renderer its own copy of the shared material on first use, as Unity does.
         public Material material
         {
             get { return InstanceAt(0); }
             set { sharedMaterial = value; }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                int n = Math.Max(1, m_Materials == null ? 0 : m_Materials.Length);
-                var result = new Material[n];
-                for (int i = 0; i < n; i++) result[i] = InstanceAt(i);
-                return result;
-            }
-            set { sharedMaterials = value; }
         }
 
         private Material InstanceAt(int index)
@@ -136,8 +93,6 @@ namespace UnityEngine
             m_PropertyBlock.Values.CopyFrom(properties.Values);
         }
 
-        public void SetPropertyBlock(MaterialPropertyBlock properties, int materialIndex) { SetPropertyBlock(properties); }
-
         // Fills `dest` with this renderer's overrides (empty if none).
         public void GetPropertyBlock(MaterialPropertyBlock dest)
         {
@@ -145,10 +100,6 @@ namespace UnityEngine
             if (m_PropertyBlock == null) dest.Clear();
             else dest.Values.CopyFrom(m_PropertyBlock.Values);
         }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest, int materialIndex) { GetPropertyBlock(dest); }
-
-        public bool HasPropertyBlock() { return m_PropertyBlock != null; }
 
         // ---- bounds ----
 
@@ -177,15 +128,6 @@ namespace UnityEngine
                     }
                 }
                 return result;
-            }
-        }
-
-        public Bounds localBounds
-        {
-            get
-            {
-                Bounds local;
-                return TryGetLocalBounds(out local) ? local : new Bounds(Vector3.zero, Vector3.zero);
             }
         }
 
@@ -240,10 +182,7 @@ namespace UnityEngine
         }
 
         public Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool flipX { get { return m_FlipX; } set { m_FlipX = value; } }
-        public bool flipY { get { return m_FlipY; } set { m_FlipY = value; } }
         public SpriteDrawMode drawMode { get { return m_DrawMode; } set { m_DrawMode = value; } }
-        public Vector2 size { get { return m_Size; } set { m_Size = value; } }
 
         internal override bool TryGetLocalBounds(out Bounds local)
         {
@@ -259,10 +198,6 @@ namespace UnityEngine
         }
     }
 
-    public class MeshRenderer : Renderer
-    {
-    }
-
     public sealed class ParticleSystemRenderer : Renderer
     {
     }
@@ -270,13 +205,7 @@ namespace UnityEngine
     public sealed class TextMesh : Component
     {
         [SerializeField] private string m_Text = string.Empty;
-        [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private int m_FontSize;
-        [SerializeField] private float m_CharacterSize = 1f;
 
         public string text { get { return m_Text; } set { m_Text = value; } }
-        public Color color { get { return m_Color; } set { m_Color = value; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-        public float characterSize { get { return m_CharacterSize; } set { m_CharacterSize = value; } }
     }
 }

@@ -47,11 +47,6 @@ namespace UnityEngine
 
         public static int sleepTimeout { get { return s_SleepTimeout; } set { s_SleepTimeout = value; } }
 
-        public static Resolution currentResolution
-        {
-            get { return new Resolution { width = s_Width, height = s_Height, refreshRate = 60 }; }
-        }
-
         // Changes the virtual screen at once (the player and tests use it to try other sizes).
         public static void SetResolution(int width, int height, bool fullscreen)
         {
@@ -59,11 +54,6 @@ namespace UnityEngine
             s_Width = width;
             s_Height = height;
             fullScreen = fullscreen;
-        }
-
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
-        {
-            SetResolution(width, height, fullscreen);
         }
     }
 
@@ -73,44 +63,10 @@ namespace UnityEngine
         ForceSoftware = 1,
     }
 
-    public enum CursorLockMode
-    {
-        None = 0,
-        Locked = 1,
-        Confined = 2,
-    }
-
     public static class Cursor
     {
-        private static bool s_Visible = true;
-        private static CursorLockMode s_LockState = CursorLockMode.None;
-
-        static Cursor()
-        {
-            EngineLoop.Resetting += () =>
-            {
-                s_Visible = true;
-                s_LockState = CursorLockMode.None;
-                CurrentTexture = null;
-                CurrentHotspot = Vector2.zero;
-                CurrentMode = CursorMode.Auto;
-            };
-        }
-
-        public static bool visible { get { return s_Visible; } set { s_Visible = value; } }
-
-        public static CursorLockMode lockState { get { return s_LockState; } set { s_LockState = value; } }
-
-        // Stand-in read-back of the last SetCursor call (null texture = system cursor).
-        public static Texture2D CurrentTexture { get; private set; }
-        public static Vector2 CurrentHotspot { get; private set; }
-        public static CursorMode CurrentMode { get; private set; }
-
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
         {
-            CurrentTexture = texture;
-            CurrentHotspot = hotspot;
-            CurrentMode = cursorMode;
         }
     }
 }

@@ -6,14 +6,7 @@ namespace UnityEngine
 {
     public enum SpriteMeshType
     {
-        FullRect = 0,
         Tight = 1,
-    }
-
-    public enum SpritePackingMode
-    {
-        Tight = 0,
-        Rectangle = 1,
     }
 
     public sealed class Sprite : Object
@@ -51,21 +44,6 @@ namespace UnityEngine
             return Create(texture, rect, pivot, pixelsPerUnit, 0u, SpriteMeshType.Tight, Vector4.zero, false);
         }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero, false);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero, false);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, border, false);
-        }
-
         // pivot is normalized (0..1) over the rect, as in Unity.
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border, bool generateFallbackPhysicsShape)
         {
@@ -89,12 +67,8 @@ namespace UnityEngine
         public Texture2D texture { get { return m_Texture; } }
         public Rect rect { get { return m_Rect; } }
         public Rect textureRect { get { return m_Rect; } }
-        public Vector2 textureRectOffset { get { return Vector2.zero; } }
         public Vector2 pivot { get { return m_Pivot; } }
-        public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
         public Vector4 border { get { return m_Border; } }
-        public bool packed { get { return m_Packed; } }
-        public SpritePackingMode packingMode { get { return SpritePackingMode.Rectangle; } }
 
         // Local-space bounds in world units: the rect around the pivot.
         public Bounds bounds
@@ -130,18 +104,6 @@ namespace UnityEngine.U2D
         [SerializeField] private Sprite[] m_Sprites = new Sprite[0];
 
         public string tag { get { return string.IsNullOrEmpty(m_Tag) ? name : m_Tag; } }
-        public bool isVariant { get { return false; } }
-        public int spriteCount { get { return m_Sprites == null ? 0 : m_Sprites.Length; } }
-
-        public bool CanBindTo(Sprite sprite)
-        {
-            if (!sprite || m_Sprites == null) return false;
-            foreach (var s in m_Sprites)
-            {
-                if (s && s.name == sprite.name) return true;
-            }
-            return false;
-        }
 
         // Returns a clone of the named sprite (named "<name>(Clone)", as Unity does), or null.
         public Sprite GetSprite(string name)
@@ -152,26 +114,6 @@ namespace UnityEngine.U2D
                 if (s && s.name == name) return s.CloneSprite();
             }
             return null;
-        }
-
-        public int GetSprites(Sprite[] sprites)
-        {
-            if (sprites == null || m_Sprites == null) return 0;
-            int n = Math.Min(sprites.Length, m_Sprites.Length);
-            for (int i = 0; i < n; i++) sprites[i] = m_Sprites[i] ? m_Sprites[i].CloneSprite() : null;
-            return n;
-        }
-
-        public int GetSprites(Sprite[] sprites, string name)
-        {
-            if (sprites == null || m_Sprites == null) return 0;
-            int n = 0;
-            foreach (var s in m_Sprites)
-            {
-                if (n >= sprites.Length) break;
-                if (s && s.name == name) sprites[n++] = s.CloneSprite();
-            }
-            return n;
         }
     }
 

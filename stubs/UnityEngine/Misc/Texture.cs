@@ -5,45 +5,14 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB4444 = 2,
-        RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5,
-        RGB565 = 7,
-        R16 = 9,
-        DXT1 = 10,
-        DXT5 = 12,
-        RGBA4444 = 13,
-        BGRA32 = 14,
-        RGBAHalf = 17,
-        RGBAFloat = 20,
-        ETC_RGB4 = 34,
-        ETC2_RGBA8 = 47,
-        ASTC_4x4 = 48,
     }
 
     public enum TextureWrapMode
     {
         Repeat = 0,
         Clamp = 1,
-        Mirror = 2,
-        MirrorOnce = 3,
-    }
-
-    public enum FilterMode
-    {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2,
-    }
-
-    public enum RenderTextureFormat
-    {
-        ARGB32 = 0,
-        Depth = 1,
-        ARGBHalf = 2,
-        Default = 7,
     }
 
     public class Texture : Object
@@ -51,22 +20,16 @@ namespace UnityEngine
         [SerializeField] internal int m_Width;
         [SerializeField] internal int m_Height;
         [SerializeField] internal TextureWrapMode m_WrapMode;
-        [SerializeField] internal FilterMode m_FilterMode = FilterMode.Bilinear;
 
         public virtual int width { get { return m_Width; } set { throw new NotSupportedException("Texture.width can not be set on this texture type."); } }
         public virtual int height { get { return m_Height; } set { throw new NotSupportedException("Texture.height can not be set on this texture type."); } }
         public TextureWrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
-        public FilterMode filterMode { get { return m_FilterMode; } set { m_FilterMode = value; } }
-        public int anisoLevel { get; set; }
-        public Vector2 texelSize { get { return new Vector2(m_Width > 0 ? 1f / m_Width : 0f, m_Height > 0 ? 1f / m_Height : 0f); } }
     }
 
     public class Texture2D : Texture
     {
         // Row 0 is the bottom row, as in Unity's GetPixels.
         private Color32[] m_Pixels;
-        [SerializeField] internal TextureFormat m_Format = TextureFormat.RGBA32;
-        [SerializeField] internal bool m_MipChain;
 
         // Blank placeholder (missing art): a small clear texture.
         public Texture2D() : this(4, 4) { }
@@ -81,14 +44,8 @@ namespace UnityEngine
             if (width < 0 || height < 0) throw new ArgumentException("Texture dimensions must not be negative.");
             m_Width = width;
             m_Height = height;
-            m_Format = textureFormat;
-            m_MipChain = mipChain;
             m_Pixels = new Color32[width * height];
         }
-
-        public TextureFormat format { get { return m_Format; } }
-        public int mipmapCount { get { return m_MipChain ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(m_Width, m_Height)), 2)) : 1; } }
-        public bool isReadable { get { return true; } }
 
         private Color32[] Pixels
         {
@@ -117,15 +74,7 @@ namespace UnityEngine
             return v < 0 ? 0 : (v >= size ? size - 1 : v);
         }
 
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
-            Pixels[y * m_Width + x] = color;
-        }
-
         public Color[] GetPixels() { return GetPixels(0, 0, m_Width, m_Height); }
-
-        public Color[] GetPixels(int miplevel) { return GetPixels(); }
 
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -142,16 +91,7 @@ namespace UnityEngine
             return result;
         }
 
-        public Color32[] GetPixels32()
-        {
-            return (Color32[])Pixels.Clone();
-        }
-
-        public Color32[] GetPixels32(int miplevel) { return GetPixels32(); }
-
         public void SetPixels(Color[] colors) { SetPixels(0, 0, m_Width, m_Height, colors); }
-
-        public void SetPixels(Color[] colors, int miplevel) { SetPixels(colors); }
 
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
         {
@@ -168,15 +108,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors == null) throw new ArgumentNullException("colors");
-            if (colors.Length < m_Width * m_Height) throw new ArgumentException("Array size must be at least width*height");
-            Array.Copy(colors, Pixels, m_Width * m_Height);
-        }
-
-        public void SetPixels32(Color32[] colors, int miplevel) { SetPixels32(colors); }
-
         private void CheckBlock(int x, int y, int w, int h)
         {
             if (x < 0 || y < 0 || w < 0 || h < 0 || x + w > m_Width || y + h > m_Height)
@@ -185,11 +116,6 @@ namespace UnityEngine
             }
         }
 
-        // Pixels live in memory only, so there is nothing to upload.
-        public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-
         public bool Resize(int width, int height)
         {
             m_Width = width;
@@ -197,8 +123,6 @@ namespace UnityEngine
             m_Pixels = new Color32[width * height];
             return true;
         }
-
-        public bool Reinitialize(int width, int height) { return Resize(width, height); }
 
         // Decodes PNG (all colour types) fully; of a JPEG only the size is read, its pixels stay blank.
         public bool LoadImage(byte[] data) { return LoadImage(data, false); }
@@ -213,7 +137,6 @@ namespace UnityEngine
                 m_Width = w;
                 m_Height = h;
                 m_Pixels = pixels;
-                m_Format = TextureFormat.RGBA32;
                 return true;
             }
             if (PngCodec.TryReadJpegSize(data, out w, out h))
@@ -221,7 +144,6 @@ namespace UnityEngine
                 m_Width = w;
                 m_Height = h;
                 m_Pixels = new Color32[w * h];
-                m_Format = TextureFormat.RGB24;
                 return true;
             }
             return false;
@@ -237,30 +159,16 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        private static RenderTexture s_active;
-
         public RenderTexture(int width, int height, int depth)
         {
             m_Width = width;
             m_Height = height;
-            this.depth = depth;
-        }
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth)
-        {
-            this.format = format;
         }
 
         public override int width { get { return m_Width; } set { m_Width = value; } }
         public override int height { get { return m_Height; } set { m_Height = value; } }
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
-        public bool IsCreated() { return m_Created; }
-        private bool m_Created;
-        public bool Create() { m_Created = true; return true; }
-        public void Release() { m_Created = false; }
-
-        public static RenderTexture active { get { return s_active; } set { s_active = value; } }
+        public bool Create() { return true; }
+        public void Release() { }
 
         public static RenderTexture GetTemporary(int width, int height)
         {
@@ -275,13 +183,6 @@ namespace UnityEngine
             return rt;
         }
 
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
-        {
-            var rt = GetTemporary(width, height, depthBuffer);
-            rt.format = format;
-            return rt;
-        }
-
         public static void ReleaseTemporary(RenderTexture temp)
         {
             if (ReferenceEquals(temp, null)) return;
@@ -291,15 +192,6 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void CopyTexture(Texture src, Texture dst)
-        {
-            var s = src as Texture2D;
-            var d = dst as Texture2D;
-            if (s == null || d == null) return;
-            if (s.width != d.width || s.height != d.height) throw new ArgumentException("Graphics.CopyTexture called with mismatching texture sizes");
-            d.SetPixels32(s.GetPixels32());
-        }
-
         public static void CopyTexture(Texture src, int srcElement, int srcMip, int srcX, int srcY, int srcWidth, int srcHeight,
             Texture dst, int dstElement, int dstMip, int dstX, int dstY)
         {

@@ -12,11 +12,8 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, null, null) { }
 
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             m_Request = new UnityWebRequest(url, postData == null ? UnityWebRequest.kHttpVerbGET : UnityWebRequest.kHttpVerbPOST,
                 new DownloadHandlerBuffer(), postData == null ? null : new UploadHandlerRaw(postData) { contentType = "application/x-www-form-urlencoded" });
             if (headers != null)
@@ -26,24 +23,7 @@ namespace UnityEngine
             m_Request.SendWebRequest();
         }
 
-        public string url { get; private set; }
-
-        public bool isDone { get { return m_Request.isDone; } }
-
         public override bool keepWaiting { get { return !m_Request.isDone; } }
-
-        public float progress
-        {
-            get
-            {
-                float p = m_Request.downloadProgress;
-                return p < 0f ? 0f : p;
-            }
-        }
-
-        public float uploadProgress { get { return Math.Max(0f, m_Request.uploadProgress); } }
-
-        public int bytesDownloaded { get { return (int)m_Request.downloadedBytes; } }
 
         // Null while running or on success; the network or HTTP error otherwise.
         public string error
@@ -73,11 +53,6 @@ namespace UnityEngine
             }
         }
 
-        public Dictionary<string, string> responseHeaders
-        {
-            get { return m_Request.GetResponseHeaders() ?? new Dictionary<string, string>(); }
-        }
-
         // The downloaded image (PNG decoded; JPEG sized only); an 8x8 placeholder if it is not an image.
         public Texture2D texture
         {
@@ -93,18 +68,6 @@ namespace UnityEngine
                 return m_Texture;
             }
         }
-
-        public Texture2D textureNonReadable { get { return texture; } }
-
-        public void LoadImageIntoTexture(Texture2D tex)
-        {
-            if (tex == null) throw new ArgumentNullException("tex");
-            if (!tex.LoadImage(bytes)) Debug.LogError("WWW.LoadImageIntoTexture: data is not an image");
-        }
-
-        public static string EscapeURL(string s) { return s == null ? null : Uri.EscapeDataString(s); }
-
-        public static string UnEscapeURL(string s) { return s == null ? null : Uri.UnescapeDataString(s); }
 
         public void Dispose() { m_Request.Dispose(); }
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Button (Unity UI): onClick listeners, invoked by a click or submit while the button is active and interactable.
+// Stand-in for UnityEngine.UI.Button (Unity UI): onClick listeners, invoked by a click while the button is active and interactable.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -6,10 +6,10 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     /// <summary>
-    /// The player and tests press a button with <c>button.onClick.Invoke()</c>; a pointer click or
-    /// submit sent through ExecuteEvents goes through the active/interactable check first.
+    /// The player and tests press a button with <c>button.onClick.Invoke()</c>; a pointer click
+    /// goes through the active/interactable check first.
     /// </summary>
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -33,11 +33,6 @@ namespace UnityEngine.UI
         {
             if (eventData.button != PointerEventData.InputButton.Left)
                 return;
-            Press();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
             Press();
         }
     }

@@ -48,11 +48,6 @@ namespace UnityEngine.EventSystems
             get { return m_CurrentSelected; }
         }
 
-        public bool alreadySelecting
-        {
-            get { return m_SelectionGuard; }
-        }
-
         private BaseEventData baseEventDataCache
         {
             get { return m_DummyData ?? (m_DummyData = new BaseEventData(this)); }
@@ -93,11 +88,6 @@ namespace UnityEngine.EventSystems
         }
 
         public bool IsPointerOverGameObject()
-        {
-            return m_PointerOver != null;
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
         {
             return m_PointerOver != null;
         }

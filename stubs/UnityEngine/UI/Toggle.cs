@@ -1,11 +1,11 @@
-// Stand-in for UnityEngine.UI.Toggle (Unity UI): isOn state whose changes fire onValueChanged; a click or submit flips it.
+// Stand-in for UnityEngine.UI.Toggle (Unity UI): isOn state whose changes fire onValueChanged; a click flips it.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
@@ -46,11 +46,6 @@ namespace UnityEngine.UI
         {
             if (eventData.button != PointerEventData.InputButton.Left)
                 return;
-            InternalToggle();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
             InternalToggle();
         }
     }

@@ -46,12 +46,6 @@ namespace UnityEngine.Events
         {
             return _listeners == null || _listeners.Count == 0 ? Array.Empty<Delegate>() : _listeners.ToArray();
         }
-
-        /// <summary>Number of runtime listeners (stand-in helper for tests and the player).</summary>
-        public int GetListenerCount()
-        {
-            return _listeners == null ? 0 : _listeners.Count;
-        }
     }
 
     [Serializable]
