@@ -20,56 +20,14 @@ namespace UnityEngine
 
     public enum SystemLanguage
     {
-        Afrikaans = 0,
-        Arabic = 1,
-        Basque = 2,
-        Belarusian = 3,
-        Bulgarian = 4,
-        Catalan = 5,
-        Chinese = 6,
-        Czech = 7,
-        Danish = 8,
         Dutch = 9,
         English = 10,
-        Estonian = 11,
-        Faroese = 12,
-        Finnish = 13,
         French = 14,
         German = 15,
-        Greek = 16,
-        Hebrew = 17,
-        Hungarian = 18,
-        Icelandic = 19,
-        Indonesian = 20,
         Italian = 21,
-        Japanese = 22,
-        Korean = 23,
-        Latvian = 24,
-        Lithuanian = 25,
-        Norwegian = 26,
-        Polish = 27,
         Portuguese = 28,
-        Romanian = 29,
         Russian = 30,
-        SerboCroatian = 31,
-        Slovak = 32,
-        Slovenian = 33,
-        Spanish = 34,
-        Swedish = 35,
-        Thai = 36,
-        Turkish = 37,
-        Ukrainian = 38,
-        Vietnamese = 39,
-        ChineseSimplified = 40,
-        ChineseTraditional = 41,
-        Unknown = 42
-    }
-
-    public enum NetworkReachability
-    {
-        NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
-        ReachableViaLocalAreaNetwork = 2
+        Spanish = 34
     }
 
     public static class Application
@@ -117,13 +75,9 @@ namespace UnityEngine
 
         public static bool isPlaying { get { return true; } }
 
-        public static bool isMobilePlatform { get { return false; } }
-
         public static string version { get { return "1.0"; } }
 
         public static int targetFrameRate { get; set; }
-
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
         public static SystemLanguage systemLanguage
         {
@@ -150,11 +104,6 @@ namespace UnityEngine
         }
 
         public static void Quit()
-        {
-            EngineLoop.Quit();
-        }
-
-        public static void Quit(int exitCode)
         {
             EngineLoop.Quit();
         }

@@ -25,14 +25,7 @@ namespace UnityEngine
         {
         }
 
-        public bool isStreamedSceneAssetBundle { get { return m_Scenes.Length > 0 && m_Assets.Count == 0; } }
-
         public static AssetBundle LoadFromFile(string path)
-        {
-            return Open(path);
-        }
-
-        public static AssetBundle LoadFromFile(string path, uint crc)
         {
             return Open(path);
         }
@@ -43,16 +36,6 @@ namespace UnityEngine
             var request = new AssetBundleCreateRequest(Open(path));
             request.Schedule();
             return request;
-        }
-
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc)
-        {
-            return LoadFromFileAsync(path);
-        }
-
-        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles()
-        {
-            return s_Loaded.ToArray();
         }
 
         private static AssetBundle Open(string path)
@@ -134,18 +117,6 @@ namespace UnityEngine
             return key != null ? LoadKey(key) : AssetStore.Load(path);
         }
 
-        public bool Contains(string name)
-        {
-            return m_Assets != null && FindKey(name) != null;
-        }
-
-        public string[] GetAllAssetNames()
-        {
-            var names = new List<string>();
-            foreach (string key in m_Assets.Keys) names.Add(key.ToLowerInvariant());
-            return names.ToArray();
-        }
-
         public string[] GetAllScenePaths()
         {
             return (string[])m_Scenes.Clone();
@@ -154,11 +125,6 @@ namespace UnityEngine
         public Object LoadAsset(string name)
         {
             return LoadAsset(name, typeof(Object));
-        }
-
-        public T LoadAsset<T>(string name) where T : Object
-        {
-            return (T)LoadAsset(name, typeof(T));
         }
 
         public Object LoadAsset(string name, Type type)
@@ -184,11 +150,6 @@ namespace UnityEngine
             var request = new AssetBundleRequest(asset, asset == null ? new Object[0] : new[] { asset });
             request.Schedule();
             return request;
-        }
-
-        public Object[] LoadAllAssets()
-        {
-            return LoadAllAssets(typeof(Object));
         }
 
         public T[] LoadAllAssets<T>() where T : Object

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Component and Behaviour (Unity engine): attached parts of a GameObject, enabled flag.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -26,12 +25,6 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return gameObject.tag; }
-            set { gameObject.tag = value; }
-        }
-
         internal override string GetNameInternal()
         {
             return m_GameObject != null ? m_GameObject.GetNameInternal() : (m_Name ?? string.Empty);
@@ -49,51 +42,21 @@ namespace UnityEngine
             go.m_Components.Add(this);
         }
 
-        public bool CompareTag(string tag) { return gameObject.CompareTag(tag); }
-
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-
-        public Component GetComponent(string type) { return gameObject.GetComponent(type); }
-
-        public bool TryGetComponent<T>(out T component) { return gameObject.TryGetComponent(out component); }
-
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-
-        public void GetComponents<T>(List<T> results) { gameObject.GetComponents(results); }
-
-        public Component[] GetComponents(Type type) { return gameObject.GetComponents(type); }
 
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 
         public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 
-        public Component GetComponentInChildren(Type t) { return gameObject.GetComponentInChildren(t); }
-
-        public Component GetComponentInChildren(Type t, bool includeInactive) { return gameObject.GetComponentInChildren(t, includeInactive); }
-
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 
-        public void GetComponentsInChildren<T>(List<T> results) { gameObject.GetComponentsInChildren(results); }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { gameObject.GetComponentsInChildren(includeInactive, result); }
-
-        public Component[] GetComponentsInChildren(Type t) { return gameObject.GetComponentsInChildren(t); }
-
         public Component[] GetComponentsInChildren(Type t, bool includeInactive) { return gameObject.GetComponentsInChildren(t, includeInactive); }
 
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-
-        public T GetComponentInParent<T>(bool includeInactive) { return gameObject.GetComponentInParent<T>(includeInactive); }
-
-        public Component GetComponentInParent(Type t) { return gameObject.GetComponentInParent(t); }
-
-        public T[] GetComponentsInParent<T>() { return gameObject.GetComponentsInParent<T>(); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return gameObject.GetComponentsInParent<T>(includeInactive); }
     }
 
     public class Behaviour : Component

@@ -184,39 +184,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            EnsureAlive();
-            foreach (Component c in m_Components)
-            {
-                if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            }
-            return null;
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             CollectComponents(typeof(T), list);
-            return list.ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            CollectComponents(typeof(T), results);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            CollectComponents(type, list);
             return list.ToArray();
         }
 
@@ -237,11 +208,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
         }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -280,21 +246,11 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(List<T> results)
-        {
-            GetComponentsInChildren(false, results);
-        }
-
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             EnsureAlive();
             results.Clear();
             CollectInChildren(this, typeof(T), true, includeInactive, results, true);
-        }
-
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false);
         }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
@@ -324,16 +280,6 @@ namespace UnityEngine
             return (T)(object)GetComponentInParent(typeof(T), false);
         }
 
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            return (T)(object)GetComponentInParent(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return GetComponentInParent(type, false);
-        }
-
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
             EnsureAlive();
@@ -351,31 +297,6 @@ namespace UnityEngine
                 t = t.m_Parent;
             }
             return null;
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            EnsureAlive();
-            var list = new List<T>();
-            Transform t = m_Transform;
-            while (t != null)
-            {
-                GameObject go = t.m_GameObject;
-                if (includeInactive || go.activeInHierarchy)
-                {
-                    foreach (Component c in go.m_Components)
-                    {
-                        if (!c.m_Destroyed && c is T) list.Add((T)(object)c);
-                    }
-                }
-                t = t.m_Parent;
-            }
-            return list.ToArray();
         }
 
         // ---- static finds (active objects in loaded scenes) ----
@@ -404,11 +325,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (Object o in SceneManager.EnumerateLiveObjects(typeof(GameObject), false))
@@ -416,16 +332,6 @@ namespace UnityEngine
                 if (((GameObject)o).m_Tag == tag) return (GameObject)o;
             }
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (Object o in SceneManager.EnumerateLiveObjects(typeof(GameObject), false))
-            {
-                if (((GameObject)o).m_Tag == tag) list.Add((GameObject)o);
-            }
-            return list.ToArray();
         }
     }
 }

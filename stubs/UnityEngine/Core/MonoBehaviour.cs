@@ -47,15 +47,5 @@ namespace UnityEngine
             }
             if (routine.m_Owner == this) CoroutineScheduler.Stop(routine);
         }
-
-        public void StopAllCoroutines()
-        {
-            CoroutineScheduler.StopAll(this);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 }

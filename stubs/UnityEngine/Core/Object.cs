@@ -7,9 +7,6 @@ namespace UnityEngine
 {
     public class Object
     {
-        private static int s_nextInstanceId;
-
-        private int m_InstanceId;
         internal string m_Name;
         // True once the object has been destroyed: it then compares equal to null (fake null).
         internal bool m_Destroyed;
@@ -27,12 +24,6 @@ namespace UnityEngine
         internal virtual string GetNameInternal() { return m_Name ?? string.Empty; }
 
         internal virtual void SetNameInternal(string value) { m_Name = value; }
-
-        public int GetInstanceID()
-        {
-            if (m_InstanceId == 0) m_InstanceId = ++s_nextInstanceId;
-            return m_InstanceId;
-        }
 
         // Throws as Unity does when script code touches an object that has been destroyed.
         internal void EnsureAlive()
@@ -75,39 +66,9 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        public static Object Instantiate(Object original)
-        {
-            return ObjectCloner.Instantiate(original, null, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return ObjectCloner.Instantiate(original, parent, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return ObjectCloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return ObjectCloner.Instantiate(original, null, false, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return ObjectCloner.Instantiate(original, parent, false, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)ObjectCloner.Instantiate(original, null, false, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)ObjectCloner.Instantiate(original, parent, false, null, null);
         }
 
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
@@ -211,29 +172,17 @@ namespace UnityEngine
             }
             return result.ToArray();
         }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            var result = new List<Object>();
-            foreach (Object o in SceneManagement.SceneManager.EnumerateLiveObjects(type, false))
-            {
-                result.Add(o);
-            }
-            return result.ToArray();
-        }
     }
 
     public class UnityException : Exception
     {
         public UnityException() { }
         public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception innerException) : base(message, innerException) { }
     }
 
     public class MissingReferenceException : Exception
     {
         public MissingReferenceException() { }
         public MissingReferenceException(string message) : base(message) { }
-        public MissingReferenceException(string message, Exception innerException) : base(message, innerException) { }
     }
 }

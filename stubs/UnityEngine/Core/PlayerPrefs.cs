@@ -70,27 +70,7 @@ namespace UnityEngine
             File.WriteAllText(path, json.ToString());
         }
 
-        public static void SetInt(string key, int value) { Values[key] = value; }
-
-        public static void SetFloat(string key, float value) { Values[key] = value; }
-
         public static void SetString(string key, string value) { Values[key] = value ?? string.Empty; }
-
-        public static int GetInt(string key) { return GetInt(key, 0); }
-
-        public static int GetInt(string key, int defaultValue)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-        }
-
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-        }
 
         public static string GetString(string key) { return GetString(key, string.Empty); }
 
@@ -101,9 +81,5 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key) { Values.Remove(key); }
-
-        public static void DeleteAll() { Values.Clear(); }
     }
 }

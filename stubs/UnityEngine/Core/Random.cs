@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         private static System.Random _random = new System.Random();
 
-        public static void InitState(int seed) { _random = new System.Random(seed); }
-
         internal static void ResetState() { _random = new System.Random(); }
 
         public static float value { get { return (float)_random.NextDouble(); } }
@@ -46,9 +44,5 @@ namespace UnityEngine
                 }
             }
         }
-
-        public static Vector3 onUnitSphere { get { return insideUnitSphere.normalized; } }
-
-        public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
     }
 }

@@ -56,30 +56,6 @@ namespace UnityEngine
             set { m_Pivot = value; MarkChanged(); }
         }
 
-        public Vector2 offsetMin
-        {
-            get { return m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
-            set
-            {
-                Vector2 offset = value - offsetMin;
-                m_SizeDelta -= offset;
-                m_AnchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
-                MarkChanged();
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { return m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
-            set
-            {
-                Vector2 offset = value - offsetMax;
-                m_SizeDelta += offset;
-                m_AnchoredPosition += Vector2.Scale(offset, m_Pivot);
-                MarkChanged();
-            }
-        }
-
         // The rectangle in local space: anchor span of the parent rectangle plus sizeDelta, placed by the pivot.
         public Rect rect
         {

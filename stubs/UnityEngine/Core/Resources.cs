@@ -27,16 +27,6 @@ namespace UnityEngine
         }
 
         // Loaded now, reported done at the start of the next frame.
-        public static ResourceRequest LoadAsync(string path)
-        {
-            return Schedule(new ResourceRequest(Load(path)));
-        }
-
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            return Schedule(new ResourceRequest(Load(path, type)));
-        }
-
         public static ResourceRequest LoadAsync<T>(string path) where T : Object
         {
             return Schedule(new ResourceRequest(Load(path, typeof(T))));

@@ -22,17 +22,11 @@ namespace UnityEngine.SceneManagement
 
         internal SceneData Data { get { return SceneManager.FindData(m_Handle); } }
 
-        public int handle { get { return m_Handle; } }
-
         public string name { get { SceneData d = Data; return d == null ? null : d.Name; } }
 
         public string path { get { SceneData d = Data; return d == null ? null : d.Path; } }
 
         public bool isLoaded { get { SceneData d = Data; return d != null && d.IsLoaded; } }
-
-        public int buildIndex { get { return -1; } }
-
-        public int rootCount { get { SceneData d = Data; return d == null ? 0 : d.Roots.Count; } }
 
         public bool IsValid() { return Data != null; }
 
@@ -41,12 +35,6 @@ namespace UnityEngine.SceneManagement
             SceneData d = Data;
             if (d == null || !d.IsLoaded) throw new ArgumentException("The scene is invalid or not loaded.");
             return d.Roots.ToArray();
-        }
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            rootGameObjects.AddRange(GetRootGameObjects());
         }
 
         public static bool operator ==(Scene lhs, Scene rhs) { return lhs.m_Handle == rhs.m_Handle; }
@@ -113,8 +101,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount { get { return s_Loaded.Count; } }
-
         public static Scene GetActiveScene()
         {
             return EnsureActive().Handle;
@@ -131,27 +117,12 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
-        public static Scene GetSceneAt(int index)
-        {
-            if (index < 0 || index >= s_Loaded.Count) throw new ArgumentException("The scene index is out of range.");
-            return s_Loaded[index].Handle;
-        }
-
         // A loaded scene by name or path; an invalid scene if none.
         public static Scene GetSceneByName(string name)
         {
             foreach (SceneData d in s_Loaded)
             {
                 if (d.Name == name || d.Path == name) return d.Handle;
-            }
-            return default(Scene);
-        }
-
-        public static Scene GetSceneByPath(string scenePath)
-        {
-            foreach (SceneData d in s_Loaded)
-            {
-                if (string.Equals(d.Path, scenePath, StringComparison.OrdinalIgnoreCase)) return d.Handle;
             }
             return default(Scene);
         }

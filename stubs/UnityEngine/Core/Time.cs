@@ -13,11 +13,8 @@ namespace UnityEngine
         private static float s_DeltaTime = FrameSeconds;
         private static float s_UnscaledDeltaTime = FrameSeconds;
         private static float s_TimeScale = 1f;
-        private static float s_FixedDeltaTime = 0.02f;
 
         public static float time { get { return (float)s_Time; } }
-
-        public static float unscaledTime { get { return (float)s_UnscaledTime; } }
 
         public static float deltaTime { get { return s_DeltaTime; } }
 
@@ -42,12 +39,6 @@ namespace UnityEngine
             }
         }
 
-        public static float fixedDeltaTime
-        {
-            get { return s_FixedDeltaTime; }
-            set { s_FixedDeltaTime = value; }
-        }
-
         internal static void BeginFrame()
         {
             s_FrameCount++;
@@ -65,7 +56,6 @@ namespace UnityEngine
             s_DeltaTime = FrameSeconds;
             s_UnscaledDeltaTime = FrameSeconds;
             s_TimeScale = 1f;
-            s_FixedDeltaTime = 0.02f;
         }
     }
 }

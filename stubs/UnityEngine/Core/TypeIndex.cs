@@ -47,31 +47,6 @@ namespace UnityEngine
             s_ByShortName = shortNames;
         }
 
-        // Full name ("Ns.Outer+Inner" or "Ns.Outer.Inner"); else a unique short name, preferring the game assembly's
-        // and UnityEngine types.
-        internal static Type Find(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return null;
-            Build();
-            Type t;
-            if (s_ByFullName.TryGetValue(name, out t)) return t;
-            List<Type> list;
-            if (s_ByShortName.TryGetValue(name, out list))
-            {
-                if (list.Count == 1) return list[0];
-                foreach (Type c in list)
-                {
-                    if (c.Namespace != null && c.Namespace.StartsWith("UnityEngine", StringComparison.Ordinal)) return c;
-                }
-                foreach (Type c in list)
-                {
-                    if (c.Assembly == typeof(TypeIndex).Assembly) return c;
-                }
-                return list[0];
-            }
-            return null;
-        }
-
         // A type by name that is assignable to `baseType` (short names may be ambiguous).
         internal static Type Find(string name, Type baseType)
         {

@@ -54,35 +54,6 @@ namespace UnityEngine
         }
     }
 
-    // Waits the given seconds of unscaled (simulated real) time.
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private double m_WaitUntil = -1;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_WaitUntil < 0) m_WaitUntil = Time.s_UnscaledTime + waitTime;
-                bool wait = Time.s_UnscaledTime + 1e-6 < m_WaitUntil;
-                if (!wait) m_WaitUntil = -1;
-                return wait;
-            }
-        }
-
-        public override void Reset()
-        {
-            m_WaitUntil = -1;
-        }
-    }
-
     public sealed class WaitWhile : CustomYieldInstruction
     {
         private readonly Func<bool> m_Predicate;
@@ -93,18 +64,6 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting { get { return m_Predicate(); } }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting { get { return !m_Predicate(); } }
     }
 
     // An operation that finishes on a later frame. The stand-in polls pending operations at the start of
@@ -124,8 +83,6 @@ namespace UnityEngine
         public bool isDone { get { return m_IsDone; } }
 
         public float progress { get { return m_IsDone ? 1f : m_Progress; } }
-
-        public int priority { get; set; }
 
         public bool allowSceneActivation { get; set; }
 
@@ -212,13 +169,8 @@ namespace UnityEngine
 
     public class AssetBundleRequest : ResourceRequest
     {
-        internal Object[] m_AllAssets;
-
         internal AssetBundleRequest(Object asset, Object[] allAssets) : base(asset)
         {
-            m_AllAssets = allAssets;
         }
-
-        public Object[] allAssets { get { return m_AllAssets; } }
     }
 }
