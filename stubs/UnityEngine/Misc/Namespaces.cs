@@ -26,7 +26,7 @@ namespace UnityEngine.Scripting
 
 namespace UnityEngine.Rendering
 {
-    // Sorts a group of renderers together; only its settings are kept.
+    // Sorts a group of renderers together; nothing reads its settings, so none are kept.
     public sealed class SortingGroup : Behaviour
     {
     }
