@@ -36,7 +36,6 @@ namespace Zenject
     {
         ByInstaller,
         ByNewPrefabInstaller,
-        ByMethod,
     }
 
     /// <summary>How the objects of a binding are made (for factories and pools: how their items are made).</summary>
@@ -52,7 +51,6 @@ namespace Zenject
         public Func<InjectContext, GameObject> TargetGameObjectGetter;
         public SubContainerKinds SubContainerKind;
         public Type InstallerType;
-        public Action<DiContainer> InstallMethod;
         public object SubIdentifier;
         public Type CustomFactoryType;
         public string GameObjectName;

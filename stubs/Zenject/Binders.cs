@@ -40,18 +40,7 @@ namespace Zenject
             return new ConcreteIdBinderGeneric<TConcrete>(Info, Target);
         }
 
-        public ConcreteIdBinderGeneric<TContract> ToSelf()
-        {
-            return this;
-        }
-
         // ---- sources ----
-
-        public ConcreteIdBinderGeneric<TContract> FromNew()
-        {
-            SetKind(SourceKinds.New);
-            return this;
-        }
 
         public ConcreteIdBinderGeneric<TContract> FromInstance(TContract instance)
         {
@@ -260,12 +249,6 @@ namespace Zenject
 
         // ---- conditions ----
 
-        public ConcreteIdBinderGeneric<TContract> When(Func<InjectContext, bool> condition)
-        {
-            Info.Condition = condition;
-            return this;
-        }
-
         /// <summary>Only for injection into T or a class derived from (or implementing) T.</summary>
         public ConcreteIdBinderGeneric<TContract> WhenInjectedInto<T>()
         {
@@ -284,12 +267,6 @@ namespace Zenject
         public ConcreteIdBinderGeneric<TContract> WithArguments(params object[] args)
         {
             Target.Arguments.AddRange(InjectUtil.CreateArgList(args));
-            return this;
-        }
-
-        public ConcreteIdBinderGeneric<TContract> WithArgumentsExplicit(IEnumerable<TypeValuePair> args)
-        {
-            Target.Arguments.AddRange(args);
             return this;
         }
 
@@ -363,14 +340,6 @@ namespace Zenject
         {
             _parent.Target.SubContainerKind = SubContainerKinds.ByInstaller;
             _parent.Target.InstallerType = installerType;
-            return _parent;
-        }
-
-        /// <summary>A new sub-container filled by the method.</summary>
-        public ConcreteIdBinderGeneric<TContract> ByMethod(Action<DiContainer> installMethod)
-        {
-            _parent.Target.SubContainerKind = SubContainerKinds.ByMethod;
-            _parent.Target.InstallMethod = installMethod;
             return _parent;
         }
 

@@ -24,8 +24,6 @@ namespace Zenject
         [SerializeField]
         private List<ScriptableObjectInstaller> _scriptableObjectInstallers = new List<ScriptableObjectInstaller>();
 
-        private readonly List<InstallerBase> _normalInstallers = new List<InstallerBase>();
-        private readonly List<Type> _normalInstallerTypes = new List<Type>();
         private readonly List<Action<DiContainer>> _installMethods = new List<Action<DiContainer>>();
 
         /// <summary>MonoInstallers (components) installed by this context.</summary>
@@ -48,31 +46,10 @@ namespace Zenject
             set { _scriptableObjectInstallers = value == null ? new List<ScriptableObjectInstaller>() : value.ToList(); }
         }
 
-        /// <summary>Plain installer objects, installed before all others.</summary>
-        public IEnumerable<InstallerBase> NormalInstallers
-        {
-            get { return _normalInstallers; }
-        }
-
-        public IEnumerable<Type> NormalInstallerTypes
-        {
-            get { return _normalInstallerTypes; }
-        }
-
         public abstract DiContainer Container { get; }
 
         /// <summary>The GameObjects searched by FromComponentsInHierarchy for bindings of this context.</summary>
         public abstract IEnumerable<GameObject> GetRootGameObjects();
-
-        public void AddNormalInstaller(InstallerBase installer)
-        {
-            _normalInstallers.Add(installer);
-        }
-
-        public void AddNormalInstallerType(Type installerType)
-        {
-            _normalInstallerTypes.Add(installerType);
-        }
 
         internal void AddInstallMethod(Action<DiContainer> installMethod)
         {
@@ -95,46 +72,29 @@ namespace Zenject
 
         internal void InstallInstallers(DiContainer container)
         {
-            container.IsInstalling = true;
-            try
+            foreach (Action<DiContainer> method in _installMethods)
             {
-                foreach (Action<DiContainer> method in _installMethods)
-                {
-                    method(container);
-                }
-                foreach (InstallerBase installer in _normalInstallers)
-                {
-                    container.Inject(installer);
-                    installer.InstallBindings();
-                }
-                foreach (Type installerType in _normalInstallerTypes)
-                {
-                    ((InstallerBase)container.Instantiate(installerType)).InstallBindings();
-                }
-                foreach (ScriptableObjectInstaller installer in _scriptableObjectInstallers)
-                {
-                    if (installer == null) throw new ZenjectException("Found null ScriptableObjectInstaller in context '" + name + "'.");
-                    container.Inject(installer);
-                    installer.InstallBindings();
-                }
-                foreach (MonoInstaller installer in AllMonoInstallers())
-                {
-                    container.Inject(installer);
-                    installer.InstallBindings();
-                }
-                foreach (MonoInstaller installerPrefab in _installerPrefabs)
-                {
-                    if (installerPrefab == null) throw new ZenjectException("Found null installer prefab in context '" + name + "'.");
-                    GameObject installerObject = Object.Instantiate(installerPrefab.gameObject);
-                    installerObject.transform.SetParent(transform, false);
-                    MonoInstaller installer = installerObject.GetComponent<MonoInstaller>();
-                    container.Inject(installer);
-                    installer.InstallBindings();
-                }
+                method(container);
             }
-            finally
+            foreach (ScriptableObjectInstaller installer in _scriptableObjectInstallers)
             {
-                container.IsInstalling = false;
+                if (installer == null) throw new ZenjectException("Found null ScriptableObjectInstaller in context '" + name + "'.");
+                container.Inject(installer);
+                installer.InstallBindings();
+            }
+            foreach (MonoInstaller installer in AllMonoInstallers())
+            {
+                container.Inject(installer);
+                installer.InstallBindings();
+            }
+            foreach (MonoInstaller installerPrefab in _installerPrefabs)
+            {
+                if (installerPrefab == null) throw new ZenjectException("Found null installer prefab in context '" + name + "'.");
+                GameObject installerObject = Object.Instantiate(installerPrefab.gameObject);
+                installerObject.transform.SetParent(transform, false);
+                MonoInstaller installer = installerObject.GetComponent<MonoInstaller>();
+                container.Inject(installer);
+                installer.InstallBindings();
             }
         }
 
@@ -223,11 +183,6 @@ namespace Zenject
 
         public override DiContainer Container { get { return _container; } }
 
-        public static bool HasInstance
-        {
-            get { return s_Instance != null; }
-        }
-
         /// <summary>The project context, created and installed on first use.</summary>
         public static ProjectContext Instance
         {
@@ -236,10 +191,6 @@ namespace Zenject
                 if (s_Instance == null) InstantiateAndInitialize();
                 return s_Instance;
             }
-        }
-
-        public void EnsureIsInitialized()
-        {
         }
 
         public override IEnumerable<GameObject> GetRootGameObjects()
@@ -342,18 +293,6 @@ namespace Zenject
 
         public override DiContainer Container { get { return _container; } }
 
-        public bool HasInstalled { get; private set; }
-
-        public bool HasResolved { get; private set; }
-
-        public bool Initialized { get { return HasResolved; } }
-
-        public bool autoRun
-        {
-            get { return _autoRun; }
-            set { _autoRun = value; }
-        }
-
         /// <summary>When set, new GameObjects of this context go under the SceneContext object instead of the scene root.</summary>
         public bool ParentNewObjectsUnderSceneContext
         {
@@ -390,10 +329,8 @@ namespace Zenject
             Action<DiContainer> extraLate = ExtraBindingsLateInstallMethod;
             ExtraBindingsLateInstallMethod = null;
             if (extraLate != null) extraLate(_container);
-            HasInstalled = true;
 
             ResolveAndStartKernel<SceneKernel>(_container, managers);
-            HasResolved = true;
         }
 
         public override IEnumerable<GameObject> GetRootGameObjects()

@@ -56,17 +56,6 @@ namespace Zenject
             }
         }
 
-        public IEnumerable<DiContainer> ParentContainers
-        {
-            get { return _parent == null ? new DiContainer[0] : new[] { _parent }; }
-        }
-
-        internal DiContainer ParentContainer { get { return _parent; } }
-
-        public bool IsValidating { get { return false; } }
-
-        public bool IsInstalling { get; set; }
-
         /// <summary>
         /// Where new GameObjects of this container go when a binding names no UnderTransform.
         /// Inherited from the parent container unless set (contexts set it: the project context's
@@ -136,14 +125,6 @@ namespace Zenject
         {
             var contracts = new List<Type>(typeof(T).GetInterfaces()) { typeof(T) };
             BindInfo info = StartBinding(contracts.ToArray());
-            info.Spec.ConcreteType = typeof(T);
-            return new ConcreteIdBinderGeneric<T>(info, info.Spec);
-        }
-
-        /// <summary>Binds every interface T implements to one T.</summary>
-        public ConcreteIdBinderGeneric<T> BindInterfacesTo<T>()
-        {
-            BindInfo info = StartBinding(typeof(T).GetInterfaces());
             info.Spec.ConcreteType = typeof(T);
             return new ConcreteIdBinderGeneric<T>(info, info.Spec);
         }
@@ -235,16 +216,6 @@ namespace Zenject
             return Resolve(new InjectContext(this, contractType));
         }
 
-        public TContract ResolveId<TContract>(object identifier)
-        {
-            return (TContract)Resolve(new InjectContext(this, typeof(TContract), identifier));
-        }
-
-        public object ResolveId(Type contractType, object identifier)
-        {
-            return Resolve(new InjectContext(this, contractType, identifier));
-        }
-
         /// <summary>Null when nothing is bound (still throws when several bindings match).</summary>
         public TContract TryResolve<TContract>()
             where TContract : class
@@ -255,27 +226,6 @@ namespace Zenject
         public object TryResolve(Type contractType)
         {
             return Resolve(new InjectContext(this, contractType, null, true));
-        }
-
-        public TContract TryResolveId<TContract>(object identifier)
-            where TContract : class
-        {
-            return (TContract)Resolve(new InjectContext(this, typeof(TContract), identifier, true));
-        }
-
-        public List<TContract> ResolveAll<TContract>()
-        {
-            return ResolveAll(new InjectContext(this, typeof(TContract))).Cast<TContract>().ToList();
-        }
-
-        public IList ResolveAll(Type contractType)
-        {
-            return ResolveAll(new InjectContext(this, contractType)).ToList();
-        }
-
-        public List<TContract> ResolveIdAll<TContract>(object identifier)
-        {
-            return ResolveAll(new InjectContext(this, typeof(TContract), identifier)).Cast<TContract>().ToList();
         }
 
         /// <summary>Resolves one object for the context; throws (unless optional) when none or several match.</summary>
@@ -505,11 +455,6 @@ namespace Zenject
             return InstantiateExplicit(concreteType, InjectUtil.CreateArgList(extraArgs));
         }
 
-        public T InstantiateExplicit<T>(List<TypeValuePair> extraArgs)
-        {
-            return (T)InstantiateExplicit(typeof(T), extraArgs);
-        }
-
         public object InstantiateExplicit(Type concreteType, List<TypeValuePair> extraArgs)
         {
             Action completion;
@@ -584,11 +529,6 @@ namespace Zenject
         public void Inject(object injectable, IEnumerable<object> extraArgs)
         {
             InjectExplicit(injectable, injectable.GetType(), InjectUtil.CreateArgList(extraArgs), null);
-        }
-
-        public void InjectExplicit(object injectable, List<TypeValuePair> extraArgs)
-        {
-            InjectExplicit(injectable, injectable.GetType(), extraArgs, null);
         }
 
         internal void InjectExplicit(object injectable, Type injectableType, List<TypeValuePair> extraArgs, InjectContext parentContext)
@@ -765,16 +705,6 @@ namespace Zenject
 
         // ==================================================================== GameObjects and prefabs
 
-        public GameObject InstantiatePrefab(Object prefab)
-        {
-            return InstantiatePrefabInternal(prefab, DefaultParent, false, null, null, null);
-        }
-
-        public GameObject InstantiatePrefab(Object prefab, Transform parentTransform)
-        {
-            return InstantiatePrefabInternal(prefab, parentTransform, true, null, null, null);
-        }
-
         public GameObject InstantiatePrefab(Object prefab, Vector3 position, Quaternion rotation, Transform parentTransform)
         {
             return InstantiatePrefabInternal(prefab, parentTransform, true, position, rotation, null);
@@ -785,26 +715,9 @@ namespace Zenject
             return (T)(object)InstantiatePrefabForComponent(typeof(T), prefab, DefaultParent, false, null);
         }
 
-        public T InstantiatePrefabForComponent<T>(Object prefab, IEnumerable<object> extraArgs)
-        {
-            return (T)(object)InstantiatePrefabForComponent(typeof(T), prefab, DefaultParent, false, extraArgs);
-        }
-
         public T InstantiatePrefabForComponent<T>(Object prefab, Transform parentTransform)
         {
             return (T)(object)InstantiatePrefabForComponent(typeof(T), prefab, parentTransform, true, null);
-        }
-
-        public T InstantiatePrefabForComponent<T>(Object prefab, Transform parentTransform, IEnumerable<object> extraArgs)
-        {
-            return (T)(object)InstantiatePrefabForComponent(typeof(T), prefab, parentTransform, true, extraArgs);
-        }
-
-        public T InstantiatePrefabForComponent<T>(Object prefab, Vector3 position, Quaternion rotation, Transform parentTransform)
-        {
-            bool shouldActivate;
-            GameObject copy = CreatePrefabCopyAt(prefab, parentTransform, true, position, rotation, null, out shouldActivate);
-            return (T)(object)InjectCopyForComponent(copy, typeof(T), null, shouldActivate);
         }
 
         private Component InstantiatePrefabForComponent(Type componentType, Object prefab, Transform parent, bool parentGiven,
@@ -977,18 +890,6 @@ namespace Zenject
                     subContainer.ResolveRoots();
                     return subContainer;
                 }
-                case SubContainerKinds.ByMethod:
-                {
-                    if (args.Count > 0)
-                    {
-                        throw new ZenjectException("ByMethod sub-containers take no arguments (given "
-                            + string.Join(", ", args.Select(a => a.Type.Name)) + ").");
-                    }
-                    DiContainer subContainer = CreateSubContainer();
-                    spec.InstallMethod(subContainer);
-                    subContainer.ResolveRoots();
-                    return subContainer;
-                }
                 case SubContainerKinds.ByNewPrefabInstaller:
                 {
                     bool shouldActivate;
@@ -1044,9 +945,9 @@ namespace Zenject
             {
                 throw new ZenjectException("Signal '" + signalType.FullName + "' was declared twice in the same container.");
             }
-            var declaration = new SignalDeclaration(signalType);
+            var declaration = new SignalDeclaration();
             SignalDeclarations.Add(signalType, declaration);
-            return new SignalDeclarationBinder(declaration);
+            return new SignalDeclarationBinder();
         }
 
         internal SignalDeclaration FindSignalDeclaration(Type signalType)

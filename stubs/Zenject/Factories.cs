@@ -19,27 +19,22 @@ namespace Zenject
 
     public interface IFactory<TParam1, TParam2, TValue> : IFactory
     {
-        TValue Create(TParam1 param1, TParam2 param2);
     }
 
     public interface IFactory<TParam1, TParam2, TParam3, TValue> : IFactory
     {
-        TValue Create(TParam1 param1, TParam2 param2, TParam3 param3);
     }
 
     public interface IFactory<TParam1, TParam2, TParam3, TParam4, TValue> : IFactory
     {
-        TValue Create(TParam1 param1, TParam2 param2, TParam3 param3, TParam4 param4);
     }
 
     public interface IFactory<TParam1, TParam2, TParam3, TParam4, TParam5, TValue> : IFactory
     {
-        TValue Create(TParam1 param1, TParam2 param2, TParam3 param3, TParam4 param4, TParam5 param5);
     }
 
     public interface IFactory<TParam1, TParam2, TParam3, TParam4, TParam5, TParam6, TValue> : IFactory
     {
-        TValue Create(TParam1 param1, TParam2 param2, TParam3 param3, TParam4 param4, TParam5 param5, TParam6 param6);
     }
 
     public interface IPlaceholderFactory : IFactory

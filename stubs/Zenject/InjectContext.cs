@@ -59,24 +59,11 @@ namespace Zenject
 
         public object Identifier { get; set; }
 
-        public object ConcreteIdentifier { get; set; }
-
         public bool Optional { get; set; }
 
         public InjectSources SourceType { get; set; }
 
         public InjectContext ParentContext { get; set; }
-
-        public IEnumerable<InjectContext> ParentContexts
-        {
-            get
-            {
-                for (InjectContext c = ParentContext; c != null; c = c.ParentContext)
-                {
-                    yield return c;
-                }
-            }
-        }
 
         public IEnumerable<InjectContext> ParentContextsAndSelf
         {
@@ -90,11 +77,6 @@ namespace Zenject
         }
 
         /// <summary>A context for a nested resolve; object type, instance, container and optional flag are inherited.</summary>
-        public InjectContext CreateSubContext(Type memberType)
-        {
-            return CreateSubContext(memberType, null);
-        }
-
         public InjectContext CreateSubContext(Type memberType, object identifier)
         {
             return new InjectContext
@@ -102,23 +84,6 @@ namespace Zenject
                 ParentContext = this,
                 MemberType = memberType,
                 Identifier = identifier,
-                ObjectType = ObjectType,
-                ObjectInstance = ObjectInstance,
-                Optional = Optional,
-                SourceType = SourceType,
-                Container = Container,
-            };
-        }
-
-        public InjectContext Clone()
-        {
-            return new InjectContext
-            {
-                ParentContext = ParentContext,
-                MemberType = MemberType,
-                MemberName = MemberName,
-                Identifier = Identifier,
-                ConcreteIdentifier = ConcreteIdentifier,
                 ObjectType = ObjectType,
                 ObjectInstance = ObjectInstance,
                 Optional = Optional,

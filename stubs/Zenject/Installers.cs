@@ -6,8 +6,6 @@ namespace Zenject
     public interface IInstaller
     {
         void InstallBindings();
-
-        bool IsEnabled { get; }
     }
 
     /// <summary>A plain installer; its Container (and any [Inject] member) is injected before InstallBindings.</summary>
@@ -21,16 +19,7 @@ namespace Zenject
             get { return _container; }
         }
 
-        public virtual bool IsEnabled
-        {
-            get { return true; }
-        }
-
         public abstract void InstallBindings();
-    }
-
-    public abstract class Installer : InstallerBase
-    {
     }
 
     public abstract class Installer<TDerived> : InstallerBase
@@ -51,11 +40,6 @@ namespace Zenject
         protected DiContainer Container
         {
             get { return _container; }
-        }
-
-        public virtual bool IsEnabled
-        {
-            get { return enabled; }
         }
 
         public virtual void InstallBindings()
@@ -82,11 +66,6 @@ namespace Zenject
         protected DiContainer Container
         {
             get { return _container; }
-        }
-
-        bool IInstaller.IsEnabled
-        {
-            get { return true; }
         }
 
         public virtual void InstallBindings()

@@ -72,23 +72,12 @@ namespace Zenject
             _lateTickables.Add(tickable);
         }
 
-        public void Remove(ITickable tickable)
-        {
-            _tickables.Remove(tickable);
-        }
-
-        public void RemoveLate(ILateTickable tickable)
-        {
-            _lateTickables.Remove(tickable);
-        }
-
         public void Update()
         {
             if (IsPaused) return;
             foreach (ITickable tickable in _tickables.ToArray())
             {
-                // One removed by an earlier Tick this frame is skipped.
-                if (_tickables.Contains(tickable)) tickable.Tick();
+                tickable.Tick();
             }
         }
 
@@ -97,7 +86,7 @@ namespace Zenject
             if (IsPaused) return;
             foreach (ILateTickable tickable in _lateTickables.ToArray())
             {
-                if (_lateTickables.Contains(tickable)) tickable.LateTick();
+                tickable.LateTick();
             }
         }
     }
@@ -113,11 +102,6 @@ namespace Zenject
         public void Add(IDisposable disposable)
         {
             if (!_disposables.Contains(disposable)) _disposables.Add(disposable);
-        }
-
-        public void Remove(IDisposable disposable)
-        {
-            _disposables.Remove(disposable);
         }
 
         internal void AddLate(Action lateDispose)
@@ -210,8 +194,6 @@ namespace Zenject
         {
             _managers = managers;
         }
-
-        public bool IsInitialized { get { return _initialized; } }
 
         public virtual void Start()
         {

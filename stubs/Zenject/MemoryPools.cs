@@ -26,40 +26,15 @@ namespace Zenject
             ExpandMethod = PoolExpandMethods.OneAtATime;
         }
 
-        public MemoryPoolSettings(int initialSize, int maxSize, PoolExpandMethods expandMethod)
-        {
-            InitialSize = initialSize;
-            MaxSize = maxSize;
-            ExpandMethod = expandMethod;
-        }
-
         public static readonly MemoryPoolSettings Default = new MemoryPoolSettings();
     }
 
     public interface IMemoryPool
     {
-        int NumTotal { get; }
-
-        int NumActive { get; }
-
-        int NumInactive { get; }
-
-        Type ItemType { get; }
-
-        void Resize(int desiredPoolSize);
-
-        void Clear();
-
-        void ExpandBy(int numToAdd);
-
-        void ShrinkBy(int numToRemove);
-
-        void Despawn(object item);
     }
 
     public interface IDespawnableMemoryPool<TValue> : IMemoryPool
     {
-        void Despawn(TValue item);
     }
 
     /// <summary>
@@ -97,16 +72,6 @@ namespace Zenject
             get { return _inactiveItems.Count; }
         }
 
-        public Type ItemType
-        {
-            get { return typeof(TContract); }
-        }
-
-        public void Despawn(object item)
-        {
-            Despawn((TContract)item);
-        }
-
         public void Despawn(TContract item)
         {
             if (_inactiveItems.Contains(item))
@@ -127,11 +92,6 @@ namespace Zenject
         public void Clear()
         {
             Resize(0);
-        }
-
-        public void ShrinkBy(int numToRemove)
-        {
-            Resize(_inactiveItems.Count - numToRemove);
         }
 
         public void ExpandBy(int numToAdd)

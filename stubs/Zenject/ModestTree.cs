@@ -1,5 +1,4 @@
 // Stand-in for ModestTree.Assert and ModestTree.LinqExtensions (Zenject's helper library): the members the game calls.
-using System;
 using System.Collections.Generic;
 using Zenject;
 
@@ -24,14 +23,6 @@ namespace ModestTree
             }
         }
 
-        public static void That(bool condition, string message, params object[] args)
-        {
-            if (!condition)
-            {
-                throw CreateException("Assert hit! " + Format(message, args));
-            }
-        }
-
         public static void IsNotNull(object value)
         {
             if (IsNullValue(value))
@@ -48,27 +39,6 @@ namespace ModestTree
             }
         }
 
-        public static void IsNotNull(object value, string message, params object[] args)
-        {
-            if (IsNullValue(value))
-            {
-                throw CreateException("Assert Hit! Found null pointer when value was expected. " + Format(message, args));
-            }
-        }
-
-        public static void IsNull(object value)
-        {
-            if (!IsNullValue(value))
-            {
-                throw CreateException("Assert Hit! Expected null pointer but instead found '" + value + "'");
-            }
-        }
-
-        public static void IsType<T>(object obj)
-        {
-            IsType<T>(obj, "");
-        }
-
         public static void IsType<T>(object obj, string message)
         {
             if (!(obj is T))
@@ -78,24 +48,9 @@ namespace ModestTree
             }
         }
 
-        public static ZenjectException CreateException()
-        {
-            return new ZenjectException("Assert hit!");
-        }
-
         public static ZenjectException CreateException(string message)
         {
             return new ZenjectException(message);
-        }
-
-        public static ZenjectException CreateException(string message, params object[] args)
-        {
-            return new ZenjectException(Format(message, args));
-        }
-
-        public static ZenjectException CreateException(Exception innerException, string message, params object[] args)
-        {
-            return new ZenjectException(Format(message, args), innerException);
         }
 
         // A destroyed engine object counts as null, as UnityEngine.Object's own == does.
@@ -104,20 +59,6 @@ namespace ModestTree
             if (value == null) return true;
             UnityEngine.Object unityObject = value as UnityEngine.Object;
             return !ReferenceEquals(unityObject, null) && unityObject == null;
-        }
-
-        private static string Format(string message, object[] args)
-        {
-            if (message == null) return "";
-            if (args == null || args.Length == 0) return message;
-            try
-            {
-                return string.Format(message, args);
-            }
-            catch (FormatException)
-            {
-                return message;
-            }
         }
     }
 

@@ -2,17 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 
 namespace Zenject
 {
-    public enum SignalMissingHandlerResponses
-    {
-        Ignore,
-        Throw,
-        Warn,
-    }
-
     /// <summary>Gives the container a SignalBus; every sub-container created from it afterwards gets its own bus too.</summary>
     public class SignalBusInstaller : Installer<SignalBusInstaller>
     {
@@ -27,33 +19,9 @@ namespace Zenject
         }
     }
 
-    /// <summary>Returned by DeclareSignal: what to do when the signal is fired with no subscriber.</summary>
+    /// <summary>Returned by DeclareSignal.</summary>
     public class SignalDeclarationBinder
     {
-        private readonly SignalDeclaration _declaration;
-
-        internal SignalDeclarationBinder(SignalDeclaration declaration)
-        {
-            _declaration = declaration;
-        }
-
-        public SignalDeclarationBinder OptionalSubscriber()
-        {
-            _declaration.MissingHandlerResponse = SignalMissingHandlerResponses.Ignore;
-            return this;
-        }
-
-        public SignalDeclarationBinder OptionalSubscriberWithWarning()
-        {
-            _declaration.MissingHandlerResponse = SignalMissingHandlerResponses.Warn;
-            return this;
-        }
-
-        public SignalDeclarationBinder RequireSubscriber()
-        {
-            _declaration.MissingHandlerResponse = SignalMissingHandlerResponses.Throw;
-            return this;
-        }
     }
 
     internal sealed class SignalSubscription
@@ -69,29 +37,10 @@ namespace Zenject
     /// <summary>One declared signal type in one container, with its subscribers in subscription order.</summary>
     internal sealed class SignalDeclaration
     {
-        public readonly Type SignalType;
         public readonly List<SignalSubscription> Subscriptions = new List<SignalSubscription>();
-        public SignalMissingHandlerResponses MissingHandlerResponse = SignalMissingHandlerResponses.Ignore;
-
-        public SignalDeclaration(Type signalType)
-        {
-            SignalType = signalType;
-        }
 
         public void Fire(object signal)
         {
-            if (Subscriptions.Count == 0)
-            {
-                if (MissingHandlerResponse == SignalMissingHandlerResponses.Throw)
-                {
-                    throw new ZenjectException("Fired signal '" + SignalType.Name + "' but no subscriptions found! Subscriber required.");
-                }
-                if (MissingHandlerResponse == SignalMissingHandlerResponses.Warn)
-                {
-                    Debug.LogWarning("Fired signal '" + SignalType.Name + "' but no subscriptions found!");
-                }
-                return;
-            }
             // Handlers added while firing wait for the next Fire; handlers removed while firing are skipped.
             foreach (SignalSubscription subscription in Subscriptions.ToArray())
             {
@@ -124,11 +73,6 @@ namespace Zenject
             return bus;
         }
 
-        public int NumSubscribers
-        {
-            get { return _subscriptions.Count; }
-        }
-
         // ---- fire ----
 
         public void Fire<TSignal>()
@@ -148,20 +92,9 @@ namespace Zenject
         }
 
         /// <summary>Like Fire, but does nothing when the signal is not declared.</summary>
-        public void TryFire<TSignal>()
-        {
-            FireInternal(typeof(TSignal), CreateDefault(typeof(TSignal)), false);
-        }
-
         public void TryFire<TSignal>(TSignal signal)
         {
             FireInternal(SignalTypeOf(typeof(TSignal), signal), signal, false);
-        }
-
-        public void TryFire(object signal)
-        {
-            if (signal == null) throw new ZenjectException("Cannot fire a null signal.");
-            FireInternal(signal.GetType(), signal, false);
         }
 
         private void FireInternal(Type signalType, object signal, bool requireDeclaration)
