@@ -1,5 +1,4 @@
 // Stand-in for com.adjust.sdk.Adjust (Adjust attribution SDK): logs start and tracked events, sends nothing.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 

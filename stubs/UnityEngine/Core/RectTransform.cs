@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.RectTransform (Unity engine): UI rectangle state (anchors, pivot, size) over Transform, no layout.
-using System;
 
 namespace UnityEngine
 {

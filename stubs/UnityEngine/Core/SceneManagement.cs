@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement (Unity engine): scenes as lists of root objects, loaded by name; contents come from the SceneManager.Populate hook.
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace UnityEngine.SceneManagement
 {

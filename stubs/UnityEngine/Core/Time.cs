@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Time (Unity engine): simulated clock advanced by EngineLoop.Frame (1/60 s per frame times timeScale).
-using System;
 
 namespace UnityEngine
 {

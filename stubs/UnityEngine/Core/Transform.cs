@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Transform (Unity engine): hierarchy and position/rotation/scale composition, no renderer.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Sprite and UnityEngine.U2D.SpriteAtlas/SpriteAtlasManager (Unity engine): sprite geometry over a Texture2D, atlases as named sprite lists.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
