@@ -26,22 +26,36 @@ namespace HutongGames.PlayMaker
         }
     }
 
+    /// <summary>A variable holding one serialized value of type T.</summary>
     [Serializable]
-    public class FsmString : NamedVariable
+    public abstract class NamedVariable<T> : NamedVariable
     {
-        public string value = "";
+        public T value;
 
-        public FsmString()
+        protected NamedVariable()
         {
         }
 
-        public string Value
+        protected NamedVariable(string name) : base(name)
+        {
+        }
+
+        public T Value
         {
             get => value;
             set => this.value = value;
         }
 
         public override object RawValue => value;
+    }
+
+    [Serializable]
+    public class FsmString : NamedVariable<string>
+    {
+        public FsmString()
+        {
+            value = "";
+        }
 
         public static implicit operator FsmString(string value)
         {
@@ -50,22 +64,8 @@ namespace HutongGames.PlayMaker
     }
 
     [Serializable]
-    public class FsmInt : NamedVariable
+    public class FsmInt : NamedVariable<int>
     {
-        public int value;
-
-        public FsmInt()
-        {
-        }
-
-        public int Value
-        {
-            get => value;
-            set => this.value = value;
-        }
-
-        public override object RawValue => value;
-
         public static implicit operator FsmInt(int value)
         {
             return new FsmInt {value = value};
@@ -73,10 +73,8 @@ namespace HutongGames.PlayMaker
     }
 
     [Serializable]
-    public class FsmFloat : NamedVariable
+    public class FsmFloat : NamedVariable<float>
     {
-        public float value;
-
         public FsmFloat()
         {
         }
@@ -86,14 +84,6 @@ namespace HutongGames.PlayMaker
             value = source?.value ?? 0f;
         }
 
-        public float Value
-        {
-            get => value;
-            set => this.value = value;
-        }
-
-        public override object RawValue => value;
-
         public static implicit operator FsmFloat(float value)
         {
             return new FsmFloat {value = value};
@@ -101,22 +91,8 @@ namespace HutongGames.PlayMaker
     }
 
     [Serializable]
-    public class FsmBool : NamedVariable
+    public class FsmBool : NamedVariable<bool>
     {
-        public bool value;
-
-        public FsmBool()
-        {
-        }
-
-        public bool Value
-        {
-            get => value;
-            set => this.value = value;
-        }
-
-        public override object RawValue => value;
-
         public static implicit operator FsmBool(bool value)
         {
             return new FsmBool {value = value};
@@ -124,22 +100,8 @@ namespace HutongGames.PlayMaker
     }
 
     [Serializable]
-    public class FsmGameObject : NamedVariable
+    public class FsmGameObject : NamedVariable<GameObject>
     {
-        public GameObject value;
-
-        public FsmGameObject()
-        {
-        }
-
-        public GameObject Value
-        {
-            get => value;
-            set => this.value = value;
-        }
-
-        public override object RawValue => value;
-
         public static implicit operator FsmGameObject(GameObject value)
         {
             return new FsmGameObject {value = value};
