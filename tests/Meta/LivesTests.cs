@@ -1,10 +1,16 @@
 using System.Collections.Generic;
+using Game.Managers.CoinManager;
 using Game.Managers.GameManager;
 using Game.Managers.LifesManager;
 using Game.Managers.LifesManager.Signals;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Tests.Menu;
 using Game.Tests.Support;
+using Game.UI.Windows;
+using Game.UI.Windows.BuyLifeWindow;
+using Game.UI.Windows.FailWindow;
+using Game.UI.Windows.RestartWindow;
+using Player;
 using UnityEngine;
 using Xunit;
 using Zenject;
@@ -84,6 +90,44 @@ namespace Game.Tests.Meta
             Assert.True(game.RunUntil(() => !lives.IsInfinity, 2400));
             Assert.Equal(5, lives.CurrentLifesCount);
             Assert.True(lives.IsFull);
+        }
+
+        [Fact]
+        public void WithNoLifeLeft_PlayAndReplayOpenTheNoLifeWindow_UntilALifeIsRestoredOrBought()
+        {
+            using GameHost game = MapScene.Start();
+            var lives = game.Resolve<LifesManager>();
+            for (int i = 0; i < 5; i++)
+            {
+                game.ChangeState(GameState.Gameplay);
+                game.ChangeState(GameState.GameOver);
+            }
+            Assert.False(lives.IsLifes);
+
+            game.Resolve<WindowManager>().Show<FailWindow>(new FailWindowParams());
+            game.Click<FailWindow>("Replay");
+            game.Click<RestartWindow>("Replay");
+            Assert.True(game.IsShown<NotLifeWindow>());
+            Assert.Equal(GameState.GameOver, game.State);
+            Time.timeScale = 100;
+            Assert.True(game.RunUntil(() => game.Find<NotLifeWindow>("Play").activeSelf, 1200));
+            Time.timeScale = 1;
+            game.Click<NotLifeWindow>("Play");
+            Assert.True(game.RunUntil(() => game.State == GameState.PreGameplay));
+            Assert.True(game.Play());
+
+            game.ChangeState(GameState.GameOver);
+            game.Resolve<WindowManager>().Show<FailWindow>(new FailWindowParams());
+            game.Click<FailWindow>("Map");
+            Assert.True(game.RunUntil(() => GameObject.Find(MapScene.Play) != null));
+            Program.Click(GameObject.Find(MapScene.Play));
+            Assert.True(game.IsShown<NotLifeWindow>());
+            Assert.Equal(GameState.Map, game.State);
+            game.Resolve<CoinManager>().Increase(50);
+            game.Click<NotLifeWindow>("Restore");
+            Assert.True(lives.IsFull);
+            Program.Click(GameObject.Find(MapScene.Play));
+            Assert.Equal(GameState.LevelLoading, game.State);
         }
     }
 }

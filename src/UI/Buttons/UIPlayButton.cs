@@ -4,6 +4,7 @@ using Game.Managers.AudioManager.Signals;
 using Game.Managers.GameManager;
 using Game.Managers.InputManager;
 using Game.Managers.LevelSettingsManager;
+using Game.Managers.LifesManager;
 using Game.Systems.LocalizationSystem;
 using Game.Helpers.DevModeManager;
 using Game.Helpers.Signals;
@@ -14,6 +15,7 @@ using Game.Managers.PackManager;
 using Game.Managers.PackManager.Interfaces;
 using Game.Managers.SaveManager.Interfaces;
 using Game.UI.Windows;
+using Game.UI.Windows.BuyLifeWindow;
 using Game.UI.Windows.ComingSoonWindow;
 using Game.UI.Windows.GenericErrorWindow;
 using Game.UI.Windows.LoadingPackWindow;
@@ -44,9 +46,11 @@ namespace Game.UI.Buttons {
 		Game.Managers.GameManager.GameManager _gameManager;
 		WindowManager _windowManager;
 		DevModeManager _devModeManager;
+		LifesManager _lifesManager;
 
 		[Inject]
-		public void Construct([Inject(Id = "PlayButton")] Button playButton, [Inject(Id = "LevelText")] Text levelText, LocalizationSystem localizationSystem, SignalBus signalBus, ISaveManager saveManager, PackManager packManager, IGameAnalyticsGroup analyticsGroup, Game.Managers.GameManager.GameManager gameManager, DevModeManager devModeManager, GamepadIcon gamepadIconProvider, WindowManager windowManager) {
+		public void Construct([Inject(Id = "PlayButton")] Button playButton, [Inject(Id = "LevelText")] Text levelText, LocalizationSystem localizationSystem, SignalBus signalBus, ISaveManager saveManager, PackManager packManager, IGameAnalyticsGroup analyticsGroup, Game.Managers.GameManager.GameManager gameManager, DevModeManager devModeManager, GamepadIcon gamepadIconProvider, WindowManager windowManager, LifesManager lifesManager) {
+			_lifesManager = lifesManager;
 			_devModeManager = devModeManager;
 			_windowManager = windowManager;
 			_gameAnalyticsGroup = analyticsGroup;
@@ -74,6 +78,10 @@ namespace Game.UI.Buttons {
 		}
 
 		void OnPlayButton() {
+			if (!_lifesManager.IsLifes) {
+				_windowManager.Show<NotLifeWindow>();
+				return;
+			}
 			StartLevel();
 		}
 

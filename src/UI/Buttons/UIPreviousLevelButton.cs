@@ -4,6 +4,7 @@ using Game.Managers.AudioManager.Signals;
 using Game.Managers.GameManager;
 using Game.Managers.LevelCompletedManager;
 using Game.Managers.LevelSettingsManager;
+using Game.Managers.LifesManager;
 using Game.Systems.LocalizationSystem;
 using Game.Helpers.Signals;
 using Game.Managers.FreeSpaceManager;
@@ -15,6 +16,7 @@ using Game.Managers.UpdateManager;
 using Game.UI.Buttons.Signals;
 using Game.UI.Windows;
 using Game.UI.Windows.BriefingWindow;
+using Game.UI.Windows.BuyLifeWindow;
 using Game.UI.Windows.ComingSoonWindow;
 using Game.UI.Windows.GenericErrorWindow;
 using Game.UI.Windows.LoadingPackWindow;
@@ -46,10 +48,12 @@ namespace Game.UI.Buttons {
 		LocalizationSystem _localizationSystem;
 		FreeSpaceManager _freeSpaceManager;
 		UpdateManager _updateManager;
+		LifesManager _lifesManager;
 		string _profileName;
 
 		[Inject]
-		public void Construct([Inject(Id = "PreviousLevel")] Button playButton, LocalizationSystem localizationSystem, [Inject(Id = "PreviousLevelNumber")] Text levelNumber, [Inject(Id = "PreviousStar")] RectTransform star, [Inject(Id = "PreviousStarBack")] RectTransform starBack, LevelCompletedManager levelCompletedManager, WindowManager windowManager, Game.Managers.GameManager.GameManager gameManager, NetworkManager networkManager, FreeSpaceManager freeSpaceManager, SignalBus signalBus, ISaveManager saveManager, PackManager packManager, IGameAnalyticsGroup analyticsGroup, UpdateManager updateManager) {
+		public void Construct([Inject(Id = "PreviousLevel")] Button playButton, LocalizationSystem localizationSystem, [Inject(Id = "PreviousLevelNumber")] Text levelNumber, [Inject(Id = "PreviousStar")] RectTransform star, [Inject(Id = "PreviousStarBack")] RectTransform starBack, LevelCompletedManager levelCompletedManager, WindowManager windowManager, Game.Managers.GameManager.GameManager gameManager, NetworkManager networkManager, FreeSpaceManager freeSpaceManager, SignalBus signalBus, ISaveManager saveManager, PackManager packManager, IGameAnalyticsGroup analyticsGroup, UpdateManager updateManager, LifesManager lifesManager) {
+			_lifesManager = lifesManager;
 			_updateManager = updateManager;
 			_gameManager = gameManager;
 			_gameAnalyticsGroup = analyticsGroup;
@@ -123,6 +127,11 @@ namespace Game.UI.Buttons {
 				_gameAnalyticsGroup.FirstInteraction();
 				_saveManager.GetActiveStorage().SetFirstEvent();
 				_saveManager.Save();
+			}
+
+			if (!_lifesManager.IsLifes) {
+				_windowManager.Show<NotLifeWindow>();
+				return;
 			}
 
 			// Sets the Previous level type before the briefing opens, which marks this as a replay

@@ -6,6 +6,7 @@ using Game.Managers.GameManager;
 using Game.Managers.LevelCompletedManager;
 using Game.Managers.LevelSettingsManager;
 using Game.Managers.LevelSettingsManager.Signals;
+using Game.Managers.LifesManager;
 using Game.Managers.NetworkManager;
 using Game.Managers.PackManager;
 using Game.Managers.PackManager.Interfaces;
@@ -15,6 +16,7 @@ using Game.Systems.LocalizationSystem;
 using Game.UI.Buttons.Signals;
 using Game.UI.Windows;
 using Game.UI.Windows.BriefingWindow;
+using Game.UI.Windows.BuyLifeWindow;
 using Game.UI.Windows.ComingSoonWindow;
 using Game.UI.Windows.GenericErrorWindow;
 using Game.UI.Windows.LoadingPackWindow;
@@ -48,6 +50,7 @@ namespace Game.UI.Buttons
 		private LevelCompletedManager _levelCompletedManager;
 		private LocalizationSystem _localizationSystem;
 		private Managers.FreeSpaceManager.FreeSpaceManager _freeSpaceManager;
+		private LifesManager _lifesManager;
 		private bool _isDev;
 
 		private readonly string _localkit = "ui.mainmenu.randomlevel";
@@ -57,8 +60,9 @@ namespace Game.UI.Buttons
 			WindowManager windowManager, PackManager packManager, IGameAnalyticsGroup gameAnalyticsGroup,
 			NetworkManager networkManager, LevelCompletedManager levelCompletedManager,
 			LocalizationSystem localizationSystem, Managers.FreeSpaceManager.FreeSpaceManager freeSpaceManager,
-			Helpers.DevModeManager.DevModeManager devModeManager)
+			Helpers.DevModeManager.DevModeManager devModeManager, LifesManager lifesManager)
 		{
+			_lifesManager = lifesManager;
 			_signalBus = signalBus;
 			_saveManager = saveManager;
 			_windowManager = windowManager;
@@ -114,6 +118,12 @@ namespace Game.UI.Buttons
 			// A level with no scene in any pack does nothing; no window is shown.
 			if (!state)
 			{
+				return;
+			}
+
+			if (!_lifesManager.IsLifes)
+			{
+				_windowManager.Show<NotLifeWindow>();
 				return;
 			}
 

@@ -2,6 +2,7 @@ using Game.Managers.AudioManager.Handlers;
 using Game.Managers.AudioManager.Signals;
 using Game.Managers.GameManager;
 using Game.Managers.InputManager;
+using Game.Managers.LifesManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Systems.LocalizationSystem;
 using Game.UI.Buttons;
@@ -56,6 +57,8 @@ namespace Game.UI.Windows.RestartWindow
         private ISaveManager _saveManager;
         
         private GamepadIcon _gamepadIcon;
+        
+        private LifesManager _lifesManager;
         
 		#endregion
         
@@ -163,8 +166,10 @@ namespace Game.UI.Windows.RestartWindow
 	        LocalizationSystem localizationSystem,
 	        ISaveManager saveManager,
 	        SignalBus signalBus,
-            GamepadIcon gamepadIcon)
+            GamepadIcon gamepadIcon,
+            LifesManager lifesManager)
 		{
+            _lifesManager = lifesManager;
             _gameManager = gameManager;
             _windowManager = windowManager;
             _localizationSystem = localizationSystem;
@@ -242,6 +247,13 @@ namespace Game.UI.Windows.RestartWindow
         
         private void OnReplayClick()
         {
+            // With no life left the no-life window opens over this one in place of the level.
+            if (!_lifesManager.IsLifes)
+            {
+                _windowManager.Show<BuyLifeWindow.NotLifeWindow>();
+                return;
+            }
+            
             int firstBonusLvl = _gameManager.GetGameSettings().FirstBonusLevel;
             int lastBonusLvl = _gameManager.GetGameSettings().LastBonusLevel;
             int ceBonusLvl = _gameManager.GetGameSettings().CeBonusLevel;
