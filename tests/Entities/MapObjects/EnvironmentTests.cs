@@ -1,13 +1,19 @@
 using Game.Entities.Environment;
+using Game.Managers.CameraManager;
 using Game.Managers.GameManager;
 using Game.Tests.Support;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Entities.MapObjects.GoalTriggerTests;
+using static Game.Tests.Entities.MapObjects.MapObjectLevel;
 using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.MapObjects
 {
-    /// <summary>Job 6, decorations: plants that sway, bubbles that rise now and then, and a pterodactyl that crosses the sky.</summary>
+    /// <summary>
+    /// Job 6, decorations: plants that sway, bubbles that rise now and then, and a pterodactyl that crosses the sky; and the
+    /// environment effects that a rung bell (its GoalProviderState) starts: a portal zone opening around it.
+    /// </summary>
     public class EnvironmentTests
     {
         [Fact]
@@ -37,6 +43,33 @@ namespace Game.Tests.Entities.MapObjects
             Assert.True(level.RunUntil(() => bird.position.x < -9, 60 * 4));
             Assert.True(level.RunUntil(() => bird.position.x > 9.8f, 60 * 2));
             Assert.InRange(bird.position.y, 3f, 4f);
+        }
+    
+        [Fact]
+        public void APortalZone_OpensAroundTheRungBell_WidensOverItsTimerButNotWhilePaused_AndIsThenGone()
+        {
+            using var level = BellLevel("", rung =>
+            {
+                LevelHost.Place("Level/PortalZone", 0, 3).name = "Portal";
+                rung.Environments = new[] {GameObject.Find("Portal")};
+            });
+            var shader = Find<SpriteRenderer>("Portal").material;
+            Assert.Equal(0, shader.GetFloat("_Width"));
+
+            Assert.True(Order(level, "Bell"));
+            Assert.True(level.RunUntil(() => shader.GetFloat("_Width") > 0, 5));
+            // The opening's centre is the bell's place on screen, 0..1 (the stand-in's GetFloat reads a vector's x).
+            Assert.Equal(level.Resolve<MainCamera>().GetView().WorldToScreenPoint(new Vector3(-3, -2.5f, 0)).x / Screen.width, shader.GetFloat("_Hole1"), 3);
+            level.RunUntil(() => false, 60);
+            // Half of the 2 s timer gone: 0.6 wide (1.2 at the end), 1.25 times as high.
+            Assert.Equal(0.6f, shader.GetFloat("_Width"), 1);
+            Assert.Equal(1.25f * shader.GetFloat("_Width"), shader.GetFloat("_Height"), 3);
+            level.Resolve<GamePauseManager>().GamePaused = true;
+            var width = shader.GetFloat("_Width");
+            level.RunUntil(() => false, 90);
+            Assert.Equal(width, shader.GetFloat("_Width"));
+            level.Resolve<GamePauseManager>().GamePaused = false;
+            Assert.True(level.RunUntil(() => GameObject.Find("Portal") == null, 65));
         }
     }
 }

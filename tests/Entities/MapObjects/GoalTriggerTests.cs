@@ -20,7 +20,7 @@ namespace Game.Tests.Entities.MapObjects
     public class GoalTriggerTests
     {
         /// <summary>The goals level with a bell at (-3,-2.5) tagged with the tag, and a particle wave at (-5,2); setUp gets the bell's goal state.</summary>
-        private static LevelHost BellLevel(string tag, Action<GoalProviderState> setUp) => LevelHost.Playing("LevelSettings/GoalsSettings", wayPoints =>
+        internal static LevelHost BellLevel(string tag, Action<GoalProviderState> setUp) => LevelHost.Playing("LevelSettings/GoalsSettings", wayPoints =>
         {
             Hub(("Level/Bell", "Bell", -3, -2.5f))(wayPoints);
             LevelHost.Place("Level/ParticleWave", -5, 2).name = "Wave";
