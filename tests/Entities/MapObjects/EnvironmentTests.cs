@@ -1,3 +1,4 @@
+using System.Linq;
 using Game.Entities.Environment;
 using Game.Managers.CameraManager;
 using Game.Managers.GameManager;
@@ -12,7 +13,7 @@ namespace Game.Tests.Entities.MapObjects
 {
     /// <summary>
     /// Job 6, decorations: plants that sway, bubbles that rise now and then, and a pterodactyl that crosses the sky; and the
-    /// environment effects that a rung bell (its GoalProviderState) starts: a portal zone opening around it.
+    /// environment effects that a rung bell (its GoalProviderState) starts: a portal zone opening around it, plants reviving (a fogged one's spine tinted).
     /// </summary>
     public class EnvironmentTests
     {
@@ -70,6 +71,38 @@ namespace Game.Tests.Entities.MapObjects
             Assert.Equal(width, shader.GetFloat("_Width"));
             level.Resolve<GamePauseManager>().GamePaused = false;
             Assert.True(level.RunUntil(() => GameObject.Find("Portal") == null, 65));
+        }
+    
+        [Fact]
+        public void Plants_ReviveFromTheRungBell_TheNearerFirst_LeavingTheirPetalsToFade_AndAFoggedOnesSpineIsDrawnTinted()
+        {
+            using var level = BellLevel("", rung =>
+            {
+                // 2.8 and 8.4 units from the bell: 1 s and 3 s to wait at 2.8 units a second.
+                LevelHost.Place("Level/RevivingPlant", -3, 0.3f).name = "Near";
+                LevelHost.Place("Level/RevivingPlant", 5.4f, -2.5f).name = "Far";
+                GameObject.Find("Far").GetComponent<FogSpineMaterial>().IsFog = true;
+                rung.Environments = new[] {GameObject.Find("Near"), GameObject.Find("Far")};
+            });
+            GameObject State(string plant, string state) => GameObject.Find(plant).transform.Find(state).gameObject;
+            Assert.Equal((true, false, false), (State("Near", "Withered").activeSelf, State("Near", "Reviving").activeSelf, State("Near", "Revived").activeSelf));
+            Assert.Empty(State("Near", "Reviving").GetComponent<Spine.Unity.SkeletonAnimation>().CustomMaterialOverride);
+            // The fogged plant's spine draws a tinted copy of its material (the stand-in's GetFloat reads a colour's red); the shared one is untouched.
+            var fog = State("Far", "Reviving").GetComponent<Spine.Unity.SkeletonAnimation>().CustomMaterialOverride.Single();
+            Assert.Equal((1f, 0.5f, 0f), (fog.Value.GetFloat("_EnableFogColor"), fog.Value.GetFloat("_Color"), fog.Key.GetFloat("_EnableFogColor")));
+
+            Assert.True(Order(level, "Bell"));
+            Assert.False(level.RunUntil(() => State("Near", "Reviving").activeSelf, 50));
+            Assert.True(level.RunUntil(() => State("Near", "Reviving").activeSelf, 15));
+            Assert.False(State("Near", "Withered").activeSelf);
+            // The reviving animation (1 s) ends in the revived state; its petals are left on the map until they fade.
+            Assert.True(level.RunUntil(() => State("Near", "Revived").activeSelf, 65));
+            Assert.False(State("Near", "Reviving").activeSelf);
+            var petals = GameObject.Find("Petals");
+            Assert.Null(petals.transform.parent);
+            Assert.True(State("Far", "Withered").activeSelf);
+            Assert.True(level.RunUntil(() => petals == null, 40));
+            Assert.True(level.RunUntil(() => State("Far", "Reviving").activeSelf, 60));
         }
     }
 }
