@@ -10,13 +10,21 @@ using Zenject;
 
 namespace Game.Tests.Entities.Input
 {
-    /// <summary>Job 7, gamepad: a virtual pad selects usable map objects with the stick and gives an order with its first button.</summary>
+    /// <summary>
+    /// Job 7, gamepad: a virtual pad selects usable map objects with the stick and gives an order with its first button; the level's
+    /// gamepad frame (GamepadTargetHandler) marks the selection with the corners its state sets.
+    /// </summary>
     public class GamepadInputTests
     {
         [Fact]
-        public void TheStick_MovesTheSelectionToTheNearestUsableObjectThatWay_AndTheButtonGivesItAnOrder()
+        public void TheStick_MovesTheSelectionToTheNearestUsableObjectThatWay_AFrameMarksIt_AndTheButtonGivesItAnOrder()
         {
-            using var level = new MouseLevel(MouseInputTests.Named);
+            using var level = new MouseLevel(wayPoints =>
+            {
+                MouseInputTests.Named(wayPoints);
+                LevelHost.Place("Level/GamepadTarget", 0, 0).name = "Frame";
+            });
+            var frame = GameObject.Find("Frame").transform;
             var bus = level.Resolve<SignalBus>();
             var selected = new List<string>();
             var orders = new List<string>();
@@ -33,6 +41,8 @@ namespace Game.Tests.Entities.Input
             pad.Release(InputControlType.LeftStickLeft);
             level.Frames(20);
             Assert.Equal("House", selected.Last());
+            // The house's states set no corners: the frame goes to it hidden.
+            Assert.Equal((GameObject.Find("House").transform.position, 0f), (frame.position, frame.GetComponent<CanvasGroup>().alpha));
             pad.Press(InputControlType.LeftStickRight);
             level.Frames(20);
             pad.Release(InputControlType.LeftStickRight);
@@ -40,6 +50,11 @@ namespace Game.Tests.Entities.Input
             // The second pile stands behind the first on the path, so it is never offered.
             Assert.Equal("Pile0", selected.Last());
             Assert.DoesNotContain("Pile1", selected);
+            // The pile's state sets corners 0.5 out each way: the frame shows round it, pulsing up to a tenth larger.
+            Assert.True(level.RunUntil(() => frame.GetComponent<CanvasGroup>().alpha == 1, 30));
+            Vector3 rightUp = frame.Find("RightUp").position, leftDown = frame.Find("LeftDown").position;
+            Assert.Equal(GameObject.Find("Pile0").transform.position, (rightUp + leftDown) / 2);
+            Assert.InRange(rightUp.x - leftDown.x, 1f, 1.1f);
 
             pad.Press(InputControlType.Action1);
             level.Frames(1);
