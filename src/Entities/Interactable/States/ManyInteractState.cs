@@ -5,7 +5,7 @@ namespace Game.Entities.Interactable.States
 {
 
     /// <summary>
-    /// Tap-held progress bar; Tap adds one per call and the bar fills toward FloatParam0.
+    /// Tap-held progress bar; Tap adds one per call, the bar drains by elapsed seconds and fills toward FloatParam0.
     /// </summary>
     public class ManyInteractState : BaseState
     {
@@ -28,6 +28,8 @@ namespace Game.Entities.Interactable.States
             // and the bar is cleared.
             if (_state == EState.Process && _processInteract >= 0)
             {
+                _processInteract -= Time.deltaTime;
+
                 // Value is the fill fraction, e.g. 3 taps with FloatParam0 = 6 gives 0.5.
                 _signalBus.Fire(new TapableBarUpdatedSignal { ManyInteractState = this, Value = _processInteract / BalanceSettings.FloatParam0 });
                 
