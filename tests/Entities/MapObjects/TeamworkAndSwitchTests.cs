@@ -15,7 +15,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.MapObjects
 {
-    /// <summary>Job 6: jobs for several workers, and buttons that open the way while held or once all are pressed.</summary>
+    /// <summary>Job 6: jobs for several workers, and buttons that open the way while held, for a time, or once all are pressed.</summary>
     public class TeamworkAndSwitchTests
     {
         private static bool Blocks(LevelHost level, string name) => level.Resolve<IPathGraph>().GetWayPoint(GameObject.Find(name)) != null;
@@ -76,6 +76,29 @@ namespace Game.Tests.Entities.MapObjects
             Assert.True(Order(level, "Switch B"));
             Assert.Equal(1, bridge.GetCurrentStateIndex());
             Assert.False(Blocks(level, "Bridge"));
+        }
+
+        [Fact]
+        public void ATimedSwitch_LowersABridgeWhenPressed_AndRaisesItAgainWhenItsCooldownRunsOut()
+        {
+            using var level = Playing(wayPoints =>
+            {
+                Hub(("Level/TimedSwitch", "Lever", -3, -1), ("Level/Drawbridge", "Bridge", -3, -2.5f))(wayPoints);
+                Object.FindObjectOfType<SteeringStateController>().Buttons = new ButtonController[] {Object.FindObjectOfType<ButtonControllerForReverse>()};
+            });
+            var (lever, bridge) = (Find<ButtonControllerForReverse>("Lever"), Find<SteeringStateController>("Bridge"));
+
+            Assert.True(Order(level, "Lever"));
+            level.RunUntil(() => false, 1);
+            Assert.Equal((1, 1), (lever.GetCurrentStateIndex(), bridge.GetCurrentStateIndex()));
+            Assert.False(Blocks(level, "Bridge"));
+            Assert.False(lever.IsInteractable());
+            // The switch springs back after its 3 s, and the bridge with it.
+            var start = Time.frameCount;
+            Assert.True(level.RunUntil(() => bridge.GetCurrentStateIndex() == 0, 60 * 4));
+            Assert.InRange(Time.frameCount - start, 170, 185);
+            Assert.Equal(0, lever.GetCurrentStateIndex());
+            Assert.True(Blocks(level, "Bridge"));
         }
     }
 }
