@@ -1,11 +1,17 @@
 using System.Linq;
+using Game.Entities.Enums;
 using Game.Entities.Interactable;
 using Game.Entities.Interactable.States;
+using Game.Managers.BonusManager.Interfaces;
+using Game.Managers.BonusManager.Signals;
+using Game.Managers.ResourceManager;
 using Game.Tests.Support;
 using Game.UI.GameCanvas;
 using Game.UI.TapableBar;
+using Spine.Unity;
 using UnityEngine;
 using Xunit;
+using Zenject;
 using static Game.Tests.Entities.MapObjects.MapObjectLevel;
 using static Game.Tests.Entities.Workers.WorkOrderTests;
 
@@ -40,6 +46,36 @@ namespace Game.Tests.Entities.MapObjects
             Assert.Equal(1, Bars().Single().Fill.fillAmount);
             Assert.True(level.RunUntil(() => log.Contains("removed Rock"), 60 * 4));
             Assert.Equal(1, rock.GetCurrentStateIndex());
+        }
+
+        [Fact]
+        public void AFishingTrader_HasATradeLessToGive_WhenTheHammerPaysForATradeOfItsFood_WhileItsFishJumpsAndItsNameplateSwingsNowAndThen()
+        {
+            using var level = Playing(Hub(("Level/FishingTrader", "Fisher", -3, -1), ("Level/Trader", "Trader", -3, -2.5f)));
+            var resources = level.Resolve<ResourceManager>();
+            var fisher = Find<TraderStateController>("Fisher");
+            var swings = 0;
+            fisher.transform.Find("Nameplate").GetComponent<SkeletonAnimation>().AnimationState.Complete += _ => swings++;
+
+            resources.Push(Stack(EResourceType.Gold, 1));
+            var food = resources.GetResourceCount(EResourceType.Food);
+            Assert.True(Order(level, "Fisher"));
+            Assert.True(level.RunUntil(() => resources.GetResourceCount(EResourceType.Food) == food + 2, 60 * 3));
+            Assert.Equal(2, fisher.CountTrading);
+            // The hammer on the other trader, whose trade costs food: that trade is done, and the fisher keeps one trade fewer.
+            level.Resolve<SignalBus>().Fire(new StartBonusSignal {BonusType = BonusType.MultifunctionalHammer});
+            level.Tap(GameObject.Find("Trader"));
+            Assert.True(level.RunUntil(() => fisher.CountTrading == 1, 60 * 3));
+            Assert.Equal(1, Find<TraderStateController>("Trader").CountTrading);
+
+            // Every 2 to 4 s the pond's ripples give way to a fish for its one-second jump; the nameplate swings twice every 3 s after its last swing.
+            var (ripples, fish) = (fisher.transform.Find("Pond/Ripples").gameObject, fisher.transform.Find("Pond/Fish").gameObject);
+            Assert.True(level.RunUntil(() => fish.activeSelf, 60 * 5));
+            Assert.False(ripples.activeSelf);
+            Assert.True(level.RunUntil(() => !fish.activeSelf, 61));
+            Assert.True(ripples.activeSelf);
+            swings = 0;
+            Assert.True(level.RunUntil(() => swings == 2, 60 * 6));
         }
     }
 }
