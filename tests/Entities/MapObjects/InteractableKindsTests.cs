@@ -4,10 +4,13 @@ using Game.Entities.Interactable;
 using Game.Entities.Interactable.States;
 using Game.Managers.BonusManager.Interfaces;
 using Game.Managers.BonusManager.Signals;
+using Game.Managers.GameManager;
 using Game.Managers.ResourceManager;
 using Game.Tests.Support;
 using Game.UI.GameCanvas;
 using Game.UI.TapableBar;
+using Game.UI.Windows;
+using Game.UI.Windows.PauseWindow;
 using Spine.Unity;
 using UnityEngine;
 using Xunit;
@@ -76,6 +79,19 @@ namespace Game.Tests.Entities.MapObjects
             Assert.True(ripples.activeSelf);
             swings = 0;
             Assert.True(level.RunUntil(() => swings == 2, 60 * 6));
+        }
+
+        [Fact]
+        public void AToothyPlant_KeepsChomping_WhileAWindowPausesTheGame()
+        {
+            using var level = Playing(Hub(("Level/ToothyPlant", "Plant", -3, -1)));
+            var chomp = GameObject.Find("Plant").GetComponentInChildren<SkeletonAnimation>().AnimationState.GetCurrent(0);
+
+            level.Resolve<WindowManager>().Show<PauseWindow>();
+            Assert.True(level.Resolve<GamePauseManager>().IsPaused());
+            var time = chomp.TrackTime;
+            level.RunUntil(() => false, 30);
+            Assert.Equal(time + 0.5f, chomp.TrackTime, 3);
         }
     }
 }
