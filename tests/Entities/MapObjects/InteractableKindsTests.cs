@@ -93,5 +93,21 @@ namespace Game.Tests.Entities.MapObjects
             level.RunUntil(() => false, 30);
             Assert.Equal(time + 0.5f, chomp.TrackTime, 3);
         }
+
+        [Fact]
+        public void AMushroomOnTheMap_HopsIntoPlace_AndATapPicksUpTheFoodItHolds()
+        {
+            using var level = new LevelHost(build: Hub(("Level/Mushroom", "Mushroom", -3, -1)));
+            var cap = GameObject.Find("Mushroom").transform.Find("Cap");
+            Assert.True(level.RunUntil(() => cap.localPosition.y > 0.29f, 5));
+            Assert.True(level.RunUntil(() => cap.localPosition == Vector3.zero, 15));
+            level.Start();
+
+            var food = level.Resolve<ResourceManager>().GetResourceCount(EResourceType.Food);
+            level.Tap(cap.gameObject);
+            Assert.Equal(food + 1, level.Resolve<ResourceManager>().GetResourceCount(EResourceType.Food));
+            level.RunUntil(() => false, 1);
+            Assert.Null(GameObject.Find("Mushroom"));
+        }
     }
 }
