@@ -1,4 +1,5 @@
 using System.Linq;
+using Game.Entities.CustomComponents;
 using Game.Entities.Enums;
 using Game.Entities.Interactable;
 using Game.Entities.Interactable.States;
@@ -108,6 +109,30 @@ namespace Game.Tests.Entities.MapObjects
             Assert.Equal(food + 1, level.Resolve<ResourceManager>().GetResourceCount(EResourceType.Food));
             level.RunUntil(() => false, 1);
             Assert.Null(GameObject.Find("Mushroom"));
+        }
+
+        [Fact]
+        public void ABrokenCart_ShinesWhileItsWoodIsThere_OnceItComes_AndAgainAfterItsIdleTime()
+        {
+            using var level = Playing(Hub(("Level/BrokenCart", "Cart", -3, -1)));
+            var resources = level.Resolve<ResourceManager>();
+            var shine = Find<ForwardItemAnimator>("Cart").Animation.AnimationState;
+            var shines = 0;
+            // Without the wood the level starts with, the shine is held still.
+            resources.Pop(Stack(EResourceType.Wood, resources.GetResourceCount(EResourceType.Wood)));
+            level.RunUntil(() => false, 60);
+            shine.Complete += _ => shines++;
+            level.RunUntil(() => false, 60 * 4);
+            Assert.Equal((0, 0f), (shines, shine.GetCurrent(0).TimeScale));
+
+            resources.Push(Stack(EResourceType.Wood, 2));
+            Assert.Equal(1.1f, shine.GetCurrent(0).TimeScale);
+            Assert.True(level.RunUntil(() => shines == 1, 60));
+            Assert.Equal(0f, shine.GetCurrent(0).TimeScale);
+            Assert.True(level.RunUntil(() => shines == 2, 60 * 5));
+            resources.Pop(Stack(EResourceType.Wood, 2));
+            level.RunUntil(() => false, 60 * 5);
+            Assert.Equal(2, shines);
         }
     }
 }
