@@ -7,6 +7,8 @@ using Game.Managers.BonusManager.Interfaces;
 using Game.Managers.BonusManager.Signals;
 using Game.Managers.GameManager;
 using Game.Managers.ResourceManager;
+using Game.Managers.TaskManager;
+using Game.Managers.WorkerManager;
 using Game.Tests.Support;
 using Game.UI.GameCanvas;
 using Game.UI.TapableBar;
@@ -133,6 +135,29 @@ namespace Game.Tests.Entities.MapObjects
             resources.Pop(Stack(EResourceType.Wood, 2));
             level.RunUntil(() => false, 60 * 5);
             Assert.Equal(2, shines);
+        }
+
+        [Fact]
+        public void AWorkerDroppedOnAGoldMine_DigsThereForItsTime_AndCarriesAGoldHome_AsOftenAsItIsDropped()
+        {
+            using var level = Playing(Hub(("Level/GoldMine", "Mine", -3, -1)));
+            var log = Record(level);
+            var mine = Find<DroppableStateController>("Mine");
+            var worker = level.Resolve<WorkerManager>().GetAllWorkers().Single();
+            var resources = level.Resolve<ResourceManager>();
+
+            // As a drag and drop ends over the mine.
+            foreach (var gold in new[] {1, 2})
+            {
+                Assert.True(level.Resolve<TaskManager>().TryPushDropTask(mine, worker));
+                Assert.True(level.RunUntil(() => log.Contains("Running Mine"), 60 * 3));
+                var start = Time.frameCount;
+                Assert.True(level.RunUntil(() => log.Contains("Finished Mine"), 60 * 3));
+                Assert.InRange(Time.frameCount - start, 119, 122);
+                Assert.True(level.RunUntil(() => resources.GetResourceCount(EResourceType.Gold) == gold, 60 * 3));
+                Assert.True(level.RunUntil(() => worker.GetWorkerState() != EWorkerState.Busy, 60 * 3));
+                log.Clear();
+            }
         }
     }
 }
