@@ -6,6 +6,7 @@ using Game.Entities.Interactable.States;
 using Game.Managers.BonusManager.Interfaces;
 using Game.Managers.BonusManager.Signals;
 using Game.Managers.GameManager;
+using Game.Managers.PathFinding;
 using Game.Managers.ResourceManager;
 using Game.Managers.TaskManager;
 using Game.Managers.WorkerManager;
@@ -158,6 +159,37 @@ namespace Game.Tests.Entities.MapObjects
                 Assert.True(level.RunUntil(() => worker.GetWorkerState() != EWorkerState.Busy, 60 * 3));
                 log.Clear();
             }
+        }
+
+        [Fact]
+        public void AWorkerDroppedInAHidingPlace_OpensTheFlowerOnItsWayPoint_AndStaysHiddenThereUntilTheFruitIsPicked()
+        {
+            using var level = Playing(WithTwoWorkers(wayPoints =>
+            {
+                Hub(("Level/FruitFlower", "Flower", -3, -1))(wayPoints);
+                var hidingPlace = LevelHost.Place("Level/HidingPlace", -3.6f, -1.5f);
+                hidingPlace.name = "Hiding place";
+                wayPoints.GetChild(2).GetComponent<WayPoint>().ConnectedGameObjects = new[] {hidingPlace};
+            }));
+            var flower = Find<SelectStateController>("Flower");
+            var hidingPlace = Find<DroppableStateController>("Hiding place");
+            var worker = level.Resolve<WorkerManager>().GetAllWorkers().First(w => w.GetWorkerState() == EWorkerState.Free);
+            var resources = level.Resolve<ResourceManager>();
+            bool Seen() => worker.GetGameObject().GetComponentsInChildren<SpriteRenderer>().Any(r => r.enabled);
+
+            // As a drag and drop ends over it: the worker slides in, and 2 s later the flower opens.
+            Assert.True(level.Resolve<TaskManager>().TryPushDropTask(hidingPlace, worker));
+            Assert.True(level.RunUntil(() => flower.GetCurrentStateIndex() == 1, 60 * 4));
+            Assert.False(Seen());
+            Assert.False(hidingPlace.IsInteractable());
+            var food = resources.GetResourceCount(EResourceType.Food);
+            Assert.True(Order(level, "Flower"));
+            Assert.Equal(2, flower.GetCurrentStateIndex());
+            Assert.True(level.RunUntil(() => worker.GetWorkerState() != EWorkerState.Busy, 60 * 3));
+            Assert.True(level.RunUntil(() => resources.GetResourceCount(EResourceType.Food) == food + 2, 60 * 3));
+            // Regrown after 3 s, the flower is closed again and the hiding place takes a worker.
+            Assert.True(level.RunUntil(() => flower.GetCurrentStateIndex() == 0, 60 * 4));
+            Assert.True(hidingPlace.IsInteractable());
         }
     }
 }
