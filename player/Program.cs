@@ -25,6 +25,7 @@ namespace Player
         {
             Console.WriteLine("persistentDataPath: " + Application.persistentDataPath);
             PackServer.Start(PackServer.Port);
+            PackServer.StartNtp(PackServer.NtpPort);
             DiContainer project = GameScenes.Boot().Container;
             project.Resolve<SignalBus>().Subscribe<GameStateChangedSignal>(s =>
             {

@@ -10,13 +10,12 @@ namespace Game.Helpers
     /// </summary>
     public class NtpTime
     {
-        public static Tuple<bool, double> GetNtpTime()
+        public static Tuple<bool, double> GetNtpTime(string ntpServer, int port)
         {
             try
             {
-                // Connecting to pool.ntp.org blocks on DNS and on a receive of up to one second,
+                // Connecting to the server blocks on DNS and on a receive of up to one second,
                 // so this should not run on the main thread.
-                const string ntpServer = "pool.ntp.org";
                 const int timeout = 1000;
 
                 // NTP uses UDP
@@ -27,7 +26,7 @@ namespace Game.Helpers
 
                 var addresses = Dns.GetHostEntry(ntpServer).AddressList;
                 // The UDP port number assigned to NTP is 123
-                var ipEndPoint = new IPEndPoint(addresses[0], 123);
+                var ipEndPoint = new IPEndPoint(addresses[0], port);
 
                 // IPv4 only, so an IPv6 first address throws and falls back to local time.
                 var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);

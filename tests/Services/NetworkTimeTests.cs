@@ -1,11 +1,14 @@
 using System;
 using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
 using Game.Helpers;
 using Game.Managers.GameManager;
 using Game.Managers.LifesManager;
 using Game.Managers.NetworkTimeManager;
 using Game.Managers.SaveManager.Interfaces;
 using Game.Tests.Support;
+using Player;
 using UnityEngine;
 using Xunit;
 
@@ -31,9 +34,11 @@ namespace Game.Tests.Services
         }
 
         [Fact]
-        public void OnResume_TheTimeIsReadAgain_AndLivesCatchUpWithIt()
+        public void OnResume_TheTimeIsReadAgain_FromTheNtpServerNowAnswering_AndLivesCatchUpWithIt()
         {
-            using var game = new GameHost();
+            int port;
+            using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            using var game = new GameHost(() => PackServer.Installer<NetworkTimeManagerInstaller>().NtpPort = port);
             var time = game.Resolve<NetworkTimeManager>();
             var lives = game.Resolve<LifesManager>();
             Assert.True(game.RunUntil(() => game.State == GameState.Menu));
@@ -47,8 +52,11 @@ namespace Game.Tests.Services
             save.SetLastLifeCount(2);
             save.SetStateLifeManager(LifesManager.EState.NotFull);
             save.SetLastPlayingTime(NtpTime.LocalTime() - 3700);
+            Process responder = PackServer.StartNtp(port);
             EngineLoop.ApplicationPause(false);
+            PackServer.Stop(responder);
 
+            Assert.True(time.IsTrustedTime());
             Assert.Equal(4, lives.CurrentLifesCount);
             Assert.Equal(1700, lives.CurrentLastTime, 0);
             Assert.InRange(NtpTime.LocalTime() - time.GetTotalSeconds(), 0, 1);

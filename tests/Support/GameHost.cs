@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using Game.Managers.GameManager;
 using Game.Managers.LevelSettingsManager;
 using Game.Managers.LevelSettingsManager.Signals;
+using Game.Managers.NetworkTimeManager;
 using Game.Managers.PackManager;
 using Game.Managers.PromoSeviceManager;
 using Game.Managers.SaveManager.Interfaces;
@@ -101,9 +102,10 @@ namespace Game.Tests.Support
         {
             EngineLoop.Reset();
             Application.SetPersistentDataPath(DataPath);
-            // No server answers a test unless it serves one (tests/Services/ServiceHost): port 9 of this machine is closed.
+            // No server answers a test unless it serves one (tests/Services/ServiceHost, NetworkTimeTests): port 9 of this machine is closed.
             PackServer.Installer<PackManagerInstaller>().UrlPackServer = "http://127.0.0.1:9/levelpacks/";
             PackServer.Installer<PromoServiceManagerInstaller>().UrlPromo = "http://127.0.0.1:9/promo/promo2.xml";
+            PackServer.Installer<NetworkTimeManagerInstaller>().NtpPort = 9;
             Application.logMessageReceived += (message, trace, type) => Log.Add(message);
             _configure?.Invoke();
             Container = GameScenes.Boot().Container;

@@ -18,15 +18,19 @@ namespace Game.Managers.NetworkTimeManager
     public class NetworkTimeManager : ITickable, IInitializable
     {
         private readonly SignalBus _signalBus;
+        private readonly string _ntpServer;
+        private readonly int _ntpPort;
         /// <summary>
         /// Item1 records whether the server time is trusted; Item2 holds server seconds.
         /// </summary>
         private Tuple<bool, double> _currentServerTotalSeconds;
         private double _time;
 
-        public NetworkTimeManager(SignalBus signalBus)
+        public NetworkTimeManager(SignalBus signalBus, string ntpServer, int ntpPort)
         {
             _signalBus = signalBus;
+            _ntpServer = ntpServer;
+            _ntpPort = ntpPort;
             // Subscribes in the constructor so resume events are received even before Initialize
             // runs.
             _signalBus.Subscribe<ApplicationPauseSignal>(OnApplicationPause);
@@ -44,7 +48,7 @@ namespace Game.Managers.NetworkTimeManager
 
         private void UpdateTimeData()
         {
-            _currentServerTotalSeconds = NtpTime.GetNtpTime();
+            _currentServerTotalSeconds = NtpTime.GetNtpTime(_ntpServer, _ntpPort);
             _time = 0d;
         }
 
