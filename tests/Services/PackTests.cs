@@ -50,6 +50,18 @@ namespace Game.Tests.Services
         private static bool Loaded(ServiceHost host, PackManager packs, string scene, int maxFrames = 3600) =>
             host.RunUntil(() => packs.ContainsScene(scene) && !packs.IsLoadingLevelPack(), maxFrames);
 
+        /// <summary>
+        /// The menu with the current level 31 and the previous-level button, the network checked: entering the menu fetches
+        /// pack 2, the current level's, which a full disk holds back here, so the button finds it missing.
+        /// </summary>
+        private static GameObject PreviousLevelButton(ServiceHost host)
+        {
+            DiskUtils.StandInAvailableSpaceOverride = 5;
+            GameObject previous = host.MenuWithButtons(31).gameObject;
+            Assert.True(host.RunUntil(host.Resolve<NetworkManager>().IsNetworkAviability));
+            return previous;
+        }
+
         [Fact]
         public void ShippedPackLoadsOffline_AndGivesItsScenesAndLevelSettings()
         {
@@ -64,13 +76,33 @@ namespace Game.Tests.Services
         }
 
         [Fact]
+        public void EnteringTheMenu_FetchesThePackOfTheCurrentLevel_AndDropsTheOneBefore_ChoosingALevelInTheNextPackFetchesThatOne()
+        {
+            using var host = new ServiceHost();
+            host.Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(31);
+            var packs = host.Resolve<PackManager>();
+            var loaded = host.Signals<LoadedLevelPackSignal>();
+
+            Assert.True(Loaded(host, packs, "level_30"));
+            Assert.Equal(new[] { 1, 2 }, loaded.Select(s => s.Number));
+            Assert.True(File.Exists(Downloaded(host, "levelpack2")));
+            Assert.False(packs.ContainsScene("level_0"));
+
+            host.Game.SelectLevel(65);
+            Assert.True(Loaded(host, packs, "level_65"));
+            Assert.Equal(new[] { 1, 2, 3 }, loaded.Select(s => s.Number));
+            Assert.False(packs.ContainsScene("level_30"));
+        }
+
+        [Fact]
         public void MissingPackDownloads_WithProgressInTheLoadingWindow_AndItsLevelsBecomePlayable()
         {
             using var host = new ServiceHost();
-            GameObject previous = host.MenuWithButtons(31).gameObject;
+            GameObject previous = PreviousLevelButton(host);
             var loaded = host.Signals<LoadedLevelPackSignal>();
 
             // The previous level, 30, is in pack 2, which is not on the device.
+            DiskUtils.StandInAvailableSpaceOverride = null;
             Program.Click(previous);
             Assert.True(host.Game.IsShown<LoadingPackWindow>());
             Image bar = host.Game.Find<LoadingPackWindow>("Progress").GetComponent<Image>();
@@ -109,11 +141,9 @@ namespace Game.Tests.Services
         public void WithoutFreeSpace_ThePreviousLevelButtonShowsTheSpaceError_AndThePackWaitsForSpace()
         {
             using var host = new ServiceHost();
-            GameObject previous = host.MenuWithButtons(31).gameObject;
+            GameObject previous = PreviousLevelButton(host);
             var packs = host.Resolve<PackManager>();
-            Assert.True(host.RunUntil(host.Resolve<NetworkManager>().IsNetworkAviability));
 
-            DiskUtils.StandInAvailableSpaceOverride = 5;
             Program.Click(previous);
             Assert.True(host.Game.IsShown<GenericErrorWindow>());
             Assert.Equal("ui.window.spaceerror.header", host.Game.Find<GenericErrorWindow>("Error").GetComponent<Text>().text);
@@ -157,33 +187,31 @@ namespace Game.Tests.Services
             host.MenuWithButtons(0, s => loadAll = s.Add<UIAllPackLoadButton>("MenuCanvas/AllPacks", "_loadButton", s.Add<Button>("MenuCanvas/AllPacks"),
                 "_text", s.Add<Text>("MenuCanvas/AllPacks/Text")).gameObject);
             var packs = host.Resolve<PackManager>();
-            var loaded = host.Signals<LoadedLevelPackSignal>();
             Assert.False(loadAll.activeSelf);
             host.Resolve<SignalBus>().Fire(new DevModeChangedSignal { Flag = true });
             Assert.True(host.RunUntil(() => host.Resolve<NetworkManager>().IsNetworkAviability()));
 
+            // Entering the menu fetched pack 2 ahead; pack 3 is left.
             Program.Click(loadAll);
             Assert.True(packs.IsLoadingAllLevelPacks());
             Assert.False(loadAll.activeSelf);
-            Assert.True(host.RunUntil(() => loaded.Any(s => s.Number == 2)));
-            Assert.False(packs.IsLoadedAllLevelPacks());
             host.Game.Restart();
             packs = host.Resolve<PackManager>();
 
-            Assert.True(host.RunUntil(packs.IsLoadedAllLevelPacks));
-            Assert.True(packs.ContainsScene("level_79"));
-            Assert.False(packs.IsLoadingAllLevelPacks());
+            // The first frame initializes the collector (the menu, at level 0, drops pack 3 again later).
+            EngineLoop.Frame();
+            Assert.True(packs.IsLoadingAllLevelPacks());
         }
 
         [Fact]
         public void ANetworkFailureDuringADownload_ClosesTheLoadingWindowForTheNetworkErrorWindow_AndTheDownloadEndsOnceTheNetworkIsBack()
         {
             using var host = new ServiceHost();
-            GameObject previous = host.MenuWithButtons(31).gameObject;
+            GameObject previous = PreviousLevelButton(host);
             var packs = host.Resolve<PackManager>();
-            Assert.True(host.RunUntil(host.Resolve<NetworkManager>().IsNetworkAviability));
 
             host.ServerDown();
+            DiskUtils.StandInAvailableSpaceOverride = null;
             Program.Click(previous);
             Assert.True(host.Game.IsShown<LoadingPackWindow>());
             Assert.True(host.RunUntil(() => host.Game.IsShown<NetworkErrorWindow>() && !host.Game.IsShown<LoadingPackWindow>()));
@@ -202,15 +230,15 @@ namespace Game.Tests.Services
             using var host = new ServiceHost();
             var packs = Menu(host);
             // Writing the pack fails as on a full disk.
-            Directory.CreateDirectory(Path.GetDirectoryName(Downloaded(host, "levelpack2")));
-            File.CreateSymbolicLink(Downloaded(host, "levelpack2"), "/dev/full");
+            Directory.CreateDirectory(Path.GetDirectoryName(Downloaded(host, "levelpack3")));
+            File.CreateSymbolicLink(Downloaded(host, "levelpack3"), "/dev/full");
 
-            packs.TryLoadLevelPack(35);
+            packs.TryLoadLevelPack(65);
             Assert.True(host.RunUntil(() => host.Game.IsShown<GenericErrorWindow>()));
             Assert.True(host.Logged("Need free space on device"));
 
-            File.Delete(Downloaded(host, "levelpack2"));
-            Assert.True(Loaded(host, packs, "level_35"));
+            File.Delete(Downloaded(host, "levelpack3"));
+            Assert.True(Loaded(host, packs, "level_65"));
         }
     }
 }

@@ -110,6 +110,8 @@ namespace Game.Managers.PackManager.Collectors
             }
 
             _signalBus.Subscribe<LoadedLevelPackSignal>(SaveSettings);
+            _signalBus.Subscribe<LevelSettingsUpdatedSignal>(OnLevelSettingsUpdated);
+            _signalBus.Subscribe<GameStateChangedSignal>(OnGameStateChanged);
         }
 
         public void Dispose()
