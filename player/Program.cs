@@ -2,10 +2,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Game.Managers.GameManager;
 using Game.Managers.GameManager.Signals;
 using Game.Managers.SaveManager.Interfaces;
 using Game.UI.Windows;
+using Game.UI.Windows.Interfaces;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -58,12 +60,16 @@ namespace Player
         private static void Frame()
         {
             EngineLoop.Frame();
-            List<string> shown = s_Windows.OpenedWindows.Select(w => w.GetType().Name).Distinct().ToList();
+            List<string> shown = Showing().Select(w => w.GetType().Name).Distinct().ToList();
             foreach (string name in shown.Except(s_Shown)) Console.WriteLine("[window] shown " + name);
             foreach (string name in s_Shown.Except(shown)) Console.WriteLine("[window] hidden " + name);
             if (!shown.SequenceEqual(s_Shown)) s_Changes++;
             s_Shown = shown;
         }
+
+        // The windows on screen: those the window manager holds that are showing, open or not (the loading window stays up after it leaves OpenedWindows).
+        private static IEnumerable<MonoBehaviour> Showing() => ((List<IWindow>) typeof(WindowManager).GetField("_windowList", BindingFlags.Instance | BindingFlags.NonPublic)
+            .GetValue(s_Windows)).Where(w => w.IsShowing()).OfType<MonoBehaviour>().Distinct();
 
         // One typed command; false ends the session.
         private static bool Command(string line)
@@ -78,7 +84,7 @@ namespace Player
                     Console.WriteLine("state: " + s_Game.GetCurrentState() + ", profile: " + s_Saves.GetActiveStorageReference()?.DisplayName);
                     break;
                 case "windows":
-                    foreach (MonoBehaviour window in s_Windows.OpenedWindows.OfType<MonoBehaviour>().Distinct())
+                    foreach (MonoBehaviour window in Showing())
                     {
                         Console.WriteLine(Path(window.transform, window.transform.parent));
                         foreach (Selectable part in window.GetComponentsInChildren<Selectable>().Where(s => s is Button || s is InputField))
@@ -102,15 +108,15 @@ namespace Player
             return true;
         }
 
-        /// <summary>A button is pressed; any other object gets a pointer click, or a mouse click at its place on the screen.</summary>
+        /// <summary>A button is pressed as Unity presses it (active, enabled and interactable); any other object gets a pointer click, or a mouse click at its place on the screen.</summary>
         public static void Click(GameObject target)
         {
             Button button = target.GetComponent<Button>();
             IPointerClickHandler[] handlers = target.GetComponents<IPointerClickHandler>();
             if (button != null)
             {
-                if (button.interactable) button.onClick.Invoke();
-                else Console.WriteLine("not interactable: " + target.name);
+                if (button.IsActive() && button.IsInteractable()) button.onClick.Invoke();
+                else Console.WriteLine((button.IsActive() ? "not interactable: " : "not active and enabled: ") + target.name);
             }
             else if (handlers.Length > 0)
             {

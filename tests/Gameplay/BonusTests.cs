@@ -32,13 +32,14 @@ namespace Game.Tests.Gameplay
 
         private static bool Shows(UIBonusDisplaySlot slot, string image) => slot.transform.Find(image).gameObject.activeSelf;
 
-        private static void Press(UIBonusDisplaySlot slot) => Program.Click(slot.transform.Find(Shows(slot, "IconOn") ? "IconOn" : "IconOff").gameObject);
+        // The slot's click target, active in every state (the icons come and go with it).
+        private static void Press(UIBonusDisplaySlot slot) => Program.Click(slot.transform.Find("RaycastTarget").gameObject);
 
         [Fact]
         public void TheUndoSlot_CancelsTheLastOrder_AndTheHammerSlot_SpendsAChargeOnTheTappedBuilding()
         {
-            // Level 5: both bonuses are unlocked (the undo at 3, the hammer at 5).
-            using var level = new MouseLevel(LevelHost.SmallLevel, 5);
+            // Level 6: both bonuses are unlocked (the undo at 3, the hammer at 5; on its unlock level a slot is hidden until the tutorial shows it).
+            using var level = new MouseLevel(LevelHost.SmallLevel, 6);
             var game = level.Game;
             var scene = LevelHost.LoadedLevel();
             var resources = scene.Resolve<ResourceManager>();
@@ -87,7 +88,7 @@ namespace Game.Tests.Gameplay
         [Fact]
         public void AnArmedHammer_IsPutAwayWithoutSpendingACharge_FromItsSlot_AndWhenTheLevelIsLost()
         {
-            using var level = new MouseLevel(LevelHost.SmallLevel, 5);
+            using var level = new MouseLevel(LevelHost.SmallLevel, 6);
             var game = level.Game;
             var hammer = Slot(BonusType.MultifunctionalHammer);
             var hammers = LevelHost.LoadedLevel().Resolve<UIGameCanvas>().transform.Find("FXHammer");

@@ -89,7 +89,11 @@ namespace Game.Tests.Gameplay
             Assert.Empty(spent);
             Assert.Equal(1f, LevelHost.LoadedLevel().Resolve<WorkerManager>().GetAllWorkers().Single().GetInteractMultiplier());
 
+            // None left: the slot offers the shop (in the restart window, the briefing being gone).
             game.Resolve<BoosterManager>().DecreaseBoosterCount(BoosterType.Acceleration, 1);
+            Program.Click(LevelHost.LoadedLevel().Resolve<UIGamePauseButton>().GetComponentInChildren<Button>().gameObject);
+            game.Click<PauseWindow>("Restart");
+            acceleration = Slots(game.Resolve<RestartWindow>()).Single(s => s.GetBoosterType() == BoosterType.Acceleration);
             Assert.True(Shows(acceleration, "Buy"));
             Program.Click(acceleration.gameObject);
             Assert.True(game.IsShown<PremiumMarketWindow>());

@@ -26,7 +26,7 @@ namespace Game.Tests.Gameplay
         private static void Cast(LevelHost level, ESpellType type) => Program.Click(Button(level, type).Button.gameObject);
 
         [Fact]
-        public void TheMeterFillsInPlay_AndAccelerationCastFromTheSpellBar_SpeedsTheWorkersUpForItsTime()
+        public void TheMeterFillsInPlay_ALockedSpellButtonTakesNoClick_AndAccelerationCastFromTheSpellBar_SpeedsTheWorkersUpForItsTime()
         {
             using var level = Playing();
             var spells = level.Resolve<SpellManager>();
@@ -38,6 +38,9 @@ namespace Game.Tests.Gameplay
             Assert.Equal(new[] {ESpellType.Acceleration, ESpellType.AdditionalWorker, ESpellType.BonusResources},
                 level.Resolve<UISpellBar>().GetComponentsInChildren<UISpellButton>().Select(b => b.GetSpellType()));
             Assert.False(Button(level, ESpellType.Acceleration).IsAviability());
+            // Locked, the button is disabled (Button.enabled = false): a click casts nothing.
+            Cast(level, ESpellType.Acceleration);
+            Assert.Empty(signals);
 
             Assert.True(level.RunUntil(() => Button(level, ESpellType.Acceleration).IsAviability(), 60 * 21));
             Assert.InRange(spells.GetCurrentSpellProgress(), 0.099f, 0.11f);

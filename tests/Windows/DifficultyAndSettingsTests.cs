@@ -33,6 +33,7 @@ namespace Game.Tests.Windows
             Assert.Equal(EGameDifficulty.Hard, storage.GetGameDifficulty());
             Assert.Equal(1, signals);
             Assert.False(game.IsShown<DifficultySwitchWindow>());
+            game.Settle();
 
             game.Windows().Show<DifficultySwitchWindow>(new DifficultySwitchWindowParams {IsHiddenClose = false});
             game.Click<DifficultySwitchWindow>("Relax");
@@ -69,6 +70,7 @@ namespace Game.Tests.Windows
             Assert.False(controls.Gamepad);
             Assert.False(Part<Toggle>("GamepadToggle").isOn);
             Assert.True(game.IsShown<ErrorWindow>());
+            game.Settle();
             game.Click<ErrorWindow>("Yes");
             InControl.InputManager.AttachDevice(new InputDevice("pad"));
             Part<Toggle>("GamepadToggle").isOn = true;

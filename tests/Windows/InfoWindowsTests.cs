@@ -122,6 +122,7 @@ namespace Game.Tests.Windows
             Assert.Equal("Check your internet connection.", game.Text<GenericErrorWindow>("Error"));
             game.Click<GenericErrorWindow>("Cancel");
             Assert.Equal(1, oks);
+            game.Settle();
             windows.Show<GenericErrorWindow>("ui.popup.nogems.ok", "ui.window.networkerror.warning", (Action) (() => oks++));
             game.Click<GenericErrorWindow>("Exit");
             Assert.Equal(2, oks);
@@ -150,6 +151,7 @@ namespace Game.Tests.Windows
             game.Click<ComingSoonWindow>("Ok");
             game.Click<NetworkErrorWindow>("Ok");
             Assert.Empty(windows.OpenedWindows);
+            game.Settle();
 
             windows.Show<UpdateWindow>();
             game.Click<UpdateWindow>("Exit");

@@ -215,6 +215,7 @@ namespace Game.Tests.Windows
             windows.Hide<LeaderBoardWindow>();
             game.Click<WinWindow>("Play");
             Assert.Equal(GameState.LevelLoading, game.State);
+            game.Settle();
 
             game.ChangeState(GameState.Victory);
             windows.Show<WinWindow>(new WinWindowParams {CurrentLevel = 15, Star = EStar.OneStar});
@@ -247,6 +248,7 @@ namespace Game.Tests.Windows
             Assert.Equal(new[] {30f}, added);
             Assert.Equal(before - 100, coins.GetCount());
             Assert.False(game.IsShown<FailPromoWindow>());
+            game.Settle();
 
             windows.Show<FailPromoWindow>(1);
             game.Click<FailPromoWindow>("Close");
