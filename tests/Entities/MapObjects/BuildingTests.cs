@@ -15,8 +15,6 @@ namespace Game.Tests.Entities.MapObjects
     /// <summary>Job 6, buildings: houses that give workers, and buildings that produce, store or trade resources.</summary>
     public class BuildingTests
     {
-        private static int Count(LevelHost level, EResourceType type) => level.Resolve<ResourceManager>().GetResourceCount(type);
-
         [Fact]
         public void AnUpgradedHouse_GivesAWorkerOutside_AFarmGrowsFoodOnceBuilt_AndAWorkshopMakesGoldWhileAWorkerIsInside()
         {

@@ -1,7 +1,9 @@
 // Map layouts and steps shared by the map object tests.
 using System;
 using System.Collections.Generic;
+using Game.Entities.Enums;
 using Game.Entities.Interactable;
+using Game.Managers.ResourceManager;
 using Game.Managers.TaskManager;
 using Game.Managers.TaskManager.Signals;
 using Game.Tests.Support;
@@ -37,6 +39,8 @@ namespace Game.Tests.Entities.MapObjects
             build(wayPoints);
             UnityEngine.Object.FindObjectOfType<WorkerBuilding>().StartState = 2;
         };
+
+        public static int Count(LevelHost level, EResourceType type) => level.Resolve<ResourceManager>().GetResourceCount(type);
 
         public static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 

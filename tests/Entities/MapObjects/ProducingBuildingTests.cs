@@ -2,9 +2,11 @@ using System.Linq;
 using Game.Entities.Enums;
 using Game.Entities.Interactable;
 using Game.Managers.ResourceManager;
+using Game.Managers.TaskManager;
 using Game.Managers.WorkerManager;
 using Game.Managers.WorkerManager.Signals;
 using Game.Tests.Support;
+using Spine.Unity;
 using UnityEngine;
 using Xunit;
 using Zenject;
@@ -36,6 +38,29 @@ namespace Game.Tests.Entities.MapObjects
             Assert.True(level.RunUntil(() => freed == 2, 60 * 5));
             Assert.All(new[] {hero, created}, w => Assert.Contains(w.GetGameObject().GetComponentsInChildren<SpriteRenderer>(), r => r.enabled));
             Assert.Equal(0, house.WorkerInBuildingCount());
+        }
+
+        [Fact]
+        public void ABakeryBuiltByAWorker_BakesOnItsOwn_AndStaysOpenForAWorkerWhoCarriesBreadHome_ItsOvenPlayingOnlyWhileHeWorks()
+        {
+            using var level = Playing(Hub(("Level/Bakery", "Bakery", -3, -1)));
+            var bakery = Find<ResourceBuildingWithWorker>("Bakery");
+            var oven = bakery.transform.Find("Oven").GetComponent<SkeletonAnimation>();
+            var (food, wood) = (Count(level, EResourceType.Food), Count(level, EResourceType.Wood));
+
+            Assert.True(Order(level, "Bakery"));
+            Assert.Equal((1, food + 2, wood - 2), (bakery.GetCurrentStateIndex(), Count(level, EResourceType.Food), Count(level, EResourceType.Wood)));
+            Assert.True(bakery.IsInteractable());
+            Assert.Equal(0f, oven.AnimationState.GetCurrent(0).TimeScale);
+
+            level.Tap(GameObject.Find("Bakery"));
+            var task = level.Resolve<TaskManager>().GetTaskForTarget(bakery);
+            Assert.True(level.RunUntil(() => task.GetStatus() == ETaskStatus.Running, 60 * 5));
+            level.RunUntil(() => false, 2);
+            Assert.Equal((2f, "bake"), (oven.AnimationState.GetCurrent(0).TimeScale, oven.AnimationName));
+            Assert.True(level.RunUntil(() => Count(level, EResourceType.Food) == food + 4, 60 * 5));
+            Assert.Equal((1, 0f), (bakery.GetCurrentStateIndex(), oven.AnimationState.GetCurrent(0).TimeScale));
+            Assert.True(bakery.IsInteractable());
         }
     }
 }

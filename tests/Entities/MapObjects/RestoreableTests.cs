@@ -20,8 +20,6 @@ namespace Game.Tests.Entities.MapObjects
     /// <summary>Job 6, restoreables: map objects that give again after regrowing, time, spell points or a resource the player picks.</summary>
     public class RestoreableTests
     {
-        private static int Count(LevelHost level, EResourceType type) => level.Resolve<ResourceManager>().GetResourceCount(type);
-
         [Fact]
         public void Restoreables_GiveAgainOnceRegrown_LevelTime_SpellPoints_AndTheResourceThePlayerPicks()
         {
