@@ -62,5 +62,39 @@ namespace Game.Tests.Entities.MapObjects
             Assert.Equal((1, 0f), (bakery.GetCurrentStateIndex(), oven.AnimationState.GetCurrent(0).TimeScale));
             Assert.True(bakery.IsInteractable());
         }
+
+        [Fact]
+        public void AMine_DropsOreAtItsFoundation_AndOnceAWorkerHasCarriedItOff_FillsTheFoundationForItsTimeBeforeTheNext()
+        {
+            using var level = Playing(Hub(("Level/Mine", "Mine", -3, -1), ("Level/Foundation", "Foundation", -3, -2.5f)));
+            var frames = GameObject.Find("Foundation").transform.Cast<Transform>().ToArray();
+            Assert.All(frames, f => Assert.False(f.gameObject.activeSelf));
+
+            // Once built, the mine drops its first ore at once, on its foundation, and shows the foundation's first frame.
+            Assert.True(Order(level, "Mine"));
+            Assert.True(level.RunUntil(() => Object.FindObjectOfType<DroppableResource>() != null, 2));
+            var ore = Object.FindObjectOfType<DroppableResource>();
+            Assert.Equal(new Vector2(-3, -2.5f), (Vector2) ore.transform.position);
+            Assert.True(frames[0].gameObject.activeSelf);
+            // The ore's glint starts at a random point of its loop (a frame on, not one frame in); the shaft's wheel turns
+            // only after its delay of 0.5 s and a little more.
+            var glint = ore.GetComponentInChildren<SkeletonAnimation>().AnimationState.GetCurrent(0);
+            var wheel = GameObject.Find("Mine").GetComponentInChildren<SkeletonAnimation>().AnimationState.GetCurrent(0);
+            level.RunUntil(() => false, 1);
+            Assert.NotEqual(Time.deltaTime, glint.TrackTime);
+            level.RunUntil(() => false, 25);
+            Assert.Equal(0f, wheel.TrackTime);
+            Assert.True(level.RunUntil(() => wheel.TrackTime > 0, 20));
+
+            var gold = Count(level, EResourceType.Gold);
+            Assert.True(Order(level, "GoldOre(Clone)"));
+            Assert.True(level.RunUntil(() => Count(level, EResourceType.Gold) == gold + 2, 60 * 5));
+            Assert.True(ore == null);
+            // The foundation shows a frame per third of the 3 s, and the next ore drops as it fills.
+            Assert.True(level.RunUntil(() => frames[1].gameObject.activeSelf, 60 * 2));
+            Assert.True(level.RunUntil(() => frames[2].gameObject.activeSelf, 60));
+            Assert.Null(Object.FindObjectOfType<DroppableResource>());
+            Assert.True(level.RunUntil(() => Object.FindObjectOfType<DroppableResource>() != null, 62));
+        }
     }
 }
