@@ -1,6 +1,7 @@
 using System.Linq;
 using Game.Entities.Enums;
 using Game.Entities.Interactable;
+using Game.Managers.AudioManager;
 using Game.Managers.ResourceManager;
 using Game.Managers.TaskManager;
 using Game.Managers.WorkerManager;
@@ -95,6 +96,38 @@ namespace Game.Tests.Entities.MapObjects
             Assert.True(level.RunUntil(() => frames[2].gameObject.activeSelf, 60));
             Assert.Null(Object.FindObjectOfType<DroppableResource>());
             Assert.True(level.RunUntil(() => Object.FindObjectOfType<DroppableResource>() != null, 62));
+        }
+
+        [Fact]
+        public void AWell_HopsAndSoundsAsItsPitIsDug_ThenStaysForWorkersWhoDrawWater_SwingingNowAndThen()
+        {
+            using var level = Playing(Hub(("Level/Well", "Well", -3, -1)));
+            var well = Find<UpperStateController>("Well");
+            var pit = well.transform.Find("Pit");
+            var water = well.transform.Find("Water").GetComponent<SkeletonAnimation>();
+            var y = pit.position.y;
+
+            // The pit hops on its order though it has a skeleton, and its sound is heard twice: for the work done and as it is left.
+            level.Tap(pit.gameObject);
+            Assert.True(level.RunUntil(() => pit.position.y > y + 0.2f, 10));
+            Assert.True(level.RunUntil(() => level.Resolve<TaskManager>().GetTaskForTarget(well) == null, 60 * 5));
+            Assert.Equal(2, Object.FindObjectsOfType<PlayableAudio>().Count(p => p.GetComponentInChildren<AudioSource>() is {isPlaying: true} source && source.clip.name == "dug"));
+            Assert.Equal((1, "idle"), (well.GetCurrentStateIndex(), water.AnimationName));
+            Assert.True(level.RunUntil(() => water.AnimationName == "swing", 60 * 2 + 1));
+            Assert.True(level.RunUntil(() => water.AnimationName == "idle", 60 + 1));
+
+            // Each draw brings water home, and the well stays as it is.
+            var food = Count(level, EResourceType.Food);
+            level.Tap(water.gameObject);
+            var task = level.Resolve<TaskManager>().GetTaskForTarget(well);
+            Assert.True(level.RunUntil(() => task.GetStatus() == ETaskStatus.Running, 60 * 5));
+            level.RunUntil(() => false, 2);
+            Assert.Equal("draw", water.AnimationName);
+            Assert.True(level.RunUntil(() => Count(level, EResourceType.Food) == food + 2, 60 * 5));
+            Assert.NotEqual("draw", water.AnimationName);
+            Assert.True(Order(level, "Well"));
+            Assert.True(level.RunUntil(() => Count(level, EResourceType.Food) == food + 4, 60 * 5));
+            Assert.Equal((1, true), (well.GetCurrentStateIndex(), well.IsInteractable()));
         }
     }
 }
