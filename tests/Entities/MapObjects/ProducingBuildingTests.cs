@@ -19,6 +19,15 @@ namespace Game.Tests.Entities.MapObjects
     /// <summary>Job 6, buildings: the hero house, and buildings that produce step by step or drop what they make.</summary>
     public class ProducingBuildingTests
     {
+        /// <summary>Taps the building's current state and runs until a worker is at work on it.</summary>
+        private static void Working(LevelHost level, StateController building)
+        {
+            level.Tap(building.GetCurrentState().GetGameObject());
+            var task = level.Resolve<TaskManager>().GetTaskForTarget(building);
+            Assert.True(level.RunUntil(() => task.GetStatus() == ETaskStatus.Running, 60 * 5));
+            level.RunUntil(() => false, 2);
+        }
+
         [Fact]
         public void AHeroHouse_SendsEachHeroOut_EvenToAnInsideSlot_AndAHeroComingHomeLeavesAgain()
         {
@@ -28,12 +37,16 @@ namespace Game.Tests.Entities.MapObjects
             var hero = workers.GetAllWorkers().Single(w => w.GetWorkerType() == EWorkerType.MainHero);
             Assert.Equal(("Hero0", EWorkerState.Free), (hero.GetGameObject().name, hero.GetWorkerState()));
 
-            // The upgrade asks for a hero; the new hero enters and leaves at once, and so does the first one back home
-            // (freed once the work is done and once more at the door).
+            // The upgrade asks for a hero, the house playing its building animation while he works; the new hero enters and
+            // leaves at once, and so does the first one back home (freed once the work is done and once more at the door).
             level.Resolve<ResourceManager>().Push(Stack(EResourceType.Wood, 10));
             var freed = 0;
             level.Resolve<SignalBus>().Subscribe<WorkerFreeSignal>(s => freed += s.Worker == hero ? 1 : 0);
-            Assert.True(Order(level, "HeroHouse(Clone)"));
+            var look = house.transform.Find("House").GetComponent<SkeletonAnimation>();
+            Assert.Equal("idle", look.AnimationName);
+            Working(level, house);
+            Assert.Equal("build", look.AnimationName);
+            Assert.True(level.RunUntil(() => level.Resolve<TaskManager>().GetTaskForTarget(house) == null, 60 * 5));
             var created = workers.GetAllWorkers().Single(w => w.GetGameObject().name == "Hero1");
             Assert.Equal((EWorkerType.MainHero, EWorkerState.Free), (created.GetWorkerType(), created.GetWorkerState()));
             Assert.True(level.RunUntil(() => freed == 2, 60 * 5));
@@ -54,10 +67,7 @@ namespace Game.Tests.Entities.MapObjects
             Assert.True(bakery.IsInteractable());
             Assert.Equal(0f, oven.AnimationState.GetCurrent(0).TimeScale);
 
-            level.Tap(GameObject.Find("Bakery"));
-            var task = level.Resolve<TaskManager>().GetTaskForTarget(bakery);
-            Assert.True(level.RunUntil(() => task.GetStatus() == ETaskStatus.Running, 60 * 5));
-            level.RunUntil(() => false, 2);
+            Working(level, bakery);
             Assert.Equal((2f, "bake"), (oven.AnimationState.GetCurrent(0).TimeScale, oven.AnimationName));
             Assert.True(level.RunUntil(() => Count(level, EResourceType.Food) == food + 4, 60 * 5));
             Assert.Equal((1, 0f), (bakery.GetCurrentStateIndex(), oven.AnimationState.GetCurrent(0).TimeScale));
@@ -118,10 +128,7 @@ namespace Game.Tests.Entities.MapObjects
 
             // Each draw brings water home, and the well stays as it is.
             var food = Count(level, EResourceType.Food);
-            level.Tap(water.gameObject);
-            var task = level.Resolve<TaskManager>().GetTaskForTarget(well);
-            Assert.True(level.RunUntil(() => task.GetStatus() == ETaskStatus.Running, 60 * 5));
-            level.RunUntil(() => false, 2);
+            Working(level, well);
             Assert.Equal("draw", water.AnimationName);
             Assert.True(level.RunUntil(() => Count(level, EResourceType.Food) == food + 2, 60 * 5));
             Assert.NotEqual("draw", water.AnimationName);
