@@ -5,6 +5,7 @@ using Game.Managers.ResourceManager;
 using Game.Managers.TaskManager;
 using Game.Managers.WorkerManager;
 using Game.Tests.Support;
+using Spine.Unity;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Entities.MapObjects.MapObjectLevel;
@@ -76,18 +77,24 @@ namespace Game.Tests.Entities.MapObjects
             Assert.Equal(0, trader.CountTrading);
             Assert.Null(level.Resolve<Game.Managers.PathFinding.Interfaces.IPathGraph>().GetWayPoint(trader.gameObject));
 
-            // An apple falls beside the tree every 2 s of play while none lies there; a tap picks it up.
+            // An apple falls beside the tree every 2 s of play while none lies there; a tap picks it up. The tree is shown
+            // still while an apple lies there, and growing the next one over those 2 s.
             var food = Count(level, EResourceType.Food);
             Assert.True(level.RunUntil(() => Object.FindObjectOfType<ResourceTap>() != null, 60 * 3));
             var apple = Object.FindObjectOfType<ResourceTap>();
+            var tree = GameObject.Find("Tree").transform.Find("Tree");
+            var (growing, bare) = (tree.Find("Growing").GetComponent<SkeletonAnimation>(), tree.Find("Bare").GetComponent<SpriteRenderer>());
+            Assert.Equal((false, true), (growing.gameObject.activeSelf, bare.enabled));
             level.RunUntil(() => false, 30);
             Assert.True(Vector2.Distance(new Vector2(-1.5f + 0.8f, -2.5f - 0.8f), apple.transform.position) < 0.01f);
             level.Tap(apple.gameObject);
             Assert.Equal(food + 2, Count(level, EResourceType.Food));
             level.RunUntil(() => false, 1);
             Assert.True(apple == null);
+            Assert.Equal((true, false, 0.5f), (growing.gameObject.activeSelf, bare.enabled, growing.AnimationState.GetCurrent(0).TimeScale));
             // A hammer on an apple doubles that apple only.
             Assert.True(level.RunUntil(() => Object.FindObjectOfType<ResourceTap>() != null, 60 * 3));
+            Assert.Equal((false, true), (growing.gameObject.activeSelf, bare.enabled));
             Object.FindObjectOfType<ResourceTap>().ApplyHammerBonus(2);
             Assert.Equal(food + 6, Count(level, EResourceType.Food));
             level.RunUntil(() => false, 1);
