@@ -106,7 +106,12 @@ namespace Game.Tests.Entities.MapObjects
             Assert.True(Order(level, wolf.name));
             Assert.True(level.RunUntil(() => wolf == null, 60 * 2));
             Assert.Empty(Object.FindObjectsOfType<WayPoint>().Single(p => p.transform.position == new Vector3(-3, -1)).GetGameObjects());
+            // The den wakes over the 2 s it takes to send the next wolf (its 1 s waking played at half speed), and stands still once it is out.
+            var den = GameObject.Find("Den").GetComponentInChildren<Spine.Unity.SkeletonAnimation>().AnimationState;
+            level.RunUntil(() => false, 1);
+            Assert.Equal(0.5f, den.GetCurrent(0).TimeScale);
             Assert.True(level.RunUntil(() => Object.FindObjectOfType<EnemyMovingController>() != null, 60 * 3));
+            Assert.Equal((0f, 0.001f), (den.GetCurrent(0).TimeScale, den.GetCurrent(0).TrackTime));
         }
 
         [Fact]
