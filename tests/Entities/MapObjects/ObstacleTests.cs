@@ -139,9 +139,14 @@ namespace Game.Tests.Entities.MapObjects
             Assert.True(level.RunUntil(() => weed.GetComponentInChildren<SpriteRenderer>().enabled, 60 * 3));
             Assert.Equal(new Vector3(-3, -1), (Vector3) (Vector2) weed.transform.position);
             Assert.True(Blocks(level, weed.gameObject));
+            // The patch's weeds sway only while it grows the next tumbleweed.
+            var sway = GameObject.Find("Patch").GetComponentsInChildren<Spine.Unity.SkeletonAnimation>()[1].AnimationState;
+            Assert.Equal(0f, sway.GetCurrent(0).TimeScale);
             Assert.True(Order(level, weed.name));
             Assert.False(Blocks(level, weed.gameObject));
+            Assert.True(level.RunUntil(() => sway.GetCurrent(0).TimeScale == 1, 2));
             Assert.True(level.RunUntil(() => Object.FindObjectsOfType<Game.Entities.Interactable.States.RespawnedForwardStateController>().Length == 2, 60 * 5));
+            Assert.Equal(0f, sway.GetCurrent(0).TimeScale);
 
             // On the sheet, beside the pile it covers.
             ((Game.Tests.Utils.TestInputManager) level.Resolve<Game.Managers.InputManager.IInputManager>()).Click(0, ice.transform.position + Vector3.right * 0.8f);
