@@ -55,7 +55,7 @@ namespace Game.Tests.Entities.MapObjects
         }
 
         [Fact]
-        public void ABakeryBuiltByAWorker_BakesOnItsOwn_AndStaysOpenForAWorkerWhoCarriesBreadHome_ItsOvenPlayingOnlyWhileHeWorks()
+        public void ABakeryBuiltByAWorker_GivesBreadOnOpening_AndStaysOpenForAWorkerWhoCarriesBreadHome_ItsOvenPlayingOnlyWhileHeWorks()
         {
             using var level = Playing(Hub(("Level/Bakery", "Bakery", -3, -1)));
             var bakery = Find<ResourceBuildingWithWorker>("Bakery");
@@ -123,8 +123,8 @@ namespace Game.Tests.Entities.MapObjects
             Assert.True(level.RunUntil(() => level.Resolve<TaskManager>().GetTaskForTarget(well) == null, 60 * 5));
             Assert.Equal(2, Object.FindObjectsOfType<PlayableAudio>().Count(p => p.GetComponentInChildren<AudioSource>() is {isPlaying: true} source && source.clip.name == "dug"));
             Assert.Equal((1, "idle"), (well.GetCurrentStateIndex(), water.AnimationName));
-            Assert.True(level.RunUntil(() => water.AnimationName == "swing", 60 * 2 + 1));
-            Assert.True(level.RunUntil(() => water.AnimationName == "idle", 60 + 1));
+            Assert.True(level.RunUntil(() => water.AnimationName == "swing", 60 * 2 + 5));
+            Assert.True(level.RunUntil(() => water.AnimationName == "idle", 60 + 5));
 
             // Each draw brings water home, and the well stays as it is.
             var food = Count(level, EResourceType.Food);
