@@ -106,7 +106,12 @@ namespace Game.Tests.Entities.MapObjects
             Assert.True(Order(level, wolf.name));
             Assert.True(level.RunUntil(() => wolf == null, 60 * 2));
             Assert.Empty(Object.FindObjectsOfType<WayPoint>().Single(p => p.transform.position == new Vector3(-3, -1)).GetGameObjects());
+            // The den wakes over the 2 s it takes to send the next wolf (its 1 s waking played at half speed), and stands still once it is out.
+            var den = GameObject.Find("Den").GetComponentInChildren<Spine.Unity.SkeletonAnimation>().AnimationState;
+            level.RunUntil(() => false, 1);
+            Assert.Equal(0.5f, den.GetCurrent(0).TimeScale);
             Assert.True(level.RunUntil(() => Object.FindObjectOfType<EnemyMovingController>() != null, 60 * 3));
+            Assert.Equal((0f, 0.001f), (den.GetCurrent(0).TimeScale, den.GetCurrent(0).TrackTime));
         }
 
         [Fact]
@@ -134,9 +139,14 @@ namespace Game.Tests.Entities.MapObjects
             Assert.True(level.RunUntil(() => weed.GetComponentInChildren<SpriteRenderer>().enabled, 60 * 3));
             Assert.Equal(new Vector3(-3, -1), (Vector3) (Vector2) weed.transform.position);
             Assert.True(Blocks(level, weed.gameObject));
+            // The patch's weeds sway only while it grows the next tumbleweed.
+            var sway = GameObject.Find("Patch").GetComponentsInChildren<Spine.Unity.SkeletonAnimation>()[1].AnimationState;
+            Assert.Equal(0f, sway.GetCurrent(0).TimeScale);
             Assert.True(Order(level, weed.name));
             Assert.False(Blocks(level, weed.gameObject));
+            Assert.True(level.RunUntil(() => sway.GetCurrent(0).TimeScale == 1, 2));
             Assert.True(level.RunUntil(() => Object.FindObjectsOfType<Game.Entities.Interactable.States.RespawnedForwardStateController>().Length == 2, 60 * 5));
+            Assert.Equal(0f, sway.GetCurrent(0).TimeScale);
 
             // On the sheet, beside the pile it covers.
             ((Game.Tests.Utils.TestInputManager) level.Resolve<Game.Managers.InputManager.IInputManager>()).Click(0, ice.transform.position + Vector3.right * 0.8f);
