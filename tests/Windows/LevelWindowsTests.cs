@@ -201,11 +201,13 @@ namespace Game.Tests.Windows
             using var game = WindowKit.AtMenu();
             var windows = game.Windows();
             game.ChangeState(GameState.Victory);
+            game.Log.Clear();
 
             windows.Show<WinWindow>(new WinWindowParams {CompliteTime = 60, LevelScore = 30, Resources = 8, CurrentLevel = 1, Star = EStar.TwoStars});
             Assert.Equal(("38", "30", "8"), (game.Text<WinWindow>("Score"), game.Text<WinWindow>("TimeLeft"), game.Text<WinWindow>("Resources")));
             Assert.False(game.Find<WinWindow>("Star1").activeSelf);
             Assert.True(game.RunUntil(() => windows.GetWindow<WinWindow>().IsShowing()));
+            Assert.DoesNotContain(game.Log, line => line.Contains("Exception"));
             Assert.Equal((true, true, false), (game.Find<WinWindow>("Star1").activeSelf, game.Find<WinWindow>("Star2").activeSelf, game.Find<WinWindow>("Star3").activeSelf));
             game.Click<WinWindow>("Replay");
             Assert.Equal("Level 1.1", game.Text<RestartWindow>("Level"));
