@@ -487,8 +487,8 @@ namespace Game.Managers.InputManager
                 // closest object inside it. For example, a stick angle of 90 gives a range of 30
                 // to 150.
                 float directAngle = Utility.VectorToAngle(direction);
-                float targetAngle = Quaternion.FromToRotation(Vector3.up,
-                    _activeGameObject.transform.position - gameObject.transform.position).eulerAngles.z;
+                float targetAngle = Quaternion.FromToRotation(
+                    gameObject.transform.position - _activeGameObject.transform.position, Vector3.up).eulerAngles.z;
                 float distance = Vector2.Distance(_activeGameObject.transform.position,
                     gameObject.transform.position);
 

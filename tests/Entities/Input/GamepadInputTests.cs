@@ -16,7 +16,12 @@ namespace Game.Tests.Entities.Input
         [Fact]
         public void TheStick_MovesTheSelectionToTheNearestUsableObjectThatWay_AndTheButtonGivesItAnOrder()
         {
-            using var level = new MouseLevel(MouseInputTests.Named);
+            using var level = new MouseLevel(wayPoints =>
+            {
+                MouseInputTests.Named(wayPoints);
+                LevelHost.Place("Level/WoodPile", 0, -3).name = "Below";
+                LevelHost.Point(wayPoints, 0, -3, wayPoints.GetChild(0).GetComponent<Game.Managers.PathFinding.WayPoint>());
+            });
             var bus = level.Resolve<SignalBus>();
             var selected = new List<string>();
             var orders = new List<string>();
@@ -28,15 +33,21 @@ namespace Game.Tests.Entities.Input
             level.Game.Resolve<Game.Systems.ControlSettings.ControllSettings>().Gamepad = true;
             InControl.InputManager.AttachDevice(pad);
             level.Frames(2);
-            pad.Press(InputControlType.LeftStickLeft);
-            level.Frames(20);
-            pad.Release(InputControlType.LeftStickLeft);
-            level.Frames(20);
+            void Push(InputControlType stick)
+            {
+                pad.Press(stick);
+                level.Frames(20);
+                pad.Release(stick);
+                level.Frames(20);
+            }
+            Push(InputControlType.LeftStickLeft);
             Assert.Equal("House", selected.Last());
-            pad.Press(InputControlType.LeftStickRight);
-            level.Frames(20);
-            pad.Release(InputControlType.LeftStickRight);
-            level.Frames(20);
+            // A pile straight below the house: down selects it, up the house again.
+            Push(InputControlType.LeftStickDown);
+            Assert.Equal("Below", selected.Last());
+            Push(InputControlType.LeftStickUp);
+            Assert.Equal("House", selected.Last());
+            Push(InputControlType.LeftStickRight);
             // The second pile stands behind the first on the path, so it is never offered.
             Assert.Equal("Pile0", selected.Last());
             Assert.DoesNotContain("Pile1", selected);
