@@ -360,6 +360,8 @@ namespace Zenject
             KernelManagers managers = PrepareContainer(_container, GetInjectableMonoBehaviours(gameObject, this));
             InstallInstallers(_container);
             ResolveAndStartKernel<DefaultGameObjectKernel>(_container, managers);
+            // As in Zenject, one made at run time (by a factory) initializes at once; one placed in a loading scene at its Start.
+            if (parentContainer.Managers != null && parentContainer.Managers.Initializables.HasInitialized) GetComponent<DefaultGameObjectKernel>().Initialize();
         }
 
         public override IEnumerable<GameObject> GetRootGameObjects()

@@ -26,6 +26,8 @@ namespace Zenject
         private readonly List<IInitializable> _initializables = new List<IInitializable>();
         private bool _hasInitialized;
 
+        internal bool HasInitialized { get { return _hasInitialized; } }
+
         public void Add(IInitializable initializable)
         {
             if (_hasInitialized)
@@ -123,7 +125,7 @@ namespace Zenject
                 catch (Exception e)
                 {
                     Debug.LogException(new ZenjectException("Error occurred while disposing IDisposable with type '"
-                        + disposable.GetType().FullName + "'", e));
+                        + disposable.GetType().FullName + "': " + e.GetType().Name + ": " + e.Message, e));
                 }
             }
         }

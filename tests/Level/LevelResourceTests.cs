@@ -49,6 +49,12 @@ namespace Game.Tests.Level
             Assert.Equal(new[] {(EResourceType.Food, 5), (EResourceType.Wood, 13)}, Counts(resources.GetCollected()));
             Assert.Equal(new[] {(EResourceType.Wood, 10)}, Counts(resources.GetSpended()));
             Assert.Single(refused);
+
+            // Quitting in the frame the new worker came disposes it without an error.
+            var exceptions = new List<string>();
+            Application.logMessageReceived += (message, trace, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+            level.Dispose();
+            Assert.Empty(exceptions);
         }
 
         [Fact]

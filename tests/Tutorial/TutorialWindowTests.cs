@@ -276,12 +276,18 @@ namespace Game.Tests.Tutorial
         [Fact]
         public void ATapStep_WaitsForTheFirstAppleToFall_PointsAtIt_AndClosesOnTheTapThatPicksItUp()
         {
-            using var level = new LevelHost(build: TutorialKit.With(MapObjectLevel.Hub(("Level/AppleTree", "Tree", -1.5f, -2.5f)), fsm =>
+            // The tutorial starts before the tree, which drops its first apple as it starts.
+            using var level = new LevelHost(build: wayPoints =>
             {
-                fsm.AddState("Wait").AddTransition("ON_GAME_STARTED", "Apple");
-                fsm.AddState("Apple", new TutorialTapFSMProvider {FSMMessage = "tutorial.apple"}).AddTransition("FINISHED", "Done");
-                fsm.AddState("Done");
-            }));
+                TutorialKit.With(MapObjectLevel.Hub(), fsm =>
+                {
+                    fsm.AddState("Wait").AddTransition("ON_GAME_STARTED", "Apple");
+                    fsm.AddState("Apple", new TutorialTapFSMProvider {FSMMessage = "tutorial.apple"}).AddTransition("FINISHED", "Done");
+                    fsm.AddState("Done");
+                })(wayPoints);
+                LevelHost.Point(wayPoints, -1.5f, -2.5f, wayPoints.GetChild(1).GetComponent<Game.Managers.PathFinding.WayPoint>());
+                LevelHost.Place("Level/AppleTree", -1.5f, -2.5f);
+            });
             level.Start();
             var food = level.Resolve<ResourceManager>();
             int before = food.GetResourceCount(EResourceType.Food);

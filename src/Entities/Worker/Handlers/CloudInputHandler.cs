@@ -72,8 +72,10 @@ namespace Game.Entities.Worker.Handlers
                 {
                     if(!_workerFacade.WorkerModel.GetWorkerState().IsBusy())
                     {
-                        // Nothing is pushed if no target was found or the target is not
-                        // interactable right now.
+                        // The nearest target is chosen where the cloud stands now (at Initialize
+                        // it stood where it was made, before its building placed it). Nothing is
+                        // pushed if no target was found or the target is not interactable right now.
+                        CheckDroppableTargets();
                         if((_taskTarget as IInteractableTarget)?.IsInteractable() ?? false)
                         {
                             _taskManager.TryPushTask(_taskTarget, true);
