@@ -54,14 +54,16 @@ namespace Game.Tests.Gameplay
                 level.Click(pile.transform.position);
                 Assert.True(game.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == wood, 60 * 10));
             }
+            // The house lacked 5 wood once the last pile was gathered, which the deadlock handler handed over; then the 5 carried home came.
+            Assert.True(game.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == 15, 60 * 10));
 
-            // An order for the next worker takes the 10 wood; the undo slot lights up and cancels it.
+            // An order for the next worker takes 10 wood; the undo slot lights up and cancels it.
             level.Click(house.transform.position);
-            Assert.Equal(0, resources.GetResourceCount(EResourceType.Wood));
+            Assert.Equal(5, resources.GetResourceCount(EResourceType.Wood));
             Assert.True(Shows(undo, "IconOn"));
             game.RunUntil(() => false, 30);
             Press(undo);
-            Assert.Equal(10, resources.GetResourceCount(EResourceType.Wood));
+            Assert.Equal(15, resources.GetResourceCount(EResourceType.Wood));
             Assert.Equal(ETaskStatus.Cancelled, scene.Resolve<TaskManager>().GetTaskForTarget(house).GetStatus());
             Assert.True(Shows(undo, "IconOff"));
 
@@ -74,7 +76,7 @@ namespace Game.Tests.Gameplay
             level.Click(house.transform.position);
             Assert.True(game.RunUntil(() => applied.Count == 1, 60));
             Assert.Same(house, applied[0].Target);
-            Assert.Equal(10, resources.GetResourceCount(EResourceType.Wood));
+            Assert.Equal(15, resources.GetResourceCount(EResourceType.Wood));
             Assert.Equal(2, game.Resolve<BonusManager>().GetBonus(BonusType.MultifunctionalHammer).Settings.CountBonus);
             Assert.Equal("2", hammer.transform.Find("CountContent/Count").GetComponent<Text>().text);
 

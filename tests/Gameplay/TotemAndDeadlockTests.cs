@@ -3,7 +3,6 @@ using System.Linq;
 using Game.Entities.Enums;
 using Game.Entities.Interactable;
 using Game.Entities.Interactable.States;
-using Game.Managers.DeadlockManager;
 using Game.Managers.DeadlockManager.Signals;
 using Game.Managers.ResourceManager;
 using Game.Managers.WorkerManager;
@@ -67,7 +66,7 @@ namespace Game.Tests.Gameplay
         [Fact]
         public void OnceTheLastWoodPileIsGathered_TheHouseLacksWoodNoOneOffers_AndTheDeadlockHandlerHandsItOver()
         {
-            // ResourcesSettings: 3 wood; the house's next worker costs 10; one pile of 5. The handler is on in this level.
+            // ResourcesSettings: 3 wood; the house's next worker costs 10; one pile of 5.
             using var level = new LevelHost("LevelSettings/ResourcesSettings", wayPoints =>
             {
                 var door = LevelHost.Point(wayPoints, 0, -1);
@@ -75,7 +74,6 @@ namespace Game.Tests.Gameplay
                 LevelHost.Place("Level/WorkerHouse", 0, 0);
                 LevelHost.Place("Level/WoodPile", 4, -0.5f);
                 new GameObject("Exit") {tag = "Finish"}.transform.position = new Vector3(8, -1, 0);
-                LevelHost.Installer<DeadlockManagerInstaller>().EnableDeadlockHandler = true;
             });
             var deadlocks = level.Signals<DeadlockSignal>();
             level.Start();

@@ -62,11 +62,13 @@ namespace Game.Tests.Level
             var exit = GameObject.FindGameObjectWithTag("Finish").transform.position;
             Assert.Contains(Object.FindObjectsOfType<FXPlayable>(), fx => fx.name.StartsWith("Win") && fx.transform.position == exit);
             Assert.True(level.RunUntil(() => level.IsShown<WinWindow>(), 600));
-            // The wood and food left fly into the time bar: one second each, up to the full time.
+            // The wood and food left fly into the time bar: one second each, up to the full time. The wood goal was met by the 5 wood
+            // the deadlock handler handed over once the last pile was gathered; the 5 carried home came after the win and stay. The
+            // score adds the 20 resources collected, the handed-over wood among them.
             var time = level.Resolve<TimeManager>();
-            Assert.Equal(0, level.Resolve<ResourceManager>().GetResourceCount(EResourceType.Wood));
+            Assert.Equal(5, level.Resolve<ResourceManager>().GetResourceCount(EResourceType.Wood));
             var result = LevelHost.Result(level, 0);
-            Assert.Equal((3, time.GetRestTime() + 15, time.GetFullTime() - time.GetPlayTime()), (result.IsStar, result.Score, result.Time));
+            Assert.Equal((3, time.GetRestTime() + 20, time.GetFullTime() - time.GetPlayTime()), (result.IsStar, result.Score, result.Time));
             Assert.Equal(coins + 10, level.Resolve<CoinManager>().GetCount());
             Assert.Equal(stars + 1, level.Resolve<StarManager>().GetCount());
             Assert.True(level.Resolve<ISaveManager>().GetActiveStorage().GetCollectStarEvent());

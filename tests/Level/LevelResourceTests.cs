@@ -38,15 +38,16 @@ namespace Game.Tests.Level
             level.Tap(piles[0].gameObject);
             Assert.True(level.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == 8, 60 * 10));
             level.Tap(piles[1].gameObject);
-            Assert.True(level.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == 13, 60 * 10));
+            // Once the last pile is gathered the house lacks 2 wood (5 are still carried home): the deadlock handler hands them over.
+            Assert.True(level.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == 15, 60 * 10));
             var changes = 0;
             bus.Subscribe<ResourceChangedSignal>(() => changes++);
             level.Tap(house);
 
             // The cost is taken when the order is given; the new worker comes when the building is done.
-            Assert.Equal((3, 1), (resources.GetResourceCount(EResourceType.Wood), changes));
+            Assert.Equal((5, 1), (resources.GetResourceCount(EResourceType.Wood), changes));
             Assert.True(level.RunUntil(() => level.Resolve<WorkerManager>().GetAllWorkers().Length == 2, 60 * 10));
-            Assert.Equal(new[] {(EResourceType.Food, 5), (EResourceType.Wood, 13)}, Counts(resources.GetCollected()));
+            Assert.Equal(new[] {(EResourceType.Food, 5), (EResourceType.Wood, 15)}, Counts(resources.GetCollected()));
             Assert.Equal(new[] {(EResourceType.Wood, 10)}, Counts(resources.GetSpended()));
             Assert.Single(refused);
 

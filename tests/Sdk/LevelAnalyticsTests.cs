@@ -25,9 +25,10 @@ namespace Game.Tests.Sdk
             level.Tap(piles[0].gameObject);
             Assert.True(level.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == 8, 60 * 10));
             level.Tap(piles[1].gameObject);
-            Assert.True(level.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == 13, 60 * 10));
+            // With the 2 wood the deadlock handler hands over once the last pile is gathered.
+            Assert.True(level.RunUntil(() => resources.GetResourceCount(EResourceType.Wood) == 15, 60 * 10));
             level.Tap(Object.FindObjectOfType<WorkerBuilding>().gameObject);
-            Assert.Equal(3, resources.GetResourceCount(EResourceType.Wood));
+            Assert.Equal(5, resources.GetResourceCount(EResourceType.Wood));
 
             EngineLoop.ApplicationPause(true);
             EngineLoop.ApplicationPause(false);

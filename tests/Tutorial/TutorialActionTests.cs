@@ -63,11 +63,12 @@ namespace Game.Tests.Tutorial
             GameObject house = Object.FindObjectOfType<WorkerBuilding>().gameObject;
             var worker = level.Resolve<WorkerManager>().GetAllWorkers().Single();
             Assert.True(level.RunUntil(() => worker.GetWorkerState() == EWorkerState.InBuilding, 60 * 10));
+            // 15 wood, with the 2 the deadlock handler hands over once the last pile is gathered.
             level.Tap(house);
-            Assert.Equal(3, wood.GetResourceCount(EResourceType.Wood));
+            Assert.Equal(5, wood.GetResourceCount(EResourceType.Wood));
             level.RunUntil(() => false, 30);
             level.Tap(house);
-            Assert.Equal(13, wood.GetResourceCount(EResourceType.Wood));
+            Assert.Equal(15, wood.GetResourceCount(EResourceType.Wood));
             Assert.True(PauseOpens(level));
         }
 

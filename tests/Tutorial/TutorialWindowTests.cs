@@ -276,10 +276,11 @@ namespace Game.Tests.Tutorial
         [Fact]
         public void ATapStep_WaitsForTheFirstAppleToFall_PointsAtIt_AndClosesOnTheTapThatPicksItUp()
         {
-            // The tutorial starts before the tree, which drops its first apple as it starts.
+            // The tutorial starts before the tree, which drops its first apple as it starts. The pile offers the wood the house
+            // lacks, so no deadlock hands it over (which would meet the level's wood goal).
             using var level = new LevelHost(build: wayPoints =>
             {
-                TutorialKit.With(MapObjectLevel.Hub(), fsm =>
+                TutorialKit.With(MapObjectLevel.Hub(("Level/WoodPile", "Pile", -3, -1)), fsm =>
                 {
                     fsm.AddState("Wait").AddTransition("ON_GAME_STARTED", "Apple");
                     fsm.AddState("Apple", new TutorialTapFSMProvider {FSMMessage = "tutorial.apple"}).AddTransition("FINISHED", "Done");

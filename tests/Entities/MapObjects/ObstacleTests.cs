@@ -179,7 +179,8 @@ namespace Game.Tests.Entities.MapObjects
                 return worker.GetWorkerState() == Game.Entities.Enums.EWorkerState.InBuilding;
             }, 60 * 5));
             Assert.True(scared);
-            Assert.Equal(wood + 5, resources.GetResourceCount(Game.Entities.Enums.EResourceType.Wood));
+            // With the 7 wood the house lacked once the only pile was gathered, which the deadlock handler handed over.
+            Assert.Equal(wood + 7 + 5, resources.GetResourceCount(Game.Entities.Enums.EResourceType.Wood));
         }
     }
 }
