@@ -23,6 +23,8 @@ namespace Game.Tests.Entities.Input
             {
                 MouseInputTests.Named(wayPoints);
                 LevelHost.Place("Level/GamepadTarget", 0, 0).name = "Frame";
+                LevelHost.Place("Level/WoodPile", 0, -3).name = "Below";
+                LevelHost.Point(wayPoints, 0, -3, wayPoints.GetChild(0).GetComponent<Game.Managers.PathFinding.WayPoint>());
             });
             var frame = GameObject.Find("Frame").transform;
             var bus = level.Resolve<SignalBus>();
@@ -36,17 +38,23 @@ namespace Game.Tests.Entities.Input
             level.Game.Resolve<Game.Systems.ControlSettings.ControllSettings>().Gamepad = true;
             InControl.InputManager.AttachDevice(pad);
             level.Frames(2);
-            pad.Press(InputControlType.LeftStickLeft);
-            level.Frames(20);
-            pad.Release(InputControlType.LeftStickLeft);
-            level.Frames(20);
+            void Push(InputControlType stick)
+            {
+                pad.Press(stick);
+                level.Frames(20);
+                pad.Release(stick);
+                level.Frames(20);
+            }
+            Push(InputControlType.LeftStickLeft);
             Assert.Equal("House", selected.Last());
             // The house's states set no corners: the frame goes to it hidden.
             Assert.Equal((GameObject.Find("House").transform.position, 0f), (frame.position, frame.GetComponent<CanvasGroup>().alpha));
-            pad.Press(InputControlType.LeftStickRight);
-            level.Frames(20);
-            pad.Release(InputControlType.LeftStickRight);
-            level.Frames(20);
+            // A pile straight below the house: down selects it, up the house again.
+            Push(InputControlType.LeftStickDown);
+            Assert.Equal("Below", selected.Last());
+            Push(InputControlType.LeftStickUp);
+            Assert.Equal("House", selected.Last());
+            Push(InputControlType.LeftStickRight);
             // The second pile stands behind the first on the path, so it is never offered.
             Assert.Equal("Pile0", selected.Last());
             Assert.DoesNotContain("Pile1", selected);

@@ -101,7 +101,8 @@ namespace Game.Tests.Entities.MapObjects
         [Fact]
         public void AMushroomOnTheMap_HopsIntoPlace_AndATapPicksUpTheFoodItHolds()
         {
-            using var level = new LevelHost(build: Hub(("Level/Mushroom", "Mushroom", -3, -1)));
+            // The pile offers wood, so no deadlock hands any over.
+            using var level = new LevelHost(build: Hub(("Level/Mushroom", "Mushroom", -3, -1), ("Level/WoodPile", "Pile", -3, -2.5f)));
             var cap = GameObject.Find("Mushroom").transform.Find("Cap");
             Assert.True(level.RunUntil(() => cap.localPosition.y > 0.29f, 5));
             Assert.True(level.RunUntil(() => cap.localPosition == Vector3.zero, 15));
@@ -117,7 +118,8 @@ namespace Game.Tests.Entities.MapObjects
         [Fact]
         public void ABrokenCart_ShinesWhileItsWoodIsThere_OnceItComes_AndAgainAfterItsIdleTime()
         {
-            using var level = Playing(Hub(("Level/BrokenCart", "Cart", -3, -1)));
+            // The pile offers wood, so no deadlock hands any over.
+            using var level = Playing(Hub(("Level/BrokenCart", "Cart", -3, -1), ("Level/WoodPile", "Pile", -3, -2.5f)));
             var resources = level.Resolve<ResourceManager>();
             var shine = Find<ForwardItemAnimator>("Cart").Animation.AnimationState;
             var shines = 0;
