@@ -117,6 +117,29 @@ namespace Game.Tests.Menu
         }
 
         [Fact]
+        public void ALevelOfTheShippedPack_LoadsAfterAMapInPack2_ThePackStaysOnTheDevice()
+        {
+            using GameHost game = MapScene.Start(2, g =>
+            {
+                MapScene.On(1);
+                MenuScene.Complete(g, 0, 38);
+            });
+
+            // The menu, entered at level 38, fetches pack 2 ahead and drops the one before.
+            Program.Click(At(MapScene.Menu));
+            Assert.True(game.RunUntil(() => Shown(MenuScene.Chapter)));
+            Program.Click(At(MenuScene.Chapter));
+            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("map_2").isLoaded && Shown(MapScene.Play)));
+            Program.Click(At("MapCanvas/PreviousChapter"));
+            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("map_1").isLoaded && Shown(MapScene.Play)));
+            Program.Click(At("MapCanvas/Scroll/Content/Level18"));
+            Program.Click(At("MapCanvas/Scroll/Content/Level18"));
+
+            Assert.True(game.RunUntil(() => SceneManager.GetSceneByName("level_18").isLoaded));
+            Assert.False(game.Logged("Remove #1 pack"));
+        }
+
+        [Fact]
         public void MenuButton_ReturnsToTheMenu_WhoseBackgroundFollowsTheProgress()
         {
             using GameHost game = MapScene.Start(1, g => MenuScene.Complete(g, 0, 20));

@@ -76,7 +76,7 @@ namespace Game.Tests.Services
         }
 
         [Fact]
-        public void EnteringTheMenu_FetchesThePackOfTheCurrentLevel_AndDropsTheOneBefore_ChoosingALevelInTheNextPackFetchesThatOne()
+        public void EnteringTheMenu_FetchesThePackOfTheCurrentLevel_KeepingTheShippedOne_ChoosingALevelInTheNextPackFetchesThatOne_AndDropsTheOneBefore()
         {
             using var host = new ServiceHost();
             host.Resolve<ISaveManager>().GetActiveStorage().SetCurrentLevel(31);
@@ -86,7 +86,7 @@ namespace Game.Tests.Services
             Assert.True(Loaded(host, packs, "level_30"));
             Assert.Equal(new[] { 1, 2 }, loaded.Select(s => s.Number));
             Assert.True(File.Exists(Downloaded(host, "levelpack2")));
-            Assert.False(packs.ContainsScene("level_0"));
+            Assert.True(packs.ContainsScene("level_0"));
 
             host.Game.SelectLevel(65);
             Assert.True(Loaded(host, packs, "level_65"));

@@ -47,7 +47,8 @@ namespace Game.Managers.PackManager.Collectors
 
         private const int IsDefaultLoaded = 1;
         /// <summary>
-        /// Pack 1 is the default pack; on first run it is the only entry seeded from it.
+        /// Pack 1 is the default pack; on first run it is the only entry seeded from it, and it
+        /// is never removed from the device.
         /// </summary>
         private int[] _ignoreRemovePack = new int[] {IsDefaultLoaded};
 
@@ -134,7 +135,7 @@ namespace Game.Managers.PackManager.Collectors
 
         private void RemovePack(int numberPack)
         {
-            if (_levelPacks.ContainsKey(numberPack))
+            if (_levelPacks.ContainsKey(numberPack) && !_ignoreRemovePack.Contains(numberPack))
             {
                 var levelPack = _levelPacks[numberPack];
                 _packLoaderOnlineService?.Remove(levelPack);
@@ -244,8 +245,9 @@ namespace Game.Managers.PackManager.Collectors
                 LoadPack(levelPackNumber);
             }
 
-            // Drops the previous pack. From pack 1 this wraps around to the last pack. When the
-            // level maps to no pack (-1), the number passed is -2 and nothing is removed.
+            // Drops the previous pack, unless it is the default one. From pack 1 this wraps around
+            // to the last pack. When the level maps to no pack (-1), the number passed is -2 and
+            // nothing is removed.
             RemovePack(levelPackNumber == 1 ? _countPack : levelPackNumber - 1);
         }
 
