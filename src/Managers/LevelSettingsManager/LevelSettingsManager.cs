@@ -11,8 +11,8 @@ using Zenject;
 namespace Game.Managers.LevelSettingsManager
 {
     /// <summary>
-    /// Loads settings for the saved current level and applies remote overrides. Loading is
-    /// asynchronous, so accessors assert until the first load completes.
+    /// Loads settings for the level that the saved level type plays and applies remote overrides.
+    /// Loading is asynchronous, so accessors assert until the first load completes.
     /// </summary>
     public class LevelSettingsManager : IInitializable, IDisposable
     {
@@ -94,10 +94,28 @@ namespace Game.Managers.LevelSettingsManager
         public void LevelSettingsUpdated()
         {
             // Falls back to level 0 when no active storage exists.
-            _currentLevel = _saveManager.GetActiveStorage()?.GetCurrentLevel() ?? 0;
+            var storage = _saveManager.GetActiveStorage();
+            _currentLevel = storage != null ? GetPlayedLevel(storage) : 0;
 
             _levelSettingsProvider.GetLevelSettings(_currentLevel, OnLevelSettingsLoaded);
 
+        }
+
+        /// <summary>
+        /// The level that the saved level type plays: the current level, the one before it for a
+        /// replay, or the saved random level.
+        /// </summary>
+        public static int GetPlayedLevel(ISaveStorage storage)
+        {
+            switch (storage.GetTypeLevel())
+            {
+                case ELevelType.Previous:
+                    return storage.GetCurrentLevel() - 1;
+                case ELevelType.Random:
+                    return storage.GetRandomLevel();
+                default:
+                    return storage.GetCurrentLevel();
+            }
         }
 
         public LevelSettings GetLevelSettings()

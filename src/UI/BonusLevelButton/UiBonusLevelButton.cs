@@ -9,6 +9,7 @@ namespace Game.UI.BonusLevelButton
     using Game.Helpers.DevModeManager;
     using Game.Managers.InputManager;
     using Game.Managers.LevelCompletedManager;
+    using Game.Managers.LevelSettingsManager;
     using Game.Managers.LevelSettingsManager.Signals;
     using Game.Systems.LocalizationSystem;
     using Game.Managers.PuzzleManager;
@@ -146,12 +147,13 @@ namespace Game.UI.BonusLevelButton
         #region Event methods
         public void OnButtonClick()
         {
-            // A click on the level that is already current starts it. It stores the chapter and
-            // disables the play button before switching the game state to loading.
+            // A click on the level that is already current starts it. It disables the play button
+            // and stores the chapter and the Current level type before switching to loading.
             if (_saveManager.GetActiveStorage().GetCurrentLevel() == Level)
             {
                 _signalBus.Fire(new EnablePlayButtonSignal {Flag = false});
                 _saveManager.GetActiveStorage().SetCurrentChapter(_chapter);
+                _saveManager.GetActiveStorage().SetTypeLevel(ELevelType.Current);
                 _gameManager.ChangeState(GameState.LevelLoading);
             }
             else

@@ -6,6 +6,7 @@ using Game.Managers.AudioManager.Signals;
 using Game.Managers.GameManager;
 using Game.Managers.InputManager;
 using Game.Managers.LevelCompletedManager;
+using Game.Managers.LevelSettingsManager;
 using Game.Managers.LevelSettingsManager.Signals;
 using Game.Managers.PuzzleManager;
 using Game.Managers.SaveManager.Interfaces;
@@ -85,6 +86,7 @@ namespace Game.UI.LevelButton
 
     private void StartLevel()
     {
+      _saveManager.GetActiveStorage().SetTypeLevel(ELevelType.Current);
       _signalBus.Fire(new EnablePlayButtonSignal { Flag = false });
       _gameManager.ChangeState(GameState.LevelLoading);
     }

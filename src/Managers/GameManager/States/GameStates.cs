@@ -196,9 +196,9 @@ namespace Game.Managers.GameManager.States
 
             if (_sceneManager.IsInitialized())
             {
-                // The scene name is built from the saved level, so level 3 loads "level_3". A
-                // scene with that exact name must exist.
-                var level = _saveManager.GetActiveStorage().GetCurrentLevel();
+                // The scene name is built from the level that the saved level type plays, so level
+                // 3 loads "level_3". A scene with that exact name must exist.
+                var level = LevelSettingsManager.LevelSettingsManager.GetPlayedLevel(_saveManager.GetActiveStorage());
                 _sceneManager.SwitchScene($"level_{level}");
             }
         }

@@ -125,8 +125,10 @@ namespace Game.Managers.GoalManager.Handlers
             var compliteTime = _timeManager.GetFullTime() - _timeManager.GetPlayTime();
 
             _levelCompletedManager.LevelCompleted(level, (int) stars, levelScore + resources, profileName, compliteTime);
-            // LevelLoadingState loads the current level, so WinWindow's next level is this one.
+            // LevelLoadingState loads the current level, so WinWindow's next level is this one;
+            // a replayed previous or random level is done, and the levels after it are current.
             _saveManager.GetActiveStorage().SetCurrentLevel(level + 1);
+            _saveManager.GetActiveStorage().SetTypeLevel(LevelSettingsManager.ELevelType.Current);
 
             return new WinWindowParams
             {

@@ -78,26 +78,32 @@ namespace Game.UI.Windows.BriefingWindow
 			{
 				case ELevelType.Current:
 					// For the current type the stored level is zero-based, so stored 4 shows level
-					// 5; the previous type uses the stored value as it is and signals settings for
-					// the level before it.
+					// 5; the previous type uses the stored value as it is, which numbers the level
+					// before it. LevelSettingsManager takes the settings of the level the type plays.
 					_level = (_saveManager.GetActiveStorage()?.GetCurrentLevel() ?? 0) + 1;
 					break;
 				case ELevelType.Previous:
 					_level = _saveManager.GetActiveStorage()?.GetCurrentLevel() ?? 1;
-					_signalBus?.Fire(new LevelSettingsUpdatedSignal { Level = _level - 1 });
 					break;
 				case ELevelType.Random:
-					_level = _saveManager.GetActiveStorage()?.GetRandomLevel() ?? 1;
+					// The random level is numbered by its own chapter, not the saved one: a bonus
+					// level by its place in the bonus range, a later level without the bonus levels.
+					var random = _saveManager.GetActiveStorage()?.GetRandomLevel() ?? 0;
+					var settings = _gameManager.GetGameSettings();
+					var bonusLevels = settings.LastBonusLevel - settings.FirstBonusLevel + 1;
+					_level = random + 1;
+					chapter = random < settings.FirstBonusLevel ? random / settings.ChapterLength
+						: random <= settings.LastBonusLevel ? random - settings.FirstBonusLevel : (random - bonusLevels) / settings.ChapterLength;
 					break;
 			}
 			
-			var currentLevel = _saveManager.GetActiveStorage()?.GetCurrentLevel();
+			var currentLevel = _levelType == ELevelType.Random ? _level - 1 : _saveManager.GetActiveStorage()?.GetCurrentLevel();
 			// Levels inside the bonus range, or at or beyond CeBonusLevel, show a bonus label
 			// numbered by chapter plus one instead of a level number.
 			if (currentLevel >= _gameManager.GetGameSettings().FirstBonusLevel && currentLevel <= _gameManager.GetGameSettings().LastBonusLevel ||
 			    currentLevel >= _gameManager.GetGameSettings().CeBonusLevel)
 			{
-				var levelNumber = _saveManager.GetActiveStorage()?.GetCurrentChapter() + 1;
+				var levelNumber = chapter + 1;
 				_levelNumText.text = _localizationSystem._($"{_localKitPreffyx}bonus", levelNumber.ToString());
 			}
 			else
@@ -238,8 +244,12 @@ namespace Game.UI.Windows.BriefingWindow
 
 		private void OnPlayClick()
 		{
-			// Play opens the pre-gameplay window before hiding this one.
-			_windowManager.Show<PreGameplayWindow.PreGameplayWindow>();
+			// In a loaded level Play opens the pre-gameplay window before hiding this one; shown
+			// from the menu or the map, it loads the level, whose PreGameplay shows this window again.
+			if (_gameManager.GetCurrentState() == GameState.PreGameplay)
+				_windowManager.Show<PreGameplayWindow.PreGameplayWindow>();
+			else
+				_gameManager.ChangeState(GameState.LevelLoading);
 			_windowManager.Hide(this);
 		}
 
