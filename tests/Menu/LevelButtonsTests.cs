@@ -32,6 +32,15 @@ namespace Game.Tests.Menu
             return game;
         }
 
+        // All five lives lost in play, then back in a new menu.
+        private static void LivesLost(GameHost game)
+        {
+            GameObject menu = GameObject.Find("MenuCanvas");
+            for (int i = 0; i < 10; i++) game.ChangeState(i % 2 == 0 ? GameState.Gameplay : GameState.GameOver);
+            game.ChangeState(GameState.Menu);
+            Assert.True(game.RunUntil(() => GameObject.Find("MenuCanvas") != null && GameObject.Find("MenuCanvas") != menu));
+        }
+
         // Once a level loads, its loading window's and briefing's buttons and a tap into Gameplay: the scene in play and the level of its settings.
         private static (string, int) Playing(GameHost game)
         {
@@ -90,12 +99,30 @@ namespace Game.Tests.Menu
             {
                 Assert.Null(GameObject.Find("MenuCanvas/PreviousLevel"));
             }
-            using (GameHost game = Menu(5))
+            // With no life left each button's press still decides the level that the briefing after NotLifeWindow's Restore plays.
+            LevelHost.OnLevelScene(LevelHost.SmallLevel);
+            using (GameHost game = Menu(7))
             {
-                for (int i = 0; i < 10; i++) game.ChangeState(i % 2 == 0 ? GameState.Gameplay : GameState.GameOver);
+                LivesLost(game);
                 Program.Click(GameObject.Find("MenuCanvas/PreviousLevel"));
                 Assert.True(game.IsShown<NotLifeWindow>());
                 Assert.False(game.IsShown<BriefingWindow>());
+                game.Click<NotLifeWindow>("Restore");
+                Assert.Equal("Level 1.7", game.Text<BriefingWindow>("LevelNum"));
+                game.Click<BriefingWindow>("Play");
+                Assert.Equal(("level_6", 6), Playing(game));
+            }
+            using (GameHost game = Menu(78))
+            {
+                ISaveStorage storage = game.Resolve<ISaveManager>().GetActiveStorage();
+                LivesLost(game);
+                game.Resolve<SignalBus>().Fire(new DevModeChangedSignal { Flag = true });
+                for (int i = 0; i < 50 && !(game.IsShown<NotLifeWindow>() && storage.GetRandomLevel() >= 15); i++) Program.Click(GameObject.Find("MenuCanvas/RandomLevel"));
+                int level = storage.GetRandomLevel();
+                game.Click<NotLifeWindow>("Restore");
+                Assert.Equal($"Level {level / 15 + 1}.{level % 15 + 1}", game.Text<BriefingWindow>("LevelNum"));
+                game.Click<BriefingWindow>("Play");
+                Assert.Equal(("level_" + level, level), Playing(game));
             }
         }
 

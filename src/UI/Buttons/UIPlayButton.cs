@@ -79,6 +79,7 @@ namespace Game.UI.Buttons {
 
 		void OnPlayButton() {
 			if (!_lifesManager.IsLifes) {
+				_saveManager.GetActiveStorage().SetTypeLevel(ELevelType.Current);
 				_windowManager.Show<NotLifeWindow>();
 				return;
 			}

@@ -130,6 +130,7 @@ namespace Game.UI.Buttons {
 			}
 
 			if (!_lifesManager.IsLifes) {
+				_saveManager.GetActiveStorage().SetTypeLevel(ELevelType.Previous);
 				_windowManager.Show<NotLifeWindow>();
 				return;
 			}

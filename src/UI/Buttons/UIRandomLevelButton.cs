@@ -123,6 +123,8 @@ namespace Game.UI.Buttons
 
 			if (!_lifesManager.IsLifes)
 			{
+				_saveManager.GetActiveStorage().SetTypeLevel(ELevelType.Random);
+				_saveManager.GetActiveStorage().SetRandomLevel(randomLevel);
 				_windowManager.Show<NotLifeWindow>();
 				return;
 			}
