@@ -107,6 +107,7 @@ namespace Game.Effects.FXChestItem
                     DOTween.Sequence()
                         .Append(item.transform.DOShakeRotation(.5f, Vector3.back * 10, 10, 90))
                         .AppendInterval(0.5f)
+                        .SetTarget(item.transform)
                         .SetLoops(-1);
                 })
                 ;
