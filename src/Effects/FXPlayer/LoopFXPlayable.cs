@@ -12,6 +12,7 @@ namespace Game.Effects.FXPlayer
         {
             if (!this._isParticlesCreated)
             {
+                this._forceStop = false;
                 return true;
             }
             
