@@ -1,12 +1,15 @@
 using System.Linq;
 using Game.Entities.Enums;
 using Game.Entities.Interactable;
+using Game.Managers.BonusManager.Interfaces;
+using Game.Managers.BonusManager.Signals;
 using Game.Managers.ResourceManager;
 using Game.Managers.WorkerManager;
 using Game.Tests.Support;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Zenject;
 using static Game.Tests.Entities.MapObjects.MapObjectLevel;
 using static Game.Tests.Entities.Workers.WorkOrderTests;
 
@@ -47,6 +50,11 @@ namespace Game.Tests.Entities.MapObjects
             Assert.Equal((false, true), (Active("Farm/Icon/PossibleBuild"), Active("Farm/Icon/UnpossibleBuild")));
             level.Resolve<ResourceManager>().Push(Stack(EResourceType.Wood, 2));
             Assert.Equal((true, false), (Active("Farm/Icon/PossibleBuild"), Active("Farm/Icon/UnpossibleBuild")));
+            // While the hammer bonus is armed the build icon steps aside, and it comes back when the bonus is cancelled.
+            level.Resolve<SignalBus>().Fire(new StartBonusSignal {BonusType = BonusType.MultifunctionalHammer});
+            Assert.False(Active("Farm/Icon/PossibleBuild"));
+            level.Resolve<SignalBus>().Fire(new CancelBonusSignal {BonusType = BonusType.MultifunctionalHammer});
+            Assert.True(Active("Farm/Icon/PossibleBuild"));
             level.Tap(GameObject.Find("Farm"));
             Assert.False(Active("Farm/Icon/PossibleBuild"));
             Assert.True(level.RunUntil(() => Find<ResourceBuilding>("Farm").GetCurrentStateIndex() == 1, 60 * 5));

@@ -85,6 +85,11 @@ namespace Game.Entities.Interactable.Components
 
             _signalBus.Subscribe<FrozenStateChangedSignal>(OnFrozenStateCanged);
 
+            _signalBus.Subscribe<StartBonusSignal>(OnStartBonus);
+            _signalBus.Subscribe<CancelBonusSignal>(OnCancelBonus);
+            _signalBus.Subscribe<StopBonusSignal>(OnStopBonus);
+            _signalBus.Subscribe<UpdateBonusSignal>(OnUpdateBonus);
+
             HideAll();
 
             // Starts the intro pop on the upgrade icon once at injection, before HideAll's hidden
@@ -226,7 +231,10 @@ namespace Game.Entities.Interactable.Components
             {
                 return;
             }
-            VisibleUpdateIcon(true);
+            if (_state == EState.Medium && !_isTask && _isUnfrozen)
+            {
+                VisibleUpdateIcon(true);
+            }
             // Когда намек на обновление а появился тулбокс
             if (_state == EState.Last)
             {
@@ -447,6 +455,11 @@ namespace Game.Entities.Interactable.Components
             _signalBus.Unsubscribe<FrozenStateChangedSignal>(OnFrozenStateCanged);
 
             _signalBus.Unsubscribe<ResourceChangedSignal>(OnResourceChanged);
+
+            _signalBus.Unsubscribe<StartBonusSignal>(OnStartBonus);
+            _signalBus.Unsubscribe<CancelBonusSignal>(OnCancelBonus);
+            _signalBus.Unsubscribe<StopBonusSignal>(OnStopBonus);
+            _signalBus.Unsubscribe<UpdateBonusSignal>(OnUpdateBonus);
 
             // Kills every running sequence so no tween keeps moving a destroyed transform.
             foreach (var pair in _currentJumpingSequences)
