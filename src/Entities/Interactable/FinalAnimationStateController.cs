@@ -12,6 +12,7 @@ namespace Game.Entities.Interactable
         public float Timeout = 1.55f;
         public float FadeTimeout = 1f;
         private float _timeout;
+        private float _fadeTimeout;
 
         [Inject]
         private MaterialAnimator _materialAnimator;
@@ -25,6 +26,7 @@ namespace Game.Entities.Interactable
             if (GetCurrentStateIndex() == GetStatesCount() - 1)
             {
                 _timeout = Timeout;
+                _fadeTimeout = FadeTimeout;
                 _isAlive = false;
             }
         }
@@ -37,15 +39,15 @@ namespace Game.Entities.Interactable
             {
                 _timeout -= Time.deltaTime;
 
-                // FadeTimeout counts down first; after that alpha is remaining time over the fade
-                // span, e.g. 1.55 and 1 give about 0.55 falling to 0.
-                if (FadeTimeout < 0)
+                // A copy of FadeTimeout counts down first; after that alpha is remaining time over the fade
+                // span, e.g. 1.55 and 1 give a span of about 0.55, so alpha falls from 1 to 0.
+                if (_fadeTimeout < 0)
                 {
                     _materialAnimator.SetAlpha(_timeout / (Timeout - FadeTimeout));
                 }
                 else
                 {
-                    FadeTimeout -= Time.deltaTime;
+                    _fadeTimeout -= Time.deltaTime;
                 }
 
                 if (_timeout <= 0)
