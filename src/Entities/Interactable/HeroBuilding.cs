@@ -22,7 +22,6 @@ namespace Game.Entities.Interactable
             worker.BuildingRegister(this);
 
             WorkerEnter(worker);
-            worker.WorkerExit();
         }
 
         public override void WorkerEnter(IWorker worker)
