@@ -142,11 +142,12 @@ namespace Game.Entities.Interactable
 
 		public void StopFlashing()
 		{
-			// Kill(true) completes each sequence, firing OnComplete and clearing its slot before
-			// _Flash is forced to 0.
+			// Kill(true) cannot complete infinite loops, so OnComplete never fires; each flashing
+			// slot is cleared here before _Flash is forced to 0.
 			_sequencesFlashing.ForEach(x => { x.Kill(true);});
 			for (var i = 0; i < _renderers.Length; i++)
 			{
+				if (_sequencesFlashing.Contains(_sequences[i])) _sequences[i] = null;
 				_propertyBlocks[i].SetFloat(_flashHash, 0f);
 				_renderers[i].SetPropertyBlock(_propertyBlocks[i]);
 			}
