@@ -35,9 +35,9 @@ namespace Game.Entities.Interactable
 
         public void UpdateState()
         {
-            // A value equal to States.Length is kept, so States[GetMaxState()] would then be out
-            // of range.
-            if (MaximumState == 0 || MaximumState > States.Length)
+            // A value equal to or above States.Length is clamped, so States[GetMaxState()] stays
+            // in range.
+            if (MaximumState == 0 || MaximumState >= States.Length)
             {
                 MaximumState = States.Length - 1;
             }
