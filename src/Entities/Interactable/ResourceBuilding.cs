@@ -38,9 +38,9 @@ namespace Game.Entities.Interactable
 		
 		public virtual void UpdateState()
 		{
-			// MaximumState equal to States.Length is kept unchanged and would index past the end
-			// in IsLastState.
-			if (MaximumState == 0 || MaximumState > States.Length)
+			// MaximumState at or beyond States.Length is clamped to the last index
+			// so IsLastState stays in range.
+			if (MaximumState == 0 || MaximumState >= States.Length)
 			{
 				MaximumState = States.Length - 1;
 			}
