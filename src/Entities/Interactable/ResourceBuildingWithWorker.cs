@@ -16,7 +16,7 @@ namespace Game.Entities.Interactable
 		public override void UpdateState()
 		{
 			// Only clamps MaximumState; interactability is left to each state.
-			if (MaximumState == 0 || MaximumState > States.Length)
+			if (MaximumState == 0 || MaximumState >= States.Length)
 			{
 				MaximumState = States.Length - 1;
 			}
