@@ -193,9 +193,12 @@ namespace Game.Entities.Interactable.States
 						array.ForEach(delegate(ResourceStack x)
 						{
 							// Adds the bonus count for the same resource type. For example, Give
-							// wood 5 plus a start-pack wood 2 shows 7. Every Give type must have a
-							// bonus stack, or First throws.
-							x.ResourceCount += this._additionalResourceStacks.First((ResourceStack y) => y.ResourceType == x.ResourceType).ResourceCount;
+							// wood 5 plus a start-pack wood 2 shows 7. Give types without a bonus
+							// stack keep their count.
+							if (this._additionalResourceStacks.Any((ResourceStack y) => y.ResourceType == x.ResourceType))
+							{
+								x.ResourceCount += this._additionalResourceStacks.First((ResourceStack y) => y.ResourceType == x.ResourceType).ResourceCount;
+							}
 						});
 					}
 					hint.AddRow(new UIRowDefinition
@@ -432,7 +435,10 @@ namespace Game.Entities.Interactable.States
 				{
 					// Adds the start-pack count to copies of the provided stacks. For example,
 					// stone 3 plus a bonus of 1 gives 4, and GetProvidedResources stays unchanged.
-					x.ResourceCount += this._additionalResourceStacks.First((ResourceStack y) => y.ResourceType == x.ResourceType).ResourceCount;
+					if (this._additionalResourceStacks.Any((ResourceStack y) => y.ResourceType == x.ResourceType))
+					{
+						x.ResourceCount += this._additionalResourceStacks.First((ResourceStack y) => y.ResourceType == x.ResourceType).ResourceCount;
+					}
 				});
 			}
 			return array;
@@ -467,7 +473,10 @@ namespace Game.Entities.Interactable.States
 			{
 				array.ForEach(delegate(ResourceStack x)
 				{
-					x.ResourceCount += this._additionalResourceStacks.First((ResourceStack y) => y.ResourceType == x.ResourceType).ResourceCount;
+					if (this._additionalResourceStacks.Any((ResourceStack y) => y.ResourceType == x.ResourceType))
+					{
+						x.ResourceCount += this._additionalResourceStacks.First((ResourceStack y) => y.ResourceType == x.ResourceType).ResourceCount;
+					}
 				});
 			}
 			return new DropResources
@@ -666,7 +675,10 @@ namespace Game.Entities.Interactable.States
 			{
 				array.ForEach(delegate(ResourceStack x)
 				{
-					x.ResourceCount += this._additionalResourceStacks.First((ResourceStack y) => y.ResourceType == x.ResourceType).ResourceCount;
+					if (this._additionalResourceStacks.Any((ResourceStack y) => y.ResourceType == x.ResourceType))
+					{
+						x.ResourceCount += this._additionalResourceStacks.First((ResourceStack y) => y.ResourceType == x.ResourceType).ResourceCount;
+					}
 				});
 			}
 			this._fxDropResourcesManager.DropResources(this.GetPosition(), resources, false);

@@ -191,9 +191,11 @@ namespace Game.Entities.Interactable.States
             {
                 floatingResources.ForEach(x =>
                 {
-                    // First throws if a dropped type has no matching additional stack, so every
-                    // Give type needs an entry in the additional stacks.
-                    x.ResourceCount += _additionalResourceStacks.First(y => y.ResourceType == x.ResourceType).ResourceCount;
+                    // A dropped type with no matching additional stack keeps its count.
+                    if (_additionalResourceStacks.Any(y => y.ResourceType == x.ResourceType))
+                    {
+                        x.ResourceCount += _additionalResourceStacks.First(y => y.ResourceType == x.ResourceType).ResourceCount;
+                    }
                 });
             }
 
@@ -246,7 +248,10 @@ namespace Game.Entities.Interactable.States
                     {
                         resources.ForEach(x =>
                         {
-                            x.ResourceCount += _additionalResourceStacks.First(y => y.ResourceType == x.ResourceType).ResourceCount;
+                            if (_additionalResourceStacks.Any(y => y.ResourceType == x.ResourceType))
+                            {
+                                x.ResourceCount += _additionalResourceStacks.First(y => y.ResourceType == x.ResourceType).ResourceCount;
+                            }
                         });
                     }
 
