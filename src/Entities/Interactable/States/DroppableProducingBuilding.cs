@@ -50,11 +50,11 @@ namespace Game.Entities.Interactable.States
 
         /// <summary>
         /// A value of 0 or above States.Length becomes States.Length-1. For example, 5 states with
-        /// MaximumState 0 gives 4. A value equal to States.Length is not clamped.
+        /// MaximumState 0 gives 4. A value equal to States.Length is clamped as well.
         /// </summary>
         public virtual void UpdateState()
         {
-            if (MaximumState == 0 || MaximumState > States.Length)
+            if (MaximumState == 0 || MaximumState >= States.Length)
             {
                 MaximumState = States.Length-1;
             }
