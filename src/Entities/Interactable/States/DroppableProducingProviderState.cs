@@ -131,7 +131,8 @@ namespace Game.Entities.Interactable.States
             
             _currentTimeout = BalanceSettings.FloatParam0;
 
-            // Subscribed on every Enter with no matching unsubscribe in this class.
+            // Any earlier subscription is dropped first so the handler is subscribed only once.
+            _signalBus.TryUnsubscribe<FrozenStateChangedSignal>(OnFrozenStateChanged);
             _signalBus.Subscribe<FrozenStateChangedSignal>(OnFrozenStateChanged);
             
             // Relies on _currentWorkerCount being a valid child index at entry.
