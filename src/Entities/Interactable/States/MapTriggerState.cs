@@ -91,8 +91,12 @@ namespace Game.Entities.Interactable.States
 
                 yield return new WaitForSeconds(randomTime);
 
-                objectInZone.transform.position = new Vector3(objectInZone.transform.position.x,
-                    objectInZone.transform.position.y + 50f, objectInZone.transform.position.z);
+                // Workers were not moved down on hide, so they are not raised here.
+                if (objectInZone.GetComponent<Worker.WorkerFacade>() == null)
+                {
+                    objectInZone.transform.position = new Vector3(objectInZone.transform.position.x,
+                        objectInZone.transform.position.y + 50f, objectInZone.transform.position.z);
+                }
                 objectInZone.transform.gameObject.SetActive(true);
 
                 (objectInZone.GetComponent<StateController>()?.CurrentState as BaseState)?.ReinitPosition();
