@@ -33,8 +33,16 @@ namespace Game.Entities.Interactable.States
 
         public void Dispose()
         {
-            _signalBus.Unsubscribe<TaskCreatedSignal>(OnTaskCreated);
-            _signalBus.Unsubscribe<TaskRemovedSignal>(OnTaskRemoved);
+            _signalBus.TryUnsubscribe<TaskCreatedSignal>(OnTaskCreated);
+            _signalBus.TryUnsubscribe<TaskRemovedSignal>(OnTaskRemoved);
+        }
+
+        public override void Exit()
+        {
+            base.Exit();
+
+            _signalBus.TryUnsubscribe<TaskCreatedSignal>(OnTaskCreated);
+            _signalBus.TryUnsubscribe<TaskRemovedSignal>(OnTaskRemoved);
         }
 
         public Vector3 GetStartResourceDropSettings()
@@ -140,7 +148,7 @@ namespace Game.Entities.Interactable.States
             }
 
             // Arc peak rises with distance: a midpoint offset of (2,0,0) lifts it by 1 unit.
-            Vector3 middlePoint = (ResourceDropSettings.StartDropPosition + GetEndResourceDropSettings()) / 2;
+            Vector3 middlePoint = (ResourceDropSettings.StartDropPosition + ResourceDropSettings.EndDropPosition) / 2;
             DOTween.Sequence().Append(tmp.transform.DOPath(new[]
                 {
                     middlePoint + transform.position + Vector3.up * (middlePoint.sqrMagnitude / 4),
