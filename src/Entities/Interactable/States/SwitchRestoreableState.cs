@@ -144,6 +144,8 @@ namespace Game.Entities.Interactable.States
         public void OnCancel()
         {
             _currentState = EState.Ready;
+            _isApplyBonus = false;
+            _multiplierBonus = 1;
             _signalBus.Fire(new ResourcesSelectedSignal() { State = this });
         }
 
