@@ -165,6 +165,20 @@ namespace Game.Tests.Menu
         }
 
         [Fact]
+        public void APiece_SnappedToOneOfTwoJoinedPieces_JoinsThemBoth()
+        {
+            using GameHost game = OpenPuzzle(5, 1, 2, 3);
+            var parts = new[] {"0_1", "0_2", "0_3"}.Select(n => GameObject.Find(n).GetComponent<JigsawPart>()).ToArray();
+            // Pieces 2 and 3 are already joined, and the first piece borders piece 2 alone.
+            (parts[1].Group, parts[2].Group) = (new[] {parts[2]}, new[] {parts[1]});
+            Object.Destroy(parts[0].GetComponentsInChildren<JigsawPartSlot>().Single(x => x.slotObject == parts[2]).gameObject);
+
+            Drag(new Vector3(-2, 0, 0), new Vector3(-3.2f, 1.6f, 0));
+
+            Assert.Equal(new[] {2, 2, 2}, parts.Select(p => p.Group.Length));
+        }
+
+        [Fact]
         public void AGamepad_MovesTheCursorWithItsStick_AndItsButtonDragsThePieceUnderIt()
         {
             using GameHost game = OpenPuzzle(5);

@@ -270,6 +270,7 @@ namespace Game.Entities.Puzzle
                     // without itself.
                     foreach (var part in slot.slotObject.Group)
                     {
+                        list.Add(part);
                         list.AddRange(part.Group);
                     }
 
