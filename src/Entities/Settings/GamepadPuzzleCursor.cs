@@ -117,7 +117,10 @@ namespace Game.Entities.Settings
                 _puzzlePart = signal.GameObject.GetComponent<JigsawPart>();
                 // Records how far the cursor sits from the piece so the piece keeps that offset
                 // when dragged.
-                _offset = transform.position - _puzzlePart.transform.position;
+                if (_puzzlePart != null)
+                {
+                    _offset = transform.position - _puzzlePart.transform.position;
+                }
             }
         }
 
