@@ -99,10 +99,10 @@ namespace Game.Entities.Teleporter.States
         {
             _audioManager = audioManager;
             _fxPlayer = fxPlayer;
-            _renderer = GetComponentInChildren<Renderer>();
+            _renderer = GetComponentInChildren<Renderer>(true);
             // Collects only transforms that carry a Renderer, in hierarchy order; the first entry
             // is treated as the open state.
-            _states = GetComponentsInChildren<Transform>()
+            _states = GetComponentsInChildren<Transform>(true)
                 .Where(x => x.GetComponent<Renderer>()).ToArray();
             gameObject.SetActive(true);
         }
