@@ -104,13 +104,20 @@ namespace Game.Entities.Teleporter
 
         public Bounds GetBounds()
         {
-            // The bounds start at the origin with zero size, so the result always contains the
-            // origin.
+            // The bounds start from the first state's bounds; with no such state they are empty at
+            // the origin.
             Bounds bounds = new Bounds();
+            bool hasBounds = false;
 
             foreach (IState item in _states)
                 if (item is IBounds)
-                    bounds.Encapsulate((item as IBounds).GetBounds());
+                {
+                    if (hasBounds)
+                        bounds.Encapsulate((item as IBounds).GetBounds());
+                    else
+                        bounds = (item as IBounds).GetBounds();
+                    hasBounds = true;
+                }
 
             return bounds;
         }
