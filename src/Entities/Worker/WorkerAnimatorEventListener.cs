@@ -14,19 +14,24 @@ namespace Game.Entities.Worker
 
         private Renderer[] _renderer;
 
+        private bool _isRelay;
+
         public void Start()
         {
             var subAnimators = GetComponentsInChildren<Animator>();
             _renderer = GetComponentsInChildren<Renderer>();
+            if (_isRelay) return;
 
             foreach (var child in subAnimators)
             {
                 // Skips itself so it does not add a listener to its own object and forward its
                 // events twice.
                 if(child.gameObject == gameObject) continue;
-                // The added child listeners run their own Start, but they hold no child animators,
-                // so nesting stops at one level.
-                child.gameObject.AddComponent<WorkerAnimatorEventListener>().AnimationEvent += OnChildAnimationEvent;
+                // The added child listeners run their own Start, but as relays they add no
+                // listeners of their own, so nesting stops at one level.
+                var relay = child.gameObject.AddComponent<WorkerAnimatorEventListener>();
+                relay._isRelay = true;
+                relay.AnimationEvent += OnChildAnimationEvent;
             }
         }
 
