@@ -136,14 +136,14 @@ namespace Game.Entities.Worker
         }
 
         /// <summary>
-        /// Only the sign of i matters. The result is the opposite sign, so i = 1 gives a negative x
-        /// scale and i = -1 a positive one, keeping the existing magnitude.
+        /// Only the sign of i matters. The result takes the same sign, so i = 1 gives a positive x
+        /// scale and i = -1 a negative one, keeping the existing magnitude.
         /// </summary>
         protected virtual void SetHorizontalScale(float i)
         {
             var temp = transform.localScale;
             // Mathf.Sign(0) is 1, so zero behaves like a positive value.
-            temp.x         = -Mathf.Sign(i) * Mathf.Abs(temp.x);
+            temp.x         = Mathf.Sign(i) * Mathf.Abs(temp.x);
             transform.localScale = temp;
         }
         #endregion
