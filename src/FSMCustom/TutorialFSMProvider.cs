@@ -33,13 +33,14 @@ namespace Game.FSMCustom
         public override void OnEnter()
         {
             Action action = Finish;
+            string message = FSMMessage.Value;
             base.OnEnter();
 
             // In Relax difficulty the message gains the suffix "Easy", so a message "Step1"
             // becomes "Step1Easy" and selects a different text.
             if (HaveEasyDiffcultyText && _saveManager.GetActiveStorage().GetGameDifficulty() == Managers.GameManager.EGameDifficulty.Relax)
             {
-                FSMMessage += "Easy";
+                message += "Easy";
             }
 
             // With a target that has no MapEntity, nothing is shown and Finish is never called, so
@@ -48,12 +49,12 @@ namespace Game.FSMCustom
             {
                 if (TargetGameObject.Value.GetComponent<MapEntity>() != null)
                 {
-                    _windowManager?.Show<TutorialWindow>(FSMMessage.Value, Enum, TargetGameObject.Value, Arrow, action);
+                    _windowManager?.Show<TutorialWindow>(message, Enum, TargetGameObject.Value, Arrow, action);
                 }
             }
             else if (Enum.Equals(EState.Bonus) || Enum.Equals(EState.TimeBar) || Enum.Equals(EState.BonusEmptyClick))
             {
-                _windowManager?.Show<TutorialWindow>(FSMMessage.Value, Enum, null, Arrow, action);
+                _windowManager?.Show<TutorialWindow>(message, Enum, null, Arrow, action);
             }
         }
 
