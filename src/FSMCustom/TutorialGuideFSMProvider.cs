@@ -44,7 +44,10 @@ namespace Game.FSMCustom
         /// </summary>
         public override void OnExit()
         {
-            _button.GetButton().interactable = true;
+            if (_button != null)
+            {
+                _button.GetButton().interactable = true;
+            }
         }
         
         void Setup()
@@ -62,7 +65,10 @@ namespace Game.FSMCustom
                     _targetGameObject = _arrow.gameObject;
                 }
                 // LockGuideButton disables the button only while this state is active.
-                _button.GetButton().interactable = !LockGuideButton;
+                if (_button != null)
+                {
+                    _button.GetButton().interactable = !LockGuideButton;
+                }
             }
             else
             {
