@@ -44,11 +44,12 @@ namespace Game.Helpers
 
         private void Awake()
         {
-            // Broadcasts the toggle state on Awake, whatever the button type.
-            _signalBus?.Fire<DevModeChangedSignal>(new DevModeChangedSignal
-            {
-                Flag = _toggle.isOn
-            });
+            // Broadcasts the toggle state on Awake, for the dev-mode button only.
+            if (_buttonType == DevModeButtons.DevMode)
+                _signalBus?.Fire<DevModeChangedSignal>(new DevModeChangedSignal
+                {
+                    Flag = _toggle.isOn
+                });
         }
 
         public void OnValueChanged(bool flag)

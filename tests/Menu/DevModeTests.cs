@@ -52,6 +52,21 @@ namespace Game.Tests.Menu
         }
 
         [Fact]
+        public void TheHintsSwitch_OfAMenuOpenedWithHintsOff_LeavesDevModeOff()
+        {
+            using GameHost game = MenuScene.Start(g =>
+            {
+                // As after F11: tutorials and hints off, dev mode still off.
+                g.Resolve<DevModeManager>().DisableTutorsAndHintsFlag = true;
+                TestScene.On("menu", s => s.Add<DevModeSwitcher>("MenuCanvas/Dev/Hints", "_toggle", s.Add<Toggle>("MenuCanvas/Dev/Hints"), "_buttonType", DevModeButtons.HintsAndTutors));
+            }, () => PackServer.Installer<DevModeManagerInstaller>().ShowDevModeSwitcher = true);
+
+            Assert.True(GameObject.Find("MenuCanvas/Dev/Hints").GetComponent<Toggle>().isOn);
+            Assert.False(game.Resolve<DevModeManager>().DevModeFlag);
+            Assert.Null(GameObject.Find("MenuCanvas/Dev/Gems"));
+        }
+
+        [Fact]
         public void TheDevRestart_ClosesThePauseWindow_AndLoadsTheLevelAgain()
         {
             using var level = LevelHost.Playing(build: LevelHost.SmallLevel);
