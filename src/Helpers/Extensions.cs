@@ -35,13 +35,16 @@ namespace Game.Helpers
             for (int i = 0; i < images.Length; i++)
             {
                 images[i].material = Object.Instantiate(images[i].material);
-                var rect = images[i].sprite.textureRect;
-                var textureWidth = images[i].sprite.texture.width;
-                var textureHeight = images[i].sprite.texture.height;
+                if (images[i].sprite != null)
+                {
+                    var rect = images[i].sprite.textureRect;
+                    var textureWidth = images[i].sprite.texture.width;
+                    var textureHeight = images[i].sprite.texture.height;
 
-                images[i].material.SetVector("_SpriteBounds", new Vector4(rect.xMin / textureWidth,
-                    rect.yMin / textureHeight,
-                    rect.width / textureWidth, rect.height / textureHeight));
+                    images[i].material.SetVector("_SpriteBounds", new Vector4(rect.xMin / textureWidth,
+                        rect.yMin / textureHeight,
+                        rect.width / textureWidth, rect.height / textureHeight));
+                }
 
                 images[i].material.SetFloat("_HighlightVisibility", 0f);
                 images[i].material.SetFloat("_HighlightU", 0f);
