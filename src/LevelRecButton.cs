@@ -46,6 +46,10 @@ public class LevelRecButton : MonoBehaviour, IBounds, IInitializable
 		// Initialize runs from the injection method here, so the release check happens before
 		// subscribing or touching the buttons.
 		Initialize();
+		if (_version.BuildType == GameBuildType.Release)
+		{
+			return;
+		}
 		_signalBus.Subscribe<InputKeyDownSignal>(OnInputDown);
 		SetCurrentButton();
 		_buttons.ForEach(delegate(GuideButton x)
@@ -113,6 +117,11 @@ public class LevelRecButton : MonoBehaviour, IBounds, IInitializable
 			_signalBus.Fire<TutorialLevelRecShowSignal>();
 		}
 		SetCurrentButton();
+	}
+
+	private void OnDestroy()
+	{
+		_signalBus?.TryUnsubscribe<InputKeyDownSignal>(OnInputDown);
 	}
 
 	public Button GetButton()
