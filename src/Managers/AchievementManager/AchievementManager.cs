@@ -73,7 +73,7 @@ namespace Game.Managers.AchievementManager
 		public void Dispose()
 		{
 			// Saves on teardown; the profile-changed subscription is left in place here.
-			_saveManager.GetActiveStorage().SetAchievementsSettings(_settings);
+			_saveManager.GetActiveStorage()?.SetAchievementsSettings(_settings);
 			_signalBus.Unsubscribe<AchievementProgressedSignal>(AchievementIncrease);
 		}
 
@@ -81,7 +81,7 @@ namespace Game.Managers.AchievementManager
 		{
 			// Fills missing spell entries with false so SetSpellUsage can index every spell type
 			// without a missing key.
-			var profileName = _saveManager.GetActiveStorageReference().DisplayName;
+			var profileName = _saveManager.GetActiveStorageReference()?.DisplayName;
 			var currentProfile = GetProfileInfo(profileName);
 			foreach (ESpellType spellType in Enum.GetValues(typeof(ESpellType)))
 			{
@@ -94,7 +94,7 @@ namespace Game.Managers.AchievementManager
 
 		private void Initialize()
 		{
-			var profileName = _saveManager.GetActiveStorageReference().DisplayName;
+			var profileName = _saveManager.GetActiveStorageReference()?.DisplayName;
 			var profileInfo = GetProfileInfo(profileName);
 			foreach (var achieve in _achievements)
 			{
@@ -183,7 +183,7 @@ namespace Game.Managers.AchievementManager
 			};
 		
 			// Each new record is written to storage at once.
-			_saveManager.GetActiveStorage().SetAchievementsSettings(_settings);
+			_saveManager.GetActiveStorage()?.SetAchievementsSettings(_settings);
 		}
 
 		public void SetAchievementUnlocked(Achievement ev, string profileName)
