@@ -158,7 +158,7 @@ namespace Game.Managers.BonusManager
                 },
                 {
                     BonusType.MultifunctionalHammer, _hammerBonusFactory.Create(
-                        new BonusPlayerSettings(tmpSettings.First(x => x.Type == BonusType.MultifunctionalHammer)),
+                        new BonusPlayerSettings(tmpSettings.Any(x => x.Type == BonusType.MultifunctionalHammer) ? tmpSettings.First(x => x.Type == BonusType.MultifunctionalHammer) : _defaultBonusPlayerSettings.First(x => x.Type == BonusType.MultifunctionalHammer)),
                         _bonusBalanceSettings.First(x => x.Type == BonusType.MultifunctionalHammer))
                 }
             };
