@@ -37,8 +37,8 @@ namespace Game.Managers.CameraManager
                 mainCameraRange = 8.8f - (8.8f - 7.7f) * (cameraAspect - _4_3) / (_16_9 - _4_3);
             }
 
-            _mainCamera.GetView().orthographicSize = interfaceCameraRange;
-            _interfaceCamera.GetView().GetUnityView().orthographicSize = mainCameraRange;
+            _mainCamera.GetView().orthographicSize = mainCameraRange;
+            _interfaceCamera.GetView().GetUnityView().orthographicSize = interfaceCameraRange;
 
             _screenHeight = Screen.height;
             _screenWidth = Screen.width;
