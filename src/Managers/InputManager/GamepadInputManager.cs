@@ -51,6 +51,8 @@ namespace Game.Managers.InputManager
         private bool _isAttached;
         private bool _isGamepadConnected;
         private string _profileName;
+        private System.Action<InputDevice> _onDeviceAttached;
+        private System.Action<InputDevice> _onDeviceDetached;
 
         private int _currentLevel;
         private readonly float _targetSearchRadius = 60.0f;
@@ -88,6 +90,8 @@ namespace Game.Managers.InputManager
             _signalBus.TryUnsubscribe<GamepadRaycastSignal>(OnGamepadRaycast);
             _signalBus.TryUnsubscribe<GameStateChangedSignal>(OnGameStateChanged);
             _signalBus.TryUnsubscribe<CheckGamepadSignal>(OnGamepadCheck);
+            InControl.InputManager.OnDeviceAttached -= _onDeviceAttached;
+            InControl.InputManager.OnDeviceDetached -= _onDeviceDetached;
             // This lambda is a new delegate, not the one subscribed in Initialize, so this
             // unsubscribe does not remove the filter handler.
             _signalBus.TryUnsubscribe<InputFilterSignal>(x => { SetFilters(x.GameObjects); });
@@ -101,11 +105,11 @@ namespace Game.Managers.InputManager
             _signalBus.Subscribe<CheckGamepadSignal>(OnGamepadCheck);
             _signalBus?.Subscribe<InputFilterSignal>(x => { SetFilters(x.GameObjects); });
 
-            // These handlers are anonymous and are never removed in Dispose, so they outlive this
-            // instance.
-            InControl.InputManager.OnDeviceAttached += x => { _isGamepadConnected = true; };
+            // These handlers are kept in fields so that Dispose can remove them.
+            _onDeviceAttached = x => { _isGamepadConnected = true; };
+            InControl.InputManager.OnDeviceAttached += _onDeviceAttached;
 
-            InControl.InputManager.OnDeviceDetached += x =>
+            _onDeviceDetached = x =>
             {
                 // Detach is reported only while the gamepad control setting is on; with it off,
                 // Tick already handles the disconnect.
@@ -117,6 +121,7 @@ namespace Game.Managers.InputManager
                     _isAttached = false;
                 }
             };
+            InControl.InputManager.OnDeviceDetached += _onDeviceDetached;
         }
 
         public bool IsAttached() { return _isAttached; }
@@ -321,8 +326,8 @@ namespace Game.Managers.InputManager
 
         private void OnGameStateChanged(GameStateChangedSignal signal)
         {
-            // The available list is rebuilt only on the frame where a device first becomes
-            // attached, and only then when that change enters gameplay.
+            // The available list is rebuilt when gameplay is entered with a device attached; a
+            // device found here is attached first.
             if (_isAttached == false && _controllSettings.Gamepad == true)
             {
                 if (InControl.InputManager.Devices?.Count > 0)
@@ -337,7 +342,7 @@ namespace Game.Managers.InputManager
                     return;
                 }
             }
-            else
+            else if (_isAttached == false)
             {
                 return;
             }
@@ -345,12 +350,11 @@ namespace Game.Managers.InputManager
 
             if (signal.NewGameState == GameState.Gameplay)
             {
-                FindAvailableGameobjects();
                 // Profile and level must be read before FindAvailableGameobjects, which uses them
-                // to check the puzzle; here they are read after it, so the first search uses the
-                // old values.
+                // to check the puzzle.
                 _profileName = _saveManager.GetActiveStorageReference().DisplayName;
                 _currentLevel = _saveManager.GetActiveStorage().GetCurrentLevel();
+                FindAvailableGameobjects();
                 var window = _windowManager.OpenedWindows.Find(x => x as TutorialWindow);
                 _isTutorialWindowOpen = window != null && window.IsShowing();
             }
@@ -497,8 +501,7 @@ namespace Game.Managers.InputManager
                     Utility.NormalizeAngle(directAngle + _targetSearchRadius));
 
 
-                if ((targetAngle <= angleRange.y && targetAngle >= angleRange.y - _targetSearchRadius) ||
-                    (targetAngle >= angleRange.x && targetAngle <= angleRange.x + _targetSearchRadius))
+                if (Mathf.Abs(Mathf.DeltaAngle(directAngle, targetAngle)) <= _targetSearchRadius)
                 {
                     // Objects at exactly the same position as the selection are skipped, so the
                     // search cannot fail to move.
