@@ -242,8 +242,8 @@ namespace Game.Managers.InputManager
         }
 
         /// <summary>
-        /// Out is skipped for active workers or droppables so a selected drag source or target is
-        /// not dropped by hover changes. A worker or droppable under the pointer never replaces the
+        /// Out is skipped for active workers or droppables while they stay active, and is sent when
+        /// hover replaces them. A worker or droppable under the pointer never replaces the
         /// active object here.
         /// </summary>
         private void SetHoveredObject(GameObject gameObject)
@@ -251,7 +251,9 @@ namespace Game.Managers.InputManager
             var target = gameObject;
             if (_activeGameObject != target)
             {
-                if (_activeGameObject != null && !CheckWorker(_activeGameObject) && !CheckDroppable(_activeGameObject))
+                if (_activeGameObject != null &&
+                    ((!CheckWorker(_activeGameObject) && !CheckDroppable(_activeGameObject)) ||
+                     (!CheckWorker(target) && !CheckDroppable(target))))
                 {
                     _signalBus.Fire(new InputOutSignal { GameObject = _activeGameObject });
                 }
