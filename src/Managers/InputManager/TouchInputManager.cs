@@ -140,12 +140,15 @@ namespace Game.Managers.InputManager
                 _delay -= Time.deltaTime;
                 return;
             }
+            var handled = false;
             foreach (var touch in Input.touches)
             {
                 // Only the first touch that reports success is handled each frame; later fingers
-                // wait for a later frame.
+                // wait for a later frame, except lifts, which are always handled.
+                if (handled && touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled)
+                    continue;
                 if (HandleTouch(touch.fingerId, touch.phase, touch.position))
-                    break;
+                    handled = true;
             }
             // A finger held on a target for over 0.5 seconds becomes a hold: InputOverSignal fires
             // once, and on a worker the finger is locked so dragging carries the worker.
