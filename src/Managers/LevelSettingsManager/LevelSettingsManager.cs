@@ -70,7 +70,7 @@ namespace Game.Managers.LevelSettingsManager
                 _levelSettings.GoldTime = _remoteSettingsManager.GetLevelGoldTime(_currentLevel, _levelSettings.GoldTime);
                 _levelSettings.SilverTime = RemoteSettings.GetInt($"level_{_currentLevel}_silver_time", _levelSettings.SilverTime);
                 _levelSettings.PredictedFailCount = RemoteSettings.GetInt($"level_{_currentLevel}_predicted_fail_count", _levelSettings.PredictedFailCount);
-                _levelSettings.FailCount = _saveManager.GetActiveStorage().GetFailLevelCount(_currentLevel);
+                _levelSettings.FailCount = _saveManager.GetActiveStorage()?.GetFailLevelCount(_currentLevel) ?? 0;
                 _signalBus.Fire<LevelSettingsInitializedSignal>();
             }
         }
