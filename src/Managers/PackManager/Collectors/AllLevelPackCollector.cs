@@ -49,9 +49,9 @@ namespace Game.Managers.PackManager.Collectors
         {
             _allPacksList = new List<LevelPack>();
             
-            // Starts at 1, so the packs made are 1 to _countPack - 1; for example, with CountPack
-            // 4 this makes packs 1, 2 and 3.
-            for (int i = 1; i < _countPack; i++)
+            // Starts at 1, so the packs made are 1 to _countPack; for example, with CountPack
+            // 4 this makes packs 1, 2, 3 and 4.
+            for (int i = 1; i <= _countPack; i++)
             {
                 var levelPack = _levelPackFactory.Create(i, _version.Version, true);
                 _packLoaderOfflineService.Load(levelPack);
