@@ -50,7 +50,8 @@ namespace Game.Managers.PackManager
                     
                     _currentWebRequest = UnityWebRequest.Get(url);
                     yield return _currentWebRequest.SendWebRequest();
-                } while (!_currentWebRequest.isDone || !_currentWebRequest.downloadHandler.isDone);
+                } while (!_currentWebRequest.isDone || !_currentWebRequest.downloadHandler.isDone
+                         || !string.IsNullOrEmpty(_currentWebRequest.error));
                 
                 _currentWebRequest.downloadHandler.text.Split(new[]{ ";","\r","\n"}, StringSplitOptions.RemoveEmptyEntries)
                     .ForEach(s =>
@@ -77,8 +78,10 @@ namespace Game.Managers.PackManager
             if (_isVerification)
             {
                 var number = levelPack.Setting.Number;
-                return _dictionary[$"levelpack{number}"].Equals(levelPack.Setting.MainCheckSum)
-                       && _dictionary[$"levelpack{number}_settings"].Equals(levelPack.Setting.SettingsCheckSum);
+                return _dictionary.TryGetValue($"levelpack{number}", out var mainCheckSum)
+                       && mainCheckSum.Equals(levelPack.Setting.MainCheckSum)
+                       && _dictionary.TryGetValue($"levelpack{number}_settings", out var settingsCheckSum)
+                       && settingsCheckSum.Equals(levelPack.Setting.SettingsCheckSum);
             }
             return true;
         }
