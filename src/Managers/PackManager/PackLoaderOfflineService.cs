@@ -135,6 +135,7 @@ namespace Game.Managers.PackManager
                     }
                     else
                     {
+                        _assetBundleCreateRequest.assetBundle.Unload(true);
                         loadingLevelPack.FailedSettings();
                         Debug.Log($"Redirect load pack # {loadingLevelPack.Setting.Number} to online");
                         _loaderOnlineService.Load(loadingLevelPack);
@@ -170,6 +171,7 @@ namespace Game.Managers.PackManager
             if (_currentLoadingLevelPacks.Peek() == levelPack)
             {
                 _asyncManager.StopCoroutine(_loadingCoroutine);
+                _isLoading = false;
                 _currentLoadingLevelPacks.Dequeue();
                 if (_currentLoadingLevelPacks.Count > 0)
                 {
