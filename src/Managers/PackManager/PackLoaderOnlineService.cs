@@ -66,6 +66,7 @@ namespace Game.Managers.PackManager
             if (_currentLoadingLevelPacks.Peek() == levelPack)
             {
                 _asyncManager.StopCoroutine(_loadingCoroutine);
+                _isLoading = false;
                 _currentLoadingLevelPacks.Dequeue();
                 if (_currentLoadingLevelPacks.Count > 0)
                 {
