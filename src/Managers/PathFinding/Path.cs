@@ -86,6 +86,12 @@ namespace Game.Managers.PathFinding
                 // distance is measured in 2D and ignores z.
                 while (nextPoint > 0 && Vector2.Distance(currentStep, Vector3Points[nextPoint - 1]) < step)
                 {
+                    if (WayPoints[nextPoint].IsTeleport() && prev != nextPoint)
+                    {
+                        prev = nextPoint;
+                        countPortal--;
+                    }
+
                     nextPoint--;
                 }
 
