@@ -480,7 +480,7 @@ namespace Game.Managers.PathFinding
                 foreach (var p2 in p1.ConnectedWayPoints)
                 {
                     var dist = Vector2.Distance(p1.transform.position, p2.transform.position);
-                    if (dist < sum / count * 1.5f)
+                    if (count == 1 || dist < (sum - 1) / (count - 1) * 1.5f)
                     {
                         sum += dist;
                         count++;
