@@ -42,6 +42,8 @@ namespace Game.Tests.Sdk
             var saves = game.Container.Instantiate<GooglePlaySaveManager>(new object[] {new GooglePlaySaveManager.Settings(), service});
             Assert.Empty(saves.GetAvailableStorageReferences());
             Assert.Null(saves.GetActiveStorage());
+            saves.RemoveStorage(saves.CreateStorage("Bob").FileName);
+            Assert.Empty(saves.GetAvailableStorageReferences());
 
             saves.SetActiveStorage(saves.CreateStorage("Ann").FileName);
             saves.GetActiveStorage().SetCurrentLevel(3);

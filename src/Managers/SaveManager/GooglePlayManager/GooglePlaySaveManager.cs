@@ -141,7 +141,7 @@ namespace Game.Managers.SaveManager.GooglePlayManager
                 {
                     _storages.Remove(kv.Key);
 
-                    if (_activeStorageReference.FileName != kv.Key.FileName)
+                    if (_activeStorageReference == null || _activeStorageReference.FileName != kv.Key.FileName)
                     {
                         break;
                     }
@@ -161,7 +161,7 @@ namespace Game.Managers.SaveManager.GooglePlayManager
                 if (kv.Key.DisplayName == displayName)
                 {
                     _storages.Remove(kv.Key);
-                    if (_activeStorageReference.DisplayName != kv.Key.DisplayName)
+                    if (_activeStorageReference == null || _activeStorageReference.DisplayName != kv.Key.DisplayName)
                     {
                         break;
                     }
