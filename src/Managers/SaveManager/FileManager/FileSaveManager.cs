@@ -63,7 +63,7 @@ namespace Game.Managers.SaveManager.FileManager
                 if (kv.Key.FileName == fileName)
                 {
                     _storages.Remove(kv.Key);
-                    if (_activeStorageReference.FileName != kv.Key.FileName)
+                    if (_activeStorageReference == null || _activeStorageReference.FileName != kv.Key.FileName)
                     {
                         break;
                     }
@@ -83,7 +83,7 @@ namespace Game.Managers.SaveManager.FileManager
                 if (kv.Key.DisplayName == displayName)
                 {
                     _storages.Remove(kv.Key);
-                    if (_activeStorageReference.DisplayName != kv.Key.DisplayName)
+                    if (_activeStorageReference == null || _activeStorageReference.DisplayName != kv.Key.DisplayName)
                     {
                         break;
                     }

@@ -143,7 +143,7 @@ namespace Game.Managers.SaveManager.PlayerPrefsManager
                 {
                     _storages.Remove(kv.Key);
 
-                    if (_activeStorageReference.FileName != kv.Key.FileName)
+                    if (_activeStorageReference == null || _activeStorageReference.FileName != kv.Key.FileName)
                     {
                         break;
                     }
@@ -163,7 +163,7 @@ namespace Game.Managers.SaveManager.PlayerPrefsManager
                 if (kv.Key.DisplayName == displayName)
                 {
                     _storages.Remove(kv.Key);
-                    if (_activeStorageReference.DisplayName != kv.Key.DisplayName)
+                    if (_activeStorageReference == null || _activeStorageReference.DisplayName != kv.Key.DisplayName)
                     {
                         break;
                     }
