@@ -41,7 +41,10 @@ namespace Game.Managers.TaskManager
         public bool TryDeleteAssignedWorker(IWorker worker)
         {
             // Returns false when the worker was not assigned; removes only the first occurrence.
-            return _assignedWorkers.Contains(worker) && _assignedWorkers.Remove(worker);
+            if (!(_assignedWorkers.Contains(worker) && _assignedWorkers.Remove(worker)))
+                return false;
+            _readyWorkers.Remove(worker);
+            return true;
         }
 
         public IEnumerable<IWorker> GetAssignedWorkers()
