@@ -23,7 +23,7 @@ namespace Game.Managers.TutorialRecordManager
     /// otherwise hands the stored moves for the current level to the hint arrows. In Release builds
     /// the constructor returns before subscribing, so nothing here runs.
     /// </summary>
-    public class TutorialRecordManager
+    public class TutorialRecordManager : System.IDisposable
 
     {
         private readonly GameManager.GameManager _gameManager;
@@ -165,6 +165,7 @@ namespace Game.Managers.TutorialRecordManager
 
         public void Dispose()
         {
+            if (_signalBus == null) return;
             _signalBus.Unsubscribe<GameStateChangedSignal>(OnGameStateChanged);
             _signalBus.Unsubscribe<LevelCompletedSignal>(StopRecord);
             _signalBus.Unsubscribe<SpellStartedSignal>(OnSpellStarted);
