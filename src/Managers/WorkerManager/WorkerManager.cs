@@ -189,7 +189,7 @@ namespace Game.Managers.WorkerManager
                     if (path.PathStatus != Path.EPathStatus.Ok && taskTarget.IsCheckPathToTarget())
                     {
                         var connectedObjects = path.WayPoints.SelectMany(x => x.ConnectedGameObjects).Where(x => x != targetObject).ToArray();
-                        if (connectedObjects.Length > 1) continue;
+                        if (connectedObjects.Length != 1) continue;
                         var anotherTarget = connectedObjects[0].GetComponent<ITaskTarget>();
                         if (anotherTarget == null) continue;
                         if (!worker.GetWorkerState().IsBusy()) continue;
