@@ -37,9 +37,8 @@ namespace Game.Systems.AISystem.Tasks
 
         public override bool Tick(IAIFacade aiFacade)
         {
-            // _state is dereferenced here before the null check below, so a null state throws
-            // here.
-            if (_state.Tapping())
+            // A null or destroyed state skips the tap check.
+            if (_state && _state.Tapping())
             {
                 aiFacade.GetAnimationController().SetState(EAIAnimationState.Working);
             }
