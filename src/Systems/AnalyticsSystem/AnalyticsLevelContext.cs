@@ -42,8 +42,9 @@ namespace Game.Systems.AnalyticsSystem
             _signalBus = signalBus;
             _saveManager = saveManager;
             
-            // StartBonusSignal and HammerBonusApplied have handlers but are not subscribed, so
-            // hammer use and hammer spending stay zero.
+            // StartBonusSignal and HammerBonusApplied feed hammer use and hammer spending.
+            _signalBus.Subscribe<StartBonusSignal>(OnStartBonusSignal);
+            _signalBus.Subscribe<HammerBonusApplied>(OnHammerApplied);
             _signalBus.Subscribe<InteractableCreatedSignal>(OnInteractableCreated);
             _signalBus.Subscribe<InteractableDestroyedSignal>(OnInteractableDestroyed);
             _signalBus.Subscribe<TaskCreatedSignal>(OnTaskCreated);
@@ -88,6 +89,8 @@ namespace Game.Systems.AnalyticsSystem
         /// </summary>
         public void Dispose()
         {
+            _signalBus.Unsubscribe<StartBonusSignal>(OnStartBonusSignal);
+            _signalBus.Unsubscribe<HammerBonusApplied>(OnHammerApplied);
             _signalBus.Unsubscribe<InteractableCreatedSignal>(OnInteractableCreated);
             _signalBus.Unsubscribe<InteractableDestroyedSignal>(OnInteractableDestroyed);
             _signalBus.Unsubscribe<TaskCreatedSignal>(OnTaskCreated);
