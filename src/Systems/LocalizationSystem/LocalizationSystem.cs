@@ -64,37 +64,42 @@ namespace Game.Systems.LocalizationSystem
                     return;
                 }
             }
-            SelectAsset(_saveManager.GetActiveStorage()?.GetLocalizationAssetId(_defaultId) ?? _defaultId);
+            string systemId;
             switch (Application.systemLanguage)
             {
                 case SystemLanguage.Russian: 
-                    SelectAsset("ru"); 
+                    systemId = "ru"; 
                     break;
                 case SystemLanguage.French: 
-                    SelectAsset("fr");
+                    systemId = "fr";
                     break;
                 case SystemLanguage.Spanish: 
-                    SelectAsset("es");
+                    systemId = "es";
                     break;
                 case SystemLanguage.Italian: 
-                    SelectAsset("it");
+                    systemId = "it";
                     break;
                 case SystemLanguage.Dutch: 
-                    SelectAsset("nl");
+                    systemId = "nl";
                     break;
                 case SystemLanguage.Portuguese: 
-                    SelectAsset("pt");
+                    systemId = "pt";
                     break;
                 case SystemLanguage.German: 
-                    SelectAsset("de");
+                    systemId = "de";
                     break;
                 case SystemLanguage.English: 
-                    SelectAsset("en");
+                    systemId = "en";
                     break;
                 default: 
-                    SelectAsset(_defaultId);
+                    systemId = _defaultId;
                     break;
             }
+            if (!_parsedAssets.ContainsKey(systemId))
+            {
+                systemId = _defaultId;
+            }
+            SelectAsset(_saveManager.GetActiveStorage()?.GetLocalizationAssetId(systemId) ?? systemId);
         }
         
         public void SelectAsset(string id)
