@@ -7,7 +7,7 @@ namespace Game.Systems.VirtualSortingSystem
     public class VirtualLayerComponent : MonoBehaviour
     {
         [SerializeField]
-        private readonly EVirtualLayer _layer = EVirtualLayer.Layer5;
+        private EVirtualLayer _layer = EVirtualLayer.Layer5;
 
         [Inject]
         public void Construct()
