@@ -56,5 +56,10 @@ namespace Game.UI.Bonus
         {
             _signalBus?.Unsubscribe<LocalizationChangedSignal>(OnLocalize);
         }
+
+        private void OnDestroy()
+        {
+            Dispose();
+        }
     }
 }
