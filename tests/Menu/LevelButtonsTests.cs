@@ -68,6 +68,7 @@ namespace Game.Tests.Menu
             Program.Click(previous);
 
             Assert.True(game.IsShown<BriefingWindow>());
+            Assert.False(previous.activeSelf);
             Assert.Equal(ELevelType.Previous, storage.GetTypeLevel());
             Assert.True(storage.GetFirstEvent());
             game.Click<BriefingWindow>("Play");

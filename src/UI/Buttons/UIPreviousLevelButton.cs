@@ -185,6 +185,9 @@ namespace Game.UI.Buttons {
 			// Called after the toggle so a negative level hides the button again even when Flag is
 			// true.
 			OnLocalize();
+			if (!signal.Flag) {
+				DeactiveButton();
+			}
 		}
 
 		public void DeactiveButton() {
