@@ -55,6 +55,16 @@ namespace Game.Tests.Menu
                 Assert.Equal(GameState.Map, game.State);
                 Assert.Equal(64, game.Resolve<ISaveManager>().GetActiveStorage().GetCurrentLevel());
             }
+            // 58 levels and the four bonus levels 60-63: chapter 4 needs 60 levels besides the bonus ones.
+            using (GameHost game = MenuScene.Start(g =>
+            {
+                MenuScene.Complete(g, 0, 58);
+                MenuScene.Complete(g, 60, 64);
+                g.Resolve<ISaveManager>().GetCommonStorage().SetFirstEvent();
+            }))
+            {
+                Assert.NotNull(At("MenuCanvas/Chapters/Chapter4/Lock"));
+            }
         }
 
         [Fact]

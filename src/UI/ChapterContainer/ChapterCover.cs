@@ -37,9 +37,6 @@ namespace Game.UI.ChapterContainer
 			_completedManager = completedManager;
 			_signalBus.Subscribe<DevModeChangedSignal>(OnDevModeChanged);
 			_signalBus.Subscribe<UpdateAllChaptersSignal>(OnDevModeChanged);
-			// This first call runs before the bonus count below is gathered, so it sees a bonus
-			// count of 0. Later signals use the final count.
-			OnDevModeChanged();
 
 			var levelId = _saveManager.GetActiveStorageReference().DisplayName;
 			// Both bounds are inclusive; the loop counts completed bonus levels from
@@ -60,15 +57,18 @@ namespace Game.UI.ChapterContainer
 			{
 				_completedBonusLevelsCount = 0;
 			}
+
+			// This first call runs after the bonus count above is gathered, so it sees the final count.
+			OnDevModeChanged();
 		}
 
 		/// <summary>
-		/// Only the dev mode subscription is removed here; UpdateAllChaptersSignal stays
-		/// subscribed.
+		/// Both the dev mode and UpdateAllChaptersSignal subscriptions are removed here.
 		/// </summary>
 		public void OnDestroy()
 		{
 			_signalBus?.TryUnsubscribe<DevModeChangedSignal>(OnDevModeChanged);
+			_signalBus?.TryUnsubscribe<UpdateAllChaptersSignal>(OnDevModeChanged);
 		}
 
 		private void OnDevModeChanged()
