@@ -171,7 +171,7 @@ namespace Game.UI.Hint.Handlers
                     // when none is shown or the active one is the need-food error. When the object
                     // is not a task target, interactableTarget is null here.
                     IHintProvider hintProvider = signal.GameObject.GetComponent<IHintProvider>();
-                    if (signal.GameObject.GetComponent<IWorker>() == null && hintProvider != null && hintProvider.IsShowingHint() && interactableTarget.IsInteractable() && (_hintManager.GetActiveHint(hintProvider) == null || _hintManager.GetActiveHint(hintProvider).GetHintType() == UIHint.UIHintType.ErrorNeedFood))
+                    if (signal.GameObject.GetComponent<IWorker>() == null && hintProvider != null && hintProvider.IsShowingHint() && (interactableTarget == null || interactableTarget.IsInteractable()) && (_hintManager.GetActiveHint(hintProvider) == null || _hintManager.GetActiveHint(hintProvider).GetHintType() == UIHint.UIHintType.ErrorNeedFood))
                     {
                         UIHint hint = _hintManager.GetHint(hintProvider, UIHint.UIHintType.Give);
                         hintProvider.OnHintShown(hint);
