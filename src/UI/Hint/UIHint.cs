@@ -222,7 +222,7 @@ namespace Game.UI.Hint
                 _sprites.Add(UIHintType.ErrorNoFreeDinosaurs | UIHintType.Left, sprite);
                 _sprites.Add(UIHintType.ErrorNoFreeDinosaurs | UIHintType.Down | UIHintType.Left, sprite);
             });
-            _uiIconLocator.GetHintIconAsync(UIHintType.ErrorNoFreeDinosaurs | UIHintType.Left, sprite =>
+            _uiIconLocator.GetHintIconAsync(UIHintType.ErrorNoFreeMainHero | UIHintType.Left, sprite =>
             {
                 _sprites.Add(UIHintType.ErrorNoFreeMainHero | UIHintType.Left, sprite);
                 _sprites.Add(UIHintType.ErrorNoFreeMainHero | UIHintType.Down | UIHintType.Left, sprite);
@@ -279,7 +279,7 @@ namespace Game.UI.Hint
                 _sprites.Add(UIHintType.ErrorNoFreeDinosaurs | UIHintType.Right, sprite);
                 _sprites.Add(UIHintType.ErrorNoFreeDinosaurs | UIHintType.Down | UIHintType.Right, sprite);
             });
-            _uiIconLocator.GetHintIconAsync(UIHintType.ErrorNoFreeDinosaurs | UIHintType.Right, sprite =>
+            _uiIconLocator.GetHintIconAsync(UIHintType.ErrorNoFreeMainHero | UIHintType.Right, sprite =>
             {
                 _sprites.Add(UIHintType.ErrorNoFreeMainHero | UIHintType.Right, sprite);
                 _sprites.Add(UIHintType.ErrorNoFreeMainHero | UIHintType.Down | UIHintType.Right, sprite);
@@ -581,6 +581,7 @@ namespace Game.UI.Hint
         {
             ClearRows();
             _rectTransform.pivot = _initPivot;
+            SetNormalHint();
             transform.position = Vector3.one;
             _canvasGroup.alpha = 0;
             _currentHintProvider = null;
