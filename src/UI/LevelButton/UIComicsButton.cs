@@ -85,6 +85,7 @@ namespace Game.UI.LevelButton
       _button.gameObject.SetActive(true);
       _button.GetComponent<Image>().enabled = _already;
       _button.interactable                  = _already;
+      _isActive                             = _already;
       _current.gameObject.SetActive(false);
       _hero.gameObject.SetActive(false);
       _lockImage.gameObject.SetActive(!_already);
