@@ -126,6 +126,8 @@ namespace Game.UI.LevelChest
       // Same target formula as UpdateState. With an interval of 5, completeCount 3 gives 5, and
       // completeCount 7 gives 7/5*5+5 = 10.
       int targetLevel   = completeCount < chestCount - 1 ? chestCount : completeCount / chestCount * chestCount + chestCount;
+      if (_saveManager.GetActiveStorage().GetLevelOpenChestList().Contains(completeCount))
+        targetLevel += chestCount;
       _iconLocator.GetIconToStringAsync("PopupLevelChest", sprite => { _windowManager.Show<GenericPopupWindow>(new GenericPopupWindowParams { HeaderText = _localizationSystem._("ui.popup.level_chest.header"), MessageText = _localizationSystem._("ui.popup.level_chest.text", targetLevel
           .ToString()), OkText                                                                                                                                                                                                   = _localizationSystem._("ui.button.ok"), Sprite = sprite, ScreenType = EScreenType.ChestLevelPopup }); });
     }
