@@ -52,7 +52,7 @@ namespace Game.UI.LevelNumber
             var level = 0;
             // Current and Previous both show the current level; fallbacks 1 or 2 apply only when
             // the storage is null.
-            switch (_saveManager.GetActiveStorage().GetTypeLevel())
+            switch (_saveManager.GetActiveStorage()?.GetTypeLevel())
             {
                 case ELevelType.Current:
                     level = _saveManager.GetActiveStorage()?.GetCurrentLevel() ?? 1;
