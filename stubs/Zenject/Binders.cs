@@ -181,6 +181,15 @@ namespace Zenject
             return this;
         }
 
+        /// <summary>The first component of the concrete type in the hierarchy of the nearest context.</summary>
+        public ConcreteIdBinderGeneric<TContract> FromComponentInHierarchy(bool includeInactive = true)
+        {
+            FromComponentsInHierarchy(null, includeInactive);
+            Func<InjectContext, Type, IEnumerable<object>> all = Target.MethodMultiple;
+            Target.MethodMultiple = (ctx, concrete) => all(ctx, concrete).Take(1);
+            return this;
+        }
+
         public SubContainerBinder<TContract> FromSubContainerResolve()
         {
             return FromSubContainerResolve(null);

@@ -11,6 +11,7 @@ namespace Game.UI.LifeTimer
         {
             // Binds an existing UILifeTimer in the context; nothing is created here.
             Container.BindInterfacesAndSelfTo<UILifeTimer>()
+                .FromComponentInHierarchy()
                 .AsSingle().NonLazy();
         }
 
