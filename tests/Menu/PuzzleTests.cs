@@ -90,6 +90,8 @@ namespace Game.Tests.Menu
             var localization = game.Resolve<LocalizationSystem>();
             Assert.Equal(localization._("ui.window.win.bonus", " 2/15"), GameObject.Find("PuzzleCanvas/Bonus").GetComponent<Text>().text);
             Assert.Equal(localization._("ui.puzzle.name.0"), GameObject.Find("PuzzleCanvas/Header").GetComponent<Text>().text);
+            localization.SelectAsset("ru");
+            Assert.Equal(localization._("ui.window.puzzle.header"), GameObject.Find("PuzzleName").GetComponent<TextMesh>().text);
             Assert.NotNull(GameObject.Find("0_1"));
             Assert.Null(GameObject.Find("0_2"));
             Assert.Null(GameObject.Find("PuzzleCanvas/Next"));

@@ -21,6 +21,7 @@ namespace Game.UI.Puzzle
         private Text _puzzleHeaderText;
         private TextMesh _puzzleName;
         
+        [Inject]
         private SignalBus _signalBus;
         
         [Inject]
@@ -34,8 +35,8 @@ namespace Game.UI.Puzzle
             _puzzleName = puzzleName;
             _puzzleHeaderText = puzzleHeaderText;
             
-            // _signalBus is never assigned in this class, so this subscription and the matching
-            // unsubscribe never happen. Text is therefore set only once, here.
+            // _signalBus is injected before this method runs, so texts refresh on every language
+            // change. They are also set once, here.
             _signalBus?.Subscribe<LocalizationChangedSignal>(OnLocalize);
             OnLocalize();
         }
@@ -51,6 +52,11 @@ namespace Game.UI.Puzzle
         public void Dispose()
         {
             _signalBus?.Unsubscribe<LocalizationChangedSignal>(OnLocalize);
+        }
+
+        private void OnDestroy()
+        {
+            Dispose();
         }
         
     }
