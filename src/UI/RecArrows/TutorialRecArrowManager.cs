@@ -282,6 +282,8 @@ namespace Game.UI.RecArrows
             {
                 _firstRecArrowCanvasGroup.alpha = 1;
                 SetArrowPosition(objectsArray, FirstRecArrow, 0);
+                if (_currentObjectRecs != objectsArray)
+                    return;
             }
 
             if (objectsArray is null || objectsArray.Length <= 1)
