@@ -84,7 +84,7 @@ namespace Game.UI.RestoreLifeButton
             
             // Bound as a single instance and created eagerly so that it wires the buttons at
             // startup.
-            Container.BindInterfacesAndSelfTo<UIRestoreLifeButton>().AsSingle().NonLazy();
+            Container.BindInterfacesAndSelfTo<UIRestoreLifeButton>().FromNewComponentOnNewGameObject().AsSingle().NonLazy();
         }
     }
 }
