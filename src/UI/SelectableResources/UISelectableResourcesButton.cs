@@ -28,8 +28,8 @@ namespace Game.UI.SelectableResources
         }
 
         /// <summary>
-        /// Listeners are added on every spawn and removed only after a click, so a button despawned
-        /// unclicked keeps its old listener and runs both callbacks on its next use.
+        /// Listeners are cleared and added again on every spawn, so a reused button runs only the
+        /// callback of its current use.
         /// </summary>
         private void Reinitialize(EResourceType type, Action<EResourceType> callback)
         {
@@ -41,6 +41,7 @@ namespace Game.UI.SelectableResources
                 _iconImage.sprite = x;
             });
 
+            _button.onClick.RemoveAllListeners();
             _button.onClick.AddListener(() =>
             {
                 callback(_type);
