@@ -124,7 +124,7 @@ namespace Game.UI.SpellBar
             // instead of spawning a new one.
             _fxPlayableAviability = _fxPlayer.Play(_aviabilityEffect, new TransformPositionProvider(_images["Fill"].transform), .5f);
             _fxPlayableAviability.gameObject.transform.SetParent(_images["Fill"].transform);
-            _fxPlayableAviability.gameObject.transform.position = Vector3.zero;
+            _fxPlayableAviability.gameObject.transform.localPosition = Vector3.zero;
             _fxPlayableAviability?.Stop();
 
             _fxPlayableApplying = _fxPlayer.Play(_applyingEffect, new TransformPositionProvider(_images["Fill"].transform), -1);
@@ -241,7 +241,7 @@ namespace Game.UI.SpellBar
                     // Re-parenting under Fill and zeroing position keeps the effect attached to
                     // the fill image each time it replays.
                     _fxPlayableAviability.gameObject.transform.parent = _images["Fill"].transform;
-                    _fxPlayableAviability.gameObject.transform.position = Vector3.zero;
+                    _fxPlayableAviability.gameObject.transform.localPosition = Vector3.zero;
                     PlaySpellButtonAnimation();
                     Button.enabled = true;
                     break;
@@ -251,7 +251,7 @@ namespace Game.UI.SpellBar
                     _fxPlayableApplying.gameObject.SetActive(true);
                     _fxPlayableApplying.Play();
                     _fxPlayableApplying.gameObject.transform.parent = _images["Fill"].transform;
-                    _fxPlayableApplying.gameObject.transform.position = Vector3.zero;
+                    _fxPlayableApplying.gameObject.transform.localPosition = Vector3.zero;
                     RevertSpellButtonAnimation();
                     break;
                 case EState.Lock:
