@@ -36,8 +36,9 @@ namespace Game.UI.TimeDisplay
 
         private void OnGoldTimeout()
         {
-            // The previous sequence is not killed here, so two timeout signals without a restore
-            // between them leave two loops running.
+            // The previous sequence is killed here, so two timeout signals without a restore
+            // between them leave only one loop running.
+            this._sequence?.Kill();
             this._sequence = DOTween.Sequence()
                 .Append(this.transform.DOShakeRotation(0.9f, Vector3.forward * 25, 10, 90))
                 .AppendInterval(0.1f)
@@ -51,11 +52,11 @@ namespace Game.UI.TimeDisplay
             // _sequence is null until the first timeout signal.
             if (signal.Flag)
             {
-                this._sequence.Pause();
+                this._sequence?.Pause();
             }
             else
             {
-                this._sequence.Play();
+                this._sequence?.Play();
             }
         }
 
