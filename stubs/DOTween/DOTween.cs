@@ -66,6 +66,25 @@ namespace DG.Tweening
             return count;
         }
 
+        /// <summary>Puts each matching tween back to its start values and pauses it there.</summary>
+        public static int Rewind(object targetOrId)
+        {
+            var matching = Matching(targetOrId);
+            foreach (var t in matching)
+            {
+                if (t.startupDone)
+                    Safely(t, () =>
+                    {
+                        t.Rewind();
+                        return true;
+                    });
+                t.ResetTimeline();
+                t.isPlaying = false;
+            }
+
+            return matching.Count;
+        }
+
         public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
         {
             foreach (var t in Matching(targetOrId))

@@ -41,6 +41,11 @@ namespace DG.Tweening
             return DOTween.Kill(target, complete);
         }
 
+        public static int DORewind(this Component target)
+        {
+            return DOTween.Rewind(target);
+        }
+
         // ---- Transform ----
 
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)

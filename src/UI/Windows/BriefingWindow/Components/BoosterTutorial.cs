@@ -58,6 +58,7 @@ namespace Game.UI.Windows.BriefingWindow.Components
             Localize();
             
             // The overlay starts hidden. _spentTime is still zero here, so no time is reported.
+            _initPos = _background.position;
             Hide();
         }
 
@@ -87,8 +88,8 @@ namespace Game.UI.Windows.BriefingWindow.Components
             
             _tutorialText.text = _localizationSystem._("tutorial.boosters");
             
-            // Saved so Hide can put the background back. Hide before any Show restores the default
-            // vector.
+            // Saved so Hide can put the background back. Hide before any Show restores the position
+            // read in Construct.
             _initPos = _background.position;
             
             _background.position = new Vector2(uiBoosterSlot.GetRectTransform().position.x, _background.position.y);
@@ -101,7 +102,8 @@ namespace Game.UI.Windows.BriefingWindow.Components
             DOTween.Sequence()
                 .Append(_arrow.transform.DOMove(_arrow.transform.position - _arrow.transform.up * 5f, 0.667f))
                 .Append(_arrow.transform.DOMove(_arrow.transform.position, 1f))
-                .SetLoops(-1);
+                .SetLoops(-1)
+                .SetTarget(_arrow.transform);
 
             // The callback clears itself after one use, so the slot hides the tutorial only once.
             uiBoosterSlot.SetCallback(() =>
@@ -125,7 +127,8 @@ namespace Game.UI.Windows.BriefingWindow.Components
             }
             gameObject.SetActive(false);
             _arrow.transform.rotation = Quaternion.identity;
-            // Completing the tweens before the reset snaps the arrow back to its start position.
+            // Rewinding the tweens before the kill snaps the arrow back to its start position.
+            _arrow.transform.DORewind();
             _arrow.transform.DOKill(true);
             _background.position = _initPos;
         }
