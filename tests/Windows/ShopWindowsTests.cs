@@ -199,8 +199,11 @@ namespace Game.Tests.Windows
             game.Click<ChestStarWindow>("Open");
             Assert.True(game.RunUntil(() => game.Find<ChestStarWindow>("Get").activeSelf));
             expected = coins.GetCount() + ChestCoins(windows.GetWindow<ChestStarWindow>());
+            // A second tap while the window fades out pays nothing more.
+            game.Click<ChestStarWindow>("Get");
             game.Click<ChestStarWindow>("Get");
             Assert.True(game.RunUntil(() => coins.GetCount() == expected));
+            Assert.False(game.RunUntil(() => coins.GetCount() > expected, 600));
         }
     }
 }

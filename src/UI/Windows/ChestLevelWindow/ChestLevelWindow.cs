@@ -65,6 +65,7 @@ namespace Game.UI.Windows.ChestLevelWindow
             // Every Show starts from the closed state: only the open button is active and the
             // chest plays its non-looping closed pose.
             _getButton.gameObject.SetActive(false);
+            _getButton.interactable = true;
             _openButton.gameObject.SetActive(true);
             _chestAnimation.AnimationState.SetAnimation(0, "animation2", false);
             gameObject.SetActive(true);
@@ -201,6 +202,7 @@ namespace Game.UI.Windows.ChestLevelWindow
 
         private void OnGetClick()
         {
+            _getButton.interactable = false;
             // The chest is applied before the coin effect, and coinsCount is summed from the same
             // list afterwards.
             _chestManager.ApplyChest(_currentChestItems, ChestManager.EChestType.LevelChest);

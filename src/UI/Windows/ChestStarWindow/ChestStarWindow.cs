@@ -62,6 +62,7 @@ namespace Game.UI.Windows.ChestStarWindow
 			// Each show resets to the closed state: only the open button and the closed chest
 			// animation.
 			_getButton.gameObject.SetActive(false);
+			_getButton.interactable = true;
 			_openButton.gameObject.SetActive(true);
 			_chestAnimation.AnimationState.SetAnimation(0, "animation2", false);
 			gameObject.SetActive(true);
@@ -174,6 +175,7 @@ namespace Game.UI.Windows.ChestStarWindow
 
 		private void OnGetClick()
 		{
+			_getButton.interactable = false;
 			// Items are granted before the window hides and before the coin animation starts.
 			_chestManager.ApplyChest(_currentChestItems, ChestManager.EChestType.StarChest);
 			_fxChestItemManager.Reset();
