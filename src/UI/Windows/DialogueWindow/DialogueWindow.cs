@@ -47,6 +47,7 @@ namespace Game.UI.Windows.DialogueWindow
         {
             // Expects args[0] to be a DialogueWindowParams; a dialogue with no nodes makes Dequeue
             // throw.
+            _canvasGroup.DOComplete();
             _params = (DialogueWindowParams)args[0];
             _dialogueSystem.GetDialogue(_params.Id).Nodes.ForEach(x => _currentDialogue.Enqueue(x));
             SetNode(_currentDialogue.Dequeue());
