@@ -50,6 +50,14 @@ namespace Game.Tests.Windows
             Assert.Equal("Overall rating", game.Text<LeaderBoardWindow>("Description"));
             game.Click<LeaderBoardWindow>("Cancel");
             Assert.False(game.IsShown<LeaderBoardWindow>());
+
+            // Reopened while it still fades out, it stays up; a profile named like a sample player is listed once, with its own score.
+            game.Resolve<Game.Managers.SaveManager.Interfaces.ISaveManager>().CreateStorage("Kai", "Kai.dat");
+            game.Resolve<LevelCompletedManager>().LevelCompleted(0, 3, 50000, "Kai", 42);
+            game.Windows().Show<LeaderBoardWindow>();
+            game.Settle();
+            Assert.True(game.Windows().GetWindow<LeaderBoardWindow>().gameObject.activeSelf);
+            Assert.Equal(("Kai", "50.000", "Mira"), (game.Text<LeaderBoardWindow>("Profile1"), game.Text<LeaderBoardWindow>("Score1"), game.Text<LeaderBoardWindow>("Profile2")));
         }
 
         [Fact]

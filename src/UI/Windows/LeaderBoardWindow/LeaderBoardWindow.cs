@@ -94,11 +94,11 @@ namespace Game.UI.Windows.LeaderBoardWindow
             _gamepadIcon?.GetGamepadIconImage(_cancelButton, PlayerActionTypes.Reject);
             _gamepadIcon?.GetGamepadIconImage(_roolLeftButton, PlayerActionTypes.LeftBumper);
             _gamepadIcon?.GetGamepadIconImage(_rootRightButton, PlayerActionTypes.RightBumper);
-            gameObject.SetActive(true);
-            _canvasGroup.interactable = true;
             DOTween.Complete(_textCanvasGroup);
             DOTween.Complete(_canvasGroup);
             DOTween.Complete(transform);
+            gameObject.SetActive(true);
+            _canvasGroup.interactable = true;
             _textCanvasGroup.DOFade(1, 0.3f);
             // Clicks are blocked until the fade-in finishes. Reject input also checks
             // blocksRaycasts, so cancel is ignored mid-fade.
@@ -243,10 +243,11 @@ namespace Game.UI.Windows.LeaderBoardWindow
             var column = new Dictionary<string, int>();
             column = pageNumber == 0 ? GetAllScoreTables() : GetScoreByLevelTables(pageNumber - 1);
 
-            // Sample entries are added after the profile entries. Dictionary.Add throws if a
-            // profile's display name equals a sample name.
+            // Sample entries are added after the profile entries. A sample whose name equals a
+            // profile's display name is skipped.
             foreach (var rating in _fakeData.GetFakeScoreTable(pageNumber, _levelSettings))
-                column.Add(rating.Key, rating.Value);
+                if (!column.ContainsKey(rating.Key))
+                    column.Add(rating.Key, rating.Value);
 
             // Sorts by score descending and keeps five. Pages 1 and 2 instead take the first five
             // in dictionary order, so they are unsorted.
