@@ -128,6 +128,7 @@ namespace Game.UI.Windows.LoadingLevelWindow
 					// The blink loop is stopped and the text colour reset so the next Show starts
 					// from full opacity.
 					DOTween.Kill(_textLoading);
+					_loadingTextSequence?.Kill();
 					_textLoading.color = Color.white;
 					_canvasGroup.blocksRaycasts = false;
 					gameObject.SetActive(false);
