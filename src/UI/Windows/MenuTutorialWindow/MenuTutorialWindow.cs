@@ -95,6 +95,7 @@ namespace Game.UI.Windows.MenuTutorialWindow
 				return;
 			}
 
+			_canvasGroup.DOComplete( );
 			_tutorialText.text = _localizationSystem._( idTutorial );
 			
 			_tutorialGameObject = (ITutorialObject)args[ 1 ];
