@@ -48,7 +48,7 @@ namespace Game.UI.Windows.NetworkErrorWindow
 			gameObject.SetActive( true );
 			_canvasGroup.interactable = true;
 			_canvasGroup.blocksRaycasts = true;
-			_canvasGroup.DOComplete( );
+			_canvasGroup.DOKill( );
 			transform.DOComplete( );
 			// Asks the network side to recheck at once, so Update can close the window without
 			// waiting for the next periodic check.
