@@ -77,7 +77,7 @@ namespace Game.UI.Windows.ProfileWindow
             gameObject.SetActive(true);
             _canvasGroup.interactable = true;
             _canvasGroup.blocksRaycasts = true;
-            _canvasGroup.DOComplete(false);
+            _canvasGroup.DOKill(false);
             transform.DOComplete(false);
             // Focusing the input field lets gamepad and keyboard users type at once.
             EventSystem.current.SetSelectedGameObject(_inputField.gameObject);
