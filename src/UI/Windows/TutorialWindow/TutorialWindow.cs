@@ -230,7 +230,6 @@ namespace Game.UI.Windows.TutorialWindow
         private IEnumerator StopTutorial()
         {
             yield return new WaitForEndOfFrame();
-            _callback?.Invoke();
             _windowManager.Hide(this);
         }
         private void OnTutorialLevelRecShow()
@@ -436,8 +435,8 @@ namespace Game.UI.Windows.TutorialWindow
                     default:
                         if (Time.realtimeSinceStartup - _delay > 0.3f)
                         {
-                            _windowManager.Hide(this);
                             _isDown = true;
+                            _windowManager.Hide(this);
                         }
                         break;
                 }
@@ -483,8 +482,8 @@ namespace Game.UI.Windows.TutorialWindow
                     default:
                         if (Time.realtimeSinceStartup - _delay > 0.3f)
                         {
-                            _windowManager.Hide(this);
                             _isDown = true;
+                            _windowManager.Hide(this);
                         }
                         break;
                 }
