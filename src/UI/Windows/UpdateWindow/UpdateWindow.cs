@@ -50,7 +50,7 @@ namespace Game.UI.Windows.UpdateWindow
             _canvasGroup.interactable = true;
             _canvasGroup.blocksRaycasts = true;
 
-            _canvasGroup.DOComplete();
+            _canvasGroup.DOKill();
             transform.DOComplete();
 
             // Asks the network layer to check again each time this window appears.
