@@ -215,6 +215,21 @@ namespace Game.Tests.Windows
             game.Click<WinWindow>("LeaderBoard");
             Assert.True(game.IsShown<LeaderBoardWindow>());
             windows.Hide<LeaderBoardWindow>();
+            // The pad key whose icon the leaderboard button shows (Reject) opens it too, and closes it again from there.
+            var pad = new InControl.InputDevice("Pad");
+            game.Resolve<Game.Systems.ControlSettings.ControllSettings>().Gamepad = true;
+            InControl.InputManager.AttachDevice(pad);
+            void Reject()
+            {
+                pad.Press(InControl.InputControlType.Action2);
+                game.Settle();
+                pad.Release(InControl.InputControlType.Action2);
+                game.Settle();
+            }
+            Reject();
+            Assert.True(game.IsShown<LeaderBoardWindow>());
+            Reject();
+            Assert.False(game.IsShown<LeaderBoardWindow>());
             game.Click<WinWindow>("Play");
             Assert.Equal(GameState.LevelLoading, game.State);
             game.Settle();

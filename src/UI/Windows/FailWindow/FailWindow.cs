@@ -165,9 +165,8 @@ namespace Game.UI.Windows.FailWindow
 
                     break;
 
-                // The Start action triggers the leaderboard here, while the icon on the
-                // leaderboard button is set for Reject.
-                case PlayerActionTypes.Start:
+                // The Reject action opens the leaderboard, matching the icon on that button.
+                case PlayerActionTypes.Reject:
                     if (gameObject.activeSelf && _windowManager.OpenedWindows.Count == 1)
                     {
                         OnLeaderBoardClick();

@@ -166,9 +166,9 @@ namespace Game.UI.Windows.WinWindow
             _gamepadIcon?.GetGamepadIconImage(_replayButton, PlayerActionTypes.Square);
             _gamepadIcon?.GetGamepadIconImage(_liderBoardButton, PlayerActionTypes.Reject);
             
-            // Finishing any running fade first stops a half-done Hide from later deactivating the
+            // Killing any running fade first stops a half-done Hide from later deactivating the
             // window we are showing.
-            _canvasGroup.DOComplete();
+            _canvasGroup.DOKill();
             transform.DOComplete();
             _canvasGroup.DOFade(1, 2f);
             
@@ -295,9 +295,9 @@ namespace Game.UI.Windows.WinWindow
                     if (gameObject.activeSelf && _windowManager.OpenedWindows.Count == 1)
                         OnReplayClick();
                     break;
-                // The Menu action opens the leaderboard, but Show draws the Reject icon on that
+                // The Reject action opens the leaderboard, matching the icon Show draws on that
                 // button.
-                case PlayerActionTypes.Menu:
+                case PlayerActionTypes.Reject:
                     if (gameObject.activeSelf && _windowManager.OpenedWindows.Count == 1)
                         OnLeaderClick();
                     break;
