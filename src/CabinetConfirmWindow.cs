@@ -112,7 +112,7 @@ public class CabinetConfirmWindow : MonoBehaviour, IWindow, IInitializable
             OnNoClick();
         }
 
-        if ((int) signal.ActionType == 0 && signal.IsSomeWindowOpen && gameObject.activeSelf)
+        if (signal.ActionType == PlayerActionTypes.Accept && signal.IsSomeWindowOpen && gameObject.activeSelf)
         {
             _signalBus.Fire(new UIAudioPlaySignal
                 {AudioClip = Game.Managers.AudioManager.Handlers.AudioUIHandler.EUIAudioClip.ButtonClick});
