@@ -90,7 +90,7 @@ namespace Game.Entities.Worker
                 }));
 
                 _aiController.PushTask(_aiInteractHungryTaskFactory.Create(_hungryProvider, task.GetTarget().GetBalanceSettings().InteractionTime,
-                                                                   (float)task.GetTarget().GetBalanceSettings().InteractionType, (IInteractableTarget)task.GetTarget(), _workerFacade, task));
+                                                                   (float)task.GetTarget().GetBalanceSettings().InteractionType, task.GetTarget(), _workerFacade, task));
 
                 _aiController.PushTask(_aiFunctionTaskFactory.Create(facade =>
                 {
@@ -105,7 +105,7 @@ namespace Game.Entities.Worker
                 _aiController.PushTask(_aiWaitingForOtherWorkersFactory.Create(task));
                 // Helpers get the task as well; their countdown speed is read from it.
                 _aiController.PushTask(_aiSecondaryInteractHungryTaskFactory.Create(_hungryProvider, task.GetTarget().GetBalanceSettings().InteractionTime,
-                                                                           (float)task.GetTarget().GetBalanceSettings().InteractionType, (IInteractableTarget)task.GetTarget(), _workerFacade, task));
+                                                                           (float)task.GetTarget().GetBalanceSettings().InteractionType, task.GetTarget(), _workerFacade, task));
                 _aiController.PushTask(_aiFunctionTaskFactory.Create(facade =>
                 {
                     // Set before GoHomeTask because that method reads the flag when its queued

@@ -119,7 +119,7 @@ namespace Game.Entities.Interactable.States
                     (IAIFacade facade) => {
                         _taskManager.SetTaskStatus(task, ETaskStatus.Running);
                     }));
-            aiController.PushTask(_aiInteractTaskFactory.Create(((IBalanceSettingsProvider) task.GetTarget()).GetBalanceSettings().InteractionTime, (float) ((IBalanceSettingsProvider) task.GetTarget()).GetBalanceSettings().InteractionType, (IInteractableTarget) task.GetTarget(), aiFacade, task));
+            aiController.PushTask(_aiInteractTaskFactory.Create(task.GetTarget().GetBalanceSettings().InteractionTime, (float) task.GetTarget().GetBalanceSettings().InteractionType, task.GetTarget(), aiFacade, task));
             aiController.PushTask(
                 _aiFunctionTaskFactory.Create( 
                     (IAIFacade facade) => {

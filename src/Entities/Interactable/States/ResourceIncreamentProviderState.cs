@@ -81,9 +81,9 @@ namespace Game.Entities.Interactable.States
                 _taskManager.SetTaskStatus(task, ETaskStatus.Running);
             }));
                 
-            aiController.PushTask(_aiInteractTaskFactory.Create(((IBalanceSettingsProvider) task.GetTarget()).GetBalanceSettings().InteractionTime,
-                (float) (int) ((IBalanceSettingsProvider) task.GetTarget()).GetBalanceSettings().InteractionType,
-                (IInteractableTarget) task.GetTarget(),
+            aiController.PushTask(_aiInteractTaskFactory.Create(task.GetTarget().GetBalanceSettings().InteractionTime,
+                (float) task.GetTarget().GetBalanceSettings().InteractionType,
+                task.GetTarget(),
                 aiFacade, task));
         }
     }

@@ -199,8 +199,8 @@ namespace Game.Entities.Interactable.States
 
                 }));
                 aiController.PushTask(_aiInteractProgressPrimaryTaskFactory.Create(
-                    (float) ((IBalanceSettingsProvider) task.GetTarget()).GetBalanceSettings().InteractionType,
-                    (IInteractableTarget) task.GetTarget(), (facade) =>
+                    (float) task.GetTarget().GetBalanceSettings().InteractionType,
+                    task.GetTarget(), (facade) =>
                     {
                         
                         _currentWorkerCount--;
@@ -256,9 +256,9 @@ namespace Game.Entities.Interactable.States
                     WorkerKoef = BalanceSettings.FloatParam0,
                 });
             }));
-            aiController.PushTask(_aiInteractProgressOtherTaskFactory.Create((float) ((IBalanceSettingsProvider) task.GetTarget())
+            aiController.PushTask(_aiInteractProgressOtherTaskFactory.Create((float) task.GetTarget()
                     .GetBalanceSettings().InteractionType,
-                (IInteractableTarget) task.GetTarget(), (facade) =>
+                task.GetTarget(), (facade) =>
                 {
                     _currentWorkerCount--;
                     if (_workers.Contains(facade))
