@@ -35,7 +35,7 @@ namespace Game.BuildCloud {
 			
 			for (int i = 0; i < sprites.Length; i++) {
 				
-				var result = packer.Insert((int)sprites[i].Texture.width, (int)sprites[i].Texture.height, MaxRectsBinPack.FreeRectChoiceHeuristic.RectBestAreaFit, padding);
+				var result = packer.Insert(sprites[i].Texture.width, sprites[i].Texture.height, MaxRectsBinPack.FreeRectChoiceHeuristic.RectBestAreaFit, padding);
 				// A zero height from Insert means the sprite did not fit and is left for a later
 				// page.
 				if (result.height > 0) {
