@@ -63,14 +63,12 @@ public class SplashPlayer : MonoBehaviour
         }
 
         // The sprite covers the whole texture with its pivot at the bottom-left corner.
-        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
-        return sprite;
+        return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
     }
 
     public static byte[] LoadBytes(string path)
     {
-        var result =BetterStreamingAssets.ReadAllBytes(path);
-        return result;
+        return BetterStreamingAssets.ReadAllBytes(path);
     }
 
     public static Texture2D LoadTexturePNG(string path, TextureFormat format = TextureFormat.ARGB32, bool isRepeat = true, bool isMipMap = false, bool compressed = false, int maxsize = -1)

@@ -320,8 +320,7 @@ namespace Game.Managers.PromoSeviceManager
                 {
                     var context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
                     var files = context.Call<AndroidJavaObject>("getFilesDir");
-                    var dir = files.Call<String>("getCanonicalPath");
-                    return dir;
+                    return files.Call<String>("getCanonicalPath");
                 }
             }
         }

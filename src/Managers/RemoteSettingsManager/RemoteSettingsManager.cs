@@ -316,8 +316,7 @@ namespace Game.Managers.RemoteSettingsManager
         {
             try
             {
-                var settings = RemoteChestSettings.FromJSON(JSON.Parse(json));
-                return settings;
+                return RemoteChestSettings.FromJSON(JSON.Parse(json));
             }
             catch (Exception e)
             {
@@ -330,8 +329,7 @@ namespace Game.Managers.RemoteSettingsManager
         {
             try
             {
-                var settings = RemotePriceSettings.FromJSON(JSON.Parse(json));
-                return settings;
+                return RemotePriceSettings.FromJSON(JSON.Parse(json));
             }
             catch (Exception e)
             {

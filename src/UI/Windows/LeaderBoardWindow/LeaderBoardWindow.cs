@@ -325,8 +325,7 @@ namespace Game.UI.Windows.LeaderBoardWindow
         public string FormatTime(double seconds)
         {
             var t = TimeSpan.FromSeconds(seconds);
-            var answer = $"{t.Minutes:D2}:{t.Seconds:D2}";
-            return answer;
+            return $"{t.Minutes:D2}:{t.Seconds:D2}";
         }
 
         public void TimeHeader(int key)
