@@ -32,7 +32,7 @@ namespace Game.Entities.Worker
         [Inject] protected readonly AIMoveToPositionTask.Factory _aiMoveToPositionTaskFactory;
         [Inject] protected readonly AIMoveToPositionWithBagTask.Factory _aiMoveToPositionWithBagTaskFactory;
         [Inject] protected readonly AISecondaryInteractTask.Factory _aiSecondaryInteractTaskFactory;
-        [Inject] protected readonly AITeleportToPositionTask.Factory aip;
+        [Inject] protected readonly AITeleportToPositionTask.Factory _aiTeleportToPositionTaskFactory;
         [Inject] protected readonly AITimeoutTask.Factory _aiTimeoutTaskFactory;
         [Inject] protected readonly AIWaitForOtherWorkers.Factory _aiWaitingForOtherWorkersFactory;
         [Inject] protected readonly FXDropResourcesManager _dropResourcesManager;
