@@ -32,8 +32,8 @@ namespace Game.UI.Buttons
         private ISaveManager _saveManager;
         private SignalBus _signalBus;
         private WindowManager _windowManager;
-        private Button _сhapterButton;
-        private Text _сhapterText;
+        private Button _chapterButton;
+        private Text _chapterText;
         private int _completedBonusLevelsCount;
 
         public void Dispose()
@@ -45,8 +45,8 @@ namespace Game.UI.Buttons
         }
 
         [Inject]
-        public void Construct([Inject(Id = "ChapterButton")] Button сhapterButton,
-            [Inject(Id = "ChapterText")] Text сhapterText,
+        public void Construct([Inject(Id = "ChapterButton")] Button chapterButton,
+            [Inject(Id = "ChapterText")] Text chapterText,
             LevelCompletedManager levelCompletedManager, WindowManager windowManager,
             LocalizationSystem localizationSystem, SignalBus signalBus, ISaveManager saveManager, GameManager gameManager, DevModeManager devModeManager, GamepadIcon gamepadIconProvider)
         {
@@ -55,20 +55,20 @@ namespace Game.UI.Buttons
             _signalBus = signalBus;
             _saveManager = saveManager;
             _localizationSystem = localizationSystem;
-            _сhapterText = сhapterText;
+            _chapterText = chapterText;
             _windowManager = windowManager;
             _levelCompletedManager = levelCompletedManager;
-            _сhapterButton = сhapterButton;
+            _chapterButton = chapterButton;
             
-            _сhapterButton.onClick.AddListener(OnChapterButton);
-            _сhapterButton.onClick.AddListener(() =>
+            _chapterButton.onClick.AddListener(OnChapterButton);
+            _chapterButton.onClick.AddListener(() =>
             {
                 _signalBus.Fire(new UIAudioPlaySignal {AudioClip = AudioUIHandler.EUIAudioClip.ButtonClick});
             });
 
             _profileName = _saveManager.GetActiveStorageReference().DisplayName;
             // The gamepad icon provider may be absent, so it is skipped when null.
-            gamepadIconProvider?.GetGamepadIconImage(_сhapterButton, PlayerActionTypes.Accept);
+            gamepadIconProvider?.GetGamepadIconImage(_chapterButton, PlayerActionTypes.Accept);
             _signalBus.Subscribe<LocalizationChangedSignal>(OnLocalize);
             _signalBus.Subscribe<ChapterUpdatedSignal>(OnChapterUpdated);
             _signalBus.Subscribe<DevModeChangedSignal>(OnDevModeChanged);
@@ -116,15 +116,15 @@ namespace Game.UI.Buttons
         {
             if (!IsChapterUnlocked(chapter))
             {
-                _сhapterButton.interactable = false;
+                _chapterButton.interactable = false;
                 // Locked state: the button is not interactable and the text fades to translucent
                 // grey over 0.1 s.
-                _сhapterText.DOColor(new Color(0.5f, 0.5f, 0.5f, 0.6f), 0.1f);
+                _chapterText.DOColor(new Color(0.5f, 0.5f, 0.5f, 0.6f), 0.1f);
                 return;
             }
 
-            _сhapterButton.interactable = true;
-            _сhapterText.DOColor(Color.white, 0.1f);
+            _chapterButton.interactable = true;
+            _chapterText.DOColor(Color.white, 0.1f);
         }
 
         bool IsChapterUnlocked(int chapter)
@@ -159,7 +159,7 @@ namespace Game.UI.Buttons
 
         private void OnLocalize()
         {
-            _сhapterText.text = _localizationSystem._("ui.mainmenu.chapterbutton");
+            _chapterText.text = _localizationSystem._("ui.mainmenu.chapterbutton");
         }
 
         private void OnChapterButton()

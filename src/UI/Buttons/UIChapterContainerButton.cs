@@ -27,7 +27,7 @@ namespace Game.UI.Buttons
         private ISaveManager _saveManager;
         private SignalBus _signalBus;
         private WindowManager _windowManager;
-        private Button _сhapterButton;
+        private Button _chapterButton;
         private int _completedBonusLevelsCount;
 
         /// <summary>
@@ -46,9 +46,9 @@ namespace Game.UI.Buttons
             _levelCompletedManager = levelCompletedManager;
             
             // Uses the Button on this same object rather than an injected one.
-            _сhapterButton = GetComponent<Button>();
-            _сhapterButton.onClick.AddListener(OnChapterButton);
-            _сhapterButton.onClick.AddListener(() =>
+            _chapterButton = GetComponent<Button>();
+            _chapterButton.onClick.AddListener(OnChapterButton);
+            _chapterButton.onClick.AddListener(() =>
             {
                 _signalBus.Fire(new UIAudioPlaySignal {AudioClip = AudioUIHandler.EUIAudioClip.ButtonClick});
             });

@@ -23,7 +23,7 @@ namespace Game.UI.ChapterContainer
         private Animation _chapterCurrentAnimOb;
         private ISaveManager _saveManager;
         private SignalBus _signalBus;
-        private List<ChapterCover> ChapterСoversContainer { get; set; }
+        private List<ChapterCover> ChapterCoversContainer { get; set; }
         
         public void Initialize()
         {
@@ -45,7 +45,7 @@ namespace Game.UI.ChapterContainer
             _saveManager = saveManager;
             // Covers are sorted by GameObject name so that list index equals chapter index. Names
             // must sort in chapter order, and string sorting puts "10" before "2".
-            ChapterСoversContainer = chapteCovers
+            ChapterCoversContainer = chapteCovers
                 .OrderBy(go => go.name)
                 .ToList();
         }
@@ -138,7 +138,7 @@ namespace Game.UI.ChapterContainer
         /// </summary>
         private ChapterCover GetChapterToIndex(int chapterIndex)
         {
-            return ChapterСoversContainer[chapterIndex];
+            return ChapterCoversContainer[chapterIndex];
         }
         
         private void OnDestroy()
