@@ -132,11 +132,10 @@ namespace Game.UI.Windows.AchievementDisplay
             }
             foreach (var achivementDisplaySlot in _achivementDisplaySlots)
             {
-                var gameObject = (Component)achivementDisplaySlot;
                 // The factory creates slots outside the list, so each one is parented to
                 // AchievementSlots and its scale is reset to 1.
-                gameObject.gameObject.transform.SetParent(AchievementSlots.transform);
-                gameObject.gameObject.transform.localScale = Vector3.one;
+                achivementDisplaySlot.gameObject.transform.SetParent(AchievementSlots.transform);
+                achivementDisplaySlot.gameObject.transform.localScale = Vector3.one;
             }
         }
 
