@@ -90,6 +90,8 @@ namespace Game.Tests.Menu
             var localization = game.Resolve<LocalizationSystem>();
             Assert.Equal(localization._("ui.window.win.bonus", " 2/15"), GameObject.Find("PuzzleCanvas/Bonus").GetComponent<Text>().text);
             Assert.Equal(localization._("ui.puzzle.name.0"), GameObject.Find("PuzzleCanvas/Header").GetComponent<Text>().text);
+            localization.SelectAsset("ru");
+            Assert.Equal(localization._("ui.window.puzzle.header"), GameObject.Find("PuzzleName").GetComponent<TextMesh>().text);
             Assert.NotNull(GameObject.Find("0_1"));
             Assert.Null(GameObject.Find("0_2"));
             Assert.Null(GameObject.Find("PuzzleCanvas/Next"));
@@ -162,6 +164,20 @@ namespace Game.Tests.Menu
             Assert.All(pieces, p => Assert.Equal((p.DefaultPosition, false, false), (p.transform.position, p.GetComponent<SpriteRenderer>().enabled, p.GetComponent<Collider2D>().enabled)));
             Assert.InRange(picture.color.a, 0.01f, 0.5f);
             Assert.True(game.RunUntil(() => picture.color.a == 1, 60));
+        }
+
+        [Fact]
+        public void APiece_SnappedToOneOfTwoJoinedPieces_JoinsThemBoth()
+        {
+            using GameHost game = OpenPuzzle(5, 1, 2, 3);
+            var parts = new[] {"0_1", "0_2", "0_3"}.Select(n => GameObject.Find(n).GetComponent<JigsawPart>()).ToArray();
+            // Pieces 2 and 3 are already joined, and the first piece borders piece 2 alone.
+            (parts[1].Group, parts[2].Group) = (new[] {parts[2]}, new[] {parts[1]});
+            Object.Destroy(parts[0].GetComponentsInChildren<JigsawPartSlot>().Single(x => x.slotObject == parts[2]).gameObject);
+
+            Drag(new Vector3(-2, 0, 0), new Vector3(-3.2f, 1.6f, 0));
+
+            Assert.Equal(new[] {2, 2, 2}, parts.Select(p => p.Group.Length));
         }
 
         [Fact]
