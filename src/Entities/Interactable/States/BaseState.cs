@@ -195,10 +195,7 @@ namespace Game.Entities.Interactable.States
 							// Adds the bonus count for the same resource type. For example, Give
 							// wood 5 plus a start-pack wood 2 shows 7. Give types without a bonus
 							// stack keep their count.
-							if (this._additionalResourceStacks.Any((ResourceStack y) => y.ResourceType == x.ResourceType))
-							{
-								x.ResourceCount += this._additionalResourceStacks.First((ResourceStack y) => y.ResourceType == x.ResourceType).ResourceCount;
-							}
+							x.ResourceCount += this._additionalResourceStacks.FirstOrDefault((ResourceStack y) => y.ResourceType == x.ResourceType)?.ResourceCount ?? 0;
 						});
 					}
 					hint.AddRow(new UIRowDefinition
@@ -435,10 +432,7 @@ namespace Game.Entities.Interactable.States
 				{
 					// Adds the start-pack count to copies of the provided stacks. For example,
 					// stone 3 plus a bonus of 1 gives 4, and GetProvidedResources stays unchanged.
-					if (this._additionalResourceStacks.Any((ResourceStack y) => y.ResourceType == x.ResourceType))
-					{
-						x.ResourceCount += this._additionalResourceStacks.First((ResourceStack y) => y.ResourceType == x.ResourceType).ResourceCount;
-					}
+					x.ResourceCount += this._additionalResourceStacks.FirstOrDefault((ResourceStack y) => y.ResourceType == x.ResourceType)?.ResourceCount ?? 0;
 				});
 			}
 			return array;
@@ -473,10 +467,7 @@ namespace Game.Entities.Interactable.States
 			{
 				array.ForEach(delegate(ResourceStack x)
 				{
-					if (this._additionalResourceStacks.Any((ResourceStack y) => y.ResourceType == x.ResourceType))
-					{
-						x.ResourceCount += this._additionalResourceStacks.First((ResourceStack y) => y.ResourceType == x.ResourceType).ResourceCount;
-					}
+					x.ResourceCount += this._additionalResourceStacks.FirstOrDefault((ResourceStack y) => y.ResourceType == x.ResourceType)?.ResourceCount ?? 0;
 				});
 			}
 			return new DropResources
@@ -675,10 +666,7 @@ namespace Game.Entities.Interactable.States
 			{
 				array.ForEach(delegate(ResourceStack x)
 				{
-					if (this._additionalResourceStacks.Any((ResourceStack y) => y.ResourceType == x.ResourceType))
-					{
-						x.ResourceCount += this._additionalResourceStacks.First((ResourceStack y) => y.ResourceType == x.ResourceType).ResourceCount;
-					}
+					x.ResourceCount += this._additionalResourceStacks.FirstOrDefault((ResourceStack y) => y.ResourceType == x.ResourceType)?.ResourceCount ?? 0;
 				});
 			}
 			this._fxDropResourcesManager.DropResources(this.GetPosition(), resources, false);

@@ -194,10 +194,7 @@ namespace Game.Entities.Interactable.States
                 floatingResources.ForEach(x =>
                 {
                     // A dropped type with no matching additional stack keeps its count.
-                    if (_additionalResourceStacks.Any(y => y.ResourceType == x.ResourceType))
-                    {
-                        x.ResourceCount += _additionalResourceStacks.First(y => y.ResourceType == x.ResourceType).ResourceCount;
-                    }
+                    x.ResourceCount += _additionalResourceStacks.FirstOrDefault(y => y.ResourceType == x.ResourceType)?.ResourceCount ?? 0;
                 });
             }
 
@@ -250,10 +247,7 @@ namespace Game.Entities.Interactable.States
                     {
                         resources.ForEach(x =>
                         {
-                            if (_additionalResourceStacks.Any(y => y.ResourceType == x.ResourceType))
-                            {
-                                x.ResourceCount += _additionalResourceStacks.First(y => y.ResourceType == x.ResourceType).ResourceCount;
-                            }
+                            x.ResourceCount += _additionalResourceStacks.FirstOrDefault(y => y.ResourceType == x.ResourceType)?.ResourceCount ?? 0;
                         });
                     }
 
