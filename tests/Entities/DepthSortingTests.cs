@@ -10,7 +10,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities
 {
-    /// <summary>Job 8: map objects and workers get their depth from their height and virtual layer.</summary>
+    /// <summary>Map objects and workers get their depth from their height and virtual layer.</summary>
     public class DepthSortingTests
     {
         [Fact]

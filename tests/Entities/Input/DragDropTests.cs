@@ -16,7 +16,7 @@ using Zenject;
 
 namespace Game.Tests.Entities.Input
 {
-    /// <summary>Job 3: an idle worker picked up with the mouse and dropped on a map object that takes workers.</summary>
+    /// <summary>An idle worker picked up with the mouse and dropped on a map object that takes workers.</summary>
     public class DragDropTests
     {
         /// <summary>The small level and a mill for two workers at (-3,-1), on the way left of the door over (-1.5,-1).</summary>

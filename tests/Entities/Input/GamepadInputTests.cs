@@ -11,7 +11,7 @@ using Zenject;
 namespace Game.Tests.Entities.Input
 {
     /// <summary>
-    /// Job 7, gamepad: a virtual pad selects usable map objects with the stick and gives an order with its first button; the level's
+    /// Gamepad: a virtual pad selects usable map objects with the stick and gives an order with its first button; the level's
     /// gamepad frame (GamepadTargetHandler) marks the selection with the corners its state sets.
     /// </summary>
     public class GamepadInputTests

@@ -13,7 +13,7 @@ using Zenject;
 
 namespace Game.Tests.Entities.Input
 {
-    /// <summary>Job 7, mouse: hover, press and click on map objects found by 2D casts, and what keeps them from input.</summary>
+    /// <summary>Mouse: hover, press and click on map objects found by 2D casts, and what keeps them from input.</summary>
     public class MouseInputTests
     {
         private sealed class Panel : IUIElement

@@ -13,7 +13,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.MapObjects
 {
-    /// <summary>Job 6, buildings: houses that give workers, and buildings that produce, store or trade resources.</summary>
+    /// <summary>Buildings: houses that give workers, and buildings that produce, store or trade resources.</summary>
     public class BuildingTests
     {
         [Fact]

@@ -11,7 +11,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.MapObjects
 {
-    /// <summary>Job 6, collectibles: stars that a finished job leaves on a level with spells, worth spell points, and hidden puzzle pieces.</summary>
+    /// <summary>Collectibles: stars that a finished job leaves on a level with spells, worth spell points, and hidden puzzle pieces.</summary>
     public class CollectibleTests
     {
         private static StarSpellPoints Star() => Object.FindObjectsOfType<StarSpellPoints>().SingleOrDefault(s => s.gameObject.activeInHierarchy);

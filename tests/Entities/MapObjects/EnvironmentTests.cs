@@ -12,7 +12,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 namespace Game.Tests.Entities.MapObjects
 {
     /// <summary>
-    /// Job 6, decorations: plants that sway, bubbles that rise now and then, and a pterodactyl that crosses the sky; and the
+    /// Decorations: plants that sway, bubbles that rise now and then, and a pterodactyl that crosses the sky; and the
     /// environment effects that a rung bell (its GoalProviderState) starts: a portal zone opening around it, plants reviving (a fogged one's spine tinted).
     /// </summary>
     public class EnvironmentTests

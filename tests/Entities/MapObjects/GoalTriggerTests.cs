@@ -14,7 +14,7 @@ using static Game.Tests.Entities.MapObjects.MapObjectLevel;
 namespace Game.Tests.Entities.MapObjects
 {
     /// <summary>
-    /// Job 6, goal triggers: a bell whose last state (GoalProviderState) reports the bell's goal tag as a goal event and starts the
+    /// Goal triggers: a bell whose last state (GoalProviderState) reports the bell's goal tag as a goal event and starts the
     /// environment effects the scene gives it, here a particle wave standing elsewhere on the map.
     /// </summary>
     public class GoalTriggerTests

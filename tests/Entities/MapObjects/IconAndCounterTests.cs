@@ -15,7 +15,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.MapObjects
 {
-    /// <summary>Job 6, icons and counters on the map: a house's worker icons and figures, a building's build icon, a trader's count.</summary>
+    /// <summary>Icons and counters on the map: a house's worker icons and figures, a building's build icon, a trader's count.</summary>
     public class IconAndCounterTests
     {
         private static bool Active(string path) => GameObject.Find(path.Split('/')[0]).transform.Find(path.Substring(path.IndexOf('/') + 1)).gameObject.activeSelf;

@@ -24,7 +24,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.MapObjects
 {
-    /// <summary>Job 6, interactables: map objects that take taps, drops, presses or trades in their own way, and the animators they carry.</summary>
+    /// <summary>Interactables: map objects that take taps, drops, presses or trades in their own way, and the animators they carry.</summary>
     public class InteractableKindsTests
     {
         [Fact]

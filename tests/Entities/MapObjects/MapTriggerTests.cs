@@ -14,7 +14,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 namespace Game.Tests.Entities.MapObjects
 {
     /// <summary>
-    /// Job 6, map triggers: a map object that raises a hidden part of the map (the goal-reporting one is in GoalTriggerTests).
+    /// Map triggers: a map object that raises a hidden part of the map (the goal-reporting one is in GoalTriggerTests).
     /// </summary>
     public class MapTriggerTests
     {

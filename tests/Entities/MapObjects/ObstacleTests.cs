@@ -14,7 +14,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.MapObjects
 {
-    /// <summary>Job 6, obstacles: map objects that block a waypoint until workers clear them, each in its own way.</summary>
+    /// <summary>Obstacles: map objects that block a waypoint until workers clear them, each in its own way.</summary>
     public class ObstacleTests
     {
         private static bool Blocks(LevelHost level, string name) => Blocks(level, GameObject.Find(name));

@@ -16,7 +16,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.MapObjects
 {
-    /// <summary>Job 6, buildings: the hero house, and buildings that produce step by step or drop what they make.</summary>
+    /// <summary>Buildings: the hero house, and buildings that produce step by step or drop what they make.</summary>
     public class ProducingBuildingTests
     {
         /// <summary>Taps the building's current state and runs until a worker is at work on it.</summary>

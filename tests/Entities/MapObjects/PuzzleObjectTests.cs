@@ -9,7 +9,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.MapObjects
 {
-    /// <summary>Job 6, puzzles on the map: rune stones opened by switches pressed in order, and a mole to chase between its holes.</summary>
+    /// <summary>Puzzles on the map: rune stones opened by switches pressed in order, and a mole to chase between its holes.</summary>
     public class PuzzleObjectTests
     {
         [Fact]

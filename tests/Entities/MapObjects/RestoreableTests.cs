@@ -17,7 +17,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.MapObjects
 {
-    /// <summary>Job 6, restoreables: map objects that give again after regrowing, time, spell points or a resource the player picks.</summary>
+    /// <summary>Restoreables: map objects that give again after regrowing, time, spell points or a resource the player picks.</summary>
     public class RestoreableTests
     {
         [Fact]

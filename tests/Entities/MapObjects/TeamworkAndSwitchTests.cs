@@ -15,7 +15,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.MapObjects
 {
-    /// <summary>Job 6: jobs for several workers, and buttons that open the way while held, for a time, or once all are pressed.</summary>
+    /// <summary>Jobs for several workers, and buttons that open the way while held, for a time, or once all are pressed.</summary>
     public class TeamworkAndSwitchTests
     {
         private static bool Blocks(LevelHost level, string name) => level.Resolve<IPathGraph>().GetWayPoint(GameObject.Find(name)) != null;

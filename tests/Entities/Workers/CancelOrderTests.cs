@@ -16,7 +16,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.Workers
 {
-    /// <summary>Job 2: an order is cancelled by a second tap, by force, or through the undo command recorded for it.</summary>
+    /// <summary>An order is cancelled by a second tap, by force, or through the undo command recorded for it.</summary>
     public class CancelOrderTests
     {
         [Fact]

@@ -11,7 +11,7 @@ using Zenject;
 
 namespace Game.Tests.Entities.Workers
 {
-    /// <summary>Job 5, clouds: a geyser woken by a worker makes a cloud that rains on dry fields and rests in the geyser between showers.</summary>
+    /// <summary>Clouds: a geyser woken by a worker makes a cloud that rains on dry fields and rests in the geyser between showers.</summary>
     public class CloudTests
     {
         [Fact]

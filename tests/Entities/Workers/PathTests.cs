@@ -16,7 +16,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.Workers
 {
-    /// <summary>Job 4: the waypoint graph, objects that occupy waypoints, and what workers do when a path opens or closes.</summary>
+    /// <summary>The waypoint graph, objects that occupy waypoints, and what workers do when a path opens or closes.</summary>
     public class PathTests
     {
         private static WayPoint At(float x, float y) => Object.FindObjectsOfType<WayPoint>().Single(p => p.transform.position == new Vector3(x, y, 0));

@@ -15,7 +15,7 @@ using Zenject;
 
 namespace Game.Tests.Entities.Workers
 {
-    /// <summary>Job 1: a tap on a map object gives a work order that the task manager checks and a worker carries out.</summary>
+    /// <summary>A tap on a map object gives a work order that the task manager checks and a worker carries out.</summary>
     public class WorkOrderTests
     {
         /// <summary>A house with its door at (0,-1), a path to the left (x -1.5, -3) and one to the right (1.5, 3, 4.5); a wood pile at each end.</summary>

@@ -16,7 +16,7 @@ using static Game.Tests.Entities.Workers.WorkOrderTests;
 
 namespace Game.Tests.Entities.Workers
 {
-    /// <summary>Job 5: the kinds of workers besides the standard one, each from its own prefab and installer.</summary>
+    /// <summary>The kinds of workers besides the standard one, each from its own prefab and installer.</summary>
     public class WorkerKindsTests
     {
         private static IWorker Of(LevelHost level, EWorkerType type) => level.Resolve<WorkerManager>().GetAllWorkers().Single(w => w.GetWorkerType() == type);
