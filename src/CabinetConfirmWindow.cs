@@ -56,11 +56,11 @@ public class CabinetConfirmWindow : MonoBehaviour, IWindow, IInitializable
         // appears.
         Localize();
         _signalBus.Fire(new InputWindowsSignal {IsWindowOpen = true});
+        _canvasGroup.DOComplete();
+        transform.DOComplete();
         gameObject.SetActive(true);
         _canvasGroup.interactable = true;
         _canvasGroup.blocksRaycasts = true;
-        _canvasGroup.DOComplete();
-        transform.DOComplete();
         _canvasGroup.DOFade(1, 0.2f);
         _gamepadIcon?.GetGamepadIconImage(_noButton, PlayerActionTypes.Reject);
         _gamepadIcon?.GetGamepadIconImage(_yesButton, PlayerActionTypes.Accept);

@@ -59,9 +59,9 @@ public class ErrorWindow : MonoBehaviour, IWindow
         {
             IsWindowOpen = true
         });
-        base.gameObject.SetActive(true);
         DOTween.Complete(_canvasGroup);
         DOTween.Complete(base.transform);
+        base.gameObject.SetActive(true);
         _canvasGroup.DOFade(1f, 0.2f).OnComplete(delegate
         {
             _canvasGroup.interactable = true;

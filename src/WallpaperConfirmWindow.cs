@@ -60,11 +60,11 @@ public class WallpaperConfirmWindow : MonoBehaviour, IWindow
         {
             IsWindowOpen = true
         });
-        base.gameObject.SetActive(true);
         // Completing running fades first keeps an unfinished hide fade from later switching the
         // window off after it has been shown again.
         DOTween.Complete(_canvasGroup);
         DOTween.Complete(base.transform);
+        base.gameObject.SetActive(true);
         // Input stays blocked until the 0.2 s fade-in ends, which prevents clicks on a
         // half-visible window.
         _canvasGroup.DOFade(1f, 0.2f).OnComplete(delegate

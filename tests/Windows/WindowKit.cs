@@ -10,7 +10,7 @@ namespace Game.Tests.Windows
 {
     internal static class WindowKit
     {
-        /// <summary>Boots, names the first profile in the create window, accepts the difficulty, and waits until the menu has no window open or fading out (a window shown again while its fade out runs is put away by it).</summary>
+        /// <summary>Boots, names the first profile in the create window, accepts the difficulty, and waits until the menu has no window open or fading out.</summary>
         public static GameHost AtMenu(string profile = "Ann")
         {
             var game = new GameHost();

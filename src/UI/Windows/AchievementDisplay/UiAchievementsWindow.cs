@@ -64,6 +64,8 @@ namespace Game.UI.Windows.AchievementDisplay
 
         public void Show(params object[] args)
         {
+            DOTween.Complete(_canvasGroup);
+            DOTween.Complete(transform);
             gameObject.SetActive(true);
             _signalBus?.Fire<AchievementsShowSignal>();
             SetProgressBar();
@@ -71,8 +73,6 @@ namespace Game.UI.Windows.AchievementDisplay
             // Interactable is set at once, but raycasts are blocked only after the 0.3 s fade-in.
             // Reject input checks blocksRaycasts, so it is ignored until the fade finishes.
             _canvasGroup.interactable = true;
-            DOTween.Complete(_canvasGroup);
-            DOTween.Complete(transform);
             _canvasGroup.DOFade(1, 0.3f).OnComplete(() =>
             {
                 _canvasGroup.blocksRaycasts = true;

@@ -123,14 +123,14 @@ namespace Game.UI.Windows.BriefingWindow
 
 			
 
+			_canvasGroup.DOComplete();
+			transform.DOComplete();
 			gameObject.SetActive(true);
 
 			_canvasGroup.interactable   = true;
 			_canvasGroup.blocksRaycasts = true;
 			_playButton.interactable    = true;
 
-			_canvasGroup.DOComplete();
-			transform.DOComplete();
 			_canvasGroup.DOFade(1f, 0.2f);
 
 			_gamepadIcon?.GetGamepadIconImage(_playButton, PlayerActionTypes.Accept);

@@ -66,15 +66,15 @@ namespace Game.UI.Windows.BuyBonusWindow
 			_labelText.text =
 				string.Format(_localizationSystem._($@"{_localKitPreffyx}label.{_product.BonusType.ToString().ToLower()}"));
 
+			// Completing the previous tween ends a pending hide whose callback would otherwise
+			// deactivate the reopened window.
+			_canvasGroup.DOComplete();
+			transform.DOComplete();
 			gameObject.SetActive(true);
 
 			_canvasGroup.interactable   = true;
 			_canvasGroup.blocksRaycasts = true;
 
-			// Completing the previous tween ends a pending hide whose callback would otherwise
-			// deactivate the reopened window.
-			_canvasGroup.DOComplete();
-			transform.DOComplete();
 			_canvasGroup.DOFade(1f, 0.2f);
 		}
 

@@ -66,15 +66,14 @@ namespace Game.UI.Windows.BuyBoosterWindow
 			_labelText.text =
 				string.Format(_localizationSystem._($@"{_localKitPreffyx}label.{_product.BoosterType.ToString().ToLower()}"));
 
-			gameObject.SetActive(true);
-
-			_canvasGroup.interactable   = true;
-			_canvasGroup.blocksRaycasts = true;
-
 			// Finishing any running fade first stops a pending Hide callback from deactivating the
 			// window after it has been reopened.
 			_canvasGroup.DOComplete();
 			transform.DOComplete();
+			gameObject.SetActive(true);
+
+			_canvasGroup.interactable   = true;
+			_canvasGroup.blocksRaycasts = true;
 
 			_canvasGroup.DOFade(1f, 0.2f);
 		}

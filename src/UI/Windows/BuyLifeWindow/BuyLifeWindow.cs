@@ -64,14 +64,13 @@ namespace Game.UI.Windows.BuyLifeWindow
             _gameAnalyticsGroup.ScreenVisit(EScreenType.BuyLife);
             // The price is read once per Show and is not refreshed while the window stays open.
             _priceText.text = Market.GetLifePrice(_lifesManager.NotEnoughLife, _lifesManager.CurrentLastTime).ToString();
+            _canvasGroup.DOComplete();
+            transform.DOComplete();
             gameObject.SetActive(true);
             _canvasGroup.interactable   = true;
             _canvasGroup.blocksRaycasts = true;
             // Re-enabled on every Show because OnLifesChanged disables it once lives are full.
             _restoreButton.interactable = true;
-
-            _canvasGroup.DOComplete();
-            transform.DOComplete();
 
             _canvasGroup.DOFade(1f, 0.2f);
         }

@@ -68,14 +68,13 @@ namespace Game.UI.Windows.ChestLevelWindow
             _getButton.interactable = true;
             _openButton.gameObject.SetActive(true);
             _chestAnimation.AnimationState.SetAnimation(0, "animation2", false);
-            gameObject.SetActive(true);
-            _canvasGroup.interactable   = true;
-            _canvasGroup.blocksRaycasts = true;
-            
             // Finishing any running fade first stops a half-done Hide tween from firing its
             // OnComplete later and deactivating the window that is now shown.
             _canvasGroup.DOComplete();
             transform   .DOComplete();
+            gameObject.SetActive(true);
+            _canvasGroup.interactable   = true;
+            _canvasGroup.blocksRaycasts = true;
             
             foreach (var graphic in _skeletonGraphics)
                 graphic.DOFade(1, 0.2f);

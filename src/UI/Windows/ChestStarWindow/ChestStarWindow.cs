@@ -65,12 +65,11 @@ namespace Game.UI.Windows.ChestStarWindow
 			_getButton.interactable = true;
 			_openButton.gameObject.SetActive(true);
 			_chestAnimation.AnimationState.SetAnimation(0, "animation2", false);
+			_canvasGroup.DOComplete();
+			transform.DOComplete();
 			gameObject.SetActive(true);
 			_canvasGroup.interactable = true;
 			_canvasGroup.blocksRaycasts = true;
-
-			_canvasGroup.DOComplete();
-			transform.DOComplete();
 
 			foreach (var skeletonGraphic in _skeletonGraphics) skeletonGraphic.DOFade(1f, 0.2f);
 

@@ -37,13 +37,12 @@ namespace Game.UI.Windows.ComingSoonWindow
 			// Drawn above sibling windows.
 			transform.SetAsLastSibling();
 
-			gameObject.SetActive(true);
-			_canvasGroup.interactable = true;
-			_canvasGroup.blocksRaycasts = true;
-
 			// Finishes any running fade so a quick reopen starts from a settled state.
 			_canvasGroup.DOComplete();
 			transform.DOComplete();
+			gameObject.SetActive(true);
+			_canvasGroup.interactable = true;
+			_canvasGroup.blocksRaycasts = true;
 
 			// Asks for a network check each time the window opens.
 			_signalBus?.Fire(new NetworkForceCheckSignal());

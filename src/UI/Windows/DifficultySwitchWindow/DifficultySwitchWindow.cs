@@ -63,13 +63,13 @@ namespace Game.UI.Windows.DifficultySwitchWindow
         {
             _params = (DifficultySwitchWindowParams)args[0];
 
-            gameObject.SetActive(true);
-            _canvasGroup.interactable = true;
-
             // Finishes any running fade or transform tween first so a reopen during a hide does
             // not fight the new fade.
             _canvasGroup.DOComplete();
             transform.DOComplete();
+            gameObject.SetActive(true);
+            _canvasGroup.interactable = true;
+
             // Raycasts stay blocked until the fade ends, so clicks and the input handler ignore
             // the window while it fades in.
             _canvasGroup.DOFade(1f, 0.3f).OnComplete(() => { _canvasGroup.blocksRaycasts = true; });

@@ -63,11 +63,11 @@ namespace Game.UI.Windows.ExitWindow
             // With no argument or a non-EExitType argument, the type falls back to 0, which is
             // Menu.
             _exitType = args.Length > 0 && args[0] is EExitType ? (EExitType) args[0] : 0;
+            _canvasGroup.DOComplete();
+            transform.DOComplete();
             gameObject.SetActive(true);
             _canvasGroup.interactable = true;
             _canvasGroup.blocksRaycasts = true;
-            _canvasGroup.DOComplete();
-            transform.DOComplete();
             _canvasGroup.DOFade(1, 0.2f);
             
             _gamepadIcon?.GetGamepadIconImage(_noButton, PlayerActionTypes.Reject);

@@ -52,11 +52,11 @@ namespace Game.UI.Windows.FailPromoWindow
             _tryCount = (int) args[0];
             // The stored level is zero-based, so it shows +1: level index 4 shows "5".
             _textLevel.text = _localizationSystem._(_localKitPreffyx + "level", $"{_saveManager.GetActiveStorage().GetCurrentLevel() + 1}");
+            _canvasGroup.DOComplete();
+            transform.DOComplete();
             gameObject.SetActive(true);
             _canvasGroup.interactable = true;
             _canvasGroup.blocksRaycasts = true;
-            _canvasGroup.DOComplete();
-            transform.DOComplete();
             _canvasGroup.DOFade(1, 0.2f);
             // The price can depend on the try count, so it is recomputed on every Show.
             _priceTextField.text = _levelTimeMarket.GetAdditionalLevelTimePrice(_tryCount).ToString();

@@ -70,13 +70,13 @@ namespace Game.UI.Windows.FailWindow
             _gamepadIcon?.GetGamepadIconImage(_replayButton, PlayerActionTypes.Accept);
             _gamepadIcon?.GetGamepadIconImage(_mapButton, PlayerActionTypes.Square);
             _gamepadIcon?.GetGamepadIconImage(_leaderBoardButton, PlayerActionTypes.Reject);
-            gameObject.SetActive(true);
-            _canvasGroup.interactable = true;
-            _canvasGroup.blocksRaycasts = true;
             // Finishing any running fade or transform tween first stops a half-done Hide fade from
             // ending later and deactivating the window after it was reopened.
             _canvasGroup.DOComplete();
             transform.DOComplete();
+            gameObject.SetActive(true);
+            _canvasGroup.interactable = true;
+            _canvasGroup.blocksRaycasts = true;
             _canvasGroup.DOFade(1, 0.2f);
             _signalBus.Fire(new OpenWindowSignal());
             _signalBus.Fire(new InputWindowsSignal() {IsWindowOpen = true});

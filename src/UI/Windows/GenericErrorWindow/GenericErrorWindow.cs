@@ -45,12 +45,12 @@ namespace Game.UI.Windows.GenericErrorWindow
             if (args.Length > 2)
                 _okCallback = (Action) args[2];
             _spentTime = Time.realtimeSinceStartup;
+            DOTween.Complete(_canvasGroup);
+            DOTween.Complete(transform);
             gameObject.SetActive(true);
             _canvasGroup.interactable = true;
             _canvasGroup.blocksRaycasts = true;
             transform.SetAsLastSibling();
-            DOTween.Complete(_canvasGroup);
-            DOTween.Complete(transform);
             _canvasGroup.DOFade(1, .2f).OnComplete(() =>
             {
                 _signalBus.Fire(new UIAudioPlaySignal

@@ -48,14 +48,14 @@ namespace Game.UI.Windows.GenericPopupWindow
             _exitText.text = _currentParams.OkText;
             _image.sprite = _currentParams.Sprite;
             _gameAnalytics.ScreenVisit(_currentParams.ScreenType);
+            DOTween.Complete(_canvasGroup);
+            DOTween.Complete(transform);
             gameObject.SetActive(true);
             _canvasGroup.interactable = true;
             _canvasGroup.blocksRaycasts = true;
             // Moving to the last sibling draws the popup above other windows under the same
             // parent.
             transform.SetAsLastSibling();
-            DOTween.Complete(_canvasGroup);
-            DOTween.Complete(transform);
             _canvasGroup.DOFade(1, .2f).OnComplete(() =>
             {
                 _signalBus.Fire(new UIAudioPlaySignal

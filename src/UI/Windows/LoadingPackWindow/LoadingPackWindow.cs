@@ -39,12 +39,12 @@ namespace Game.UI.Windows.LoadingPackWindow
 		/// </summary>
 		public virtual void Show(params object[] args )
 		{
+			_canvasGroup.DOComplete( );
+			transform.DOComplete( );
 			gameObject.SetActive( true );
 			_canvasGroup.interactable = true;
 			_canvasGroup.blocksRaycasts = true;
 			_restoreButton.interactable = true;
-			_canvasGroup.DOComplete( );
-			transform.DOComplete( );
 			_canvasGroup.DOFade( 1f, .2f );
 			_progressBar.enabled = _packManager.IsLoadingLevelPack();
 		}

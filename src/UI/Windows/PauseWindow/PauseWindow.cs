@@ -44,13 +44,13 @@ namespace Game.UI.Windows.PauseWindow
 
 		public void Show(params object[] args)
 		{
+			DOTween.Complete(_canvasGroup);
 			gameObject.SetActive(true);
 			_canvasGroup.interactable = true;
 			_canvasGroup.blocksRaycasts = true;
 			
 			_pauseText.text = _localizationSystem._("ui.window.pause.pause");
 
-			DOTween.Complete(_canvasGroup);
 			_canvasGroup.DOFade(1, 0.2f);
 
 			// The gamepad hint images are set each time the window opens, since the icon set may

@@ -193,6 +193,10 @@ namespace Game.UI.Windows.PremiumMarketWindow
 		/// </summary>
 		public void Show(params object[] args)
 		{
+			// Any fade still running is finished first, so a hide that is part-way through cannot
+			// turn the object off after this show.
+			DOTween.Complete(_canvasGroup);
+			DOTween.Complete(transform);
 			gameObject.SetActive(true);
 
 			_okCallback = null;
@@ -233,10 +237,6 @@ namespace Game.UI.Windows.PremiumMarketWindow
 			_canvasGroup.blocksRaycasts = true;
 			transform.SetAsLastSibling();
 			
-			// Any fade still running is finished first, so a hide that is part-way through cannot
-			// turn the object off after this show.
-			DOTween.Complete(_canvasGroup);
-			DOTween.Complete(transform);
 			_canvasGroup.DOFade(1, 0.2f);
 		}
 		

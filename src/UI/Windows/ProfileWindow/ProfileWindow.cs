@@ -81,11 +81,11 @@ namespace Game.UI.Windows.ProfileWindow
         public void Show(params object[] args)
         {
             _signalBus.Fire(new InputWindowsSignal {IsWindowOpen = true});
+            _canvasGroup.DOComplete(false);
+            transform.DOComplete(false);
             gameObject.SetActive(true);
             _canvasGroup.interactable = true;
             _canvasGroup.blocksRaycasts = true;
-            _canvasGroup.DOComplete(false);
-            transform.DOComplete(false);
             _canvasGroup.DOFade(1, 0.2f);
             LoadProfilesList();
             SelectedActiveProfile();

@@ -95,13 +95,12 @@ namespace Game.UI.Windows.Promo
             
             _signalBus.Fire(new InputWindowsSignal { IsWindowOpen = true });
             
+            DOTween.Complete(_canvasGroup);
+            DOTween.Complete(transform);
             gameObject.SetActive(true);
             _canvasGroup.interactable = true;
             _canvasGroup.blocksRaycasts = true;
             
-            DOTween.Complete(_canvasGroup);
-            DOTween.Complete(transform);
-
             _canvasGroup
                 .DOFade(1.0f, 0.2f);
             

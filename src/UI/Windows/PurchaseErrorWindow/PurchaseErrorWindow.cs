@@ -55,6 +55,8 @@ namespace Game.UI.Windows.PurchaseErrorWindow
             _spentTime = Time.realtimeSinceStartup;
             _gameAnalyticsGroup.ScreenVisit(EScreenType.PurchaseError);
             
+            DOTween.Complete(_canvasGroup);
+            DOTween.Complete(transform);
             gameObject.SetActive(true);
             _canvasGroup.interactable = true;
             _canvasGroup.blocksRaycasts = true;
@@ -63,8 +65,6 @@ namespace Game.UI.Windows.PurchaseErrorWindow
             // parent.
             transform.SetAsLastSibling();
             
-            DOTween.Complete(_canvasGroup);
-            DOTween.Complete(transform);
             _canvasGroup
                 .DOFade(1.0f, 0.2f)
                 .OnComplete(() => _signalBus.Fire(new UIAudioPlaySignal { AudioClip = AudioUIHandler.EUIAudioClip.BonusCancel }));

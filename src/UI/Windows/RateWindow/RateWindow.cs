@@ -50,15 +50,15 @@ namespace Game.UI.Windows.RateWindow
             _neverToggle.isOn = false;
             _starButtons.ForEach(x => x.Activate());
             _currentRate = 5;
+            // Completing running tweens first keeps an unfinished fade-out from later deactivating
+            // the window after it has been shown again.
+            DOTween.Complete(_canvasGroup);
+            DOTween.Complete(transform);
             gameObject.SetActive(true);
             
             _canvasGroup.interactable = true;
             _canvasGroup.blocksRaycasts = true;
             
-            // Completing running tweens first keeps an unfinished fade-out from later deactivating
-            // the window after it has been shown again.
-            DOTween.Complete(_canvasGroup);
-            DOTween.Complete(transform);
             _canvasGroup.DOFade(1, .2f);
         }
 

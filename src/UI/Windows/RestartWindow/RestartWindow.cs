@@ -122,6 +122,10 @@ namespace Game.UI.Windows.RestartWindow
                     $"{_currentLevel - _gameManager.GetGameSettings().ChapterLength * chapter + 1}");
             }
 
+			// Finishes any running fade first, including a pending hide, so its OnComplete cannot
+			// deactivate the window after it is reopened.
+			DOTween.Complete(_canvasGroup);
+			DOTween.Complete(transform);
 			gameObject.SetActive(true);
 			_canvasGroup.interactable = true;
 			_canvasGroup.blocksRaycasts = true;
@@ -129,10 +133,6 @@ namespace Game.UI.Windows.RestartWindow
 			_gamepadIcon?.GetGamepadIconImage(_replayButton, PlayerActionTypes.Accept);
             _gamepadIcon?.GetGamepadIconImage(_exitButton, PlayerActionTypes.Reject);
 			
-			// Finishes any running fade first, including a pending hide, so its OnComplete cannot
-			// deactivate the window after it is reopened.
-			DOTween.Complete(_canvasGroup);
-			DOTween.Complete(transform);
 			_canvasGroup.DOFade(1.0f, 0.2f);
 			
 			_signalBus?.Fire<OpenWindowSignal>(new OpenWindowSignal());

@@ -82,6 +82,10 @@ namespace Game.UI.Windows.UnlockBoosterWindow
             _label.text = _localizationSystem._($"ui.window.buybooster.label.{boosterType}".ToLower());
             _description.text = _localizationSystem._($"ui.window.buybooster.description.{boosterType}".ToLower());
             
+            // Completing pending tweens first makes a Hide that is still fading finish
+            // immediately, so its OnComplete deactivation runs before the new fade-in starts.
+            DOTween.Complete(_canvasGroup);
+            DOTween.Complete(transform);
             // The object has to be active before the tween starts, otherwise the fade would run on
             // a hidden window.
             gameObject.SetActive(true);
@@ -89,11 +93,6 @@ namespace Game.UI.Windows.UnlockBoosterWindow
             _canvasGroup.interactable = true;
             _canvasGroup.blocksRaycasts = true;
             
-            // Completing pending tweens first makes a Hide that is still fading finish
-            // immediately, so its OnComplete deactivation runs before the new fade-in starts.
-            DOTween.Complete(_canvasGroup);
-            DOTween.Complete(transform);
-
             _canvasGroup.DOFade(1.0f, 0.2f);
         }
 

@@ -91,15 +91,15 @@ namespace Game.UI.Windows.Wallpapers
             });
             
             
+            // Finishes any running fade, such as a Hide in progress, so its OnComplete cannot
+            // deactivate the window after this Show.
+            DOTween.Complete(_canvasGroup);
+            DOTween.Complete(transform);
             gameObject.SetActive(true);
             
             _canvasGroup.interactable = true;
             _canvasGroup.blocksRaycasts = true;
             
-            // Finishes any running fade, such as a Hide in progress, so its OnComplete cannot
-            // deactivate the window after this Show.
-            DOTween.Complete(_canvasGroup);
-            DOTween.Complete(transform);
             _canvasGroup.DOFade(1, 0.2f);
             
             _gamepadIcon?.GetGamepadIconImage(_exitButton, PlayerActionTypes.Reject);
