@@ -96,9 +96,8 @@ namespace Game.Entities.Interactable
         {
             RegisteredWorker(worker);
             WorkerEnter(worker);
-            // Uses the slot of the worker just added; needs at least as many start positions as
-            // workers, or it throws.
-            if (!WorkerBuildingSettings.WorkerStartPositions[_workers.Count - 1].InBuilding)
+            // Uses the slot of the worker just added; a worker with no start position goes out.
+            if (WorkerBuildingSettings?.WorkerStartPositions?.ElementAtOrDefault(_workers.Count - 1)?.InBuilding != true)
                 worker.WorkerExit();
         }
 

@@ -52,6 +52,31 @@ namespace Game.Tests.Entities.MapObjects
         }
 
         [Fact]
+        public void AHouseUpgradedPastItsStartSlots_SendsItsNewWorkerOut()
+        {
+            using var level = Playing(Hub(("Level/DroppableWorkerHouse", "OneSlotHouse", -3, -1)));
+            level.Resolve<ResourceManager>().Push(Stack(EResourceType.Wood, 11));
+            var house = Find<WorkerBuilding>("OneSlotHouse");
+
+            Assert.True(Order(level, "OneSlotHouse"));
+            Assert.Equal((2, 2, 0), (house.GetCurrentStateIndex(), house.WorkerCount(), house.WorkerInBuildingCount()));
+        }
+
+        [Fact]
+        public void ATraderPlacedWithNoTradesLeft_ShowsItsDoneSignAndNoCount()
+        {
+            using var level = Playing(wayPoints =>
+            {
+                Hub(("Level/Trader", "Trader", -3, -1))(wayPoints);
+                Find<TraderStateController>("Trader").CountTrading = 0;
+            });
+            var counter = GameObject.Find("Trader").transform.Find("Counter");
+
+            Assert.Equal((false, true, false), (counter.Find("Sign").GetComponent<SpriteRenderer>().enabled,
+                counter.Find("Done").GetComponent<SpriteRenderer>().enabled, counter.GetComponentInChildren<Canvas>(true).enabled));
+        }
+
+        [Fact]
         public void CratesAreEmptiedOneLoadAtATime_ATraderTradesItsCount_AndATreeDropsApplesToTap()
         {
             using var level = Playing(Hub(("Level/Crates", "Crates", -3, -1), ("Level/Trader", "Trader", -3, -2.5f), ("Level/AppleTree", "Tree", -1.5f, -2.5f)));

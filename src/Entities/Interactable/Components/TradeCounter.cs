@@ -34,12 +34,12 @@ namespace Game.Entities.Interactable.Components
 
             _renderers = renderers;
 
-            UpdateCount();
-
             // Needs at least two sprite renderers: index 0 is shown now, index 1 when the count
             // reaches zero.
             _renderers.ForEach(x => x.enabled = false);
             _renderers[0].enabled = true;
+
+            UpdateCount();
 
             // A trader mirrored with negative scale X would mirror the text too; flipping the
             // canvas again keeps the number readable.
