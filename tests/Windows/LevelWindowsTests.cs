@@ -60,6 +60,8 @@ namespace Game.Tests.Windows
             Assert.True(game.RunUntil(() => game.IsShown<BriefingWindow>()));
             Assert.Equal(GameState.PreGameplay, game.State);
             Assert.Equal("Click anywhere to start", game.Text<LoadingLevelWindow>("Loading"));
+            // The bar followed the scene's load to its end.
+            Assert.Equal(1, game.Find<LoadingLevelWindow>("ProgressBar").GetComponent<Image>().fillAmount);
             Assert.Equal("Level 1.1", game.Text<BriefingWindow>("LevelNum"));
             game.Click<LoadingLevelWindow>("Continue");
             game.Settle();

@@ -37,6 +37,11 @@ namespace Game.Managers.SceneManager.States
 			if (_cleanupOperation != null && _cleanupOperation.isDone && _asyncOperation == null)
 			{
 				_asyncOperation = _sceneManager.SetCurrentScene(_sceneName, _callback);
+
+				_signalBus.Fire(new LoadingLevelStartedSignal
+				{
+					AsyncOperation = _asyncOperation
+				});
 			}
 		}
 
@@ -45,11 +50,6 @@ namespace Game.Managers.SceneManager.States
 			_asyncOperation = null;
 			// Unloading unused assets runs asynchronously. Tick waits on its isDone flag.
 			_cleanupOperation = Resources.UnloadUnusedAssets();
-
-			_signalBus.Fire(new LoadingLevelStartedSignal
-			{
-				AsyncOperation = _asyncOperation
-			});
 		}
 
 		public bool IsComplete()
