@@ -29,7 +29,7 @@ namespace Game.Tests.Menu
                         new[] { new RuntimeAnimatorController.State { name = "Play", length = 4 } });
                     Animator animator = s.Add<Animator>($"Pictures/Picture{i}/Animation");
                     animator.runtimeAnimatorController = controller;
-                    AudioSource audio = s.Add<AudioSource>($"Pictures/Narration{i}");
+                    AudioSource audio = s.Add<AudioSource>($"Pictures/Picture{i}/Narration");
                     audio.clip = AudioClip.Create("Narration" + i, 2 * 8000, 1, 8000, false);
                     pictures[i] = s.Add<Comics>($"Pictures/Picture{i}", "_animator", animator, "_audio", audio, "_text", $"comics.{number}.{i}");
                 }

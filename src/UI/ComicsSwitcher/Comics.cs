@@ -57,9 +57,9 @@ namespace Game.UI.ComicsSwitcher
 
     public void Play()
     {
-      _audio.Play();
       gameObject.SetActive(true);
       _animator.gameObject.SetActive(true);
+      _audio.Play();
     }
 
     public void Stop()
