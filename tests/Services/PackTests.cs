@@ -92,6 +92,11 @@ namespace Game.Tests.Services
             Assert.True(Loaded(host, packs, "level_65"));
             Assert.Equal(new[] { 1, 2, 3 }, loaded.Select(s => s.Number));
             Assert.False(packs.ContainsScene("level_30"));
+
+            // A level past the last pack fetches no pack.
+            host.Game.SelectLevel(95);
+            host.RunUntil(() => false, 60);
+            Assert.False(packs.IsLoadingLevelPack());
         }
 
         [Fact]

@@ -122,9 +122,9 @@ namespace Game.Managers.PackManager.Collectors
 
         private void LoadPack(int numberPack)
         {
-            // Numbers above the pack count and packs already tracked are ignored, so repeated
-            // calls are harmless. Zero and negative numbers are not filtered here.
-            if (numberPack > _countPack || _levelPacks.ContainsKey(numberPack)) return;
+            // Numbers outside 1 to the pack count (-1 for a level past the last pack) and packs
+            // already tracked are ignored, so repeated calls are harmless.
+            if (numberPack < 1 || numberPack > _countPack || _levelPacks.ContainsKey(numberPack)) return;
 
             var levelPack = _levelPackFactory.Create(numberPack, _version.Version, false);
             _packLoaderOnlineService.Load(levelPack);
