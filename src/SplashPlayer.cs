@@ -23,8 +23,8 @@ public class SplashPlayer : MonoBehaviour
 
     public void Awake()
     {
-        files = BetterStreamingAssets.GetFiles("splash/", "*.png", SearchOption.TopDirectoryOnly);
         BetterStreamingAssets.Initialize();
+        files = BetterStreamingAssets.GetFiles("splash/", "*.png", SearchOption.TopDirectoryOnly);
     }
 
     IEnumerator Start()
