@@ -1,9 +1,9 @@
 using System.Collections.Generic;
+using Game.Managers.BonusManager.Interfaces;
+using Game.Managers.BoosterManager.Interfaces;
 using Game.Managers.GameManager;
 using Game.Managers.InputManager;
 using Game.Managers.SceneManager.Signals;
-using Game.Managers.BonusManager.Interfaces;
-using Game.Managers.BoosterManager.Interfaces;
 using Game.UI.Windows;
 using Game.UI.Windows.AchievementDisplay;
 using Game.UI.Windows.BriefingWindow;
